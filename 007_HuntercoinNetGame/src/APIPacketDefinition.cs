@@ -1,0 +1,15 @@
+public delegate void PayloadHandler(UiElement element);
+
+public delegate void StateChangeHandler(PulseTimer timer);
+
+/// <summary>
+/// The values follow declaration order, from 0 for Yellow to 3 for Blue, so reordering changes any
+/// stored or sent integer.
+/// </summary>
+public enum TeamColor2 : int
+{
+    Yellow,
+    Red,
+    Green,
+    Blue
+}

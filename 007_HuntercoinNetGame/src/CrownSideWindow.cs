@@ -1,0 +1,525 @@
+using System.Collections.Generic;
+using System.Linq;
+using TomShane.Neoforce.Controls;
+using Microsoft.Xna.Framework;
+using HuntercoinNetGame.Entity;
+using HuntercoinNetGame.Windows;
+using Newtonsoft.Json.Linq;
+using HuntercoinMithrilEdition;
+using Properties = HuntercoinMithrilEdition.Properties;
+
+/// <summary>
+/// Side panel with a narrow button bar on the left and a MiniMap filling the rest; the buttons
+/// follow the crown holder and toggle two MiniMap overlays.
+/// </summary>
+public sealed class CrownSideWindow : GUIWindow
+{
+    private HuntGrid huntGrid;
+
+    private SideBar settingsBar;
+    private MiniMap miniMap;
+    private bool followCrown;
+
+    public CrownSideWindow(MainGame game, HuntGrid huntGrid) : base(game)
+    {
+        this.huntGrid = huntGrid;
+
+        Name = GUINamesMe.botManagerWindow;
+        Text = Properties.Resources.guiBotManagerWindowTitle;
+
+        Center();
+
+        // Collapsed, the window keeps a 150-pixel-wide strip as tall as the skin layer looked up
+        // here, so only the title bar stays visible.
+        SetCollapsedBounds(new Rectangle(0, 0, 150, Skin.Layers[StringTable.xd(-1916509012)].Height));
+
+        // Starts at half the screen in each dimension, e.g. 1920x1080 gives 960x540.
+        Width = Manager.ScreenWidth / 2;
+        Height = Manager.ScreenHeight / 2;
+    }
+
+    public MiniMap GetBehaviourPanel() => miniMap;
+    public bool GetFollowCrown() => followCrown;
+    public void SetFollowCrown(bool follow) => followCrown = follow;
+
+    #region Initialization
+    protected override void CreateContent()
+    {
+        // Following starts off on every content build, matching the follow button, which is
+        // created unpushed.
+        SetFollowCrown(false);
+
+        InitControls();
+    }
+
+    private void InitControls()
+    {
+        {
+            // The bar is 56 wide so the 50-wide buttons at Left 2 fit inside it with a small
+            // margin.
+            settingsBar = new SideBar(Manager);
+            settingsBar.Init();
+
+            // Kept behind the MiniMap and passive, so it only hosts the buttons and takes no input
+            // of its own.
+            settingsBar.StayOnBack = true;
+            settingsBar.Passive = true;
+
+            settingsBar.Width = 56;
+            settingsBar.Height = Height;
+            // Anchored top and bottom so the bar keeps the full window height on resize, while its
+            // width stays fixed.
+            settingsBar.Anchor = Anchors.Top | Anchors.Left | Anchors.Bottom;
+
+            Add(settingsBar);
+        }
+
+        var groupPanel = new GroupPanel(Manager);
+        {
+            groupPanel.Init();
+
+            groupPanel.Text = "";
+            groupPanel.Passive = true;
+            groupPanel.Parent = settingsBar;
+            // Fills the bar horizontally from the panel's own left offset, so the group panel
+            // never extends past the bar.
+            groupPanel.Width = settingsBar.Width - groupPanel.Left;
+            groupPanel.Height = settingsBar.Height;
+            groupPanel.CanFocus = false;
+            groupPanel.Anchor = Anchors.Top | Anchors.Left | Anchors.Bottom | Anchors.Right;
+        }
+
+        var left = 2;
+        var width = 50;
+        var height = 50;
+
+        Button followCrownButton;
+        {
+            followCrownButton = new Button(Manager);
+            followCrownButton.Init();
+
+            followCrownButton.CanFocus = false;
+            followCrownButton.Width = width;
+            followCrownButton.Height = height;
+            followCrownButton.Parent = groupPanel;
+            followCrownButton.Left = left;
+            followCrownButton.Text = Properties.Resources.guiTextEmpty;
+            followCrownButton.Glyph = new Glyph(host.Textures[ResourceNamesME.guiButtonMSIcon1]);
+            followCrownButton.Glyph.SizeMode = SizeMode.Stretched;
+            followCrownButton.Mode = ButtonMode.PushButton;
+            followCrownButton.ToolTip = new ToolTip(Manager) { Text = Properties.Resources.tooltipBotManagerWindowShowPath };
+
+            // The view is centred on the crown holder only when the button becomes pushed;
+            // releasing it just clears the follow flag.
+            followCrownButton.Click += delegate
+            {
+                if (followCrownButton.Pushed)
+                {
+                    Crown crown = host.GameStatus.CrownInfo;
+                    // With no crown there is no holder to look up, so hunter stays null and no
+                    // recentring happens.
+                    Hunter hunter = crown != null ? host.GameStatus.FindHunter(crown.FullName) : null;
+
+                    // If the crown holder is not among the known hunters, nothing moves, but the
+                    // follow flag below is still set from the button state.
+                    if (hunter != null)
+                    {
+                        host.WorldScreen.bpx(hunter.x, hunter.y, hunter, false);
+                        host.WorldScreen.bpl().ddb(host.MapController.acm().CellToPosition(hunter.x, hunter.y, true));
+
+                        host.LogDebugFormat(Properties.Resources.clientMessageTrackingNotifier,
+                            new object[] { crown.FullName });
+                    }
+                }
+                // The flag always mirrors the button, whether or not a hunter was found.
+                SetFollowCrown(followCrownButton.Pushed);
+            };
+        }
+
+        Button pathsButton;
+        {
+            pathsButton = new Button(Manager);
+            pathsButton.Init();
+
+            pathsButton.CanFocus = false;
+            pathsButton.Left = left;
+            // Each button is placed at the bottom edge of the one above, so the three stack in a
+            // column with no gap.
+            pathsButton.Top = GetBottomEdge(followCrownButton);
+            pathsButton.Width = width;
+            pathsButton.Height = height;
+            pathsButton.Parent = groupPanel;
+            pathsButton.Mode = ButtonMode.PushButton;
+            // Starts pushed, so its overlay begins enabled; each click passes the new pushed state
+            // straight to the MiniMap.
+            pathsButton.Pushed = true;
+            pathsButton.Text = Properties.Resources.guiTextEmpty;
+            pathsButton.Glyph = new Glyph(host.Textures[ResourceNamesME.removeTargetedPositionBtnIconName]);
+            pathsButton.Glyph.SizeMode = SizeMode.Stretched;
+            pathsButton.ToolTip = new ToolTip(Manager) { Text = Properties.Resources.tooltipBotManagerWindowRemoveTargetedPosition };
+            pathsButton.Click += delegate
+            {
+                miniMap.SetShowMarkers(pathsButton.Pushed);
+            };
+        }
+
+        Button markersButton;
+        {
+            markersButton = new Button(Manager);
+            markersButton.Init();
+
+            markersButton.CanFocus = false;
+            markersButton.Left = left;
+            markersButton.Top = GetBottomEdge(pathsButton);
+            markersButton.Width = width;
+            markersButton.Height = height;
+            markersButton.Parent = groupPanel;
+            markersButton.Mode = ButtonMode.PushButton;
+            // Also starts pushed; a click passes the new pushed state on as the MiniMap's timer
+            // visibility.
+            markersButton.Pushed = true;
+            markersButton.Text = Properties.Resources.guiTextEmpty;
+            markersButton.Glyph = new Glyph(host.Textures[ResourceNamesME.guiButtonMSIcon3]);
+            markersButton.Glyph.SizeMode = SizeMode.Stretched;
+            markersButton.ToolTip = new ToolTip(Manager) { Text = Properties.Resources.tooltipBotManagerWindowToggleRow };
+            markersButton.Click += delegate
+            {
+                miniMap.SetShowTimers(markersButton.Pushed);
+            };
+        }
+
+        // The MiniMap takes the same Name as the window, which is what GetControl looks up in
+        // Collapse and Expand.
+        miniMap = new MiniMap(host, huntGrid);
+        {
+            miniMap.Name = GUINamesMe.botManagerWindow;
+            miniMap.BackColor = Color.Transparent;
+            miniMap.Color = Color.Transparent;
+            // Starts right of the bar and takes the remaining client area, so the two never
+            // overlap.
+            miniMap.Left = settingsBar.Width;
+            miniMap.SetSize(ClientWidth - settingsBar.Width, ClientHeight);
+            miniMap.Anchor = Anchors.Top | Anchors.Left | Anchors.Bottom | Anchors.Right;
+            miniMap.Parent = this;
+            miniMap.Init();
+        }
+    }
+    #endregion
+
+    public override void Collapse()
+    {
+        base.Collapse();
+
+        var miniMapControl = GetControl(GUINamesMe.botManagerWindow);
+
+        if (miniMapControl != null)
+        {
+            // The title is reset only when the named MiniMap control is found.
+            Text = string.Format(Properties.Resources.guiBotManagerWindowTitle);
+        }
+    }
+
+    public override void Expand()
+    {
+        base.Expand();
+
+        GetControl(GUINamesMe.botManagerWindow);
+    }
+
+    public void RefreshPanel()
+    {
+        miniMap.RefreshVisibleTiles();
+    }
+}
+
+/// <summary>
+/// Named list of paths and markers; each item name holds at most one path and at most one marker
+/// added through AddPath and AddMarker.
+/// </summary>
+public sealed class MapItemCollection
+{
+    private string name;
+
+    private List<MapItem> items;
+
+    public MapItemCollection(string name)
+    {
+        SetName(name);
+        SetItemList(new List<MapItem>());
+    }
+
+    public string GetName() => name;
+    public void SetName(string name) => this.name = name;
+
+    private List<MapItem> GetItemList() => items;
+    private void SetItemList(List<MapItem> items) => this.items = items;
+
+    public PathItem AddPath(string playerFullname, Vector2 fromPosition, List<Vector2> points, ItemState state)
+    {
+        string finalPlayerFullname = playerFullname;
+
+        // Any earlier path with the same name is dropped first, so adding again replaces it. If
+        // there is none, Remove is given null and changes nothing.
+        GetItemList().Remove(GetItemList().OfType<PathItem>().FirstOrDefault(x => x.Name == finalPlayerFullname));
+
+        var newPath = new PathItem(this.GetName(), finalPlayerFullname, fromPosition, points, state);
+
+        this.GetItemList().Add(newPath);
+
+        return newPath;
+    }
+
+    public MarkerItem AddMarker(string playerFullname, ItemState state)
+    {
+        string finalPlayerFullName = playerFullname;
+
+        // Same replace rule as for paths, applied only to markers, so a name can still have both a
+        // path and a marker.
+        GetItemList().Remove(GetItemList().OfType<MarkerItem>().FirstOrDefault(x => x.Name == finalPlayerFullName));
+
+        var newMarker = new MarkerItem(this.GetName(), finalPlayerFullName, state);
+
+        this.GetItemList().Add(newMarker);
+
+        return newMarker;
+    }
+
+    public void Clear2()
+    {
+        GetItemList().Clear();
+    }
+
+    public List<MapItem> RemoveItemsByName(string itemName)
+    {
+        // The matches are copied before removal, so the caller gets back exactly what was taken
+        // out.
+        var removedItems = GetItemList().Where(x => x.Name == itemName).ToList();
+
+        GetItemList().RemoveAll(x => x.Name == itemName);
+
+        return removedItems;
+    }
+
+    public List<MapItem> RemovePathsByName(string itemName)
+    {
+        var removedPaths = GetItemList().Where(x => x.Name == itemName && x is PathItem).ToList();
+
+        GetItemList().RemoveAll(x => x.Name == itemName && x is PathItem);
+
+        return removedPaths;
+    }
+
+    /// <summary>
+    /// Returns null when the item was not in the list, so callers can tell a real removal from a
+    /// no-op.
+    /// </summary>
+    public MapItem RemoveItem(MapItem item)
+    {
+        if (!GetItemList().Remove(item))
+        {
+            return null;
+        }
+
+        return item;
+    }
+
+    public List<PathItem> GetPaths()
+    {
+        return GetItemList().OfType<PathItem>().ToList();
+    }
+
+    public List<MarkerItem> GetMarkers()
+    {
+        return GetItemList().OfType<MarkerItem>().ToList();
+    }
+
+    /// <summary>
+    /// Returns the live list, not a copy; changes made by the caller change this collection.
+    /// </summary>
+    public List<MapItem> GetAllItems()
+    {
+        return GetItemList();
+    }
+
+    /// <summary>
+    /// Builds one JSON object: an optional id, then one sub-object per item name, with names in
+    /// sorted order so the output is stable.
+    /// </summary>
+    public JObject ToJson(string guid)
+    {
+        var serializedItems = new JTokenWriter();
+
+        serializedItems.WriteStartObject();
+
+        // The id property is written only when a non-empty guid is given.
+        if (!string.IsNullOrEmpty(guid))
+        {
+            serializedItems.WritePropertyName(JSONKeyNamesMe.botManagerId);
+            serializedItems.WriteValue(guid);
+        }
+
+        var itemsGroupedByName = GetItemList().GroupBy(item => item.Name).OrderBy(group => group.Key).ToList();
+
+        for (var i = 0; i < itemsGroupedByName.Count; i++)
+        {
+            var itemGroup = itemsGroupedByName[i];
+
+            serializedItems.WritePropertyName(itemGroup.Key);
+            serializedItems.WriteStartObject();
+
+            foreach (var item in itemGroup)
+            {
+                if (item is PathItem)
+                {
+                    var path = (PathItem)item;
+
+                    serializedItems.WritePropertyName(JSONKeyNamesMe.botManagerPath);
+                    {
+                        serializedItems.WriteStartArray();
+
+                        // Starts at index 1, so the first point, the path's starting cell, is left
+                        // out. Points (3,4),(4,5),(5,5) become the flat array [4,5,5,5]; casting
+                        // to int drops any fraction.
+                        for (var j = 1; j < path.points.Count; j++)
+                        {
+                            serializedItems.WriteValue((int) path.points[j].X);
+                            serializedItems.WriteValue((int) path.points[j].Y);
+                        }
+
+                        serializedItems.WriteEndArray();
+                    }
+                }
+                else if (item is MarkerItem)
+                {
+                    // A marker is written as just a true flag under its key; it carries no
+                    // coordinates.
+                    serializedItems.WritePropertyName(JSONKeyNamesMe.botManagerPathIntraMaps);
+                    serializedItems.WriteValue(true);
+                }
+            }
+
+            serializedItems.WriteEndObject();
+        }
+        serializedItems.WriteEndObject();
+
+        return (JObject)serializedItems.Token;
+    }
+
+    /// <summary>
+    /// A path of map cells, with a progress step counter and the endpoints of the original path and
+    /// of each extension.
+    /// </summary>
+    public sealed class PathItem : MapItem
+    {
+        public List<Vector2> points;
+        public List<Vector2> endpoints;
+        public bool isExtended;
+        public Vector2 lastMovement;
+
+        private int step;
+
+        public PathItem(string ownerName, string name, Vector2 fromPosition, List<Vector2> points, ItemState state) : base(ownerName, name, state)
+        {
+            this.points = new List<Vector2>(points);
+
+            this.endpoints = new List<Vector2>();
+
+            if (points != null)
+            {
+                // Holds the first and last point of the starting path; each Extend adds one more
+                // end.
+                this.endpoints.Add(points.First());
+                this.endpoints.Add(points.Last());
+            }
+
+            this.SetStep(0);
+
+            this.lastMovement = fromPosition;
+            this.isExtended = false;
+        }
+
+        public int GetStep()
+        {
+            return step;
+        }
+
+        public void SetStep(int step)
+        {
+            this.step = step;
+        }
+
+        /// <summary>
+        /// Appends a further leg to the path. A null leg is ignored and leaves isExtended
+        /// unchanged.
+        /// </summary>
+        public void Extend(List<Vector2> points)
+        {
+            if (points != null)
+            {
+                this.points.AddRange(points);
+                this.endpoints.Add(points.Last());
+
+                this.isExtended = true;
+            }
+        }
+
+        public override string ToString()
+        {
+            // The state is shown as its first letter (Q, P or A), and progress as step out of
+            // Count-1, since the first point is the start and not a move.
+            return string.Format(Properties.Resources.botManagerPlayerInterMapOutput,
+                state.ToString()[0],
+                Hunter.ComputeFullName(GetOwnerName(), Name, true),
+                GetStep(),
+                (points.Count - 1));
+        }
+    }
+
+    public sealed class MarkerItem : MapItem
+    {
+        public MarkerItem(string ownerName, string name, ItemState state) : base(ownerName, name, state)
+        {
+        }
+
+        public override string ToString()
+        {
+            return string.Format(Properties.Resources.botManagerPlayerIntraMapOutput, state.ToString()[0], Hunter.ComputeFullName(GetOwnerName(), Name, true));
+        }
+    }
+
+    public abstract class MapItem
+    {
+        public string Name;
+
+        public ItemState state;
+
+        private string ownerName;
+
+        public MapItem(string ownerName, string name, ItemState state)
+        {
+            this.SetOwnerName(ownerName);
+            this.Name = name;
+            this.state = state;
+        }
+
+        public string GetOwnerName()
+        {
+            return ownerName;
+        }
+
+        public void SetOwnerName(string ownerName)
+        {
+            this.ownerName = ownerName;
+        }
+
+        public string GetFullName()
+        {
+            return Hunter.ComputeFullName(GetOwnerName(), Name, false);
+        }
+    }
+
+    public enum ItemState
+    {
+        Queued, Pending, Accepted
+    }
+}

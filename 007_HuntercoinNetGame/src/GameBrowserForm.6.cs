@@ -1,0 +1,764 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Awesomium.Core;
+using HuntercoinME.Behaviour.SDK;
+using HuntercoinME.Behaviour.SDK.Model;
+using HuntercoinME.ClientServer.Chat.Arguments;
+using HuntercoinNetGame.Entity;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Newtonsoft.Json;
+using HunterRow = HunterBehaviourPair<HunterPathSource<HunterUpdatesPair<KeyValueTuple<UserHunterPair<BehaviourEntry<PlayerTroopInfo<HuntercoinNetGame.Entity.UserPlayer, System.Collections.Generic.List<MapItemCollection.MapItem>>, HuntercoinME.Behaviour.SDK.Model.TeamBehaviourInfo>, HuntercoinNetGame.Entity.UserHunter>, HuntercoinNetGame.Entity.Hunter>, System.Collections.Generic.IEnumerable<MapItemCollection.MapItem>>, MapItemCollection.PathItem>, HuntercoinME.Behaviour.SDK.Model.HunterBehaviourInfo>;
+
+public sealed partial class GameBrowserForm : BaseWebForm,
+	Mithril.Core.EventAggregator.IEventHandler<ChatEventA>,
+	Mithril.Core.EventAggregator.IEventHandler<SelectionChangedEvent>,
+	Mithril.Core.EventAggregator.IEventHandler<GameStatusEvent>,
+	Mithril.Core.EventAggregator.IEventHandler<ChatEventD>,
+	Mithril.Core.EventAggregator.IEventHandler<TextPairEvent>,
+	Mithril.Core.EventAggregator.IEventHandler<PlayerEvent>,
+	Mithril.Core.EventAggregator.IEventHandler<UserHunterEvent>,
+	Mithril.Core.EventAggregator.IEventHandler<HunterEvent>,
+	Mithril.Core.EventAggregator.IEventHandler<ChatEventI>,
+	Mithril.Core.EventAggregator.IEventHandler<NamedEvent>,
+	Mithril.Core.EventAggregator.IEventHandler<FirstTextEvent>,
+	Mithril.Core.EventAggregator.IEventHandler<ChatEventL>,
+	Mithril.Core.EventAggregator.IEventHandler
+{
+	/// <summary>
+	/// Builds a flag pairing the row with whether the owning user's queued player updates contain a
+	/// match, as tested by the context's predicate crr.
+	/// </summary>
+	private static HunterBehaviourFlag<HunterRow, bool> HasQueuedPlayerUpdate(HunterRow row)
+	{
+		var context = new HunterSnapshotContext();
+		context.crq = row;
+		var queuedUpdates = context.crq.Hunter.dlh.GetKey().Key().GetUser().GetKey().playerQueuedUpdates;
+		return new HunterBehaviourFlag<HunterRow, bool>(context.crq, queuedUpdates.Exists(context.crr));
+	}
+
+	/// <summary>
+	/// Flattens one hunter row into the shape the page expects. The outer tuple holds player-level
+	/// fields and the inner one holds hunter-level fields. Selectors are cached in static fields on
+	/// first use.
+	/// </summary>
+	private static TenItemTuple<byte, string, float, float, bool, bool, bool, int, string, PlayerDetails<bool, byte, string, int, bool, int, bool, bool, bool, int, bool, string, IEnumerable<IdNamePair<Guid, string>>, bool>> BuildPlayerSummary(HunterBehaviourFlag<HunterRow, bool> summary)
+	{
+		var entry = summary.dli;
+		var pair = entry.Hunter.dlh.GetKey();
+		var user = pair.Key().GetUser();
+		var player = user.GetKey().p.Player;
+		var userHunter = pair.Key().userHunter;
+		var hunter = pair.Value;
+		var queuedMove = entry.Hunter.queuedMove;
+
+		if (hunterLootSelector == null)
+		{
+			hunterLootSelector = GetHunterLoot2;
+		}
+		var title = string.Format(StringTable.xd(-1916523709), player.Name, player.Hunters.Count);
+		var totalLoot = player.Hunters.Sum(hunterLootSelector);
+		var behaviours = entry.hunterBehaviourInfo.AssignedBehaviours;
+		if (behaviourPairSelector == null)
+		{
+			behaviourPairSelector = ToIdNamePair;
+		}
+
+		var details = new PlayerDetails<bool, byte, string, int, bool, int, bool, bool, bool, int, bool, string, IEnumerable<IdNamePair<Guid, string>>, bool>(
+			hunter.IsGeneral,
+			player.color,
+			hunter.FullName,
+			userHunter.EnemiesNear,
+			hunter.Waypoints != null,
+			userHunter.BlocksToDestination,
+			!player.HasPendingTransaction,
+			summary.queuedDestruct,
+			queuedMove != null,
+			queuedMove != null ? queuedMove.GetStep() : 0,
+			userHunter.ShowPath,
+			ColorExtensions.ToRgbHex(userHunter.PathColor, true),
+			behaviours.Select(behaviourPairSelector),
+			!entry.hunterBehaviourInfo.BehavioursEnabled);
+
+		return new TenItemTuple<byte, string, float, float, bool, bool, bool, int, string, PlayerDetails<bool, byte, string, int, bool, int, bool, bool, bool, int, bool, string, IEnumerable<IdNamePair<Guid, string>>, bool>>(
+			player.color,
+			title,
+			totalLoot,
+			player.value,
+			player.HasPendingTransaction,
+			user.playerBehavioursInfo.HasBehaviours(),
+			!user.playerBehavioursInfo.BehavioursEnabled,
+			player.poison,
+			player.address,
+			details);
+	}
+
+	/// <summary>
+	/// Blocked and Ignored both count as blocking. Any other payload does not.
+	/// </summary>
+	private static bool IsBlockingState(TaggedList.Tag2 tag)
+	{
+		return tag.payload == TaggedList.TagPayload.Blocked || tag.payload == TaggedList.TagPayload.Ignored;
+	}
+
+	private static ColorNameHunter<int, string, string> CreateDefaultEntry(TaggedList.Tag2 tag)
+	{
+		// -1 stands for "no colour index" and the hunter is left null for entries built only from
+		// a tag.
+		return new ColorNameHunter<int, string, string>(-1, tag.cbq, null);
+	}
+
+	private static float GetHunterLoot2(Hunter hunter)
+	{
+		return hunter.loot;
+	}
+
+	private static IdNamePair<Guid, string> ToIdNamePair(KeyValuePair<Guid, string> pair)
+	{
+		return new IdNamePair<Guid, string>(pair.Key, pair.Value);
+	}
+
+	private static NewsItem<string, string, string, string, string, string> BuildNewsItem(News news)
+	{
+		return new NewsItem<string, string, string, string, string, string>(news.createdBy, string.Concat(StringTable.xd(-1916523691), news.id), news.title, news.text, news.date.ToShortDateString(), news.date.ToShortTimeString());
+	}
+
+	private static PathInfo<string, List<Vector2>, string> BuildPathInfo(MapItemCollection.PathItem path)
+	{
+		return new PathInfo<string, List<Vector2>, string>(path.GetFullName(), path.points, path.state.ToString());
+	}
+
+	/// <summary>
+	/// Players not in the game are shown as invisible and tinted green.
+	/// </summary>
+	private static ChatUserRow<string, string, int, bool, string> BuildChatUserRow(ChatUserContext<UserInfo, LabelEntry> context)
+	{
+		return new ChatUserRow<string, string, int, bool, string>(
+			context.user.Nick,
+			context.user.Status.ToString(),
+			context.user.TimezoneOffset,
+			context.gamePlayer != null ? context.gamePlayer.GetIsVisible() : false,
+			context.gamePlayer != null ? ColorExtensions.ToRgbHex(context.gamePlayer.GetTint(), false) : ColorExtensions.ToRgbHex(Color.Green, false));
+	}
+
+	private static ChatUserRow<string, string, int, bool, string> BuildChatUserEntry(ChatUserContext<UserInfo, LabelEntry> context)
+	{
+		return new ChatUserRow<string, string, int, bool, string>(
+			context.user.Nick,
+			context.user.Status.ToString(),
+			context.user.TimezoneOffset,
+			context.gamePlayer != null ? context.gamePlayer.GetIsVisible() : false,
+			context.gamePlayer != null ? ColorExtensions.ToRgbHex(context.gamePlayer.GetTint(), false) : ColorExtensions.ToRgbHex(Color.Green, false));
+	}
+
+	private void InitializeBrowser(object state)
+	{
+		aue().WebSession.AddDataSource(StringTable.xd(-1916523569), new BrowserDataSource());
+		aue().DocumentReady += OnBrowserDocumentReady;
+	}
+
+	private void OnBrowserDocumentReady(object sender, UrlEventArgs arg)
+	{
+		// The view can close before DocumentReady fires. Binding script methods or pushing
+		// settings into a dead view is skipped.
+		if (!aue().IsLive)
+		{
+			return;
+		}
+
+		// Toggling IsTransparent off and back on forces the web view to redraw its surface.
+		// Setting only true is a no-op when it is already true.
+		aue().IsTransparent = false;	//workaround for IsTransparent bug in Awesomium - forces surface invalidate
+		aue().IsTransparent = true;
+
+		auq(StringTable.xd(-1916523556), OnToggleWindowHidden);
+		auq(StringTable.xd(-1916523565), delegate(object o, JavascriptMethodEventArgs e)
+		{
+			var mes = (string)e.Arguments[0];
+			atm.cwa(StringTable.xd(-1916532022), new Exception(mes));
+		});
+		auq(StringTable.xd(-1916523523), delegate(object o, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				atm.cwm();
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916533236), ex);
+			}
+		});
+		auq(StringTable.xd(-1916523536), OnLogin);
+		auq(StringTable.xd(-1916523645), OnGetSubscriptionPlan);
+		auq(StringTable.xd(-1916523632), RunOnStaThread);
+		auq(StringTable.xd(-1916523586), GetMapSize);
+		auq(StringTable.xd(-1916523957), StartBackgroundRefresh);
+		auq(StringTable.xd(-1916523950), ValidateAccountName);
+		auq(StringTable.xd(-1916523935), OnGetEmptyResult);
+		auq(StringTable.xd(-1916524021), delegate(object o, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				// With fewer than three arguments, an error string is returned to the page and no
+				// call is made.
+				if (e.Arguments.Length < 3)
+				{
+					e.Result = StringTable.xd(-1916531873);
+					return;
+				}
+				var nick = e.Arguments[0].ToString();
+				// The invariant culture makes "1.5" parse the same way on every locale. A
+				// comma-decimal culture would misread it or throw.
+				var count = float.Parse((string)e.Arguments[1], System.Globalization.CultureInfo.InvariantCulture);
+				var surname = e.Arguments[2].ToString();
+				string errString;
+				atm.cuv.bzb(nick, count, null, null, surname, out errString);
+				e.Result = errString;
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916532206), ex);
+			}
+		});
+		auq(StringTable.xd(-1916518532), delegate(object o, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				int w = (int)e.Arguments[0];
+				int h = (int)e.Arguments[1];
+				if (atm.cun != null)
+				{
+					// Only X and Height-like fields come from the page. Y and Height are kept from
+					// the current viewport, so the page resizes just one axis.
+					atm.cun.bpn(new Viewport(w, atm.cun.bpm().Y, h, atm.cun.bpm().Height));
+				}
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916532164), ex);
+			}
+		});
+		auq(StringTable.xd(-1916520067), delegate(object o, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				atm.cuu.GUISettings = e.Arguments[0].ToString();
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916532006), ex);
+			}
+		});
+		auq(StringTable.xd(-1916524005), ResetState);
+		auq(StringTable.xd(-1916523998), MarkReady);
+		auq(StringTable.xd(-1916523829), delegate(object sender2, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				var gs = JsonConvert.DeserializeObject<DTOGameSettings>(e.Arguments[0].ToString());
+				e.Result = gs.SaveToSettings(ref atm.cuu, uiScheduler);
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916534106), ex);
+			}
+		});
+		auq(StringTable.xd(-1916523822), delegate(object sender2, JavascriptMethodEventArgs e)
+		{
+			SetReadyFlag(false);
+		});
+		auq(StringTable.xd(-1916523781), CheckExecutableExists);
+		auq(StringTable.xd(-1916523900), CheckDisplayMode);
+		auq(StringTable.xd(-1916523857), ShowFolderPicker);
+		auq(StringTable.xd(-1916524216), SetStepLimit);
+		auq(StringTable.xd(-1916524204), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				var label = StringTable.xd(-1916531998);
+				var id = e.Arguments[0].ToString();
+				Hunter hunter = GetGameStatus().FindHunter(id);
+				// An unknown id clears the labelled path instead of leaving the previous hunter's
+				// path drawn.
+				if (hunter != null)
+				{
+					// Only hunters of the own player are handed to the troop manager and ckq.
+					// Paths and selection apply to any hunter.
+					if (hunter.Player.IsOwnPlayer)
+					{
+						GetGameStatus().MyTroopsManager.amt(hunter);
+						ckq(hunter);
+					}
+					PathVisualizer path = hunter.GetPath(atm.cux.acm(), atm.cun.bnd, null);
+					if (path != null)
+					{
+						// All selection paths share one label, so the next selection or clear
+						// replaces this path instead of adding another.
+						path.Thickness = 4f;
+						path.Label = label;
+						atm.cuy.bks(path);
+					}
+					else
+					{
+						atm.cuy.bkt(label);
+					}
+					atm.cun.bpa(hunter);
+				}
+				else
+				{
+					atm.cuy.bkt(label);
+				}
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916532085), ex);
+			}
+		});
+		auq(StringTable.xd(-1916524163), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				var hunterIndex = (int)e.Arguments[0];
+				var promptAll = (bool)e.Arguments[1];
+				atm.cun.bqe(hunterIndex, promptAll);
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916532397), ex);
+			}
+		});
+		auq(StringTable.xd(-1916524281), OnDeliverLoot);
+		auq(StringTable.xd(-1916524272), OnMoveTo);
+		auq(StringTable.xd(-1916524255), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				var id = e.Arguments[0].ToString();
+				e.Result = TargetHunter(id);
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916532273), ex);
+				e.Result = false;
+			}
+		});
+		auq(StringTable.xd(-1916524237), OnSelectTarget);
+		auq(StringTable.xd(-1916524076), OnSetShowPath);
+		auq(StringTable.xd(-1916524061), OnSetPathColor);
+		auq(StringTable.xd(-1916524156), OnRemoveTarget);
+		auq(StringTable.xd(-1916524137), SelectTroop);
+		auq(StringTable.xd(-1916524098), OnCaptureScreenshot);
+		auq(StringTable.xd(-1916524472), OnGetAlarmSettings);
+		auq(StringTable.xd(-1916524463), OnSetAlarmSettings);
+		auq(StringTable.xd(-1916524424), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				var b = (bool)e.Arguments[0];
+				atm.cuu.SoundEnabled = b;
+				// When sound is turned off, atm.cxj() is called before saving. The setting is
+				// saved in both cases.
+				if (!b)
+				{
+					atm.cxj();
+				}
+				atm.cuu.Save();
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916532644), ex);
+			}
+		});
+		auq(StringTable.xd(-1916524534), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				// The page sends an integer volume. Dividing by 10 maps it to the 0..1 range of
+				// MasterVolume, for example 7 becomes 0.7. Values above 10 make the result exceed
+				// 1.
+				float volume = (int)e.Arguments[0];
+				SoundEffect.MasterVolume = volume / 10f;
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916532632), ex);
+			}
+		});
+		auq(StringTable.xd(-1916524521), OnSetOption);
+		auq(StringTable.xd(-1916524482), OnGetPlayerScores);
+		auq(StringTable.xd(-1916519342), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				atm.cxf();
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916532712), ex);
+			}
+		});
+		auq(StringTable.xd(-1916524342), OnOpenUrl);
+		auq(StringTable.xd(-1916524328), OnStartTask);
+		auq(StringTable.xd(-1916524318), ValidateOwnedPlayer);
+		auq(StringTable.xd(-1916524408), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			// The default result is false, so a rejected message or an exception reports "not
+			// sent" to the script. Only a successful send sets true.
+			e.Result = false;
+			try
+			{
+				var room = e.Arguments[0].ToString();
+				var message = e.Arguments[1].ToString();
+				string errorMessage;
+				if (TryCheckMessage(message, out errorMessage))
+				{
+					// The last-update time is stamped before sending, so the send counts as
+					// activity even if it later fails.
+					SetLastUpdate(DateTime.Now);
+					GetChatClient().SendMessageToRoom(room, new ChatMessage(message));
+					e.Result = true;
+				}
+				else
+				{
+					LogNotice(StringTable.xd(-1916522413), errorMessage, null);
+					return;
+				}
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916522370), ex);
+			}
+		});
+		auq(StringTable.xd(-1916524372), SetChatOpacity);
+		auq(StringTable.xd(-1916524358), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			// Null means success to the caller. On failure the result becomes a formatted error
+			// message instead.
+			e.Result = JSValue.Null;
+
+			try
+			{
+				SetLastUpdate(DateTime.Now);
+				var toCreate = new ChatRoom();
+				toCreate.Name = e.Arguments[0].ToString();
+				var password = e.Arguments[1].ToString();
+				GetChatClient().CreateChatRoom(toCreate, password);
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916522468), ex);
+				e.Result = string.Format(StringTable.xd(-1916522453), ex.Message);
+			}
+		});
+		auq(StringTable.xd(-1916524729), HandleJoinChatRoom);
+		auq(StringTable.xd(-1916524718), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				var chatRoomName = e.Arguments[0].ToString();
+				GetChatClient().LeaveChatRoom(chatRoomName);
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916522302), ex);
+			}
+		});
+		auq(StringTable.xd(-1916524674), GetChatRoomData);
+		auq(StringTable.xd(-1916524789), ValidatePlayerAction);
+		auq(StringTable.xd(-1916524778), SearchHunters);
+		auq(StringTable.xd(-1916524765), GetHunterDetails);
+		auq(StringTable.xd(-1916524596), PublishPlayerHunters);
+		auq(StringTable.xd(-1916524571), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				var id = e.Arguments[0].ToString();
+				if (id != null)
+				{
+					GetGameStatus().MyTroopsManager.amv(id);
+				}
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916533206), ex);
+			}
+		});
+		auq(StringTable.xd(-1916524660), UnlinkTroop);
+		auq(StringTable.xd(-1916524654), RemoveTroop);
+		auq(StringTable.xd(-1916524623), SetTroopPathColor);
+		auq(StringTable.xd(-1916524970), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				var id = e.Arguments[0].ToString();
+				var newValue = (bool)e.Arguments[1];
+				UserHunter newHunter = GetGameStatus().MyTroopsManager.ams(id);
+				if (newHunter != null)
+				{
+					newHunter.ShowPath = newValue;
+					GetGameStatus().MyTroopsManager.amq(newHunter);
+				}
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916533103), ex);
+			}
+		});
+		auq(StringTable.xd(-1916524935), ApplyTroopSettings);
+		auq(StringTable.xd(-1916525055), StartBackgroundWork);
+		auq(StringTable.xd(-1916525009), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				var id = e.Arguments[0].ToString();
+				var position = e.Arguments[1].ToString();
+				// Blank or whitespace input is normalised to null before it is passed to byt.
+				if (string.IsNullOrWhiteSpace(position))
+				{
+					position = null;
+				}
+
+				Player player = GetGameStatus().FindPlayer(id);
+				// Actions are allowed only on the own player. Any other id, or an unknown one,
+				// gets a fixed error string.
+				if (player != null && player.IsOwnPlayer)
+				{
+					string errorString = null;
+					if (atm.cuv.byt(player, position, out errorString))
+					{
+						// ckh(false) runs only when the transaction call reports success. The
+						// error string is returned to the page either way, so it is null on
+						// success.
+						ckh(false);
+					}
+					e.Result = errorString;
+				}
+				else
+				{
+					e.Result = StringTable.xd(-1916533491);
+				}
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916533408), ex);
+				e.Result = ex.Message;
+			}
+		});
+		auq(StringTable.xd(-1916525007), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				var id = e.Arguments[0].ToString();
+				var position = e.Arguments[1].ToString();
+
+				Player p = GetGameStatus().FindPlayer(id);
+				if (p != null && p.IsOwnPlayer)
+				{
+					string errorString = null;
+					if (atm.cuv.byu(p, position, out errorString))
+					{
+						ckh(false);
+					}
+					e.Result = errorString;
+				}
+				else
+				{
+					e.Result = StringTable.xd(-1916533491);
+				}
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916533484), ex);
+				e.Result = ex.Message;
+			}
+		});
+		auq(StringTable.xd(-1916524834), SetBotEnabled);
+		auq(StringTable.xd(-1916524829), SetBotPaused);
+		auq(StringTable.xd(-1916524928), SubmitTroopOrder);
+		auq(StringTable.xd(-1916524909), GetReservedPlayers);
+		auq(StringTable.xd(-1916524875), GetTroopDetails);
+		auq(StringTable.xd(-1916525220), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				// The ids arrive as one semicolon-separated string, for example "a;b" becomes
+				// ["a","b"]. An empty string yields one empty id.
+				string[] IDs = (e.Arguments[0].ToString() ?? string.Empty).Split(';');
+				e.Result = GetGameStatus().BotManager.afu(IDs);
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916533527), ex);
+				e.Result = JSValue.Null;
+			}
+		});
+		auq(StringTable.xd(-1916525190), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				e.Result = GetGameStatus().BotManager.afv();
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916533631), ex);
+				e.Result = JSValue.Null;
+			}
+		});
+		auq(StringTable.xd(-1916525305), GetBotStatus);
+		auq(StringTable.xd(-1916525279), CreateBehaviourInstance);
+		auq(StringTable.xd(-1916525118), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				// Guid.Parse throws on malformed input. The catch turns that into an ErrorResult,
+				// so the page always receives JSON.
+				var id = Guid.Parse(e.Arguments[0].ToString());
+				string errorString = null;
+				GetGameStatus().BotManager.afi(id, out errorString);
+				e.Result = JsonConvert.SerializeObject(new ErrorResult<string>(errorString));
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916533781), ex);
+				e.Result = JsonConvert.SerializeObject(new ErrorResult<string>(ex.Message));
+			}
+		});
+		auq(StringTable.xd(-1916525059), GetBehaviourState);
+		auq(StringTable.xd(-1916525177), ExecuteBehaviourAction);
+		auq(StringTable.xd(-1916525142), delegate(object by, JavascriptMethodEventArgs e)
+		{
+			try
+			{
+				var id = e.Arguments[0].ToString();
+				BehaviourActionContext newValue;
+				// An unparsable action name is logged and leaves e.Result unset instead of calling
+				// the bot manager.
+				if (Enum.TryParse(e.Arguments[1].ToString(), out newValue))
+				{
+					e.Result = GetGameStatus().BotManager.afx(id, newValue);
+				}
+				else
+				{
+					atm.cwa(StringTable.xd(-1916533592), null);
+				}
+			}
+			catch (Exception ex)
+			{
+				atm.cwa(StringTable.xd(-1916533934), ex);
+				e.Result = JSValue.Null;
+			}
+		});
+		auq(StringTable.xd(-1916525493), RunBotBehaviour);
+		auq(StringTable.xd(-1916525467), ExecuteBehaviourRequest);
+		auq(StringTable.xd(-1916525558), ForwardExternalData);
+		auq(StringTable.xd(-1916525551), SetPathVisibilityMode);
+
+		// Saved GUI layout, chat opacity and sound flag are pushed to the page as JSON or raw
+		// strings once the handlers exist.
+		auo(StringTable.xd(-1916518431), StringTable.xd(-1916525516), new string[] { atm.cuu.GUISettings });
+		auo(StringTable.xd(-1916530895), StringTable.xd(-1916525361), new string[] { JsonConvert.SerializeObject(atm.cuu.ChatOpacity) });
+		auo(StringTable.xd(-1916518565), StringTable.xd(-1916524424), new string[] { JsonConvert.SerializeObject(atm.cuu.SoundEnabled) });
+		SendClientStatus(GetGameStatus().PendingPathVisibilityMode);
+		PostPointerPosition(640, 480);
+
+		// Login checking, player refresh and chat replay run off the UI thread. The form is made
+		// visible only once they finish, on either branch.
+		var startup = Task.Factory.StartNew(() =>
+		{
+			if (!atm.cuw.rg())
+			{
+				ckr(null);
+			}
+			else
+			{
+				RefreshPlayerList();
+				SendClientStatus(GetGameStatus().PendingPathVisibilityMode);
+				OnLoggedIn(GetChatClient(), EventArgs.Empty);
+				OnRoomListReceived(GetChatClient(), new HuntercoinME.ClientServer.Client.ChatClient.GetRoomListEventArgs(GetChatClient().ChatRooms));
+			}
+			base.Visible = true;
+		});
+		// The continuation is scheduled on uiScheduler, so OnStartupCompleted touches game state
+		// on the UI thread. ObserveFaults keeps a failed startup task from going unobserved.
+		TaskExtensions.ObserveFaults(startup.ContinueWith(OnStartupCompleted, uiScheduler));
+	}
+
+	/// <summary>
+	/// This runs only after the startup task, so the page has already received the player list,
+	/// room list and client status.
+	/// </summary>
+	private void OnStartupCompleted(Task task)
+	{
+		atm.cxc(atm.cuo);
+		atm.cun.bbd = true;
+		SendStartup();
+	}
+
+	private void RefreshUserInterface(object state)
+	{
+		aut(aus());
+	}
+
+	private void ReconnectChat()
+	{
+		if (!GetChatClient().IsConnected)
+		{
+			LogNotice(StringTable.xd(-1916521352), StringTable.xd(-1916525352), null);
+			GetChatClient().Connect();
+		}
+		// The 30 second sleep holds the calling thread after every check, connected or not, so
+		// this must not run on the UI thread.
+		Thread.Sleep(30000);
+	}
+
+	private sealed class ClipboardCopier
+	{
+		public string TextToCopy;
+
+		public void CopyToClipboard()
+		{
+			System.Windows.Forms.Clipboard.SetText(TextToCopy);
+		}
+	}
+
+	private sealed class ChatCommandContext
+	{
+		public string SourceKey;
+		public GameBrowserForm Owner;
+
+		public void FetchAndShowText()
+		{
+			try
+			{
+				var handler = new ChatCommandHandler(Owner.atm);
+				string text = handler.Execute(SourceKey);
+				if (text != null)
+				{
+					// Null text skips the replacement but is still passed to ckj.
+					text = text.Replace(StringTable.xd(-1916530925), StringTable.xd(-1916530901));
+				}
+				Owner.ckj(DateTime.Now, StringTable.xd(-1916530882), text, null);
+			}
+			catch (Exception ex)
+			{
+				// Failures are reported through cvz instead of propagating out of the background
+				// call.
+				Owner.atm.cvz(ex, true);
+			}
+		}
+	}
+
+	private sealed partial class HunterOrderContext
+	{
+		public byte[] ImageBytes;
+		public HunterOverlayManager.VerticalAnchor Route;
+		public HunterOverlayManager.HorizontalAnchor Map;
+		public GameBrowserForm Owner;
+		public Hunter Hunter;
+		public string Label;
+	}
+}

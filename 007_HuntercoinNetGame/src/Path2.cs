@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+public sealed partial class Path2 {
+  /// <summary>
+  /// A route point with a 48 by 48 tile rectangle centred on its coordinate.
+  /// </summary>
+  public sealed class PathPoint {
+    private Rectangle tileRectangle;
+
+    private Vector2 pointCoordinate;
+
+    private bool wayPoint;
+
+    public Rectangle TileRectangle {
+      get {
+        return tileRectangle;
+      }
+
+      private set {
+        tileRectangle = value;
+      }
+    }
+
+    public Vector2 coordinate {
+      get {
+        return pointCoordinate;
+      }
+
+      private set {
+        pointCoordinate = value;
+      }
+    }
+
+    public bool isWayPoint {
+      get {
+        return wayPoint;
+      }
+
+      private set {
+        wayPoint = value;
+      }
+    }
+
+    public PathPoint(Vector2 c, bool h) {
+      coordinate = c;
+      isWayPoint = h;
+      // Coordinates are truncated to int before offsetting by 24, half the tile size.
+      TileRectangle = new Rectangle((int) c.X - 24, (int) c.Y - 24, 48, 48);
+    }
+  }
+
+  private System.Collections.Generic.List<Path2.PathPoint> points;
+
+  private Path2.PathMode type;
+
+  public System.Collections.Generic.List<Path2.PathPoint> Points {
+    get {
+      return points;
+    }
+
+    private set {
+      points = value;
+    }
+  }
+
+  /// <summary>
+  /// Counts steps between points, so an empty path gives -1 and a single point gives 0.
+  /// </summary>
+  public int PathLength {
+    get {
+      return Points.Count - 1;
+    }
+  }
+
+  public Path2.PathMode Type {
+    get {
+      return type;
+    }
+
+    private set {
+      type = value;
+    }
+  }
+
+  public Path2(Path2.PathMode c) {
+    Points = new System.Collections.Generic.List<Path2.PathPoint>();
+    Type = c;
+  }
+
+  /// <summary>
+  /// Screen-mode paths keep the given position; other modes convert it through the grid's
+  /// ScaleToPosition first.
+  /// </summary>
+  public void AddPoint(HuntGrid c, Vector2 h, bool p) {
+    if (Type == Path2.PathMode.Screen) {
+      Points.Add(new Path2.PathPoint(h, p));
+      return;
+    }
+    Points.Add(new Path2.PathPoint(c.ScaleToPosition(h, true), p));
+  }
+}

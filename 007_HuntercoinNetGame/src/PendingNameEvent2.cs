@@ -1,0 +1,25 @@
+using HuntercoinNetGame.Entity;
+using Mithril.Core.EventAggregator;
+
+public sealed class PendingNameEvent2 : EventBase<PendingNameSyncer>
+{
+    private PendingName _PendingName;
+
+    /// <summary>
+    /// The syncer is the payload. The pending name is carried as extra data.
+    /// </summary>
+    public PendingNameEvent2(PendingNameSyncer syncer, PendingName pending)
+        : base(syncer)
+    {
+        this._setPending(pending);
+    }
+
+    public PendingName GetPendingName()
+    {
+        return this._PendingName;
+    }
+    private void _setPending(PendingName pending)
+    {
+        this._PendingName = pending;
+    }
+}

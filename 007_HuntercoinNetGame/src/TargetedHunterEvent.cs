@@ -1,0 +1,25 @@
+using HuntercoinNetGame.Entity;
+using Mithril.Core.EventAggregator;
+
+public sealed class TargetedHunterEvent : EventBase<TargetedHunterTracker>
+{
+    private TargetedHunter _TargetedHunter;
+
+    /// <summary>
+    /// The tracker is the event payload. The hunter details travel alongside it.
+    /// </summary>
+    public TargetedHunterEvent(TargetedHunterTracker tracker, TargetedHunter HunterDetail)
+        : base(tracker)
+    {
+        this._setTargetedHunter(HunterDetail);
+    }
+
+    public TargetedHunter GetTargetedHunter()
+    {
+        return this._TargetedHunter;
+    }
+    private void _setTargetedHunter(TargetedHunter HunterDetail)
+    {
+        this._TargetedHunter = HunterDetail;
+    }
+}

@@ -1,0 +1,359 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.IO;
+using System.IO.IsolatedStorage;
+using HuntercoinNetGame.Entity;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using NLog;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using TomShane.Neoforce.Controls;
+using System.Runtime.Serialization;
+using System.Diagnostics;
+using System.Security.Cryptography;
+using System.Windows.Forms;
+using Vereyon.Web;
+using Mithril.Core.EventAggregator;
+
+/// <summary>
+/// Update forwards to the Neoforce manager. Draw only copies the manager's render target to the
+/// screen origin, and draws nothing while that target is null.
+/// </summary>
+public sealed class GuiComponent : DrawableGameComponent {
+    private MainGame game;
+    private Manager manager;
+
+    public GuiComponent(MainGame game, Manager manager) : base(game) {
+        this.game = game;
+        this.manager = manager;
+    }
+
+    public override void Update(GameTime gameTime) {
+        base.Update(gameTime);
+        manager.Update(gameTime);
+    }
+
+    public override void Draw(GameTime gameTime) {
+        if (manager.RenderTarget != null)
+		{
+			SpriteBatch spriteBatch = MainGame.MainSpriteBatch;
+			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
+			spriteBatch.Draw(manager.RenderTarget, Vector2.Zero, Color.White);
+			spriteBatch.End();
+		}
+    }
+}
+#region EventAggregator
+/// <summary>
+/// Event payload whose setters are private, so its values are fixed once it is constructed.
+/// </summary>
+public sealed class HunterPendingEvent : EventBase<ClientGameStatus> {
+	private PendingNameUpdate session;
+	private Hunter currentPlayer;
+	public HunterPendingEvent(ClientGameStatus status, PendingNameUpdate session, Hunter currentPlayer) : base(status) {
+		SetSession(session);
+		SetHunter(currentPlayer);
+	}
+
+	public PendingNameUpdate GetSession()
+	{
+		return session;
+	}
+
+	private void SetSession(PendingNameUpdate value)
+	{
+		session = value;
+	}
+
+	public Hunter GetHunter()
+	{
+		return currentPlayer;
+	}
+
+	private void SetHunter(Hunter value)
+	{
+		currentPlayer = value;
+	}
+}
+/// <summary>
+/// Event payload that cannot be changed after it is constructed.
+/// </summary>
+public sealed class ChatEventL : EventBase<HunterManager> {
+	private UserHunter hunter;
+	private bool active;
+	public ChatEventL(HunterManager value, UserHunter hunter, bool active) : base(value) {
+		SetUserHunter(hunter);
+		SetActive(active);
+	}
+
+	public UserHunter GetUserHunter()
+	{
+		return hunter;
+	}
+
+	private void SetUserHunter(UserHunter value)
+	{
+		hunter = value;
+	}
+
+	public bool IsActive()
+	{
+		return active;
+	}
+
+	private void SetActive(bool value)
+	{
+		active = value;
+	}
+}
+
+public sealed class HunterRadar : GameScene	{
+	//Views
+	private Texture2D textureView;
+	private Texture2D textureYellow;
+	private Texture2D textureRed;
+	private Texture2D textureGreen;
+	private Texture2D textureBlue;
+	private Texture2D textureDefensiveWall;
+
+	//Map
+	public float Scale;
+	private float percentageSquare;
+
+	private int size;
+	private Rectangle rect;
+	private Vector2 position;
+	private Vector2 mazePosition;
+	private Color color;
+
+	private List<Hunter> hunters;
+
+	private float viewSize = 100;
+
+	public HunterRadar(MainGame game, Vector2 position, Texture2D view, float range, int size, byte opacity) :base(game) {
+        isPaused = true;
+
+		// SetRadius and SetCenter each rebuild rect, so rect is consistent once both calls have
+		// run.
+		SetRadius(size);
+		SetCenter(position);
+		textureView = view;
+		SetRange(range);
+		
+		SetOffset(Vector2.Zero);
+		// The opacity becomes the alpha of the backdrop and of every dot.
+		color = new Color(255, 255, 255, (int)opacity);
+	}
+
+	public float GetRange()
+	{
+		return viewSize;
+	}
+
+	public void SetRange(float value)
+	{
+		viewSize = value;
+		// The limit is stored squared so Draw can compare LengthSquared without a square root. It
+		// sits 3 units inside the range. Example: range 100 gives 97² = 9409.
+		percentageSquare = (GetRange() - 3) * (GetRange() - 3);
+	}
+
+	public int GetRadius()
+	{
+		return size;
+	}
+
+	public void SetRadius(int value)
+	{
+		size = value;
+		UpdateRect();
+	}
+
+	public Vector2 GetCenter()
+	{
+		return position;
+	}
+
+	public void SetCenter(Vector2 value)
+	{
+		position = value;
+		UpdateRect();
+	}
+
+	public Vector2 GetOffset()
+	{
+		return mazePosition;
+	}
+
+	public void SetOffset(Vector2 value)
+	{
+		mazePosition = value;
+	}
+
+	private void UpdateRect()
+	{
+		// This is a square of side 2 × radius centred on position. Example: centre (100,100) and
+		// radius 50 give (50,50,100,100).
+		rect = new Rectangle((int)position.X - GetRadius(), (int)position.Y - GetRadius(), GetRadius() * 2, GetRadius() * 2);
+	}
+
+	#region Initialization
+	public override void Initialize()
+	{	
+		textureYellow = ScreenshotExtensions.CreateSolidTexture(MainGame.GraphicsManager, 4, 4, Color.Yellow);
+		textureRed = ScreenshotExtensions.CreateSolidTexture(MainGame.GraphicsManager, 4, 4, Color.Red);
+		textureGreen = ScreenshotExtensions.CreateSolidTexture(MainGame.GraphicsManager, 4, 4, new Color(0, 200, 0));// Color.Green is too bright
+		textureBlue = ScreenshotExtensions.CreateSolidTexture(MainGame.GraphicsManager, 4, 4, Color.Blue);
+		textureDefensiveWall = ScreenshotExtensions.CreateSolidTexture(MainGame.GraphicsManager, 7, 7, Color.White);
+	}
+
+	public override void UnloadContent()
+	{
+		// textureView is passed in by the caller and is not disposed here.
+		textureYellow.Dispose();
+		textureRed.Dispose();
+		textureGreen.Dispose();
+		textureBlue.Dispose();
+	}
+    #endregion
+    #region Draw
+    public void SetHunters(List<Hunter> hunters)
+	{
+		this.hunters = hunters;
+	}
+
+	public override void Draw(GameTime gameTime)
+	{
+		MainGame.MainSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
+
+		MainGame.MainSpriteBatch.Draw(textureView, rect, color);
+
+		// All dot textures are 4×4, so 2 is subtracted from each coordinate to centre a dot on its
+		// position.
+		int dotDim = textureRed.Width / 2;
+
+		if (hunters != null)
+		{
+			for (int i = 0; i < hunters.Count; i++)
+			{
+				Hunter h = hunters[i];
+
+				Vector2 pos = new Vector2(h.x - mazePosition.X, h.y - mazePosition.Y);
+				float squareDist = pos.LengthSquared();
+
+				if (squareDist < percentageSquare)
+				{
+					// This converts world units to pixels. Example: radius 50 and range 100 give a
+					// factor of 0.5, so an offset of 40 draws 20 px from the centre.
+					pos *= (GetRadius() / GetRange());
+					pos += GetCenter();
+
+					Texture2D texture = null;
+
+					switch ((TeamColor2)h.Player.color)
+					{
+						case TeamColor2.Yellow:
+							texture = textureYellow;
+							break;
+						case TeamColor2.Red:
+							texture = textureRed;
+							break;
+						case TeamColor2.Green:
+							texture = textureGreen;
+							break;
+						case TeamColor2.Blue:
+							texture = textureBlue;
+							break;
+					}
+
+					MainGame.MainSpriteBatch.Draw(texture, Vector2.Subtract(pos, new Vector2(dotDim, dotDim)), color);
+				}
+			}
+		}
+
+		MainGame.MainSpriteBatch.End();
+
+		base.Draw(gameTime);
+	}
+	#endregion
+}
+#region FileHelpers
+/// <summary>
+/// Helpers for file system control
+/// </summary>
+public static class ServerControl
+{
+	public static void SaveToFile<T>(MainGame game, string path, T value)
+	{
+		try
+		{
+			using (FileStream fileStream = new FileStream(path, FileMode.Create))
+			{
+				// FileMode.Create truncates an existing file. Failures are logged and reported but
+				// never rethrown, so callers cannot detect them.
+				DataContractSerializer contractSerializer = new DataContractSerializer(typeof(T));
+				contractSerializer.WriteObject(fileStream, value);
+
+				game.LogDebug(string.Format(StringTable.GetString(-1916507044), path));
+			}
+		}
+		catch (Exception ex)
+		{
+			game.LogMessageExceptionWithReport(StringTable.GetString(-1916507040), ex, true);
+		}
+	}
+
+	public static T LoadFromFile<T>(MainGame game, string path) where T : class, SettingsBase
+	{
+		try
+		{
+			// Both a missing file and any read or deserialization error return null.
+			if (File.Exists(path))
+			{
+				using (FileStream fileStream = new FileStream(path, FileMode.Open))
+				{
+					DataContractSerializer contractSerializer = new DataContractSerializer(typeof(T));
+					game.LogDebug(string.Format(StringTable.GetString(-1916507132), path));
+					return (T)contractSerializer.ReadObject(fileStream);
+				}
+			}
+			else
+			{
+				return null;
+			}			
+		}
+		catch (Exception ex)
+		{
+			game.LogMessageExceptionWithReport(StringTable.GetString(-1916507093), ex, true);
+			return default(T);
+		}
+	}
+
+	public static IsolatedStorageFile GetUserStore()
+	{
+		return IsolatedStorageFile.GetUserStoreForDomain();
+	}
+
+	/// <summary>
+	/// Open current directory in Explorer
+	/// </summary>
+	public static void OpenCurrentDirectory()
+	{
+	    try
+        {
+            // Passing a directory path to Process.Start opens it in the shell. Errors are logged
+            // only if the logger exists.
+            Process.Start(Directory.GetCurrentDirectory());
+        }
+        catch (Exception e)
+        {
+            if(MainGame.Log != null)
+                MainGame.Log.Error(StringTable.GetString(-1916506936), e);
+        }
+	}
+}
+#endregion
+#endregion

@@ -1,0 +1,1014 @@
+#pragma warning disable
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Awesomium.Core;
+using Awesomium.Core.Data;
+using HuntercoinME.Behaviour.SDK.Model;
+using HuntercoinME.ClientServer.Client;
+using HuntercoinNetGame.Entity;
+using HuntercoinNetGame.Entity.SubscriptionPlans;
+using Interface;
+using Mithril.Core.EventAggregator;
+using Newtonsoft.Json;
+
+public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEventA>, IEventHandler<SelectionChangedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<ChatEventL>
+{
+    private sealed partial class HunterOrderContext
+    {
+        /// <summary>
+        /// Renders one label through the page script and copies the resulting pixels into a texture
+        /// for this hunter. It does nothing until the view is live and its document is ready.
+        /// </summary>
+        public unsafe void CaptureAndDeliver(object state)
+        {
+            if (!this.Owner.GetWebView().IsLive || !this.Owner.GetWebView().IsDocumentReady)
+            {
+                return;
+            }
+            try
+            {
+                // Label data goes to the page as JSON, with colour, map and route lowercased so
+                // the script receives stable spellings.
+                JSObject result = (JSObject)this.Owner.GetWebView().ExecuteJavascriptWithResult(string.Format(StringTable.GetString(-1916531122), JsonConvert.SerializeObject(new HunterLabel<string, string, string, string, string>(this.Hunter.FullName, this.Label, ((TeamColor2)this.Hunter.Player.color).ToString().ToLower(), this.Map.ToString().ToLower(), this.Route.ToString().ToLower()))));
+                int firstValue = (int)result[StringTable.GetString(-1916531091)];
+                int secondValue = (int)result[StringTable.GetString(-1916531102)];
+                this.Owner.GetWebView().GetLastError();
+                // The buffer holds 4 bytes per pixel, so a 256x64 surface needs 65,536 bytes.
+                this.ImageBytes = new byte[this.Owner.GetSurface().Width * this.Owner.GetSurface().Height * 4];
+                // Pinning keeps the GC from moving the array while the surface writes through the
+                // raw pointer.
+                fixed (byte* ptr = this.ImageBytes)
+                {
+                    // Row stride is width * 4 bytes, matching the 4-byte pixels the buffer was
+                    // sized for.
+                    this.Owner.GetSurface().CopyTo(new IntPtr((void*)ptr), this.Owner.GetSurface().Width * 4, 4, true, false);
+                }
+                if (this.ImageBytes != null)
+                {
+                    MemoryStream memoryStream = new MemoryStream(this.ImageBytes);
+                    try
+                    {
+                        this.Owner.atm.cve.AddOverlayTexture(this.Hunter, this.Owner.CropTexture(this.ImageBytes, this.Owner.GetSurface().Width, this.Owner.GetSurface().Height), this.Map, this.Route);
+                    }
+                    finally
+                    {
+                        if (memoryStream != null)
+                        {
+                            ((IDisposable)memoryStream).Dispose();
+                        }
+                    }
+                }
+            }
+            catch (Exception value)
+            {
+                // Script, cast or copy failures are handed to atm.cvy, so this callback never
+                // throws to its caller.
+                this.Owner.atm.cvy(value);
+            }
+        }
+    }
+
+    private sealed class HunterQueryContext
+    {
+        public KeyValueTuple<UserHunterPair<BehaviourEntry<PlayerTroopInfo<HuntercoinNetGame.Entity.UserPlayer, System.Collections.Generic.List<MapItemCollection.MapItem>>, HuntercoinME.Behaviour.SDK.Model.TeamBehaviourInfo>, HuntercoinNetGame.Entity.UserHunter>, HuntercoinNetGame.Entity.Hunter> Source;
+
+        public HunterQueryContext()
+        {
+        }
+
+        /// <summary>
+        /// Names are compared with ordinary string equality, which is case-sensitive.
+        /// </summary>
+        public bool IsSameName(MapItemCollection.MapItem item)
+        {
+            return item.Name == this.Source.Value.Name;
+        }
+    }
+
+    private sealed class DisconnectState
+    {
+        public GameBrowserForm Host;
+        public ChatClient.UserDisconnectedEventArgs DisconnectArgs;
+
+        public DisconnectState()
+        {
+        }
+
+        /// <summary>
+        /// The message goes to the page only when the user was actually removed from this room.
+        /// Rooms the user was not in send nothing.
+        /// </summary>
+        public void RemoveUserAndNotify(ClientChatRoom room)
+        {
+            if (room.RemoveUser(this.DisconnectArgs.Nick))
+            {
+                this.Host.auo(StringTable.GetString(-1916530895), StringTable.GetString(-1916530725), new string[]
+                {
+                JsonConvert.SerializeObject(new NamedItem<string>(this.DisconnectArgs.Nick))
+                });
+            }
+        }
+    }
+
+    private sealed class FolderPickerContext
+    {
+        public FileDialogHelper Dialog;
+        public JavascriptMethodEventArgs Args;
+
+        public FolderPickerContext()
+        {
+        }
+
+        /// <summary>
+        /// Cancel returns null to the script, and OK returns the chosen file name. Any other dialog
+        /// result leaves Args.Result as it was.
+        /// </summary>
+        public void OnDialogClosed(object sender, FileDialogHelper.FileSelectedEventArgs e)
+        {
+            if (e.GetDialogResult() == DialogResult.Cancel)
+            {
+                this.Args.Result = JSValue.Null;
+                return;
+            }
+            if (e.GetDialogResult() == DialogResult.OK)
+            {
+                this.Args.Result = this.Dialog.GetFileName();
+            }
+        }
+    }
+
+    private sealed class PostPointerContext
+    {
+        public GameBrowserForm Host;
+        public int Width;
+        public int Height;
+
+        public PostPointerContext()
+        {
+        }
+
+        /// <summary>
+        /// The null check means only the first call creates and wires a view. Later calls leave the
+        /// existing one alone.
+        /// </summary>
+        public void SetupWebView(object state)
+        {
+            if (this.Host.GetWebView() == null)
+            {
+                this.Host.SetWebView(WebCore.CreateWebView(this.Width, this.Height, WebViewType.Offscreen));
+                // The data source and the event handlers are attached before Source is set, so the
+                // first page load can already resolve packaged pages and raise both events.
+                this.Host.GetWebView().WebSession.AddDataSource(StringTable.GetString(-1916530716), new GameBrowserForm.BrowserDataSource());
+                this.Host.GetWebView().IsTransparent = true;
+                this.Host.GetWebView().CreateSurface += this.OnCreateSurface;
+                this.Host.GetWebView().DocumentReady += this.OnDocumentReady;
+                this.Host.GetWebView().Source = Utilities.ToUri(StringTable.GetString(-1916530697));
+            }
+        }
+
+        /// <summary>
+        /// The old surface is disposed before it is replaced, and any error from disposing it is
+        /// ignored so that a new surface is always handed over.
+        /// </summary>
+        private void OnCreateSurface(object sender, CreateSurfaceEventArgs e)
+        {
+            if (this.Host.GetSurface() != null)
+            {
+                try
+                {
+                    this.Host.GetSurface().Dispose();
+                }
+                catch (Exception)
+                {
+                }
+            }
+            this.Host.SetSurface(new BitmapSurface(e.Width, e.Height));
+            // The view renders into this surface, and CaptureAndDeliver reads its pixels back
+            // through GetSurface.
+            e.Surface = this.Host.GetSurface();
+        }
+
+        private void OnDocumentReady(object sender, UrlEventArgs e)
+        {
+            // This runs on every DocumentReady, so each reload of the page creates and binds the
+            // global object again.
+            JSObject jSObject = (JSObject)this.Host.GetWebView().CreateGlobalJavascriptObject(StringTable.GetString(-1916530772));
+            jSObject.Bind(StringTable.GetString(-1916530760), true, new JavascriptMethodEventHandler((object methodSender, JavascriptMethodEventArgs methodArgs) => { }));
+            if (jSObject != null)
+            {
+                ((IDisposable)jSObject).Dispose();
+            }
+        }
+    }
+
+    private sealed class HunterSnapshotContext
+    {
+        public HunterBehaviourPair<HunterPathSource<HunterUpdatesPair<KeyValueTuple<UserHunterPair<BehaviourEntry<PlayerTroopInfo<HuntercoinNetGame.Entity.UserPlayer, System.Collections.Generic.List<MapItemCollection.MapItem>>, HuntercoinME.Behaviour.SDK.Model.TeamBehaviourInfo>, HuntercoinNetGame.Entity.UserHunter>, HuntercoinNetGame.Entity.Hunter>, System.Collections.Generic.IEnumerable<MapItemCollection.MapItem>>, MapItemCollection.PathItem>, HuntercoinME.Behaviour.SDK.Model.HunterBehaviourInfo> Source;
+
+        public HunterSnapshotContext()
+        {
+        }
+
+        /// <summary>
+        /// An item matches only if it has the hunter's name and is also a MarkerItem. Other items
+        /// with the same name do not count.
+        /// </summary>
+        public bool IsOwnHunter(MapItemCollection.MapItem item)
+        {
+            return item.Name == this.Source.Hunter.Unit.GetKey().Value.Name && item is MapItemCollection.MarkerItem;
+        }
+    }
+
+    private sealed class ChatRoomContext
+    {
+        public string RoomName;
+        public GameBrowserForm Host;
+
+        public ChatRoomContext()
+        {
+        }
+
+        public bool MatchesRoomName(ClientChatRoom room)
+        {
+            return room.Name == this.RoomName;
+        }
+
+        /// <summary>
+        /// The own-message flag is set when the sender equals the current user name exactly, case
+        /// included.
+        /// </summary>
+        public ChatMessageDto<string, DateTime, string, bool, string> ToMessageTuple(ClientChatMessage message)
+        {
+            return new ChatMessageDto<string, DateTime, string, bool, string>(message.Message.Sender, message.Date, this.Host.FormatChatMessage(message.Message), message.Message.Sender == this.Host.atm.cuu.UserName, this.RoomName);
+        }
+    }
+
+    private sealed class RoomJoinState
+    {
+        public string RoomName;
+
+        public RoomJoinState()
+        {
+        }
+
+        /// <summary>
+        /// The exact complement of IsNamedRoom for the same RoomName.
+        /// </summary>
+        public bool IsOtherRoom(ClientChatRoom room)
+        {
+            return room.Name != this.RoomName;
+        }
+
+        public bool IsNamedRoom(ClientChatRoom room)
+        {
+            return room.Name == this.RoomName;
+        }
+    }
+
+    private sealed class HunterDetailContext
+    {
+        public HuntercoinNetGame.Entity.Hunter Hunter;
+
+        public HunterDetailContext()
+        {
+        }
+
+        public bool IsNotHunter(HuntercoinNetGame.Entity.Hunter hunter)
+        {
+            return hunter != this.Hunter;
+        }
+    }
+
+    private sealed class ChatRoomRequest
+    {
+        public string RoomName;
+
+        public ChatRoomRequest()
+        {
+        }
+
+        public bool IsNamedRoom(ClientChatRoom room)
+        {
+            return room.Name == this.RoomName;
+        }
+    }
+
+    private sealed class PlanSelectionContext
+    {
+        public int PlanId;
+
+        public PlanSelectionContext()
+        {
+        }
+
+        public bool MatchesPlanId(SubscriptionPlan plan)
+        {
+            return plan.id == this.PlanId;
+        }
+    }
+
+    /// <summary>
+    /// Serves packaged web pages to the off-screen view from the manifest resources of the assembly
+    /// that holds HTMLInterface.
+    /// </summary>
+    private sealed class BrowserDataSource : DataSource
+    {
+        private System.Reflection.Assembly resourceAssembly;
+
+        private string[] resourceNames;
+
+        public BrowserDataSource()
+        {
+            this.resourceAssembly = typeof(HTMLInterface).Assembly;
+            this.resourceNames = this.resourceAssembly.GetManifestResourceNames();
+            // BinarySearch below uses this same case-insensitive comparer. Sort and search must
+            // keep the same ordering, or lookups miss resources that do exist.
+            Array.Sort(this.resourceNames, System.Collections.CaseInsensitiveComparer.Default);
+        }
+
+        protected override void OnRequest(DataSourceRequest request)
+        {
+            DataSourceResponse dataSourceResponse = default(DataSourceResponse);
+            string text = request.Path.Replace('\\', '/');
+            string[] array = text.Split(new char[]
+            {
+            '/'
+            });
+            // Every segment except the last, the file name, gets dots and hyphens turned into
+            // underscores, while the file name keeps its dots. For example,
+            // "js/jquery-ui/x.min.js" becomes "js", "jquery_ui", "x.min.js".
+            for (int i = 0; i < array.Length - 1; i++)
+            {
+                array[i] = array[i].Replace('.', '_').Replace('-', '_');
+            }
+            string str = StringTable.GetString(-1916531351) + string.Join(StringTable.GetString(-1916531337), array);
+            // The lookup ignores case. On a hit, the resource's stored spelling replaces the built
+            // name. On a miss, the built name is used unchanged.
+            int num = Array.BinarySearch(this.resourceNames, str, System.Collections.CaseInsensitiveComparer.Default);
+            if (num > -1)
+            {
+                str = this.resourceNames[num];
+            }
+            byte[] array2 = null;
+            // For a name not in the assembly this stream is null, so reading Length throws and no
+            // response is sent.
+            Stream manifestResourceStream = this.resourceAssembly.GetManifestResourceStream(str);
+            try
+            {
+                array2 = new byte[manifestResourceStream.Length];
+                manifestResourceStream.Read(array2, 0, array2.Length);
+            }
+            finally
+            {
+                if (manifestResourceStream != null)
+                {
+                    ((IDisposable)manifestResourceStream).Dispose();
+                }
+            }
+            IntPtr intPtr = IntPtr.Zero;
+            try
+            {
+                // The response carries a raw pointer, so the bytes are copied to unmanaged memory.
+                // The finally block frees that memory as soon as SendResponse returns.
+                intPtr = Marshal.AllocHGlobal(array2.Length);
+                Marshal.Copy(array2, 0, intPtr, array2.Length);
+                dataSourceResponse.Buffer = intPtr;
+                // This default MIME type stays in place for any extension the table below does not
+                // list.
+                dataSourceResponse.MimeType = StringTable.GetString(-1916531235);
+                string text2 = Path.GetExtension(request.Path).ToLower();
+                if (text2 != null)
+                {
+                    // The table is built once on first request and kept in a static field shared
+                    // by all data source instances. Its seven extensions map to indexes, and pairs
+                    // 0/1 and 5/6 share a MIME type.
+                    if (IndexTables.KeyIndexMapA == null)
+                    {
+                        Dictionary<string, int> dictionary = new Dictionary<string, int>(7);
+                        dictionary.Add(StringTable.GetString(-1916531441), 0);
+                        dictionary.Add(StringTable.GetString(-1916531453), 1);
+                        dictionary.Add(StringTable.GetString(-1916531434), 2);
+                        dictionary.Add(StringTable.GetString(-1916531416), 3);
+                        dictionary.Add(StringTable.GetString(-1916531421), 4);
+                        dictionary.Add(StringTable.GetString(-1916531402), 5);
+                        dictionary.Add(StringTable.GetString(-1916531254), 6);
+                        IndexTables.KeyIndexMapA = dictionary;
+                    }
+                    int num2;
+                    if (IndexTables.KeyIndexMapA.TryGetValue(text2, out num2))
+                    {
+                        switch (num2)
+                        {
+                            case 0:
+                            case 1:
+                                dataSourceResponse.MimeType = StringTable.GetString(-1916531235);
+                                break;
+                            case 2:
+                                dataSourceResponse.MimeType = StringTable.GetString(-1916531219);
+                                break;
+                            case 3:
+                                dataSourceResponse.MimeType = StringTable.GetString(-1916531214);
+                                break;
+                            case 4:
+                                dataSourceResponse.MimeType = StringTable.GetString(-1916531327);
+                                break;
+                            case 5:
+                            case 6:
+                                dataSourceResponse.MimeType = StringTable.GetString(-1916531311);
+                                break;
+                        }
+                    }
+                }
+                dataSourceResponse.Size = (uint)array2.Length;
+                base.SendResponse(request, dataSourceResponse);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(intPtr);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The lowercase member names are the field names the settings take when serialized to JSON.
+    /// </summary>
+    private class DTOGameSettings
+    {
+        public bool useTestnet;
+
+        public string daemonPath;
+
+        public bool restartDaemonOnStart;
+
+        public bool killDaemonOnEnd;
+
+        public string rpcAddress;
+
+        public string rpcUserName;
+
+        public string rpcPassword;
+
+        public string otherCommandLineArgs;
+
+        public bool minimizeToSystemTray;
+
+        public bool enableDebugLog;
+
+        public bool fullScreenMode;
+
+        public string fullScreenResolution;
+
+        public string error;
+
+        /// <summary>
+        /// Copies the settings into this object, clears any earlier error and returns this object
+        /// so the call can be chained.
+        /// </summary>
+        public GameBrowserForm.DTOGameSettings LoadFromSettings(ref HuntercoinSettings settings)
+        {
+            this.useTestnet = settings.UseTestnet;
+            this.daemonPath = settings.DaemonPath;
+            this.restartDaemonOnStart = settings.RestartDaemonOnGameStart;
+            this.killDaemonOnEnd = settings.KillDaemonOnExit;
+            this.rpcAddress = settings.RPCAddress.ToString();
+            this.rpcUserName = settings.RPCUserName;
+            this.rpcPassword = settings.RPCPassword;
+            this.otherCommandLineArgs = settings.OtherCommandLineArgs;
+            this.minimizeToSystemTray = settings.MinimizeToSystray;
+            this.enableDebugLog = settings.DebugEnabled;
+            this.fullScreenMode = settings.FullScreen;
+            // SaveToSettings splits this string on 'x' and parses two integers, so the format here
+            // must keep that shape.
+            this.fullScreenResolution = string.Format(StringTable.GetString(-1916531082), settings.FullScreenWidth, settings.FullScreenHeight);
+            this.error = null;
+            return this;
+        }
+
+        /// <summary>
+        /// Returns null on success, or a message on failure. Fields are written to settings as each
+        /// check passes, so a later failure leaves the earlier fields changed but unsaved.
+        /// </summary>
+        public string SaveToSettings(ref HuntercoinSettings settings, TaskScheduler scheduler)
+        {
+            string result;
+            try
+            {
+                settings.UseTestnet = this.useTestnet;
+                settings.DaemonPath = this.daemonPath;
+                // A daemon path that does not exist stops the save here, after UseTestnet and
+                // DaemonPath have already been assigned.
+                if (!File.Exists(settings.DaemonPath))
+                {
+                    this.error = StringTable.GetString(-1916531196);
+                    result = this.error;
+                }
+                else
+                {
+                    settings.RestartDaemonOnGameStart = this.restartDaemonOnStart;
+                    settings.KillDaemonOnExit = this.killDaemonOnEnd;
+                    try
+                    {
+                        // An address that does not parse as a Uri stops the save without calling
+                        // Save.
+                        settings.RPCAddress = new Uri(this.rpcAddress);
+                    }
+                    catch (Exception)
+                    {
+                        this.error = StringTable.GetString(-1916531041);
+                        return this.error;
+                    }
+                    settings.RPCUserName = this.rpcUserName;
+                    settings.RPCPassword = this.rpcPassword;
+                    settings.OtherCommandLineArgs = this.otherCommandLineArgs;
+                    settings.MinimizeToSystray = this.minimizeToSystemTray;
+                    settings.DebugEnabled = this.enableDebugLog;
+                    settings.FullScreen = this.fullScreenMode;
+                    // A value like "1920x1080" gives width 1920 and height 1080. A value without
+                    // 'x', or with a non-number, throws. The outer catch turns that into the
+                    // returned message.
+                    string[] array = this.fullScreenResolution.Split(new char[]
+                    {
+                    'x'
+                    });
+                    settings.FullScreenWidth = int.Parse(array[0]);
+                    settings.FullScreenHeight = int.Parse(array[1]);
+                    // Settings are persisted before the resolution change is queued.
+                    settings.Save();
+                    // The resolution change runs later on the given scheduler and is not awaited,
+                    // so its errors never reach the returned result.
+                    Task.Factory.StartNew(delegate (object sett)
+                    {
+                        ((HuntercoinSettings)sett).ApplyResolutionChange();
+                    }, settings, CancellationToken.None, TaskCreationOptions.None, scheduler);
+                    this.error = null;
+                    result = this.error;
+                }
+            }
+            catch (Exception ex)
+            {
+                result = ex.Message;
+            }
+            return result;
+        }
+    }
+
+    private class JSON_ExternalDataAction
+    {
+        public ExternalDataAction.ExternalDataActionType action;
+
+        public Guid reference;
+
+        public string tag;
+
+        public string returnedValue;
+    }
+
+    private sealed class TimestampContext
+    {
+        public DateTime Timestamp;
+    }
+
+    private sealed class ChatRoomInfo
+    {
+        public bool IsOpen;
+
+        public string RoomName;
+
+        public string RoomTopic;
+    }
+
+    private sealed class LeftRoomContext
+    {
+        public ChatClient.LeftChatRoomEventArgs Args;
+    }
+}
+
+/// <summary>
+/// An immutable record of fourteen values with value equality. Two instances are equal only when
+/// every field is equal under its type's default comparer.
+/// </summary>
+internal sealed class PlayerDetails<T0, T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13>
+{
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly T0 isGeneralValue;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly T1 colorValue;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly T2 nameValue;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly T3 enemiesNearValue;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly T4 isMovingValue;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly T5 pathLenValue;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly T6 isReadyValue;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly T7 queuedDestructValue;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly T8 queuedMoveValue;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly T9 queuedPathLenValue;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly T10 showPathValue;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly T11 pathColorValue;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly T12 behavioursValue;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly T13 behavioursDisabledValue;
+
+    [DebuggerHidden]
+    public PlayerDetails(T0 isGeneral, T1 color, T2 name, T3 enemiesNear, T4 isMoving, T5 pathLen, T6 isReady, T7 queuedDestruct, T8 queuedMove, T9 queuedPathLen, T10 showPath, T11 pathColor, T12 behaviours, T13 behavioursDisabled)
+    {
+        this.isGeneralValue = isGeneral;
+        this.colorValue = color;
+        this.nameValue = name;
+        this.enemiesNearValue = enemiesNear;
+        this.isMovingValue = isMoving;
+        this.pathLenValue = pathLen;
+        this.isReadyValue = isReady;
+        this.queuedDestructValue = queuedDestruct;
+        this.queuedMoveValue = queuedMove;
+        this.queuedPathLenValue = queuedPathLen;
+        this.showPathValue = showPath;
+        this.pathColorValue = pathColor;
+        this.behavioursValue = behaviours;
+        this.behavioursDisabledValue = behavioursDisabled;
+    }
+
+    public T0 isGeneral
+    {
+        get
+        {
+            return this.isGeneralValue;
+        }
+    }
+
+    public T1 color
+    {
+        get
+        {
+            return this.colorValue;
+        }
+    }
+
+    public T2 name
+    {
+        get
+        {
+            return this.nameValue;
+        }
+    }
+
+    public T3 enemiesNear
+    {
+        get
+        {
+            return this.enemiesNearValue;
+        }
+    }
+
+    public T4 isMoving
+    {
+        get
+        {
+            return this.isMovingValue;
+        }
+    }
+
+    public T5 pathLen
+    {
+        get
+        {
+            return this.pathLenValue;
+        }
+    }
+
+    public T6 isReady
+    {
+        get
+        {
+            return this.isReadyValue;
+        }
+    }
+
+    public T7 queuedDestruct
+    {
+        get
+        {
+            return this.queuedDestructValue;
+        }
+    }
+
+    public T8 queuedMove
+    {
+        get
+        {
+            return this.queuedMoveValue;
+        }
+    }
+
+    public T9 queuedPathLen
+    {
+        get
+        {
+            return this.queuedPathLenValue;
+        }
+    }
+
+    public T10 showPath
+    {
+        get
+        {
+            return this.showPathValue;
+        }
+    }
+
+    public T11 pathColor
+    {
+        get
+        {
+            return this.pathColorValue;
+        }
+    }
+
+    public T12 behaviours
+    {
+        get
+        {
+            return this.behavioursValue;
+        }
+    }
+
+    public T13 behavioursDisabled
+    {
+        get
+        {
+            return this.behavioursDisabledValue;
+        }
+    }
+
+    [DebuggerHidden]
+    public override string ToString()
+    {
+        StringBuilder stringBuilder = new StringBuilder(StringTable.GetString(-1916526645));
+        stringBuilder.Append(this.isGeneralValue);
+        stringBuilder.Append(StringTable.GetString(-1916526640));
+        stringBuilder.Append(this.colorValue);
+        stringBuilder.Append(StringTable.GetString(-1916526623));
+        stringBuilder.Append(this.nameValue);
+        stringBuilder.Append(StringTable.GetString(-1916527813));
+        stringBuilder.Append(this.enemiesNearValue);
+        stringBuilder.Append(StringTable.GetString(-1916527678));
+        stringBuilder.Append(this.isMovingValue);
+        stringBuilder.Append(StringTable.GetString(-1916526948));
+        stringBuilder.Append(this.pathLenValue);
+        stringBuilder.Append(StringTable.GetString(-1916527634));
+        stringBuilder.Append(this.isReadyValue);
+        stringBuilder.Append(StringTable.GetString(-1916527869));
+        stringBuilder.Append(this.queuedDestructValue);
+        stringBuilder.Append(StringTable.GetString(-1916527482));
+        stringBuilder.Append(this.queuedMoveValue);
+        stringBuilder.Append(StringTable.GetString(-1916527623));
+        stringBuilder.Append(this.queuedPathLenValue);
+        stringBuilder.Append(StringTable.GetString(-1916526929));
+        stringBuilder.Append(this.showPathValue);
+        stringBuilder.Append(StringTable.GetString(-1916526917));
+        stringBuilder.Append(this.pathColorValue);
+        stringBuilder.Append(StringTable.GetString(-1916527742));
+        stringBuilder.Append(this.behavioursValue);
+        stringBuilder.Append(StringTable.GetString(-1916527704));
+        stringBuilder.Append(this.behavioursDisabledValue);
+        stringBuilder.Append(StringTable.GetString(-1916526748));
+        return stringBuilder.ToString();
+    }
+
+    [DebuggerHidden]
+    public override bool Equals(object obj)
+    {
+        PlayerDetails<T0, T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13> other = obj as PlayerDetails<T0, T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13>;
+        return other != null && EqualityComparer<T0>.Default.Equals(this.isGeneralValue, other.isGeneralValue) && EqualityComparer<T1>.Default.Equals(this.colorValue, other.colorValue) && EqualityComparer<T2>.Default.Equals(this.nameValue, other.nameValue) && EqualityComparer<T3>.Default.Equals(this.enemiesNearValue, other.enemiesNearValue) && EqualityComparer<T4>.Default.Equals(this.isMovingValue, other.isMovingValue) && EqualityComparer<T5>.Default.Equals(this.pathLenValue, other.pathLenValue) && EqualityComparer<T6>.Default.Equals(this.isReadyValue, other.isReadyValue) && EqualityComparer<T7>.Default.Equals(this.queuedDestructValue, other.queuedDestructValue) && EqualityComparer<T8>.Default.Equals(this.queuedMoveValue, other.queuedMoveValue) && EqualityComparer<T9>.Default.Equals(this.queuedPathLenValue, other.queuedPathLenValue) && EqualityComparer<T10>.Default.Equals(this.showPathValue, other.showPathValue) && EqualityComparer<T11>.Default.Equals(this.pathColorValue, other.pathColorValue) && EqualityComparer<T12>.Default.Equals(this.behavioursValue, other.behavioursValue) && EqualityComparer<T13>.Default.Equals(this.behavioursDisabledValue, other.behavioursDisabledValue);
+    }
+
+    [DebuggerHidden]
+    public override int GetHashCode()
+    {
+        // Each field is folded in by multiplying and adding in declaration order, so reordering
+        // the fields changes the hash while Equals stays the same.
+        int num = -1927721624;
+        num = -1521134295 * num + EqualityComparer<T0>.Default.GetHashCode(this.isGeneralValue);
+        num = -1521134295 * num + EqualityComparer<T1>.Default.GetHashCode(this.colorValue);
+        num = -1521134295 * num + EqualityComparer<T2>.Default.GetHashCode(this.nameValue);
+        num = -1521134295 * num + EqualityComparer<T3>.Default.GetHashCode(this.enemiesNearValue);
+        num = -1521134295 * num + EqualityComparer<T4>.Default.GetHashCode(this.isMovingValue);
+        num = -1521134295 * num + EqualityComparer<T5>.Default.GetHashCode(this.pathLenValue);
+        num = -1521134295 * num + EqualityComparer<T6>.Default.GetHashCode(this.isReadyValue);
+        num = -1521134295 * num + EqualityComparer<T7>.Default.GetHashCode(this.queuedDestructValue);
+        num = -1521134295 * num + EqualityComparer<T8>.Default.GetHashCode(this.queuedMoveValue);
+        num = -1521134295 * num + EqualityComparer<T9>.Default.GetHashCode(this.queuedPathLenValue);
+        num = -1521134295 * num + EqualityComparer<T10>.Default.GetHashCode(this.showPathValue);
+        num = -1521134295 * num + EqualityComparer<T11>.Default.GetHashCode(this.pathColorValue);
+        num = -1521134295 * num + EqualityComparer<T12>.Default.GetHashCode(this.behavioursValue);
+        return -1521134295 * num + EqualityComparer<T13>.Default.GetHashCode(this.behavioursDisabledValue);
+    }
+};
+
+/// <summary>
+/// Every instance equals every other instance, and the constant hash of 0 keeps GetHashCode
+/// consistent with that.
+/// </summary>
+internal sealed class EmptyMarker
+{
+    [DebuggerHidden]
+    public EmptyMarker()
+    {
+    }
+
+    [DebuggerHidden]
+    public override string ToString()
+    {
+        StringBuilder stringBuilder = new StringBuilder(StringTable.GetString(-1916529716));
+        return stringBuilder.ToString();
+    }
+
+    [DebuggerHidden]
+    public override bool Equals(object obj)
+    {
+        EmptyMarker other = obj as EmptyMarker;
+        return other != null;
+    }
+
+    [DebuggerHidden]
+    public override int GetHashCode()
+    {
+        int num = 0;
+        return num;
+    }
+};
+
+public sealed class PendingNameUpdate
+{
+    private string name;
+    private string fullName;
+    private bool hasValue;
+    private bool hasList;
+    private int[] pathPoints;
+    private HuntercoinNetGame.Entity.PendingName source;
+
+    private PendingNameUpdate(HuntercoinNetGame.Entity.PendingName pendingName, string name, bool hasValue, int[] pathPoints)
+    {
+        this.SetSource(pendingName);
+        // The full name joins the pending name and the property name with the same separator
+        // string the data source uses to join resource paths.
+        this.SetFullName(pendingName.name + StringTable.GetString(-1916531337) + name);
+        this.SetName(name);
+        this.SetHasValue(hasValue);
+        // HasList follows from whether a point array was given, so it always agrees with
+        // GetPathPoints.
+        this.SetHasList(pathPoints != null);
+        this.SetPathPoints(pathPoints);
+    }
+
+    public string GetName()
+    {
+        return this.name;
+    }
+
+    public void SetName(string value)
+    {
+        this.name = value;
+    }
+
+    public string GetFullName()
+    {
+        return this.fullName;
+    }
+
+    public void SetFullName(string value)
+    {
+        this.fullName = value;
+    }
+
+    public bool HasValue()
+    {
+        return this.hasValue;
+    }
+
+    protected void SetHasValue(bool value)
+    {
+        this.hasValue = value;
+    }
+
+    public bool HasList()
+    {
+        return this.hasList;
+    }
+
+    protected void SetHasList(bool value)
+    {
+        this.hasList = value;
+    }
+
+    /// <summary>
+    /// True when the update carries either a list of points or a value.
+    /// </summary>
+    public bool HasAnyData()
+    {
+        return this.HasList() || this.HasValue();
+    }
+
+    public int[] GetPathPoints()
+    {
+        return this.pathPoints;
+    }
+
+    public void SetPathPoints(int[] value)
+    {
+        this.pathPoints = value;
+    }
+
+    public HuntercoinNetGame.Entity.PendingName GetSource()
+    {
+        return this.source;
+    }
+
+    private void SetSource(HuntercoinNetGame.Entity.PendingName value)
+    {
+        this.source = value;
+    }
+
+    /// <summary>
+    /// Returns null when the property value is not a JSON object, or when the object has neither
+    /// key. Otherwise it builds an update that carries whichever parts are present.
+    /// </summary>
+    public static PendingNameUpdate Create(HuntercoinNetGame.Entity.PendingName pendingName, Newtonsoft.Json.Linq.JProperty property)
+    {
+        Newtonsoft.Json.Linq.JObject jObject = property.Value as Newtonsoft.Json.Linq.JObject;
+        if (jObject != null)
+        {
+            int[] array = null;
+            bool flag = jObject[StringTable.GetString(-1916505880)] != null;
+            bool flag2 = jObject[StringTable.GetString(-1916506820)] != null;
+            if (flag2)
+            {
+                // Every token in the list is cast to int, so a non-numeric entry throws out of
+                // Create.
+                array = jObject[StringTable.GetString(-1916506820)].Select((Newtonsoft.Json.Linq.JToken token) => (int)token).ToArray<int>();
+            }
+            if (flag || flag2)
+            {
+                return new PendingNameUpdate(pendingName, property.Name, flag, array);
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Returns null when there are no path points. Otherwise the list starts at (x, y) and
+    /// continues with the points read in pairs. For example, start (5,7) with [1,2,3,4,9] gives
+    /// (5,7), (1,2), (3,4), and the odd trailing 9 is dropped.
+    /// </summary>
+    public List<HuntercoinME.Behaviour.SDK.Model.Coordinate> ToCoordinates(short x, short y)
+    {
+        if (this.GetPathPoints() == null)
+        {
+            return null;
+        }
+        List<HuntercoinME.Behaviour.SDK.Model.Coordinate> list = new List<HuntercoinME.Behaviour.SDK.Model.Coordinate>();
+        list.Add(new HuntercoinME.Behaviour.SDK.Model.Coordinate(x, y));
+        for (int i = 0; i < this.GetPathPoints().Length - 1; i += 2)
+        {
+            // Each int is narrowed to short, so values outside the short range do not keep their
+            // value.
+            HuntercoinME.Behaviour.SDK.Model.Coordinate item = new HuntercoinME.Behaviour.SDK.Model.Coordinate((short)this.GetPathPoints()[i], (short)this.GetPathPoints()[i + 1]);
+            list.Add(item);
+        }
+        return list;
+    }
+}
