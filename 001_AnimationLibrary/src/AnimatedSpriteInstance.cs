@@ -223,8 +223,9 @@ namespace AnimationLibrary
 			// if we are done and we are set to not loop, then set finished to true
 			if (_timeOffset >= PresentState.TotalLength && !Loop)
 			{
-				// The offset is left past the end, so Draw keeps showing the last frame until
+				// The offset is held at the end, so Draw keeps showing the last frame until
 				// Reset or Loop is turned back on.
+				_timeOffset = PresentState.TotalLength;
 				Finished = true;
 
 				// that's all we need to do!
