@@ -90,7 +90,7 @@ namespace Tests.Animation
             Tick(instance, 100);
             Assert.True(instance.Finished);
             Assert.Equal(4, DrawnFrame(instance, device));
-            Tick(instance, 30);
+            Tick(instance, 60);
             Assert.Equal(4, DrawnFrame(instance, device)); // the last frame is held
         }
 
