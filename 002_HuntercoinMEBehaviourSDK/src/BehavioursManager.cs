@@ -197,7 +197,7 @@ namespace HuntercoinME.Behaviour.SDK
                         if (publicKeyToken!=null && publicKeyToken.SequenceEqual(sdkKeyToCheck))
                         {
                             // Assembly.LoadFile requires an absolute path, hence GetFullPath.
-                            ScanBehavioursAssembly(Assembly.LoadFile(Path.GetFullPath(behaviourAssemblyFile)));
+                            ScanBehavioursAssembly(Assembly.LoadFile(System.IO.Path.GetFullPath(behaviourAssemblyFile)));
                         }
                         else
                             GameBehaviourService.LogError("BehavioursManager Initialization Error: Assembly {0} isn't signed with expected key", null, behaviourAssemblyFile);

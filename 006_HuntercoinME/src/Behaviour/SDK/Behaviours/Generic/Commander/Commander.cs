@@ -1,6 +1,4 @@
 using HuntercoinME.Behaviour.SDK;
-using HuntercoinME.Behaviour.SDK.Behaviours.Common.MiniPath;
-using HuntercoinME.Behaviour.SDK.Behaviours.Generic.Scary;
 using HuntercoinME.Behaviour.SDK.Model;
 using HuntercoinME.GalteRen.Collector;
 using HuntercoinME.GalteRen.Scary;
