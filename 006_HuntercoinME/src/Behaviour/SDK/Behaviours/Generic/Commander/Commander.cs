@@ -359,6 +359,7 @@ namespace HuntercoinME.Behaviour.SDK.Behaviours.Generic.Commander
                 Actions.Add(new ExpandPathAction(this));
             if (ScaryActionEnabled)
                 Actions.Add(new ScaryAction(this));
+            Actions.AddRange(new BehaviourAction[] { new FollowAction(this), new GoAndDestroyAction(this), new GoToCoordinateAction(this) });
         }
 
         protected override void OnComputeLogic()
