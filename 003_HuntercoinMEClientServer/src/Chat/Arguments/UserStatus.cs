@@ -1,0 +1,10 @@
+namespace HuntercoinME.ClientServer.Chat.Arguments
+{
+    /// <summary>
+    /// Status of a chat user.
+    /// </summary>
+    public enum UserStatus
+    {
+        Online
+    }
+}
