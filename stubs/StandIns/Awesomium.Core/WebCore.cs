@@ -62,9 +62,9 @@ namespace Awesomium.Core
         }
 
         /// <summary>
-        /// Creates a view in the one session. The first call starts reading page calls from
-        /// standard input; page events run on the thread of this call's synchronization context
-        /// where it has one, and in Update otherwise.
+        /// Creates a view in the one session (both types render off screen here). Page events run
+        /// on the thread of the first call's synchronization context where it has one, and in
+        /// Update otherwise.
         /// </summary>
         public static WebView CreateWebView(int width, int height, WebViewType type = WebViewType.Offscreen)
         {
@@ -73,11 +73,6 @@ namespace Awesomium.Core
                 if (context == null)
                 {
                     context = SynchronizationContext.Current;
-                }
-                if (pageReader == null)
-                {
-                    pageReader = new Thread(ReadPageCalls) { IsBackground = true, Name = "Awesomium stand-in page input" };
-                    pageReader.Start();
                 }
                 WebView view = new WebView(width, height, session);
                 views.Add(view);
@@ -100,7 +95,7 @@ namespace Awesomium.Core
                     return result;
                 }
             }
-            throw new ArgumentException("No bound method is named " + name + ".", nameof(name));
+            throw new ArgumentException("No bound method is named " + name + ".");
         }
 
         /// <summary>Runs the page events waiting for the views (finished loads, page calls) on this thread.</summary>
@@ -137,6 +132,19 @@ namespace Awesomium.Core
                 pending.Enqueue(action);
             }
             context?.Post(state => Update(), null);
+        }
+
+        /// <summary>Once the first page is ready, lines from standard input start acting as that page.</summary>
+        internal static void StartPageInput()
+        {
+            lock (views)
+            {
+                if (pageReader == null)
+                {
+                    pageReader = new Thread(ReadPageCalls) { IsBackground = true, Name = "Awesomium stand-in page input" };
+                    pageReader.Start();
+                }
+            }
         }
 
         internal static void RecordScript(string script)

@@ -1,6 +1,6 @@
 // Stand-in for Awesomium.NET 1.7 (Awesomium.Core.WebView, WebSession, INavigationInterceptor and
-// their event arguments): a view that shows no page. Setting Source navigates (asking the
-// navigation interceptor first) and raises DocumentReady later, on the thread that owns the views;
+// their event arguments): a view that shows no page. Setting Source navigates: CreateSurface (first
+// time) and DocumentReady are raised later, on the thread that owns the views (WebCore.Update);
 // the global objects the C# side creates keep the methods it binds; scripts are recorded, not run.
 using System;
 using System.Collections.Generic;
@@ -238,9 +238,7 @@ namespace Awesomium.Core
 
         private void Navigate(Uri url)
         {
-            NavigationEventArgs e = new NavigationEventArgs(url);
-            this.navigationInterceptor.Raise(this, e);
-            if (!this.IsLive || e.Cancel)
+            if (!this.IsLive)
             {
                 return;
             }
@@ -253,16 +251,16 @@ namespace Awesomium.Core
             }
             this.IsDocumentReady = true;
             this.DocumentReady?.Invoke(this, new UrlEventArgs(url));
+            WebCore.StartPageInput();
         }
 
+        /// <summary>
+        /// Asked before navigations the page starts (links); setting Source is not asked, as in the
+        /// engine. The stand-in runs no page, so no navigation comes to it.
+        /// </summary>
         private sealed class NavigationInterceptor : INavigationInterceptor
         {
             public event BeginNavigationEventHandler BeginNavigation;
-
-            public void Raise(WebView view, NavigationEventArgs e)
-            {
-                this.BeginNavigation?.Invoke(view, e);
-            }
         }
     }
 }
