@@ -17,6 +17,13 @@ namespace Microsoft.Xna.Framework.Graphics
             LineSpacing = (int)System.Math.Ceiling(Font.GetHeight());
         }
 
+        /// <summary>A face as XNA's .spritefont names it; the size is in points, as there.</summary>
+        public SpriteFont(string fontName, float size, string style)
+        {
+            Font = new Font(fontName, size, (FontStyle)System.Enum.Parse(typeof(FontStyle), style), GraphicsUnit.Point);
+            LineSpacing = (int)System.Math.Ceiling(Font.GetHeight());
+        }
+
         internal Font Font { get; private set; }
 
         public int LineSpacing { get; set; }
