@@ -63,7 +63,7 @@ namespace Microsoft.Xna.Framework
             };
         }
 
-        internal Form Form => form;
+        internal GameForm Form => form;
 
         public GameWindow Window { get; private set; }
         public GameServiceContainer Services { get; private set; }

@@ -13,7 +13,14 @@ namespace Microsoft.Xna.Framework
         internal GameWindow(GameForm form)
         {
             this.form = form;
-            form.ClientSizeChanged += (sender, e) => ClientSizeChanged?.Invoke(this, EventArgs.Empty);
+            form.ClientSizeChanged += (sender, e) =>
+            {
+                if (!form.ChangingDevice)
+                {
+                    BackBufferFollowsSize?.Invoke();
+                    ClientSizeChanged?.Invoke(this, EventArgs.Empty);
+                }
+            };
         }
 
         public IntPtr Handle => form.Handle;
@@ -44,13 +51,20 @@ namespace Microsoft.Xna.Framework
             set { form.Text = value; }
         }
 
+        /// <summary>Raised when the user (or the window manager) changes the client size, not when the device sets it.</summary>
         public event EventHandler<EventArgs> ClientSizeChanged;
+
+        /// <summary>The GraphicsDeviceManager's resize of the back buffer, run before ClientSizeChanged.</summary>
+        internal Action BackBufferFollowsSize { get; set; }
     }
 
     /// <summary>The window's form: it paints the last presented frame, scaled to the client area.</summary>
     internal sealed class GameForm : Form
     {
         private Bitmap frame;
+
+        /// <summary>Set while the GraphicsDeviceManager sizes the window itself.</summary>
+        public bool ChangingDevice { get; set; }
 
         public GameForm()
         {

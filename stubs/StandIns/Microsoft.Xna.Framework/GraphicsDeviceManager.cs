@@ -1,7 +1,7 @@
 // Stand-in for XNA 4.0 (Microsoft.Xna.Framework GraphicsDeviceManager, GraphicsDeviceInformation,
 // PreparingDeviceSettingsEventArgs): makes the game's GraphicsDevice (an in-memory back buffer) of the
 // preferred size, after PreparingDeviceSettings, and sizes the window to it. When the window's client
-// area changes size the back buffer follows (before the game hears of the change, as in XNA).
+// area changes size the back buffer follows (before the game hears of the change).
 using System;
 using System.Windows.Forms;
 using Microsoft.Xna.Framework.Graphics;
@@ -31,7 +31,6 @@ namespace Microsoft.Xna.Framework
         public static readonly int DefaultBackBufferHeight = 480;
 
         private readonly Game game;
-        private bool resizing;
 
         public GraphicsDeviceManager(Game game)
         {
@@ -39,7 +38,7 @@ namespace Microsoft.Xna.Framework
             PreferredBackBufferWidth = DefaultBackBufferWidth;
             PreferredBackBufferHeight = DefaultBackBufferHeight;
             game.Services.AddService(typeof(IGraphicsDeviceService), this);
-            game.Window.ClientSizeChanged += OnClientSizeChanged;
+            game.Window.BackBufferFollowsSize = OnClientSizeChanged;
         }
 
         public GraphicsDevice GraphicsDevice { get; private set; }
@@ -60,8 +59,8 @@ namespace Microsoft.Xna.Framework
         /// <summary>Makes the device (first time) or a new back buffer from the preferred settings, and fits the window to it.</summary>
         public void ApplyChanges()
         {
-            Form form = game.Form;
-            resizing = true;
+            GameForm form = game.Form;
+            form.ChangingDevice = true;
             try
             {
                 form.FormBorderStyle = IsFullScreen ? FormBorderStyle.None : game.Window.AllowUserResizing ? FormBorderStyle.Sizable : FormBorderStyle.FixedSingle;
@@ -73,7 +72,7 @@ namespace Microsoft.Xna.Framework
             }
             finally
             {
-                resizing = false;
+                form.ChangingDevice = false;
             }
             System.Drawing.Size size = IsFullScreen ? Screen.FromControl(form).Bounds.Size : form.ClientSize;
             PresentationParameters parameters = new PresentationParameters
@@ -111,10 +110,10 @@ namespace Microsoft.Xna.Framework
             DeviceReset?.Invoke(this, EventArgs.Empty);
         }
 
-        private void OnClientSizeChanged(object sender, EventArgs e)
+        private void OnClientSizeChanged()
         {
             System.Drawing.Size size = game.Form.ClientSize;
-            if (GraphicsDevice == null || resizing || size.Width == 0 || size.Height == 0)
+            if (GraphicsDevice == null || size.Width == 0 || size.Height == 0)
             {
                 return;
             }

@@ -8,7 +8,6 @@ namespace Microsoft.Xna.Framework.Graphics
     public class GraphicsDevice : IDisposable
     {
         private RenderTarget2D currentTarget;
-        private Viewport viewport;
 
         public GraphicsDevice() : this(800, 600) { }
 
@@ -36,11 +35,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public bool IsDisposed { get; private set; }
 
         /// <summary>Drawing maps to this part of the surface; it is clipped to the surface.</summary>
-        public Viewport Viewport
-        {
-            get { return viewport; }
-            set { viewport = value; }
-        }
+        public Viewport Viewport { get; set; }
 
         /// <summary>SpriteBatch clips to this when its RasterizerState has ScissorTestEnable.</summary>
         public Rectangle ScissorRectangle { get; set; }
@@ -52,7 +47,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetRenderTarget(RenderTarget2D renderTarget)
         {
             currentTarget = renderTarget;
-            viewport = new Viewport(CurrentSurface.Bounds);
+            Viewport = new Viewport(CurrentSurface.Bounds);
             ScissorRectangle = CurrentSurface.Bounds;
         }
 
@@ -62,7 +57,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public void Clear(Color color)
         {
             Texture2D surface = CurrentSurface;
-            Rectangle area = Rectangle.Intersect(viewport.Bounds, surface.Bounds);
+            Rectangle area = Rectangle.Intersect(Viewport.Bounds, surface.Bounds);
             Color[] pixels = surface.Pixels;
             for (int y = area.Top; y < area.Bottom; y++)
             {
