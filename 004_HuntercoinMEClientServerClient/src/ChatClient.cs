@@ -547,7 +547,7 @@ namespace HuntercoinME.ClientServer.Client
 
         public void LogChatRoomMessage(string chatRoom, string userName, string message, params object[] args)
         {
-            LogEventInfo eventInfo = new LogEventInfo(LogLevel.Debug, "ChatRooms", string.Format(message, args));
+            LogEventInfo eventInfo = new LogEventInfo(LogLevel.Debug, "ChatRooms", args.Length == 0 ? message : string.Format(message, args));
             eventInfo.Properties["ChatRoom"] = chatRoom;
             eventInfo.Properties["User"] = userName;
 

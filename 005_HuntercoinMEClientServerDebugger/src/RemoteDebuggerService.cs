@@ -80,7 +80,7 @@ namespace HuntercoinME.ClientServer.Debugger
 
         private void InitNLog(bool enableDebug)
         {
-            string logsFolderPath = Path.Combine(this.DataFolder, "Logs");
+            string logsFolderPath = System.IO.Path.Combine(this.DataFolder, "Logs");
 
             //debug
             FileTarget debugTarget = new FileTarget

@@ -10,6 +10,7 @@ using Hik.Communication.ScsServices.Service;
 using HuntercoinME.ClientServer.Chat.Arguments;
 using HuntercoinME.ClientServer.Chat.Exceptions;
 using HuntercoinME.ClientServer.Client;
+using NLog;
 using Xunit;
 
 namespace Tests.Chat
@@ -197,6 +198,21 @@ namespace Tests.Chat
             Next(loggedOut);
             Assert.False(ann.IsConnected);
             Assert.Throws<InvalidOperationException>(() => ann.SendMessageToRoom("Global Chat", new ChatMessage("anyone?")));
+        }
+
+        [Fact]
+        public void RoomMessageWithBracesIsWrittenToTheRoomLog()
+        {
+            ChatClient ann = this.NewClient("ann");
+
+            ann.LogChatRoomMessage("hunters", "bob", "meet at {10,12}");
+
+            LogManager.Flush();
+            string file = Path.Combine(ann.DataFolder, "ChatRooms", "hunters_" + DateTime.Now.ToString("yyyy-MM-dd") + ".log");
+            using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                Assert.Contains("meet at {10,12}", reader.ReadToEnd());
+            }
         }
     }
 }
