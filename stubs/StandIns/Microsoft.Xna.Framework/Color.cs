@@ -21,7 +21,6 @@ namespace Microsoft.Xna.Framework
             : this((int)Math.Round(r * 255), (int)Math.Round(g * 255), (int)Math.Round(b * 255), (int)Math.Round(a * 255)) { }
 
         public Color(Vector3 vector) : this(vector.X, vector.Y, vector.Z) { }
-        public Color(Color color, int alpha) : this(color.R, color.G, color.B, alpha) { }
 
         private static byte Clamp(int v) => (byte)(v < 0 ? 0 : v > 255 ? 255 : v);
 
@@ -38,10 +37,7 @@ namespace Microsoft.Xna.Framework
         public static Color Green => new Color(0, 128, 0, 255);
         public static Color Blue => new Color(0, 0, 255, 255);
         public static Color Yellow => new Color(255, 255, 0, 255);
-        public static Color Gray => new Color(128, 128, 128, 255);
-        public static Color DarkGray => new Color(169, 169, 169, 255);
         public static Color LightGray => new Color(211, 211, 211, 255);
-        public static Color Silver => new Color(192, 192, 192, 255);
         public static Color LightGreen => new Color(144, 238, 144, 255);
         public static Color LightCoral => new Color(240, 128, 128, 255);
         public static Color LightBlue => new Color(173, 216, 230, 255);
@@ -50,7 +46,6 @@ namespace Microsoft.Xna.Framework
         public static Color ForestGreen => new Color(34, 139, 34, 255);
         public static Color CornflowerBlue => new Color(100, 149, 237, 255);
         public static Color Aqua => new Color(0, 255, 255, 255);
-        public static Color Orange => new Color(255, 165, 0, 255);
 
         public Vector3 ToVector3() => new Vector3(R / 255f, G / 255f, B / 255f);
 

@@ -49,8 +49,6 @@ namespace Microsoft.Xna.Framework
             IsFixedTimeStep = true;
             Keyboard.Watch(form);
             Mouse.Watch(form);
-            form.Activated += (sender, e) => OnActivated(this, EventArgs.Empty);
-            form.Deactivate += (sender, e) => OnDeactivated(this, EventArgs.Empty);
             form.MouseEnter += (sender, e) => ShowCursor(isMouseVisible);
             form.MouseLeave += (sender, e) => ShowCursor(true);
             form.FormClosed += (sender, e) =>
@@ -72,7 +70,6 @@ namespace Microsoft.Xna.Framework
         public GraphicsDevice GraphicsDevice => (Services.GetService(typeof(IGraphicsDeviceService)) as IGraphicsDeviceService)?.GraphicsDevice;
         public TimeSpan TargetElapsedTime { get; set; }
         public bool IsFixedTimeStep { get; set; }
-        public bool IsActive { get; private set; }
 
         public bool IsMouseVisible
         {
@@ -87,10 +84,7 @@ namespace Microsoft.Xna.Framework
             }
         }
 
-        public event EventHandler<EventArgs> Activated;
-        public event EventHandler<EventArgs> Deactivated;
         public event EventHandler<EventArgs> Exiting;
-        public event EventHandler<EventArgs> Disposed;
 
         public void Run()
         {
@@ -122,7 +116,7 @@ namespace Microsoft.Xna.Framework
         }
 
         /// <summary>One turn of the loop: Update once per elapsed TargetElapsedTime (fixed step, at most 5) or once by the real time, then Draw and show.</summary>
-        public void Tick()
+        private void Tick()
         {
             if (exited || failure != null)
             {
@@ -164,12 +158,6 @@ namespace Microsoft.Xna.Framework
         public void Exit()
         {
             form.Close();
-        }
-
-        public void ResetElapsedTime()
-        {
-            lastTick = clock.Elapsed;
-            accumulated = TimeSpan.Zero;
         }
 
         /// <summary>Initializes the components added so far (in order), then loads content.</summary>
@@ -232,18 +220,6 @@ namespace Microsoft.Xna.Framework
 
         protected virtual void OnExiting(object sender, EventArgs args) => Exiting?.Invoke(sender, args);
 
-        protected virtual void OnActivated(object sender, EventArgs args)
-        {
-            IsActive = true;
-            Activated?.Invoke(sender, args);
-        }
-
-        protected virtual void OnDeactivated(object sender, EventArgs args)
-        {
-            IsActive = false;
-            Deactivated?.Invoke(sender, args);
-        }
-
         private void ShowCursor(bool show)
         {
             if (show == mouseHidden)
@@ -277,7 +253,6 @@ namespace Microsoft.Xna.Framework
                 (Services.GetService(typeof(IGraphicsDeviceService)) as IDisposable)?.Dispose();
                 Content?.Dispose();
                 form.Dispose();
-                Disposed?.Invoke(this, EventArgs.Empty);
             }
         }
     }

@@ -28,7 +28,6 @@ namespace Microsoft.Xna.Framework
     public class GameComponent : IGameComponent, IUpdateable, IDisposable
     {
         private bool enabled = true;
-        private int updateOrder;
 
         public GameComponent(Game game)
         {
@@ -50,22 +49,9 @@ namespace Microsoft.Xna.Framework
             }
         }
 
-        public int UpdateOrder
-        {
-            get { return updateOrder; }
-            set
-            {
-                if (updateOrder != value)
-                {
-                    updateOrder = value;
-                    OnUpdateOrderChanged(this, EventArgs.Empty);
-                }
-            }
-        }
+        public int UpdateOrder { get; set; }
 
         public event EventHandler<EventArgs> EnabledChanged;
-        public event EventHandler<EventArgs> UpdateOrderChanged;
-        public event EventHandler<EventArgs> Disposed;
 
         public virtual void Initialize()
         {
@@ -76,7 +62,6 @@ namespace Microsoft.Xna.Framework
         }
 
         protected virtual void OnEnabledChanged(object sender, EventArgs args) => EnabledChanged?.Invoke(sender, args);
-        protected virtual void OnUpdateOrderChanged(object sender, EventArgs args) => UpdateOrderChanged?.Invoke(sender, args);
 
         public void Dispose()
         {
@@ -89,15 +74,12 @@ namespace Microsoft.Xna.Framework
             if (disposing)
             {
                 Game?.Components.Remove(this);
-                Disposed?.Invoke(this, EventArgs.Empty);
             }
         }
     }
 
     public class DrawableGameComponent : GameComponent, IDrawable
     {
-        private bool visible = true;
-        private int drawOrder;
         private bool initialized;
 
         public DrawableGameComponent(Game game)
@@ -107,34 +89,8 @@ namespace Microsoft.Xna.Framework
 
         public GraphicsDevice GraphicsDevice => Game.GraphicsDevice;
 
-        public bool Visible
-        {
-            get { return visible; }
-            set
-            {
-                if (visible != value)
-                {
-                    visible = value;
-                    OnVisibleChanged(this, EventArgs.Empty);
-                }
-            }
-        }
-
-        public int DrawOrder
-        {
-            get { return drawOrder; }
-            set
-            {
-                if (drawOrder != value)
-                {
-                    drawOrder = value;
-                    OnDrawOrderChanged(this, EventArgs.Empty);
-                }
-            }
-        }
-
-        public event EventHandler<EventArgs> VisibleChanged;
-        public event EventHandler<EventArgs> DrawOrderChanged;
+        public bool Visible { get; set; } = true;
+        public int DrawOrder { get; set; }
 
         public override void Initialize()
         {
@@ -157,9 +113,6 @@ namespace Microsoft.Xna.Framework
         protected virtual void UnloadContent()
         {
         }
-
-        protected virtual void OnVisibleChanged(object sender, EventArgs args) => VisibleChanged?.Invoke(sender, args);
-        protected virtual void OnDrawOrderChanged(object sender, EventArgs args) => DrawOrderChanged?.Invoke(sender, args);
 
         protected override void Dispose(bool disposing)
         {

@@ -11,7 +11,6 @@ namespace Microsoft.Xna.Framework
         private readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
 
         public void AddService(Type type, object provider) => services.Add(type, provider);
-        public void RemoveService(Type type) => services.Remove(type);
         public object GetService(Type type) => services.TryGetValue(type, out object provider) ? provider : null;
     }
 }

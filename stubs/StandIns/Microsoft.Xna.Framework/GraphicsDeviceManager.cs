@@ -44,17 +44,10 @@ namespace Microsoft.Xna.Framework
         public GraphicsDevice GraphicsDevice { get; private set; }
         public int PreferredBackBufferWidth { get; set; }
         public int PreferredBackBufferHeight { get; set; }
-        public SurfaceFormat PreferredBackBufferFormat { get; set; }
         public bool IsFullScreen { get; set; }
-        public bool PreferMultiSampling { get; set; }
-        public bool SynchronizeWithVerticalRetrace { get; set; }
-        public GraphicsProfile GraphicsProfile { get; set; }
 
         public event EventHandler<PreparingDeviceSettingsEventArgs> PreparingDeviceSettings;
-        public event EventHandler<EventArgs> DeviceCreated;
-        public event EventHandler<EventArgs> DeviceResetting;
         public event EventHandler<EventArgs> DeviceReset;
-        public event EventHandler<EventArgs> DeviceDisposing;
 
         /// <summary>Makes the device (first time) or a new back buffer from the preferred settings, and fits the window to it.</summary>
         public void ApplyChanges()
@@ -79,17 +72,13 @@ namespace Microsoft.Xna.Framework
             {
                 BackBufferWidth = size.Width,
                 BackBufferHeight = size.Height,
-                BackBufferFormat = PreferredBackBufferFormat,
                 IsFullScreen = IsFullScreen,
-                DeviceWindowHandle = form.Handle,
             };
-            GraphicsDeviceInformation information = new GraphicsDeviceInformation { Adapter = GraphicsAdapter.DefaultAdapter, GraphicsProfile = GraphicsProfile, PresentationParameters = parameters };
+            GraphicsDeviceInformation information = new GraphicsDeviceInformation { Adapter = GraphicsAdapter.DefaultAdapter, GraphicsProfile = GraphicsProfile.Reach, PresentationParameters = parameters };
             PreparingDeviceSettings?.Invoke(this, new PreparingDeviceSettingsEventArgs(information));
             if (GraphicsDevice == null)
             {
                 GraphicsDevice = new GraphicsDevice(information.PresentationParameters, information.GraphicsProfile);
-                GraphicsDevice.Disposing += (sender, e) => DeviceDisposing?.Invoke(this, EventArgs.Empty);
-                DeviceCreated?.Invoke(this, EventArgs.Empty);
             }
             else
             {
@@ -97,15 +86,8 @@ namespace Microsoft.Xna.Framework
             }
         }
 
-        public void ToggleFullScreen()
-        {
-            IsFullScreen = !IsFullScreen;
-            ApplyChanges();
-        }
-
         private void Reset(PresentationParameters parameters)
         {
-            DeviceResetting?.Invoke(this, EventArgs.Empty);
             GraphicsDevice.Reset(parameters);
             DeviceReset?.Invoke(this, EventArgs.Empty);
         }

@@ -23,12 +23,6 @@ namespace Microsoft.Xna.Framework
 
         public static Matrix Identity => new Matrix(1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1);
 
-        public Vector3 Translation
-        {
-            get { return new Vector3(M41, M42, M43); }
-            set { M41 = value.X; M42 = value.Y; M43 = value.Z; }
-        }
-
         public static Matrix CreateTranslation(float x, float y, float z)
         {
             Matrix m = Identity;
@@ -49,8 +43,6 @@ namespace Microsoft.Xna.Framework
             m.M11 = c; m.M12 = s; m.M21 = -s; m.M22 = c;
             return m;
         }
-
-        public static Matrix Multiply(Matrix a, Matrix b) => a * b;
 
         public static Matrix operator *(Matrix a, Matrix b) => new Matrix(
             a.M11 * b.M11 + a.M12 * b.M21 + a.M13 * b.M31 + a.M14 * b.M41,

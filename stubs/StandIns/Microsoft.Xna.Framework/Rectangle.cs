@@ -57,12 +57,6 @@ namespace Microsoft.Xna.Framework
             return right > left && bottom > top ? new Rectangle(left, top, right - left, bottom - top) : Empty;
         }
 
-        public static Rectangle Union(Rectangle a, Rectangle b)
-        {
-            int left = Math.Min(a.X, b.X), top = Math.Min(a.Y, b.Y);
-            return new Rectangle(left, top, Math.Max(a.Right, b.Right) - left, Math.Max(a.Bottom, b.Bottom) - top);
-        }
-
         public static bool operator ==(Rectangle a, Rectangle b) => a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height;
         public static bool operator !=(Rectangle a, Rectangle b) => !(a == b);
 

@@ -19,23 +19,7 @@ namespace Microsoft.Xna.Framework
         public float LengthSquared() => X * X + Y * Y;
 
         public static float Distance(Vector2 a, Vector2 b) => (a - b).Length();
-        public static float Dot(Vector2 a, Vector2 b) => a.X * b.X + a.Y * b.Y;
-        public static Vector2 Add(Vector2 a, Vector2 b) => a + b;
         public static Vector2 Subtract(Vector2 a, Vector2 b) => a - b;
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float amount) => new Vector2(a.X + (b.X - a.X) * amount, a.Y + (b.Y - a.Y) * amount);
-
-        public void Normalize()
-        {
-            float inverse = 1f / Length();
-            X *= inverse;
-            Y *= inverse;
-        }
-
-        public static Vector2 Normalize(Vector2 value)
-        {
-            value.Normalize();
-            return value;
-        }
 
         /// <summary>The point moved by the matrix (row vector times matrix, as XNA does).</summary>
         public static Vector2 Transform(Vector2 position, Matrix matrix) => new Vector2(

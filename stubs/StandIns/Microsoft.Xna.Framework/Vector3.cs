@@ -12,24 +12,10 @@ namespace Microsoft.Xna.Framework
 
         public Vector3(float x, float y, float z) { X = x; Y = y; Z = z; }
         public Vector3(Vector2 value, float z) { X = value.X; Y = value.Y; Z = z; }
-        public Vector3(float value) { X = value; Y = value; Z = value; }
 
         public static Vector3 Zero => new Vector3();
-        public static Vector3 One => new Vector3(1f);
+        public static Vector3 One => new Vector3(1f, 1f, 1f);
 
-        public float Length() => (float)Math.Sqrt(X * X + Y * Y + Z * Z);
-
-        public static Vector3 Transform(Vector3 v, Matrix m) => new Vector3(
-            v.X * m.M11 + v.Y * m.M21 + v.Z * m.M31 + m.M41,
-            v.X * m.M12 + v.Y * m.M22 + v.Z * m.M32 + m.M42,
-            v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33 + m.M43);
-
-        public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-        public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.X, -a.Y, -a.Z);
-        public static Vector3 operator *(Vector3 a, float s) => new Vector3(a.X * s, a.Y * s, a.Z * s);
-        public static Vector3 operator *(float s, Vector3 a) => a * s;
-        public static Vector3 operator /(Vector3 a, float s) => new Vector3(a.X / s, a.Y / s, a.Z / s);
         public static bool operator ==(Vector3 a, Vector3 b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 

@@ -21,21 +21,16 @@ namespace Microsoft.Xna.Framework.Audio
 
         public SoundState State { get; private set; }
         public float Volume { get; set; }
-        public float Pitch { get; set; }
-        public float Pan { get; set; }
         public bool IsLooped { get; set; }
-        public bool IsDisposed { get; private set; }
 
         public void Play() => State = SoundState.Playing;
         public void Pause() => State = State == SoundState.Playing ? SoundState.Paused : State;
         public void Resume() => State = State == SoundState.Paused ? SoundState.Playing : State;
         public void Stop() => State = SoundState.Stopped;
-        public void Stop(bool immediate) => Stop();
 
         public void Dispose()
         {
             State = SoundState.Stopped;
-            IsDisposed = true;
         }
     }
 }

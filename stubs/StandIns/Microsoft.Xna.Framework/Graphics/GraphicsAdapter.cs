@@ -18,7 +18,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public int Width { get; }
         public int Height { get; }
         public SurfaceFormat Format => SurfaceFormat.Color;
-        public float AspectRatio => (float)Width / Height;
 
         public override string ToString() => "{Width:" + Width + " Height:" + Height + " Format:" + Format + "}";
     }
@@ -31,8 +30,6 @@ namespace Microsoft.Xna.Framework.Graphics
         {
             this.modes = modes;
         }
-
-        public IEnumerable<DisplayMode> this[SurfaceFormat format] => modes.Where(m => m.Format == format);
 
         public IEnumerator<DisplayMode> GetEnumerator() => modes.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -31,7 +31,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public PresentationParameters PresentationParameters { get; private set; }
         public GraphicsProfile GraphicsProfile { get; private set; }
-        public GraphicsAdapter Adapter => GraphicsAdapter.DefaultAdapter;
         public bool IsDisposed { get; private set; }
 
         /// <summary>Drawing maps to this part of the surface; it is clipped to the surface.</summary>
@@ -39,9 +38,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         /// <summary>SpriteBatch clips to this when its RasterizerState has ScissorTestEnable.</summary>
         public Rectangle ScissorRectangle { get; set; }
-
-        public event EventHandler<EventArgs> DeviceReset;
-        public event EventHandler<EventArgs> Disposing;
 
         /// <summary>Sets the surface drawn into (null: the back buffer); the viewport and scissor become the whole surface, as in XNA.</summary>
         public void SetRenderTarget(RenderTarget2D renderTarget)
@@ -69,8 +65,6 @@ namespace Microsoft.Xna.Framework.Graphics
         }
 
         public void GetBackBufferData<T>(T[] data) where T : struct => BackBuffer.GetData(data);
-        public void GetBackBufferData<T>(T[] data, int startIndex, int elementCount) where T : struct => BackBuffer.GetData(data, startIndex, elementCount);
-        public void GetBackBufferData<T>(Rectangle? rect, T[] data, int startIndex, int elementCount) where T : struct => BackBuffer.GetData(0, rect, data, startIndex, elementCount);
 
         /// <summary>A new back buffer of the parameters' size (its pixels cleared); viewport and scissor cover it.</summary>
         public void Reset(PresentationParameters presentationParameters)
@@ -79,16 +73,11 @@ namespace Microsoft.Xna.Framework.Graphics
             BackBuffer = new Texture2D(this, Math.Max(1, presentationParameters.BackBufferWidth), Math.Max(1, presentationParameters.BackBufferHeight));
             currentTarget = null;
             SetRenderTarget(null);
-            DeviceReset?.Invoke(this, EventArgs.Empty);
         }
 
         public void Dispose()
         {
-            if (!IsDisposed)
-            {
-                Disposing?.Invoke(this, EventArgs.Empty);
-                IsDisposed = true;
-            }
+            IsDisposed = true;
         }
     }
 }

@@ -7,20 +7,5 @@ namespace Microsoft.Xna.Framework.Graphics
             : base(graphicsDevice, width, height)
         {
         }
-
-        public RenderTarget2D(GraphicsDevice graphicsDevice, int width, int height, bool mipMap, SurfaceFormat preferredFormat, DepthFormat preferredDepthFormat)
-            : this(graphicsDevice, width, height)
-        {
-        }
-
-        public RenderTarget2D(GraphicsDevice graphicsDevice, int width, int height, bool mipMap, SurfaceFormat preferredFormat, DepthFormat preferredDepthFormat, int preferredMultiSampleCount, RenderTargetUsage usage)
-            : this(graphicsDevice, width, height)
-        {
-            RenderTargetUsage = usage;
-        }
-
-        public RenderTargetUsage RenderTargetUsage { get; private set; }
-        public DepthFormat DepthStencilFormat => DepthFormat.None;
-        public int MultiSampleCount => 0;
     }
 }

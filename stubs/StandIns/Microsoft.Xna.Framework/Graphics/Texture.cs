@@ -16,8 +16,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public object Tag { get; set; }
         public bool IsDisposed { get; private set; }
 
-        public event EventHandler<EventArgs> Disposing;
-
         public void Dispose()
         {
             Dispose(true);
@@ -25,11 +23,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
         protected virtual void Dispose(bool disposing)
         {
-            if (!IsDisposed)
-            {
-                Disposing?.Invoke(this, EventArgs.Empty);
-                IsDisposed = true;
-            }
+            IsDisposed = true;
         }
     }
 
@@ -39,8 +33,5 @@ namespace Microsoft.Xna.Framework.Graphics
             : base(graphicsDevice)
         {
         }
-
-        public SurfaceFormat Format => SurfaceFormat.Color;
-        public int LevelCount => 1;
     }
 }

@@ -11,7 +11,6 @@ namespace Microsoft.Xna.Framework.Graphics
             Y = y;
             Width = width;
             Height = height;
-            MaxDepth = 1f;
         }
 
         public Viewport(Rectangle bounds) : this(bounds.X, bounds.Y, bounds.Width, bounds.Height) { }
@@ -20,9 +19,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public int Y { get; set; }
         public int Width { get; set; }
         public int Height { get; set; }
-        public float MinDepth { get; set; }
-        public float MaxDepth { get; set; }
-        public float AspectRatio => Height == 0 ? 0f : (float)Width / Height;
 
         public Rectangle Bounds
         {
@@ -30,8 +26,6 @@ namespace Microsoft.Xna.Framework.Graphics
             set { X = value.X; Y = value.Y; Width = value.Width; Height = value.Height; }
         }
 
-        public Rectangle TitleSafeArea => Bounds;
-
-        public override string ToString() => "{X:" + X + " Y:" + Y + " Width:" + Width + " Height:" + Height + " MinDepth:" + MinDepth + " MaxDepth:" + MaxDepth + "}";
+        public override string ToString() => "{X:" + X + " Y:" + Y + " Width:" + Width + " Height:" + Height + "}";
     }
 }

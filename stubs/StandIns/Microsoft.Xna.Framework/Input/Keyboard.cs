@@ -18,8 +18,6 @@ namespace Microsoft.Xna.Framework.Input
             }
         }
 
-        public static KeyboardState GetState(PlayerIndex playerIndex) => GetState();
-
         /// <summary>Follows the key events of the window (WinForms names Shift, Ctrl and Alt without a side: they count as the left ones).</summary>
         internal static void Watch(Control window)
         {

@@ -14,8 +14,6 @@ namespace Microsoft.Xna.Framework.Input
             pressed = keys == null ? new Keys[0] : keys.Distinct().ToArray();
         }
 
-        public KeyState this[Keys key] => IsKeyDown(key) ? KeyState.Down : KeyState.Up;
-
         public bool IsKeyDown(Keys key) => pressed != null && Array.IndexOf(pressed, key) >= 0;
         public bool IsKeyUp(Keys key) => !IsKeyDown(key);
         public Keys[] GetPressedKeys() => pressed == null ? new Keys[0] : (Keys[])pressed.Clone();
