@@ -2,7 +2,6 @@
 // DisplayModeCollection): the primary screen's size and the common modes that fit in it.
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows.Forms;
 
 namespace Microsoft.Xna.Framework.Graphics
