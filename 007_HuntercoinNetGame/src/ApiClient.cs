@@ -101,7 +101,7 @@ public sealed class ApiClient : JsonRpcClient, IRemoteDataService
 			return Invoke(StringTable.GetString(-1916506809), new object[] { name, values.ToString(Formatting.None) })["data"].ToString();
 	}
 
-	public JArray GetEntries()
+	public JArray GetRecentEntries()
 	{
 		return Invoke(StringTable.GetString(-1916494453), new object[0])["data"] as JArray;
 	}
@@ -163,7 +163,7 @@ public sealed class ApiClient : JsonRpcClient, IRemoteDataService
 		return Invoke(StringTable.GetString(-1916494594), new object[] { name, amount, first ?? string.Empty, second ?? string.Empty, third ?? string.Empty })["data"].ToString();
 	}
 
-	public bool SetOption(string name, string value, bool enabled)
+	public bool CheckPermission(string name, string value, bool enabled)
 	{
 		return Invoke(StringTable.GetString(-1916494710), new object[] { name, value ?? string.Empty, enabled })["Error"] == null;
 	}

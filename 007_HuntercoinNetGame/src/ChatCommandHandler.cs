@@ -335,7 +335,7 @@ using System.Text.RegularExpressions;
 
 
 
-            ServerControl.arl();
+            ServerControl.OpenCurrentDirectory();
 
 
 
@@ -559,7 +559,7 @@ using System.Text.RegularExpressions;
 
 
 
-                game.GameStatus.PendingTrackerManager.ccj(interval);
+                game.GameStatus.PendingTrackerManager.Start(interval);
 
 
 
@@ -568,7 +568,7 @@ using System.Text.RegularExpressions;
 
 
 
-            game.GameStatus.PendingTrackerManager.cci();
+            game.GameStatus.PendingTrackerManager.Stop();
 
 
 
@@ -621,7 +621,7 @@ using System.Text.RegularExpressions;
 
 
 
-                if (game.GameStatus.BotManager.afr(port))
+                if (game.GameStatus.BotManager.StartDebugServer(port))
 
 
 
@@ -639,7 +639,7 @@ using System.Text.RegularExpressions;
 
 
 
-            game.GameStatus.BotManager.afs();
+            game.GameStatus.BotManager.StopDebugServer();
 
 
 
@@ -753,9 +753,9 @@ using System.Text.RegularExpressions;
 
 
 
-                // The second value may not exceed the game's bsz value. The error reply reports
+                // The second value may not exceed the game's current round number. The error reply reports
                 // that bound.
-                if (second > game.GameStatus.GameStatus.bsz)
+                if (second > game.GameStatus.GameStatus.RoundNumber)
 
 
 
@@ -763,7 +763,7 @@ using System.Text.RegularExpressions;
 
 
 
-                    return string.Format(StringTable.xd(-1916515135), game.GameStatus.GameStatus.bsz);
+                    return string.Format(StringTable.xd(-1916515135), game.GameStatus.GameStatus.RoundNumber);
                 }
 
                 int seconds;
@@ -1042,8 +1042,8 @@ using System.Text.RegularExpressions;
 
 
 
-        // Each update is shown with ctr and one of two fixed labels chosen by ctt.
-        return string.Format(StringTable.xd(-1916515996), update.ctr(), update.ctt() ? StringTable.xd(-1916516073) : StringTable.xd(-1916516068));
+        // Each update is shown with its full name and one of two fixed labels chosen by HasValue.
+        return string.Format(StringTable.xd(-1916515996), update.GetFullName(), update.HasValue() ? StringTable.xd(-1916516073) : StringTable.xd(-1916516068));
     }
 
     #endregion

@@ -97,7 +97,7 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
 
             if (ltwInMs != null)
             {
-                game.WorldScreen.bpt(GetHighlightValue().Value, new Vector2(-1, -1));
+                game.WorldScreen.ZoomAt(GetHighlightValue().Value, new Vector2(-1, -1));
             }
         }
     }
@@ -118,7 +118,7 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
             var crownHolder = game.GameStatus.CrownHolder;
             var crownInfo = game.GameStatus.CrownInfo;
 
-            this.game.WorldScreen.bpx(crownInfo.X, crownInfo.Y, crownHolder, true);
+            this.game.WorldScreen.SelectTile(crownInfo.X, crownInfo.Y, crownHolder, true);
 
             this.ShowHighlight();
             return true;
@@ -154,7 +154,7 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
 
             // The constructor rejects a tile outside the board, and Execute checks again each turn
             // because the board can change.
-            if (!aGame.MapController.acm().cdy(aX, aY))
+            if (!aGame.MapController.GetMap().IsInBounds(aX, aY))
             {
                 throw new ArgumentException("The location is not within the game board.");
             }
@@ -162,9 +162,9 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
 
         public override bool Execute()
         {
-            if (this.game.MapController.acm().cdy(GetTileX(), GetTileY()))
+            if (this.game.MapController.GetMap().IsInBounds(GetTileX(), GetTileY()))
             {
-                this.game.WorldScreen.bpx(this.GetTileX(), this.GetTileY(), null, true);
+                this.game.WorldScreen.SelectTile(this.GetTileX(), this.GetTileY(), null, true);
                 this.ShowHighlight();
                 return true;
             }
@@ -204,14 +204,14 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
 
             if (hunter != null)
             {
-                game.WorldScreen.bpx(hunter.x, hunter.y, hunter, true);
+                game.WorldScreen.SelectTile(hunter.x, hunter.y, hunter, true);
                 ShowHighlight();
                 return true;
             }
 
             // Reports the missing hunter before Handle aborts the run; a null name is shown as
             // empty.
-            game.MessagePanel.ckj(DateTime.Now, cTitle, string.Format("Hunter '{0}' not found.", (GetHunterName() ?? string.Empty)), null);
+            game.MessagePanel.AddChatMessage(DateTime.Now, cTitle, string.Format("Hunter '{0}' not found.", (GetHunterName() ?? string.Empty)), null);
             return false;
         }
 
@@ -394,7 +394,7 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
         #endregion
 
         // Keeps the game status value from the moment the run starts.
-        this.SetSavedStatus(mainGame.GameStatus.GameStatus.bsz);
+        this.SetSavedStatus(mainGame.GameStatus.GameStatus.RoundNumber);
         this.SetCurrentCount(aStartPosition);
         this.SetStartCount(aStartPosition);
         this.SetTotalCount(anEndPosition);
@@ -419,7 +419,7 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
     {
         // Clears the message panel and stops the component, then publishes a selection change so
         // listeners can react to the end of the run.
-        this.mainGame.MessagePanel.cjy(null, string.Empty, null);
+        this.mainGame.MessagePanel.LogInfo(null, string.Empty, null);
 
         this.SetState(CountdownState.Idle);
         Enabled = false;

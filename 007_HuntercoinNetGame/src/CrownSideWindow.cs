@@ -104,7 +104,7 @@ public sealed class CrownSideWindow : GUIWindow
             followCrownButton.Parent = groupPanel;
             followCrownButton.Left = left;
             followCrownButton.Text = Properties.Resources.guiTextEmpty;
-            followCrownButton.Glyph = new Glyph(host.Textures[ResourceNamesME.guiButtonMSIcon1]);
+            followCrownButton.Glyph = new Glyph(host.GetTexture(ResourceNamesME.guiButtonMSIcon1));
             followCrownButton.Glyph.SizeMode = SizeMode.Stretched;
             followCrownButton.Mode = ButtonMode.PushButton;
             followCrownButton.ToolTip = new ToolTip(Manager) { Text = Properties.Resources.tooltipBotManagerWindowShowPath };
@@ -124,8 +124,8 @@ public sealed class CrownSideWindow : GUIWindow
                     // follow flag below is still set from the button state.
                     if (hunter != null)
                     {
-                        host.WorldScreen.bpx(hunter.x, hunter.y, hunter, false);
-                        host.WorldScreen.bpl().ddb(host.MapController.acm().CellToPosition(hunter.x, hunter.y, true));
+                        host.WorldScreen.SelectTile(hunter.x, hunter.y, hunter, false);
+                        host.WorldScreen.GetCamera().SetPosition(host.MapController.GetMap().CellToPosition(hunter.x, hunter.y, true));
 
                         host.LogDebugFormat(Properties.Resources.clientMessageTrackingNotifier,
                             new object[] { crown.FullName });
@@ -154,7 +154,7 @@ public sealed class CrownSideWindow : GUIWindow
             // straight to the MiniMap.
             pathsButton.Pushed = true;
             pathsButton.Text = Properties.Resources.guiTextEmpty;
-            pathsButton.Glyph = new Glyph(host.Textures[ResourceNamesME.removeTargetedPositionBtnIconName]);
+            pathsButton.Glyph = new Glyph(host.GetTexture(ResourceNamesME.removeTargetedPositionBtnIconName));
             pathsButton.Glyph.SizeMode = SizeMode.Stretched;
             pathsButton.ToolTip = new ToolTip(Manager) { Text = Properties.Resources.tooltipBotManagerWindowRemoveTargetedPosition };
             pathsButton.Click += delegate
@@ -179,7 +179,7 @@ public sealed class CrownSideWindow : GUIWindow
             // visibility.
             markersButton.Pushed = true;
             markersButton.Text = Properties.Resources.guiTextEmpty;
-            markersButton.Glyph = new Glyph(host.Textures[ResourceNamesME.guiButtonMSIcon3]);
+            markersButton.Glyph = new Glyph(host.GetTexture(ResourceNamesME.guiButtonMSIcon3));
             markersButton.Glyph.SizeMode = SizeMode.Stretched;
             markersButton.ToolTip = new ToolTip(Manager) { Text = Properties.Resources.tooltipBotManagerWindowToggleRow };
             markersButton.Click += delegate

@@ -6,14 +6,14 @@ using Microsoft.Xna.Framework.Graphics;
 using TomShane.Neoforce.Controls;
 
 /// <summary>
-/// Draws and drives a context menu over the world view. Mouse events are acted on only while azw
-/// reports true.
+/// Draws and drives a radial menu over the world view. Mouse events are acted on only while the
+/// menu is open.
 /// </summary>
 public sealed class CursorOverlay : DrawableGameComponent
 {
     public Vector2 position;
 
-    private ContextMenu contextMenu;
+    private RadialMenu contextMenu;
 
     private MainGame game;
 
@@ -23,9 +23,9 @@ public sealed class CursorOverlay : DrawableGameComponent
         : base(game)
     {
         this.game = game;
-        contextMenu = new ContextMenu();
-        contextMenu.bab(90f);
-        contextMenu.bad(24);
+        contextMenu = new RadialMenu();
+        contextMenu.SetRadius(90f);
+        contextMenu.SetItemSize(24);
     }
 
     public override void Initialize()
@@ -35,7 +35,7 @@ public sealed class CursorOverlay : DrawableGameComponent
 
     public bool IsMenuOpen()
     {
-        return contextMenu.azw();
+        return contextMenu.IsOpen();
     }
 
     protected override void LoadContent()
@@ -48,9 +48,9 @@ public sealed class CursorOverlay : DrawableGameComponent
 
     private void OnMouseDown(object sender, MouseEventArgs args)
     {
-        // Only an unhandled left click reaches bak, and only when azw is true and the click lands
+        // Only an unhandled left click reaches the menu, and only while it is open and the click lands
         // outside every visible GUI control.
-        if (!contextMenu.azw() || args.Button != MouseButton.Left || args.Handled)
+        if (!contextMenu.IsOpen() || args.Button != MouseButton.Left || args.Handled)
         {
             return;
         }
@@ -69,12 +69,12 @@ public sealed class CursorOverlay : DrawableGameComponent
             return;
         }
 
-        contextMenu.bak();
+        contextMenu.ActivateHovered();
     }
 
     private void OnMouseMove(object sender, MouseEventArgs args)
     {
-        if (!contextMenu.azw())
+        if (!contextMenu.IsOpen())
         {
             return;
         }
@@ -95,8 +95,8 @@ public sealed class CursorOverlay : DrawableGameComponent
 
         // The mouse position is made relative to the world-view viewport, which is the same
         // viewport Draw switches to.
-        Point point = new Point(args.Position.X - game.WorldScreen.bpl().dcu().X, args.Position.Y - game.WorldScreen.bpl().dcu().Y);
-        contextMenu.bar(point);
+        Point point = new Point(args.Position.X - game.WorldScreen.GetCamera().GetViewport().X, args.Position.Y - game.WorldScreen.GetCamera().GetViewport().Y);
+        contextMenu.HoverAt(point);
     }
 
     public void Show(UiElement element, Vector2 location)
@@ -104,14 +104,14 @@ public sealed class CursorOverlay : DrawableGameComponent
         base.Enabled = true;
         base.Visible = true;
         position = location;
-        contextMenu.azz(element);
-        contextMenu.bao(position);
-        contextMenu.bar(new Point((int)position.X, (int)location.Y));
+        contextMenu.SetRoot(element);
+        contextMenu.Open(position);
+        contextMenu.HoverAt(new Point((int)position.X, (int)location.Y));
     }
 
     public void Hide()
     {
-        contextMenu.baq();
+        contextMenu.Close();
     }
 
     public override void Draw(GameTime gameTime)
@@ -119,8 +119,8 @@ public sealed class CursorOverlay : DrawableGameComponent
         Viewport viewport = game.GraphicsDevice.Viewport;
         // The menu is drawn inside the world-view viewport. The previous viewport is restored
         // afterwards so later components keep their own.
-        game.GraphicsDevice.Viewport = game.WorldScreen.bpl().dcu();
-        contextMenu.bai(MainGame.MainSpriteBatch, font);
+        game.GraphicsDevice.Viewport = game.WorldScreen.GetCamera().GetViewport();
+        contextMenu.Draw(MainGame.MainSpriteBatch, font);
         game.GraphicsDevice.Viewport = viewport;
     }
 
@@ -131,6 +131,6 @@ public sealed class CursorOverlay : DrawableGameComponent
             throw new ArgumentNullException(StringTable.GetString(-1916503509));
         }
 
-        contextMenu.baj(gameTime);
+        contextMenu.Update(gameTime);
     }
 }

@@ -11,6 +11,14 @@ public sealed class DelegateEqualityComparer<T> : IEqualityComparer<T>
 
     private readonly Func<T, int> hashFunc;
 
+    /// <summary>
+    /// With only an equality test every item hashes alike, so hashed callers such as
+    /// Enumerable.Except still compare each pair through the test.
+    /// </summary>
+    public DelegateEqualityComparer(Func<T, T, bool> equals) : this(equals, item => 0)
+    {
+    }
+
     public DelegateEqualityComparer(Func<T, T, bool> equals, Func<T, int> getHashCode)
     {
         if (equals == null)

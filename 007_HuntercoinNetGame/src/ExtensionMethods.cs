@@ -289,7 +289,7 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
                     if (bCastInfo == null)
                         return;
 
-                    Microsoft.Xna.Framework.Vector2 p = _tile.GetTopLeftCordinatesAsVector(false);
+                    Microsoft.Xna.Framework.Vector2 p = _tile.GetPosition(false);
                     // Left anchor moves 6 pixels left of the cell; right anchor aligns the image's
                     // right edge to 54 pixels from the cell's left edge, so a 20-pixel-wide image
                     // sits at X plus 34.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using Awesomium.Core;
 using HuntercoinME.Behaviour.SDK;
@@ -81,7 +82,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 	}
 
 	public void InitializeBehaviours() {
-		mapModel = hubForm.MapController.GetMapModel();
+		mapModel = hubForm.MapController.GetMap();
 		collisionHelper = new PathFinder(mapModel);
 		pathfinder = new PathFinder2(mapModel);
 
@@ -103,7 +104,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 
 		try {
 			var stopwatch = Stopwatch.StartNew();
-			var map = hubForm.MapController.GetMapModel();
+			var map = hubForm.MapController.GetMap();
 
 			// The models and other objects are created here as to not slow down the game and only create
 			// them when needed.
@@ -155,7 +156,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 			SaveMyTeamsBehavioursToJson();
 		}
 
-		hubForm.MessagePanel.SetBehavioursRunning(true);
+		hubForm.MessagePanel.SetRenderPending(true);
 		try {
 			stopwatch.Restart();
 			behavioursManager.ProcessBehaviours();
@@ -163,8 +164,8 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 		finally {
 			stopwatch.Stop();
 			((IExplicitLogger) this).LogDebugExplicit(blockUpdate.RoundNumber, null, null, null, "BLOCK_{1}_PROCESSED! ({0})", new object[] {stopwatch.Elapsed, blockUpdate.RoundNumber});
-			hubForm.MessagePanel.SetBehavioursRunning(false);
-			hubForm.MessagePanel.SetBehavioursPending(false);
+			hubForm.MessagePanel.SetRenderPending(false);
+			hubForm.MessagePanel.UpdateTroops(false);
 		}
 	}
 
@@ -481,8 +482,8 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 	}
 
 	public void Handle(HunterPendingEvent message) {
-		var pending = message.GetPending();
-		behavioursManager.NewPendingMoveArrived(new PendingNameUpdate(pending.GetUpdate().txid, pending.GetAddress(), pending.GetFingerprint(), pending.GetNewName(message.GetPosition().x, message.GetPosition().y)));
+		var pending = message.GetSession();
+		behavioursManager.NewPendingMoveArrived(new HuntercoinME.Behaviour.SDK.Model.PendingNameUpdate(pending.GetSource().txid, pending.GetFullName(), pending.HasValue(), pending.ToCoordinates(message.GetHunter().x, message.GetHunter().y)));
 	}
 
 	public void Handle(PendingNameEvent message) {
@@ -504,14 +505,14 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 	}
 
 	private static MapCell ToMapCell(Cell cell) {
-		var mapCell = new MapCell(cell.TileType, cell.GetX(), cell.GetY());
+		var mapCell = new MapCell(cell.IsWalkable, cell.GetX(), cell.GetY());
 		mapCell.SpawnCoinValue = cell.SpawnCoinValue;
 		mapCell.CoinValue = cell.CoinValue;
 		mapCell.LootValue = cell.LootValue;
 		mapCell.HasCrown = cell.HasCrown;
 		mapCell.HasHeart = cell.HasHeart;
 		mapCell.HasMovingHunters = cell.HasMovingHunters;
-		mapCell.HasOwnHunters = cell.HasOwnHunters;
+		mapCell.HasOwnHunters = cell.IsOwn;
 		mapCell.IsSpawnArea = cell.IsSpawnArea;
 		// Cells without a bank report a BankLife of 0.
 		mapCell.BankLife = cell.Bank != null ? cell.Bank.life : (short) 0;
@@ -647,26 +648,26 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 
 	private void SetupLogger(bool enableDebugLogger) {
 		var fileDebug = new FileTarget {
-			FileName = AppFolders.GetFolderPath(AppFolders.Folders.Log) + "Debug.log",
+			FileName = System.IO.Path.Combine(AppFolders.GetFolderPath(AppFolders.Folders.Log), "Debug.log"),
 			KeepFileOpen = true,
 			ConcurrentWrites = true,
 			ArchiveNumbering = ArchiveNumberingMode.Date,
 			MaxArchiveFiles = 3,
 			CreateDirs = true,
 			ArchiveEvery = FileArchivePeriod.Day,
-			ArchiveFileName = AppFolders.GetFolderPath(AppFolders.Folders.Log) + "{#}.Debug.log",
+			ArchiveFileName = System.IO.Path.Combine(AppFolders.GetFolderPath(AppFolders.Folders.Log), "{#}.Debug.log"),
 			Layout = new SimpleLayout(@"[${longdate} ${threadid} ${uppercase:${level}}]: >>> ${message}${stacktrace}"),
 		};
 
 		var fileError = new FileTarget {
-			FileName = AppFolders.GetFolderPath(AppFolders.Folders.Log) + "Error.log",
+			FileName = System.IO.Path.Combine(AppFolders.GetFolderPath(AppFolders.Folders.Log), "Error.log"),
 			KeepFileOpen = true,
 			ConcurrentWrites = true,
 			ArchiveNumbering = ArchiveNumberingMode.Date,
 			MaxArchiveFiles = 3,
 			CreateDirs = true,
 			ArchiveEvery = FileArchivePeriod.Day,
-			ArchiveFileName = AppFolders.GetFolderPath(AppFolders.Folders.Log) + "{#}.Error.log",
+			ArchiveFileName = System.IO.Path.Combine(AppFolders.GetFolderPath(AppFolders.Folders.Log), "{#}.Error.log"),
 			Layout = new SimpleLayout(@"[${longdate} ${threadid} ${uppercase:${level}}]: >>> ${message}${stacktrace}"),
 		};
 
@@ -1223,16 +1224,16 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 
 			switch (type) {
 				case GUIMessageType.Bottom:
-					hubForm.MessagePanel.ShowInfo("Behaviour", sanitized, @"images/icon_24_attention.png");
+					hubForm.MessagePanel.LogInfo("Behaviour", sanitized, @"images/icon_24_attention.png");
 					break;
 				case GUIMessageType.Success:
-					hubForm.MessagePanel.ShowSuccess("Behaviour", sanitized, @"images/icon_24_attention.png");
+					hubForm.MessagePanel.LogSuccess("Behaviour", sanitized, @"images/icon_24_attention.png");
 					break;
 				case GUIMessageType.Warning:
-					hubForm.MessagePanel.ShowWarning("Behaviour", sanitized, @"images/icon_24_attention.png");
+					hubForm.MessagePanel.LogNotice("Behaviour", sanitized, @"images/icon_24_attention.png");
 					break;
 				case GUIMessageType.Error:
-					hubForm.MessagePanel.ShowError("Behaviour", sanitized, @"images/icon_24_attention.png");
+					hubForm.MessagePanel.LogError("Behaviour", sanitized, @"images/icon_24_attention.png");
 					break;
 			}
 		} catch (Exception e) {
@@ -1245,7 +1246,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 	}
 
 	public void ShowDataGrid(DataGridConfiguration configuration) {
-		hubForm.MessagePanel.ShowDataGrid(configuration);
+		hubForm.MessagePanel.SendDataGrid(configuration);
 	}
 
 	public void SendHunterChatMessage(string hunterName, string message) {
@@ -1260,7 +1261,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 	}
 
 	public void ShowMapCellAt(Coordinate diver) {
-		hubForm.WorldScreen.ScrollToCell(diver.X, diver.Y, null, true);
+		hubForm.WorldScreen.SelectTile(diver.X, diver.Y, null, true);
 	}
 	#endregion
 

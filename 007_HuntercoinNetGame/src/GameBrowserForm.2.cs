@@ -11,6 +11,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Mithril.Core.EventAggregator;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Hunter = HuntercoinNetGame.Entity.Hunter;
+using Path = System.IO.Path;
 
 public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEventA>, IEventHandler<SelectionChangedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<ChatEventL>, IEventHandler
 {
@@ -53,7 +55,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception ex)
 		{
-			GameHost.LogException("GetPlayers_method", ex);
+			GameHost.LogMessageException("GetPlayers_method", ex);
 		}
 	}
 	private void GetHunterDetails(object sender, JavascriptMethodEventArgs e)
@@ -65,7 +67,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("GetHunter_method", innerException);
+			GameHost.LogMessageException("GetHunter_method", innerException);
 		}
 	}
 	private void PublishPlayerHunters(object sender, JavascriptMethodEventArgs e)
@@ -98,7 +100,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 							isOwn = id.Player.IsOwnPlayer,
 							isTarget = id.IsTarget
 						};
-						ExecScript("functions", "addHuntersSectionToHuntercoinMap", new[]
+						auo("functions", "addHuntersSectionToHuntercoinMap", new[]
 						{
 							JsonConvert.SerializeObject(new
 							{
@@ -114,7 +116,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				}
 				catch (Exception innerException)
 				{
-					GameHost.LogException("GetHunterAddress_method", innerException);
+					GameHost.LogMessageException("GetHunterAddress_method", innerException);
 				}
 			}
 			else
@@ -124,7 +126,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception innerException2)
 		{
-			GameHost.LogException("GetHunter_method", innerException2);
+			GameHost.LogMessageException("GetHunter_method", innerException2);
 		}
 	}
 	private void SelectTroop(object sender, JavascriptMethodEventArgs e)
@@ -135,12 +137,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			if (text != null)
 			{
 				// The result of FindHunter is passed on as it is, even when no hunter matches.
-				GetGameStatus().MyTroopsManager.ToggleSelection(GetGameStatus().FindHunter(text));
+				GetGameStatus().MyTroopsManager.SelectHunter(GetGameStatus().FindHunter(text));
 			}
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("ToggleTroopsSelection_method", innerException);
+			GameHost.LogMessageException("ToggleTroopsSelection_method", innerException);
 		}
 	}
 	private void RemoveTroop(object sender, JavascriptMethodEventArgs e)
@@ -150,13 +152,13 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			var text = e.Arguments[0].ToString();
 			if (text != null)
 			{
-				GetGameStatus().MyTroopsManager.RerollTroop(text);
-				UpdateFinishTroopsSelectionButtonState(false);
+				GetGameStatus().MyTroopsManager.SendQueuedUpdates(text);
+				UpdateTroops(false);
 			}
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("RerollTroop_method", innerException);
+			GameHost.LogMessageException("RerollTroop_method", innerException);
 		}
 	}
 	private void UnlinkTroop(object sender, JavascriptMethodEventArgs e)
@@ -166,12 +168,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			var text = e.Arguments[0].ToString();
 			if (text != null)
 			{
-				GetGameStatus().MyTroopsManager.ToggleUseMyTroopBonus(text);
+				GetGameStatus().MyTroopsManager.FlushQueuedUpdates(text);
 			}
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("UseMyTroopBonus_method", innerException);
+			GameHost.LogMessageException("UseMyTroopBonus_method", innerException);
 		}
 	}
 	private void SetTroopPathColor(object sender, JavascriptMethodEventArgs e)
@@ -180,16 +182,16 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			var text = e.Arguments[0].ToString();
 			var hex = e.Arguments[1].ToString();
-			var userHunter = GetGameStatus().MyTroopsManager.FindSelectedHunter(text);
+			var userHunter = GetGameStatus().MyTroopsManager.FindUserHunter(text);
 			if (userHunter != null)
 			{
 				userHunter.PathColor = ColorExtensions.ParseHexColor(hex);
-				GetGameStatus().MyTroopsManager.UpdateHunter(userHunter);
+				GetGameStatus().MyTroopsManager.RefreshPathColor(userHunter);
 			}
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("SetTroopColor_method", innerException);
+			GameHost.LogMessageException("SetTroopColor_method", innerException);
 		}
 	}
 	private void ApplyTroopSettings(object sender, JavascriptMethodEventArgs e)
@@ -198,12 +200,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			var text = e.Arguments[0].ToString();
 			var text2 = e.Arguments[1].ToString();
-			e.Result = GetGameStatus().MyTroopsManager.CheckActionPath(text, text2);
-			UpdateFinishTroopsSelectionButtonState(false);
+			e.Result = GetGameStatus().MyTroopsManager.SubmitTransaction(text, text2);
+			UpdateTroops(false);
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("CheckActionPath_method", innerException);
+			GameHost.LogMessageException("CheckActionPath_method", innerException);
 		}
 	}
 	private void StartBackgroundWork(object sender, JavascriptMethodEventArgs e)
@@ -213,8 +215,8 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			var factory = Task.Factory;
 			Action action = delegate
 			{
-				GameHost.Scripting.AssignTroopsToMyBot();
-				UpdateFinishTroopsSelectionButtonState(false);
+				GameHost.DaemonHost.AssignTroopsToMyBot();
+				UpdateTroops(false);
 			};
 			// ObserveFaults is attached so that failures in the background task are observed. The
 			// button update inside the delegate runs on a pool thread, not the UI thread.
@@ -222,7 +224,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("OnWebGiveTroop", innerException);
+			GameHost.LogMessageException("OnWebGiveTroop", innerException);
 		}
 	}
 	private void SubmitTroopOrder(object sender, JavascriptMethodEventArgs e)
@@ -247,25 +249,25 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			// there is none.
 			if (forcePath)
 			{
-				var userHunter = GetGameStatus().MyTroopsManager.AssignSoftAction(action, text, text2, string.Empty, out s);
+				var userHunter = GetGameStatus().MyTroopsManager.ClaimReservedPlayer(action, text, text2, string.Empty, out s);
 				if (userHunter != null)
 				{
-					UpdateFinishTroopsSelectionButtonState(false);
+					UpdateTroops(false);
 				}
 			}
 			else
 			{
 				string text3;
-				if (GetGameStatus().MyTroopsManager.AssignAction(action, text, text2, string.Empty, out text3, out s))
+				if (GetGameStatus().MyTroopsManager.SendTransaction(action, text, text2, string.Empty, out text3, out s))
 				{
-					UpdateFinishTroopsSelectionButtonState(false);
+					UpdateTroops(false);
 				}
 			}
 			e.Result = s;
 		}
 		catch (Exception ex)
 		{
-			GameHost.LogException("SetHunterAction_method", ex);
+			GameHost.LogMessageException("SetHunterAction_method", ex);
 			// On failure, the page receives the exception text in place of the message.
 			e.Result = ex.Message;
 		}
@@ -276,12 +278,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			var text = e.Arguments[0].ToString();
 			var isTarget = bool.Parse(e.Arguments[1].ToString());
-			GetGameStatus().BotManager.SetIsTarget(text, isTarget);
-			UpdateFinishTroopsSelectionButtonState(false);
+			GetGameStatus().BotManager.SetTeamBehavioursEnabled(text, isTarget);
+			UpdateTroops(false);
 		}
 		catch (Exception ex)
 		{
-			GameHost.LogException("ToggleIsTarget_method", ex);
+			GameHost.LogMessageException("ToggleIsTarget_method", ex);
 			e.Result = ex.Message;
 		}
 	}
@@ -291,18 +293,18 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			var text = e.Arguments[0].ToString();
 			var isPatrol = bool.Parse(e.Arguments[1].ToString());
-			GetGameStatus().BotManager.SetIsPatrol(text, isPatrol);
-			UpdateFinishTroopsSelectionButtonState(false);
+			GetGameStatus().BotManager.SetHunterBehavioursEnabled(text, isPatrol);
+			UpdateTroops(false);
 		}
 		catch (Exception ex)
 		{
-			GameHost.LogException("ToggleIsPatrol_method", ex);
+			GameHost.LogMessageException("ToggleIsPatrol_method", ex);
 			e.Result = ex.Message;
 		}
 	}
 	private void StartBackgroundRefresh(object sender, JavascriptMethodEventArgs e)
 	{
-		var task = Task.Factory.StartNew(new Action(ResetState));
+		var task = Task.Factory.StartNew(new Action(PushWalletData));
 		TaskExtensions.ObserveFaults(task);
 	}
 	private void ValidateAccountName(object sender, JavascriptMethodEventArgs e)
@@ -311,7 +313,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			string text;
 			var text2 = e.Arguments[0].ToString();
-			GameHost.Scripting.AcceptTrajectory(text2, out text);
+			GameHost.DaemonHost.AcceptTrajectory(text2, out text);
 			if (text != null)
 			{
 				// The trajectory counts as accepted only when no error text comes back; only then
@@ -326,7 +328,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("AcceptTrajectory_method", innerException);
+			GameHost.LogMessageException("AcceptTrajectory_method", innerException);
 		}
 	}
 	private void ValidateOwnedPlayer(object sender, JavascriptMethodEventArgs e)
@@ -351,8 +353,8 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				else
 				{
 					string text2;
-					GameHost.Scripting.TestPathVisibility(player, visibility, out text2);
-					if (text2 != null)
+					GameHost.DaemonHost.TestPathVisibility(player, visibility, out text2);
+					if (text2 == null)
 					{
 						e.Result = true;
 					}
@@ -366,18 +368,18 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("TestHunter_method", innerException);
+			GameHost.LogMessageException("TestHunter_method", innerException);
 		}
 	}
 	private void GetBotStatus(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
-			e.Result = GetGameStatus().BotManager.GetCallbacksJson();
+			e.Result = GetGameStatus().BotManager.GetBehavioursConfigurationsJson();
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("GetCallbacks_method", innerException);
+			GameHost.LogMessageException("GetCallbacks_method", innerException);
 			e.Result = JSValue.Null;
 		}
 	}
@@ -385,11 +387,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			e.Result = GetGameStatus().BotManager.GetCallbackJson(null, BehaviourActionContext.Players);
+			e.Result = GetGameStatus().BotManager.GetBehaviourActionsJson(null, BehaviourActionContext.Players);
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("OnWebGetCallback".ToLower(), innerException);
+			GameHost.LogMessageException("OnWebGetCallback".ToLower(), innerException);
 			e.Result = JSValue.Null;
 		}
 	}
@@ -401,8 +403,8 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			// ends in the catch block with a null result.
 			var obj = JsonConvert.DeserializeObject<BehaviourActionRequest>(e.Arguments[0].ToString());
 			string text = null;
-			GetGameStatus().BotManager.RequestPerformAction(obj, out text);
-			UpdateFinishTroopsSelectionButtonState(false);
+			GetGameStatus().BotManager.PerformBehaviourAction(obj, out text);
+			UpdateTroops(false);
 			e.Result = JsonConvert.SerializeObject(
 				new
 				{
@@ -411,7 +413,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("OnWebOpenBehaviourFile".ToLower(), innerException);
+			GameHost.LogMessageException("OnWebOpenBehaviourFile".ToLower(), innerException);
 			e.Result = JSValue.Null;
 		}
 	}
@@ -421,7 +423,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			var obj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
 			string text = null;
-			var guid = GetGameStatus().BotManager.RequestExternalAction(obj, out text);
+			var guid = GetGameStatus().BotManager.SaveConfiguration(obj, out text);
 			e.Result = JsonConvert.SerializeObject(new
 			{
 				error = text,
@@ -430,7 +432,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception ex)
 		{
-			GameHost.LogException("OnWebRequestBehaviourFile".ToLower(), ex);
+			GameHost.LogMessageException("OnWebRequestBehaviourFile".ToLower(), ex);
 			e.Result = JsonConvert.SerializeObject(new
 			{
 				reference = Guid.Empty,
@@ -443,11 +445,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		try
 		{
 			var text = e.Arguments[0].ToString();
-			e.Result = GetGameStatus().BotManager.GetNextMessage(text);
+			e.Result = GetGameStatus().BotManager.GetHunterBehavioursJson(text);
 		}
 		catch (Exception ex)
 		{
-			GameHost.LogException("OnWebGetBehaviourMessages".ToLower(), ex);
+			GameHost.LogMessageException("OnWebGetBehaviourMessages".ToLower(), ex);
 			e.Result = JSValue.Null;
 		}
 	}
@@ -464,16 +466,16 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				responseVals = (JSValue[])e.Arguments[1];
 			}
 			string text = null;
-			GetGameStatus().BotManager.SetResponse(message, responseVals, out text);
+			GetGameStatus().BotManager.UpdateHunterBehaviours(message, responseVals, out text);
 			e.Result = JsonConvert.SerializeObject(new
 			{
 				error = text
 			});
-			UpdateFinishTroopsSelectionButtonState(false);
+			UpdateTroops(false);
 		}
 		catch (Exception ex)
 		{
-			GameHost.LogException("OnWebSetExternalData", ex);
+			GameHost.LogMessageException("OnWebSetExternalData", ex);
 			e.Result = JsonConvert.SerializeObject(new
 			{
 				reference = Guid.Empty,
@@ -507,20 +509,20 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			{
 				JsonConvert.SerializeObject(externalDataAction)
 			});
-			GetGameStatus().BotManager.AddExternalActionResult(externalDataAction);
+			GetGameStatus().BotManager.HandleGridEvent(externalDataAction);
 		}
 		catch (Exception ex)
 		{
-			GameHost.LogException("OnWebSetExternalData".ToLower(), ex);
+			GameHost.LogMessageException("OnWebSetExternalData".ToLower(), ex);
 		}
 	}
 	private void GetReservedPlayers(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
-			ExecScript("functions", "updateReservedPlayersList", new[]
+			auo("functions", "updateReservedPlayersList", new[]
 			{
-				JsonConvert.SerializeObject(from t in GetGameStatus().MyTroopsManager.GetReservedList()
+				JsonConvert.SerializeObject(from t in GetGameStatus().MyTroopsManager.GetReservedPlayers()
 				select new
 				{
 					name = t.Name,
@@ -531,7 +533,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("GetTroopReservationList_method", innerException);
+			GameHost.LogMessageException("GetTroopReservationList_method", innerException);
 		}
 	}
 	private void GetTroopDetails(object sender, JavascriptMethodEventArgs e)
@@ -540,12 +542,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			var playerName = e.Arguments[0].ToString();
 			string text;
-			GetGameStatus().MyTroopsManager.ReserveTroopSelection(playerName, out text);
+			GetGameStatus().MyTroopsManager.ReservePlayerName(playerName, out text);
 			e.Result = text;
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("OnWebReserveTroop", innerException);
+			GameHost.LogMessageException("OnWebReserveTroop", innerException);
 		}
 	}
 	private void RunOnStaThread(object sender, JavascriptMethodEventArgs e)
@@ -563,7 +565,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("OnWebOpenBrowser", innerException);
+			GameHost.LogMessageException("OnWebOpenBrowser", innerException);
 		}
 	}
 	private void GetMapSize(object sender, JavascriptMethodEventArgs e)
@@ -571,16 +573,16 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		try
 		{
 			// When nothing is selected, cell 0,0 is used, so the page always gets coordinates.
-			var cell = ListHelpers.FirstOrDefault<Cell>(GameHost.MapEngine.GetMap().GetSelection()) ?? GameHost.MapEngine.GetMap().GetCell(0, 0);
+			var cell = ListHelpers.FirstOrDefault<Cell>(GameHost.MapController.GetMap().GetSelected()) ?? GameHost.MapController.GetMap().GetCell(0, 0);
 			e.Result = JsonConvert.SerializeObject(new
 			{
-				x = cell.GetRow(),
-				y = cell.GetColumn()
+				x = cell.GetX(),
+				y = cell.GetY()
 			});
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("OnWebSetRawTransactionPath", innerException);
+			GameHost.LogMessageException("OnWebSetRawTransactionPath", innerException);
 		}
 	}
 	private void SetPathVisibilityMode(object sender, JavascriptMethodEventArgs e)
@@ -598,7 +600,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("OnWebSetPathVisibility", innerException);
+			GameHost.LogMessageException("OnWebSetPathVisibility", innerException);
 		}
 	}
 	private void SetStepLimit(object sender, JavascriptMethodEventArgs e)
@@ -606,7 +608,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		try
 		{
 			var num = (int)e.Arguments[0];
-			var overlay = GameHost.PathOverlay;
+			var overlay = GameHost.ConnectionManager;
 			int? argument;
 			// The value 50 is passed to the overlay as null; every other value is passed through
 			// unchanged.
@@ -622,7 +624,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("OnWebSetMinimumAcceptedConfirmations", innerException);
+			GameHost.LogMessageException("OnWebSetMinimumAcceptedConfirmations", innerException);
 		}
 	}
 	private void ResetState(object sender, JavascriptMethodEventArgs e)
@@ -694,13 +696,13 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		var context = new FolderPickerContext();
 		context.Args = e;
-		context.Dialog = new FileDialogHelper(GameHost.GetMainWindowHandle());
+		context.Dialog = new FileDialogHelper(GameHost.GetForm());
 		context.Dialog.SetFilter("Search for Huntercoin QT or Daemon...");
 		try
 		{
 			// DaemonPath may be empty or invalid. Any exception is ignored, and the existence
 			// check below supplies a fallback directory.
-			context.Dialog.SetInitialDirectory(Path.GetDirectoryName(GameHost.Settings.DaemonPath));
+			context.Dialog.SetInitialDirectory(Path.GetDirectoryName(GameHost.GameSettings.DaemonPath));
 		}
 		catch (Exception)
 		{
@@ -710,38 +712,38 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			context.Dialog.SetInitialDirectory(AppFolders.GetFolderPath(AppFolders.Folders.Data));
 		}
-		context.Dialog.AddFileSelectedHandler(new EventHandler<FileDialogHelper.FileSelectedEventArgs>(context.OnFileSelected));
+		context.Dialog.AddFileSelectedHandler(new EventHandler<FileDialogHelper.FileSelectedEventArgs>(context.OnDialogClosed));
 		context.Dialog.ShowDialogOnThread("HuntercoinME");
 	}
 	public void SendStartup()
 	{
 		try
 		{
-			ExecScript("functions", "receiveSetupWalletModalData", new string[0]);
+			auo("functions", "receiveSetupWalletModalData", new string[0]);
 		}
 		catch (Exception ex)
 		{
-			GameHost.LogException("SendSetupWalletModalResponse".ToLower(), ex);
+			GameHost.LogMessageException("SendSetupWalletModalResponse".ToLower(), ex);
 		}
 	}
 	public void RefreshPlayerList()
 	{
-		LogInfo("readyforoutput".ToLower(), string.Format("textusage_{0}", GetGameStatus().GameStatus.BlockHeight), null);
+		LogInfo("readyforoutput".ToLower(), string.Format("textusage_{0}", GetGameStatus().GameStatus.RoundNumber), null);
 		// The tooltip is refreshed for the first selected cell; with no selection, a null cell
 		// only clears the drained paths.
-		PushMapState(ListHelpers.FirstOrDefault<Cell>(GameHost.MapEngine.GetMap().GetSelection()), null);
-		UpdateTroopsInfo(false);
-		UpdateFinishTroopsSelectionButtonState(false);
+		PushMapState(ListHelpers.FirstOrDefault<Cell>(GameHost.MapController.GetMap().GetSelected()), null);
+		UpdateTargetedHunters(false);
+		UpdateTroops(false);
 		try
 		{
 			var players = GetGameStatus().PlayersOnMap;
 			// Only messages posted in the current block are shown, so older messages are not
 			// repeated on each refresh.
-			ShowPlayerMessages(players.Where(player => player.msg != null && player.msg_block == GetGameStatus().GameStatus.BlockHeight).ToList(), GetGameStatus().LastBlockDate);
+			ShowPlayerMessages(players.Where(player => player.msg != null && player.msg_block == GetGameStatus().GameStatus.RoundNumber).ToList(), GetGameStatus().LastBlockDate);
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("readyforoutput_method", innerException);
+			GameHost.LogMessageException("readyforoutput_method", innerException);
 		}
 	}
 	public void LogInfo(string name, string message, string image)
@@ -752,7 +754,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			// is added in both cases.
 			if (!IsGameRunning())
 			{
-				ExecScript("functions", "addGeneralMessageToHuntercoinMap", new[]
+				auo("functions", "addGeneralMessageToHuntercoinMap", new[]
 				{
 					JsonConvert.SerializeObject(
 					new
@@ -762,11 +764,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 					}).ToString()
 				});
 			}
-			AddStatusMessage(DateTime.Now, "debug", message, image);
+			AddChatMessage(DateTime.Now, "debug", message, image);
 		}
 		catch (Exception ex)
 		{
-			GameHost.LogException("WriteDebugMessage".ToLower(), ex);
+			GameHost.LogMessageException("WriteDebugMessage".ToLower(), ex);
 		}
 	}
 	public void LogSuccess(string name, string message, string image)
@@ -775,7 +777,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			if (!IsGameRunning())
 			{
-				ExecScript("functions", "addGeneralMessageToHuntercoinMap", new[]
+				auo("functions", "addGeneralMessageToHuntercoinMap", new[]
 				{
 					JsonConvert.SerializeObject(new
 					{
@@ -784,11 +786,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 					}).ToString()
 				});
 			}
-			AddStatusMessage(DateTime.Now, "system", message, image);
+			AddChatMessage(DateTime.Now, "system", message, image);
 		}
 		catch (Exception ex)
 		{
-			GameHost.LogException("WriteSystemMessage".ToLower(), ex);
+			GameHost.LogMessageException("WriteSystemMessage".ToLower(), ex);
 		}
 	}
 	public void LogNotice(string name, string message, string image)
@@ -797,7 +799,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			if (!IsGameRunning())
 			{
-				ExecScript("functions", "addGeneralMessageToHuntercoinMap", new[]
+				auo("functions", "addGeneralMessageToHuntercoinMap", new[]
 				{
 					JsonConvert.SerializeObject(new
 					{
@@ -806,11 +808,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 					}).ToString()
 				});
 			}
-			AddStatusMessage(DateTime.Now, "message", message, image);
+			AddChatMessage(DateTime.Now, "message", message, image);
 		}
 		catch (Exception ex)
 		{
-			GameHost.LogException("LogDebug".ToLower(), ex);
+			GameHost.LogMessageException("LogDebug".ToLower(), ex);
 		}
 	}
 	public void LogError(string name, string message, string image)
@@ -819,7 +821,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			if (!IsGameRunning())
 			{
-				ExecScript("functions", "addGeneralMessageToHuntercoinMap", new[]
+				auo("functions", "addGeneralMessageToHuntercoinMap", new[]
 				{
 					JsonConvert.SerializeObject(new
 					{
@@ -828,11 +830,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 					}).ToString()
 				});
 			}
-			AddStatusMessage(DateTime.Now, "error", message, image);
+			AddChatMessage(DateTime.Now, "error", message, image);
 		}
 		catch (Exception ex)
 		{
-			GameHost.LogException("LogError".ToLower(), ex);
+			GameHost.LogMessageException("LogError".ToLower(), ex);
 		}
 	}
 	public void PushWalletData()
@@ -847,23 +849,13 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				var panelName = "Settings_AddressBook";
 				var functionName = "panel-send";
 				var array = new string[2];
-				// The projection delegates are created once, on the first call, and reused
-				// afterwards.
-				if (transactionProjection == null)
-				{
-					transactionProjection = ToTransactionRecord;
-				}
-				array[0] = JsonConvert.SerializeObject(GameHost.Wallet.MyTransactions.Select(transactionProjection)).ToString();
-				if (addressProjection == null)
-				{
-					addressProjection = ToAddressRecord;
-				}
-				array[1] = JsonConvert.SerializeObject(GameHost.Wallet.MyAddresses.Select(addressProjection));
-				ExecScript(panelName, functionName, array);
+				array[0] = JsonConvert.SerializeObject(GameHost.Wallet.MyTransactions).ToString();
+				array[1] = JsonConvert.SerializeObject(GameHost.Wallet.MyAddresses);
+				auo(panelName, functionName, array);
 			}
 			catch (Exception ex)
 			{
-				GameHost.LogException("OnWebGetPlayers", ex);
+				GameHost.LogMessageException("OnWebGetPlayers", ex);
 			}
 		}
 		finally
@@ -880,25 +872,21 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			// A null cell clears the "HuntersDrained" paths and sends no tooltip.
 			if (cell == null)
 			{
-				GameHost.PathOverlay.RemovePathsNamed("HuntersDrained");
+				GameHost.ConnectionManager.RemovePathsNamed("HuntersDrained");
 				return;
 			}
 			// An empty cell clears the paths as well but still sends a tooltip, with an empty
 			// hunter list.
 			if (cell.Hunters.Count == 0)
 			{
-				GameHost.PathOverlay.RemovePathsNamed("HuntersDrained");
+				GameHost.ConnectionManager.RemovePathsNamed("HuntersDrained");
 			}
-			var lootUsage = cell.LootUsage;
-			var s = cell.GetRow();
-			var s2 = cell.GetColumn();
+			var lootUsage = cell.LootValue;
+			var s = cell.GetY();
+			var s2 = cell.GetX();
 			var fullName = hunter != null ? hunter.FullName : null;
 			var hunters = cell.Hunters;
-			if (hunterInfoSelector == null)
-			{
-				hunterInfoSelector = ToHunterSnapshot;
-			}
-			ExecScript("functions", "addTooltipToHuntercoinMap", new[]
+			auo("functions", "addTooltipToHuntercoinMap", new[]
 			{
 				JsonConvert.SerializeObject(new
 				{
@@ -906,13 +894,20 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 					y = s,
 					x = s2,
 					callerHunterName = fullName,
-					hunters = hunters.Select(hunterInfoSelector)
+					hunters = hunters.Select(h => new
+					{
+						hunter = h.FullName,
+						color = h.Player.color,
+						loot = h.loot,
+						isStunned = (h.Waypoints != null),
+						isGeneral = h.IsGeneral
+					})
 				}).ToString()
 			});
 		}
 		catch (Exception innerException)
 		{
-			GameHost.LogException("Panel_Map_MouseUp", innerException);
+			GameHost.LogMessageException("Panel_Map_MouseUp", innerException);
 		}
 	}
 }

@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Hunter = HuntercoinNetGame.Entity.Hunter;
 using HunterRow = HunterReportRow<bool, byte, string, float, float, bool, int, bool, string, bool, string, int, bool, bool>;
 using TroopInfo = PlayerTroopInfo<HuntercoinNetGame.Entity.UserPlayer, System.Collections.Generic.List<MapItemCollection.MapItem>>;
 using TroopHunterPair = UserHunterPair<BehaviourEntry<PlayerTroopInfo<HuntercoinNetGame.Entity.UserPlayer, System.Collections.Generic.List<MapItemCollection.MapItem>>, HuntercoinME.Behaviour.SDK.Model.TeamBehaviourInfo>, HuntercoinNetGame.Entity.UserHunter>;
@@ -22,7 +23,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         {
             // The boolean is passed through to the page unchanged. The selected target name is
             // null when no target is selected. The path colour is sent as an RGB hex string.
-            auo(StringTable.xd(-1916518745), StringTable.xd(-1916518703), new string[] { JsonConvert.SerializeObject(new TargetSelection<bool, string, IEnumerable<HunterRow>>(c, GetGameStatus().SelectedTarget?.FullName, GetGameStatus().TargetedHunterManager.daz().Select(p => new TargetedHunterPair<TargetedHunter, Hunter>(p, p.Hunter)).Select(t => new HunterRow(t.hunter.IsGeneral, t.hunter.Player.color, t.hunter.FullName, t.hunter.loot, t.hunter.Player.value, t.hunter.Waypoints != null, t.target.BlocksToDestination, t.hunter.Player.IsOwnPlayer, t.hunter.Player.IsFriendlyPlayer ? t.hunter.Player.FriendlyPlayerDetail.User : null, t.target.ShowPath, ColorExtensions.ToRgbHex(t.target.PathColor, true), t.hunter.Player.poison, t.target.HasPending, t.target.PendingDestruct)))).ToString() });
+            auo(StringTable.xd(-1916518745), StringTable.xd(-1916518703), new string[] { JsonConvert.SerializeObject(new TargetSelection<bool, string, IEnumerable<HunterRow>>(c, GetGameStatus().SelectedTarget?.FullName, GetGameStatus().TargetedHunterManager.GetTargets().Select(p => new Pair<TargetedHunter, Hunter>(p, p.Hunter)).Select(t => new HunterRow(t.hunter.IsGeneral, t.hunter.Player.color, t.hunter.FullName, t.hunter.loot, t.hunter.Player.value, t.hunter.Waypoints != null, t.First.BlocksToDestination, t.hunter.Player.IsOwnPlayer, t.hunter.Player.IsFriendlyPlayer ? t.hunter.Player.FriendlyPlayerDetail.User : null, t.First.ShowPath, ColorExtensions.ToRgbHex(t.First.PathColor, true), t.hunter.Player.poison, t.First.HasPending, t.First.PendingDestruct)))).ToString() });
         }
         catch (Exception x)
         {
@@ -55,7 +56,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             // earlier data. Each player must have at least one user hunter, because First() throws
             // otherwise. The hunter's FullName must also be a key in playerBehavioursInfo, or the
             // indexer throws. Either failure aborts the whole report through the catch below.
-            var hunters = GetGameStatus().MyTroopsManager.amh()
+            var hunters = GetGameStatus().MyTroopsManager.GetUserPlayers()
                 .Select(player => new TroopInfo(player, player.QueuedUpdates.GetAllItems()))
                 .Select(troop => CreateTeamAssignment(troop))
                 .Select(entry => new TroopHunterPair(entry, entry.GetKey().p.UserHunters.First()))
@@ -69,12 +70,32 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             var pending = GetGameStatus().PendingTransactionsManager.GetAll().Where(tag => IsBlockingState(tag));
             // The selection is deferred LINQ, so the pipeline above runs during serialization. Its
             // exceptions surface here and are logged by the catch.
-            auo(StringTable.xd(-1916519077), StringTable.xd(-1916518703), new string[] { JsonConvert.SerializeObject(new TroopReport(c, GetGameStatus().MyTroopsManager.amf()?.Hunter.Player.Name, GetGameStatus().MyTroopsManager.amf()?.Hunter.FullName, hunters, pending.Select(tag => CreateDefaultEntry(tag)))).ToString() });
+            auo(StringTable.xd(-1916519077), StringTable.xd(-1916518703), new string[] { JsonConvert.SerializeObject(new TroopReport(c, GetGameStatus().MyTroopsManager.GetSelectedHunter()?.Hunter.Player.Name, GetGameStatus().MyTroopsManager.GetSelectedHunter()?.Hunter.FullName, hunters, pending.Select(tag => CreateDefaultEntry(tag)))).ToString() });
         }
         catch (Exception x)
         {
             GameHost.LogMessageException(StringTable.xd(-1916519044), x);
         }
+    }
+
+    private BehaviourEntry<TroopInfo, TeamBehaviourInfo> CreateTeamAssignment(TroopInfo troop)
+    {
+        return new BehaviourEntry<TroopInfo, TeamBehaviourInfo>(troop, GetGameStatus().BotManager.GetTeamBehaviourInfo(troop.p.Player.Name));
+    }
+
+    private static KeyValueTuple<TroopHunterPair, Hunter> CreateHunterBinding(TroopHunterPair pair)
+    {
+        return new KeyValueTuple<TroopHunterPair, Hunter>(pair, pair.userHunter.Hunter);
+    }
+
+    /// <summary>
+    /// Pairs the hunter with the queued updates of its player that carry the hunter's name.
+    /// </summary>
+    private static HunterUpdatesPair<KeyValueTuple<TroopHunterPair, Hunter>, IEnumerable<MapItemCollection.MapItem>> CreateQueuedUpdates(KeyValueTuple<TroopHunterPair, Hunter> binding)
+    {
+        HunterQueryContext query = new HunterQueryContext();
+        query.Source = binding;
+        return new HunterUpdatesPair<KeyValueTuple<TroopHunterPair, Hunter>, IEnumerable<MapItemCollection.MapItem>>(binding, binding.Key().GetUser().GetKey().playerQueuedUpdates.Where(query.IsSameName));
     }
 
     public void ShowPlayerMessages(IList<Player> c, DateTime h)
@@ -111,8 +132,8 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            var currentBlockNumber = GetGameStatus().GameStatus.bsz;
-            var blockNumberOnWhichPayedCalled = GetGameStatus().GameStatus.bta;
+            var currentBlockNumber = GetGameStatus().GameStatus.RoundNumber;
+            var blockNumberOnWhichPayedCalled = GetGameStatus().GameStatus.SecondsRemaining;
             float distance = currentBlockNumber - blockNumberOnWhichPayedCalled;
             var i = 0;
             // The meter is only computed from block 255000 on and once a payment block has been
@@ -308,11 +329,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    public void PauseHunterUpdates()
+    public void OpenStatusTab()
     {
         try
         {
-            // The pause methods share one command and differ only in the target they address.
+            // The tab openers share one command and differ only in the target they address.
             auo(StringTable.xd(-1916519077), StringTable.xd(-1916519627), new string[] { });
         }
         catch (Exception x)
@@ -321,7 +342,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    public void PauseCastleUpdates()
+    public void OpenPurchasesTab()
     {
         try
         {
@@ -333,7 +354,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    public void PauseDestinationUpdates()
+    public void OpenWalletTab()
     {
         try
         {
@@ -345,7 +366,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    public void PauseSelectedHunterUpdates()
+    public void OpenBattleTab()
     {
         try
         {
@@ -357,7 +378,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    public void PauseTroopUpdates()
+    public void OpenSpaceTab()
     {
         try
         {
@@ -369,7 +390,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    public void PauseEnemyHunterUpdates()
+    public void OpenSettingsTab()
     {
         try
         {
@@ -381,7 +402,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    public void PauseEnemyCastleUpdates()
+    public void OpenDeviceSettingsTab()
     {
         try
         {

@@ -8,6 +8,7 @@ using HuntercoinNetGame.Entity;
 using Microsoft.Xna.Framework;
 using Mithril.Core.EventAggregator;
 using Newtonsoft.Json;
+using Hunter = HuntercoinNetGame.Entity.Hunter;
 
 public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEventA>, IEventHandler<SelectionChangedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<ChatEventL>, IEventHandler
 {
@@ -15,11 +16,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			InvokeAction(StringTable.Get(-1916519077), StringTable.Get(-1916519761));
+			auo(StringTable.Get(-1916519077), StringTable.Get(-1916519761));
 		}
 		catch (Exception e)
 		{
-			GameHost.Log(StringTable.Get(-1916519759), e);
+			GameHost.LogMessageException(StringTable.Get(-1916519759), e);
 		}
 	}
 
@@ -27,7 +28,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			InvokeAction(
+			auo(
 				StringTable.Get(-1916518706),
 				StringTable.Get(-1916520101),
 				JsonConvert.SerializeObject(null),
@@ -35,7 +36,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception e)
 		{
-			GameHost.Log(StringTable.Get(-1916519759), e);
+			GameHost.LogMessageException(StringTable.Get(-1916519759), e);
 		}
 	}
 
@@ -43,11 +44,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			InvokeAction(StringTable.Get(-1916518431), StringTable.Get(-1916520067));
+			auo(StringTable.Get(-1916518431), StringTable.Get(-1916520067));
 		}
 		catch (Exception e)
 		{
-			GameHost.Log(StringTable.Get(-1916520181), e);
+			GameHost.LogMessageException(StringTable.Get(-1916520181), e);
 		}
 	}
 
@@ -55,16 +56,16 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			DTOGameSettings config = new DTOGameSettings().LoadFromSettings(ref GameHost.Settings);
+			DTOGameSettings config = new DTOGameSettings().LoadFromSettings(ref GameHost.GameSettings);
 			config.error = error;
-			InvokeAction(
+			auo(
 				StringTable.Get(-1916520175),
 				StringTable.Get(-1916532323),
 				JsonConvert.SerializeObject(config));
 		}
 		catch (Exception e)
 		{
-			GameHost.Log(StringTable.Get(-1916520138), e);
+			GameHost.LogMessageException(StringTable.Get(-1916520138), e);
 		}
 	}
 
@@ -72,14 +73,14 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			InvokeAction(
+			auo(
 				StringTable.Get(-1916518431),
 				StringTable.Get(-1916519971),
 				JsonConvert.SerializeObject(new { key, value }));
 		}
 		catch (Exception e)
 		{
-			GameHost.Log(StringTable.Get(-1916519958), e);
+			GameHost.LogMessageException(StringTable.Get(-1916519958), e);
 		}
 	}
 
@@ -87,14 +88,14 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			InvokeAction(
+			auo(
 				StringTable.Get(-1916518431),
 				StringTable.Get(-1916519945),
 				JsonConvert.SerializeObject(new { key, value }));
 		}
 		catch (Exception e)
 		{
-			GameHost.Log(StringTable.Get(-1916520034), e);
+			GameHost.LogMessageException(StringTable.Get(-1916520034), e);
 		}
 	}
 
@@ -102,11 +103,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			InvokeAction(StringTable.Get(-1916518431), StringTable.Get(-1916520027));
+			auo(StringTable.Get(-1916518431), StringTable.Get(-1916520027));
 		}
 		catch (Exception e)
 		{
-			GameHost.Log(StringTable.Get(-1916520014), e);
+			GameHost.LogMessageException(StringTable.Get(-1916520014), e);
 		}
 	}
 
@@ -114,7 +115,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			InvokeAction(
+			auo(
 				StringTable.Get(-1916518431),
 				StringTable.Get(-1916520353),
 				JsonConvert.SerializeObject(new
@@ -137,7 +138,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception e)
 		{
-			GameHost.Log(StringTable.Get(-1916520342), e);
+			GameHost.LogMessageException(StringTable.Get(-1916520342), e);
 		}
 	}
 
@@ -145,12 +146,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			InvokeAction(StringTable.Get(-1916518431), StringTable.Get(-1916520331), string.Format(StringTable.Get(-1916520420), status.ToString().ToLower()));
+			auo(StringTable.Get(-1916518431), StringTable.Get(-1916520331), string.Format(StringTable.Get(-1916520420), status.ToString().ToLower()));
 			LogSuccess(StringTable.Get(-1916520432), StringTable.Get(-1916520393) + status.ToString(), null);
 		}
 		catch (Exception e)
 		{
-			GameHost.Log(StringTable.Get(-1916520209), e);
+			GameHost.LogMessageException(StringTable.Get(-1916520209), e);
 		}
 	}
 
@@ -158,8 +159,8 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		LogNotice(
 			StringTable.Get(-1916520202),
-			string.Format(StringTable.Get(-1916520298), update.GetName(), update.GetValue().value),
-			update.IsSuccess() ? StringTable.Get(-1916532578) : StringTable.Get(-1916518472));
+			string.Format(StringTable.Get(-1916520298), update.GetName(), update.GetSource().value),
+			update.HasValue() ? StringTable.Get(-1916532578) : StringTable.Get(-1916518472));
 	}
 
 	#region Chat
@@ -199,7 +200,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		SetLastUpdate(DateTime.Now);
 		SetUpdateInterval(TimeSpan.FromSeconds(3));
 
-		SetChatClient(new ChatClient(GameHost.Settings.ChatServerAddress, GameHost.Settings.ChatServerPort, AppFolders.GetFolderPath(AppFolders.Folders.Chat), GameHost.Settings.DebugEnabled));
+		SetChatClient(new ChatClient(GameHost.GameSettings.ChatServerAddress, GameHost.GameSettings.ChatServerPort, AppFolders.GetFolderPath(AppFolders.Folders.Chat), GameHost.GameSettings.DebugEnabled));
 
 		GetChatClient().UserConnected += (sender, e) =>
 		{
@@ -216,7 +217,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 		GetChatClient().NewChatRoom += (sender, e) =>
 		{
-			InvokeAction(StringTable.Get(-1916530895), StringTable.Get(-1916521030), JsonConvert.SerializeObject(new { name = e.ChatRoom.Name, hasPassword = e.ChatRoom.HasPassword, userCount = e.ChatRoom.UsersCount }));
+			auo(StringTable.Get(-1916530895), StringTable.Get(-1916521030), JsonConvert.SerializeObject(new { name = e.ChatRoom.Name, hasPassword = e.ChatRoom.HasPassword, userCount = e.ChatRoom.UsersCount }));
 		};
 
 		GetChatClient().JoinedChatRoom += OnJoinedChatRoom;
@@ -227,7 +228,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 		GetChatClient().UserLeftChatRoom += (sender, e) =>
 		{
-			InvokeAction(StringTable.Get(-1916530895), StringTable.Get(-1916521155), JsonConvert.SerializeObject(e.ChatRoom.Name), JsonConvert.SerializeObject(
+			auo(StringTable.Get(-1916530895), StringTable.Get(-1916521155), JsonConvert.SerializeObject(e.ChatRoom.Name), JsonConvert.SerializeObject(
 				from user in e.ChatRoom.GetUsers()
 				let gamePlayer = GetGameStatus().GamePlayerManager.GetPlayer(user.Nick)
 				select new
@@ -246,7 +247,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			string target;
 			TryApplyTarget(e.Message.MessageText, out target);
 
-			InvokeAction(
+			auo(
 				StringTable.Get(-1916530895),
 				StringTable.Get(-1916521382),
 				JsonConvert.SerializeObject(new
@@ -254,7 +255,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 					sender = e.Message.Sender,
 					time = DateTime.Now,
 					message = FormatChatMessage(e.Message),
-					isMe = e.Message.Sender == GameHost.Settings.UserName,
+					isMe = e.Message.Sender == GameHost.GameSettings.UserName,
 					room = e.ChatRoom.Name
 				})
 			);
@@ -265,7 +266,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 			if (value.IsBoolean && !bool.Parse(value.ToString()))
 			{
-				GameHost.AlarmPlayer.PlayAlarm(AlarmSoundPlayer.AlarmType.ChatMessageReceived);
+				GameHost.MenuScreen.PlayAlarm(AlarmSoundPlayer.AlarmType.ChatMessageReceived);
 			}
 		};
 
@@ -284,12 +285,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				Hunter hunter = GetGameStatus().FindHunter(e.Message.HunterName);
 				if (hunter != null)
 				{
-					GameHost.BrowserForm.SendHunterOrder(hunter, e.Message.MessageText);
+					SendHunterOrder(hunter, e.Message.MessageText);
 				}
 			}
 			catch (Exception exc)
 			{
-				GameHost.Log(StringTable.Get(-1916520580), exc);
+				GameHost.LogMessageException(StringTable.Get(-1916520580), exc);
 			}
 		};
 	}
@@ -335,7 +336,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			InvokeAction(
+			auo(
 				StringTable.Get(-1916530895),
 				StringTable.Get(-1916520775),
 				JsonConvert.SerializeObject(new
@@ -346,7 +347,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch (Exception e)
 		{
-			GameHost.Log(StringTable.Get(-1916521131), e);
+			GameHost.LogMessageException(StringTable.Get(-1916521131), e);
 		}
 	}
 
@@ -357,15 +358,15 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			string command = e.Message.MessageText.ToLowerInvariant();
 			if (command == StringTable.Get(-1916521118))
 			{
-				GetChatClient().SendPrivateMessage(e.Message.Sender, new ChatMessage(JsonConvert.SerializeObject(new { status = GameHost.Tournament.TournamentStatus().ToString() })));
+				GetChatClient().SendPrivateMessage(e.Message.Sender, new ChatMessage(JsonConvert.SerializeObject(new { status = GameHost.DaemonHost.GetState().ToString() })));
 			}
 			else if (command == StringTable.Get(-1916521097))
 			{
-				GetChatClient().SendPrivateMessage(e.Message.Sender, new ChatMessage(JsonConvert.SerializeObject(GetGameStatus().MyTroopsManager.GetMines().Select(player => new { hunter = player.Player.Name }), Formatting.Indented)));
+				GetChatClient().SendPrivateMessage(e.Message.Sender, new ChatMessage(JsonConvert.SerializeObject(GetGameStatus().MyTroopsManager.GetUserPlayers().Select(player => new { hunter = player.Player.Name }), Formatting.Indented)));
 			}
 			else if (command == StringTable.Get(-1916521211))
 			{
-				GetChatClient().SendPrivateMessage(e.Message.Sender, new ChatMessage(JsonConvert.SerializeObject(GetGameStatus().MyTroopsManager.GetMines().Where(player => player.Player.HasPendingTransaction || player.QueuedUpdates.GetAllItems().Exists(item => item.state == MapItemCollection.ItemState.Queued)).Select(player => new
+				GetChatClient().SendPrivateMessage(e.Message.Sender, new ChatMessage(JsonConvert.SerializeObject(GetGameStatus().MyTroopsManager.GetUserPlayers().Where(player => player.Player.HasPendingTransaction || player.QueuedUpdates.GetAllItems().Exists(item => item.state == MapItemCollection.ItemState.Queued)).Select(player => new
 				{
 					hunter = player.Player.Name,
 					isTransaction = player.Player.HasPendingTransaction,
@@ -384,7 +385,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			else if (command == StringTable.Get(-1916521172))
 			{
 				GetChatClient().SendPrivateMessage(e.Message.Sender, new ChatMessage(JsonConvert.SerializeObject(
-					from player in GetGameStatus().MyTroopsManager.GetMines()
+					from player in GetGameStatus().MyTroopsManager.GetUserPlayers()
 					from hunter in player.UserHunters
 					let myHunter = GetGameStatus().BotManager.FindMyHunter(hunter.Hunter.FullName)
 					select new
@@ -407,7 +408,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		GetGameStatus().GamePlayerManager.AddPlayer(e.User.Nick, e.User.Status.ToString());
 
-		InvokeAction(StringTable.Get(-1916530895), StringTable.Get(-1916521155), JsonConvert.SerializeObject(e.ChatRoom.Name), JsonConvert.SerializeObject(
+		auo(StringTable.Get(-1916530895), StringTable.Get(-1916521155), JsonConvert.SerializeObject(e.ChatRoom.Name), JsonConvert.SerializeObject(
 			from user in e.ChatRoom.GetUsers()
 			let gamePlayer = GetGameStatus().GamePlayerManager.GetPlayer(user.Nick)
 			select new
@@ -426,7 +427,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		var room = GetChatClient().ChatRooms.FirstOrDefault(x => x.Name == e.ChatRoom.Name);
 		if (room != null)
 		{
-			InvokeAction(StringTable.Get(-1916530895), StringTable.Get(-1916520968), JsonConvert.SerializeObject(new { name = e.ChatRoom.Name, hasPassword = e.ChatRoom.HasPassword, userCount = e.ChatRoom.UsersCount }));
+			auo(StringTable.Get(-1916530895), StringTable.Get(-1916520968), JsonConvert.SerializeObject(new { name = e.ChatRoom.Name, hasPassword = e.ChatRoom.HasPassword, userCount = e.ChatRoom.UsersCount }));
 		}
 	}
 
@@ -437,12 +438,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			GetGameStatus().GamePlayerManager.AddPlayer(user.Nick, user.Status.ToString());
 		}
 
-		InvokeAction(StringTable.Get(-1916530895), StringTable.Get(-1916521087), JsonConvert.SerializeObject(new { name = e.ChatRoom.Name, hasPassword = e.ChatRoom.HasPassword, userCount = e.ChatRoom.UsersCount }));
+		auo(StringTable.Get(-1916530895), StringTable.Get(-1916521087), JsonConvert.SerializeObject(new { name = e.ChatRoom.Name, hasPassword = e.ChatRoom.HasPassword, userCount = e.ChatRoom.UsersCount }));
 	}
 
 	private void OnRoomListReceived(object sender, ChatClient.GetRoomListEventArgs e)
 	{
-		InvokeAction(StringTable.Get(-1916530895), StringTable.Get(-1916521041), JsonConvert.SerializeObject(e.ChatRooms.Select(p => new
+		auo(StringTable.Get(-1916530895), StringTable.Get(-1916521041), JsonConvert.SerializeObject(e.ChatRooms.Select(p => new
 		{
 			name = p.Name,
 			hasPassword = p.HasPassword,
@@ -453,10 +454,10 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	private void OnUserDisconnected(object sender, ChatClient.UserDisconnectedEventArgs e)
 	{
 		GetGameStatus().GamePlayerManager.RemovePlayer(e.Nick, StringTable.Get(-1916521404));
-		GetChatClient().ChatRooms.ForEach(roomEvent =>
-		{
-			InvokeAction("HMLWaitingHall.removeUser", JsonConvert.SerializeObject(e.Nick), JsonConvert.SerializeObject(roomEvent.Name));
-		});
+		DisconnectState state = new DisconnectState();
+		state.Host = this;
+		state.DisconnectArgs = e;
+		GetChatClient().ChatRooms.ForEach(state.RemoveUserAndNotify);
 	}
 
 	private void OnLoggedIn(object sender, EventArgs e)
@@ -470,8 +471,9 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			return;
 		}
 
-		var activeRoom = GetChatClient().ActiveRoomName;
-		foreach (var room in GetChatClient().ChatRooms.Where(p => p.IsUserConnected))
+		RoomJoinState joinState = new RoomJoinState();
+		joinState.RoomName = GetChatClient().ActiveRoomName;
+		foreach (var room in GetChatClient().ChatRooms.Where(p => p.IsUserConnected).Where(joinState.IsOtherRoom))
 		{
 			if (room.IsUserConnected)
 			{
@@ -481,19 +483,19 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				}
 				catch (Exception e1)
 				{
-					GameHost.Log(StringTable.Get(-1916521420), e1);
+					GameHost.LogMessageException(StringTable.Get(-1916521420), e1);
 				}
 			}
 		}
 
-		var chatRoomToActivate = GetChatClient().ChatRooms.FirstOrDefault(p => p.Password == activeRoom);
+		var chatRoomToActivate = GetChatClient().ChatRooms.FirstOrDefault(joinState.IsNamedRoom);
 		try
 		{
 			GetChatClient().JoinChatRoom(chatRoomToActivate.Name, chatRoomToActivate.Password);
 		}
 		catch (Exception e1)
 		{
-			GameHost.Log(StringTable.Get(-1916521420), e1);
+			GameHost.LogMessageException(StringTable.Get(-1916521420), e1);
 		}
 	}
 

@@ -20,12 +20,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 {
 	private void PushChatUsers(object sender, ChatClient.GetUserListEventArgs e)
 	{
-		InvokeScript(StringTable.Get(-1916530895), "addRoom", new string[] {
+		auo(StringTable.Get(-1916530895), "addRoom", new string[] {
 			JsonConvert.SerializeObject(e.ChatRoom.Name),
 			JsonConvert.SerializeObject(e.Users.Select(p => new
 			{
 				user = p,
-				gamePlayer = GetGameStatus().GamePlayerManager.GetUserById(p.Nick)
+				gamePlayer = GetGameStatus().GamePlayerManager.GetPlayer(p.Nick)
 			}).Select(t => new
 			{
 				nick = t.user.Nick,
@@ -58,7 +58,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				text += StringTable.Get(-1916521654);
 			}
 			_ = match.Groups[StringTable.Get(-1916521661)].Value;
-			UserHunter myTroopForName = this.GetGameStatus().MyTroopsManager.GetMyTroopForName(text);
+			UserHunter myTroopForName = this.GetGameStatus().MyTroopsManager.FindUserHunter(text);
 			// Orders may only name one of the player's own troops.
 			if (myTroopForName == null)
 			{
@@ -68,7 +68,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		match = commandPattern.Match(message);
 		// IsCommandAvailable fills error itself when it refuses a command.
-		if(match.Success && !GameHost.ClientManager.IsCommandAvailable(match.Groups[1].Value, out error))
+		if(match.Success && !GameHost.DaemonHost.IsCommandAvailable(match.Groups[1].Value, out error))
 		{
 			return false;
 		}
@@ -92,7 +92,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			Hunter hunter = GetGameStatus().FindHunter(text);
 			if (hunter != null)
 			{
-				GameHost.Browser.SendHunterOrder(hunter, order);
+				SendHunterOrder(hunter, order);
 			}
 		}
 		return error == null;
@@ -170,7 +170,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		string value = match.Groups[1].Value;
 		string text;
-		if(GameHost.ClientManager.IsCommandAvailable(value, out text))
+		if(GameHost.DaemonHost.IsCommandAvailable(value, out text))
 		{
 			return string.Format("<a href=\"/help/{0}\">{1}</a>", value, value);
 		}
@@ -185,12 +185,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			// The invariant culture makes "0.5" parse the same on every system locale. e.Result
 			// stays false unless parsing succeeds.
 			float num = float.Parse((string)e.Arguments[0], CultureInfo.InvariantCulture.NumberFormat);
-			GameHost.Settings.ChatOpacity = num;
+			GameHost.GameSettings.ChatOpacity = num;
 			e.Result = true;
 		}
 		catch(Exception ex)
 		{
-			GameHost.LogException("Error: ", ex);
+			GameHost.LogMessageException("Error: ", ex);
 		}
 	}
 
@@ -229,27 +229,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			ClientChatRoom roomToOpen = this.GetChatClient().ChatRooms.FirstOrDefault(p => p.Name == text);
 			if(roomToOpen != null)
 			{
-				chats = JsonConvert.SerializeObject(roomToOpen.Messages.GetAll().Select(index => new
-				{
-					sender = index.Sender,
-					timeRecived = index.TimeReceived,
-					text = index.MessageText,
-					isNotice = index.IsNotice,
-					htmlMessage = index.HtmlMessage,
-				}));
+				ChatRoomContext roomContext = new ChatRoomContext();
+				roomContext.RoomName = text;
+				roomContext.Host = this;
+				chats = JsonConvert.SerializeObject(roomToOpen.Messages.GetAll().Select(roomContext.ToMessageTuple));
 
-				roomUsers = JsonConvert.SerializeObject(roomToOpen.GetUsers().Select(id => new
-				{
-					user = id,
-					gamePlayer = GetGameStatus().GamePlayerManager.GetUserById(id.Nick)
-				}).Select(t => new
-				{
-					nick = t.user.Nick,
-					status = t.user.Status.ToString(),
-					timezone = t.user.TimezoneOffset,
-					dead = t.gamePlayer == null ? false : t.gamePlayer.GetIsVisible(),	// Still can be null because some users are not hunters.
-					color = t.gamePlayer == null ? ColorExtensions.ToRgbHex(Color.Green, false) : ColorExtensions.ToRgbHex(t.gamePlayer.GetTint(), false),
-				}));
+				roomUsers = JsonConvert.SerializeObject(roomToOpen.GetUsers().Select(id => new ChatUserContext<UserInfo, LabelEntry>(id, GetGameStatus().GamePlayerManager.GetPlayer(id.Nick))).Select(BuildChatUserRow));
 			}
 			else
 			{
@@ -259,11 +244,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 			// The room name is JSON-encoded, so it arrives at the script as a quoted string
 			// literal.
-			InvokeScript(StringTable.Get(-1916530895), "loadRoom", new string[]{JsonConvert.SerializeObject(text),chats,roomUsers});
+			auo(StringTable.Get(-1916530895), "loadRoom", new string[]{JsonConvert.SerializeObject(text),chats,roomUsers});
 		}
 		catch (Exception ex)
 		{
-			GameHost.LogException("Failed to join chat room: ", ex);
+			GameHost.LogMessageException("Failed to join chat room: ", ex);
 		}
 	}
 
@@ -283,7 +268,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch(Exception ex)
 		{
-			GameHost.LogException("Failed to join chat room: ", ex);
+			GameHost.LogMessageException("Failed to join chat room: ", ex);
 		}
 	}
 
@@ -316,10 +301,10 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	public void PostPointerPosition(int x, int y)
 	{
 		PostPointerContext context = new PostPointerContext();
-		context.X = x;
-		context.Y = y;
-		context.Owner = this;
-		this.UiContext.Post(context.Run, null);
+		context.Width = x;
+		context.Height = y;
+		context.Host = this;
+		this.UiContext.Post(context.SetupWebView, null);
 	}
 
 	public void SendHunterOrder(Hunter hunter, string label)
@@ -331,13 +316,13 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		context.ImageBytes = null;
 		// The overlay is anchored to the half of the map opposite the hunter. For example, a
 		// hunter below the vertical middle gets a Top anchor, so the overlay does not cover it.
-		context.Route = ((context.Hunter.y > GameHost.World.GetMap().GetHeight() / 2) ? HunterOverlayManager.VerticalAnchor.Top : HunterOverlayManager.VerticalAnchor.Bottom);
-		context.Map = ((context.Hunter.x > GameHost.World.GetMap().GetWidth() / 2) ? HunterOverlayManager.HorizontalAnchor.Left : HunterOverlayManager.HorizontalAnchor.Right);
+		context.Route = ((context.Hunter.y > GameHost.MapController.GetMap().Height() / 2) ? HunterOverlayManager.VerticalAnchor.Top : HunterOverlayManager.VerticalAnchor.Bottom);
+		context.Map = ((context.Hunter.x > GameHost.MapController.GetMap().Width() / 2) ? HunterOverlayManager.HorizontalAnchor.Left : HunterOverlayManager.HorizontalAnchor.Right);
 		// Send blocks until the UI thread has shown the overlay. The lock keeps concurrent orders
 		// from interleaving.
 		lock (this.syncLock)
 		{
-			this.UiContext.Send(context.Show, null);
+			this.UiContext.Send(context.CaptureAndDeliver, null);
 		}
 	}
 
@@ -460,23 +445,23 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		Hunter hunter = this.GetGameStatus().FindHunter(name);
 		if(hunter != null)
 		{
-			GameHost.MapView.FocusOn(hunter.x, hunter.y, hunter, true);
+			GameHost.WorldScreen.SelectTile(hunter.x, hunter.y, hunter, true);
 			// Only the player's own hunters are selected as troops and get a details panel. Any
 			// other hunter is just focused.
 			if(hunter.IsOwn)
 			{
-				this.GetGameStatus().MyTroopsManager.SelectTroop(hunter);
-				this.ShowHunterDetails(hunter);
+				this.GetGameStatus().MyTroopsManager.SelectHunter(hunter);
+				this.UpdateSelectedTarget(hunter);
 			}
 			// The path overlay is tagged with this label so it can be identified among the other
 			// path overlays.
 			string tag = "hunter_highlight";
-			PathVisualizer path = hunter.GetPath(GameHost.World.GetMap(), GameHost.MapView.Viewport, null);
+			PathVisualizer path = hunter.GetPath(GameHost.MapController.GetMap(), GameHost.WorldScreen.Fog, null);
 			if(path != null)
 			{
 				path.Thickness = 4f;
 				path.Label = tag;
-				GameHost.PathOverlays.Add(path);
+				GameHost.ConnectionManager.AddPath(path);
 			}
 			return true;
 		}
@@ -491,7 +476,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		if(hunter != null)
 		{
 			this.GetGameStatus().SetAsTarget(hunter);
-			this.ShowTargetInfo(true);
+			this.UpdateTargetedHunters(true);
 			return true;
 		}
 		this.LogError("Watch player", string.Format("Hunter '{0}' does not exist.", text), null);
@@ -502,10 +487,10 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		// Both bounds include the map's width and height. Coordinates outside them only log an
 		// error and do not move the view.
-		if(x >= 0 && x <= GameHost.World.GetMap().GetWidth() && y >= 0 && y <= GameHost.World.GetMap().GetHeight())
+		if(x >= 0 && x <= GameHost.MapController.GetMap().Width() && y >= 0 && y <= GameHost.MapController.GetMap().Height())
 		{
-			GameHost.MapView.FocusOn(x, y, null, false);
-			GameHost.MapView.GetCamera().CenterOn(GameHost.World.GetMap().IsoGridToScreenPoint(x, y, true));
+			GameHost.WorldScreen.SelectTile(x, y, null, false);
+			GameHost.WorldScreen.GetCamera().SetPosition(GameHost.MapController.GetMap().CellToPosition(x, y, true));
 			return;
 		}
 		this.LogError("Invalid Map Coordinates", "Coordinates are either not numbers or are not within the map dimensions.", null);
@@ -543,19 +528,19 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 	private void OnCoreShutdown(object sender, CoreShutdownEventArgs e)
 	{
-		if (GameHost.IsInitialized())
+		if (GameHost.IsSaving())
 		{
 			if (e.Exception != null)
 			{
-				GameHost.LogException("Awesomium", e.Exception);
+				GameHost.LogMessageException("Awesomium", e.Exception);
 				return;
 			}
-			GameHost.LogMessage("Awesomium done.");
+			GameHost.LogDebug("Awesomium done.");
 			return;
 		}
 		else
 		{
-			GameHost.ReportError(new Exception("Awesomium exception handler invoked without being initialized"));
+			GameHost.LogException(new Exception("Awesomium exception handler invoked without being initialized"));
 		}
 	}
 
@@ -572,7 +557,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	public override void OnCrashed(CrashedEventArgs e)
 	{
 		// After a crash is reported, the interface is refreshed on the UI thread.
-		GameHost.ReportCrash(new Exception(string.Format("{0}", e.Status)), true);
+		GameHost.LogExceptionWithReport(new Exception(string.Format("{0}", e.Status)), true);
 		this.UiContext.Post(this.RefreshUserInterface, null);
 	}
 
@@ -617,14 +602,14 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		// The state must be stored after the check above, or the edge test would always see the
 		// key as already down.
 		this.keyboardState = state;
-		if (GameHost.Network.IsConnected())
+		if (GameHost.ErrorReporter.IsConnected())
 		{
 			// A new reconnect starts only when no earlier one is still running, and only once the
 			// client has finished loading. It runs on the thread pool so the game loop is not
 			// blocked, and ObserveFaults keeps its exceptions from going unobserved.
 			if (this.LastTask == null || this.LastTask.IsCompleted)
 			{
-				if (GameHost.ClientManager.GetLoadState() == ClientStates.LoadState.Ready)
+				if (GameHost.DaemonHost.GetState() == ClientStates.LoadState.Ready)
 				{
 					this.LastTask = TaskExtensions.ObserveFaults(Task.Factory.StartNew(this.ReconnectChat, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default));
 				}
@@ -669,7 +654,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 	public void Handle(UserHunterEvent e)
 	{
-		this.RefreshTroops(false);
+		this.UpdateTroops(false);
 	}
 
 	public void Handle(PlayerEvent e)
@@ -687,11 +672,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			GameHost.Browser.LogError("Killthemall", string.Format("Attacker: {0}. Victim: {1}", e.GetSecondText(), e.GetPriority(), e.GetLevel()), "undie");
+			this.LogError("Killthemall", string.Format("Attacker: {0}. Victim: {1}", e.GetSecondText(), e.GetPriority(), e.GetLevel()), "undie");
 		}
 		catch(Exception ex)
 		{
-			GameHost.ReportException(StringTable.Get(-1916523405), ex, false);
+			GameHost.LogMessageExceptionWithReport(StringTable.Get(-1916523405), ex, false);
 		}
 	}
 
@@ -701,7 +686,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 	public void Handle(GameStatusEvent e)
 	{
-		this.RefreshGameStatus();
+		this.UpdateSettings();
 	}
 
 	public void Handle(ChatEventD e)
@@ -720,7 +705,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 		catch(Exception ex)
 		{
-			GameHost.LogException("Unable to send Hunter private message. Error: ", ex);
+			GameHost.LogMessageException("Unable to send Hunter private message. Error: ", ex);
 		}
 	}
 

@@ -12,6 +12,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Newtonsoft.Json;
+using Hunter = HuntercoinNetGame.Entity.Hunter;
 using HunterRow = HunterBehaviourPair<HunterPathSource<HunterUpdatesPair<KeyValueTuple<UserHunterPair<BehaviourEntry<PlayerTroopInfo<HuntercoinNetGame.Entity.UserPlayer, System.Collections.Generic.List<MapItemCollection.MapItem>>, HuntercoinME.Behaviour.SDK.Model.TeamBehaviourInfo>, HuntercoinNetGame.Entity.UserHunter>, HuntercoinNetGame.Entity.Hunter>, System.Collections.Generic.IEnumerable<MapItemCollection.MapItem>>, MapItemCollection.PathItem>, HuntercoinME.Behaviour.SDK.Model.HunterBehaviourInfo>;
 
 public sealed partial class GameBrowserForm : BaseWebForm,
@@ -31,14 +32,14 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 {
 	/// <summary>
 	/// Builds a flag pairing the row with whether the owning user's queued player updates contain a
-	/// match, as tested by the context's predicate crr.
+	/// match, as tested by the context's predicate IsOwnHunter.
 	/// </summary>
 	private static HunterBehaviourFlag<HunterRow, bool> HasQueuedPlayerUpdate(HunterRow row)
 	{
 		var context = new HunterSnapshotContext();
-		context.crq = row;
-		var queuedUpdates = context.crq.Hunter.dlh.GetKey().Key().GetUser().GetKey().playerQueuedUpdates;
-		return new HunterBehaviourFlag<HunterRow, bool>(context.crq, queuedUpdates.Exists(context.crr));
+		context.Source = row;
+		var queuedUpdates = context.Source.Hunter.dlh.GetKey().Key().GetUser().GetKey().playerQueuedUpdates;
+		return new HunterBehaviourFlag<HunterRow, bool>(context.Source, queuedUpdates.Exists(context.IsOwnHunter));
 	}
 
 	/// <summary>
@@ -56,17 +57,9 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		var hunter = pair.Value;
 		var queuedMove = entry.Hunter.queuedMove;
 
-		if (hunterLootSelector == null)
-		{
-			hunterLootSelector = GetHunterLoot2;
-		}
 		var title = string.Format(StringTable.xd(-1916523709), player.Name, player.Hunters.Count);
-		var totalLoot = player.Hunters.Sum(hunterLootSelector);
+		var totalLoot = player.Hunters.Sum(GetHunterLoot2);
 		var behaviours = entry.hunterBehaviourInfo.AssignedBehaviours;
-		if (behaviourPairSelector == null)
-		{
-			behaviourPairSelector = ToIdNamePair;
-		}
 
 		var details = new PlayerDetails<bool, byte, string, int, bool, int, bool, bool, bool, int, bool, string, IEnumerable<IdNamePair<Guid, string>>, bool>(
 			hunter.IsGeneral,
@@ -81,7 +74,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			queuedMove != null ? queuedMove.GetStep() : 0,
 			userHunter.ShowPath,
 			ColorExtensions.ToRgbHex(userHunter.PathColor, true),
-			behaviours.Select(behaviourPairSelector),
+			behaviours.Select(ToIdNamePair),
 			!entry.hunterBehaviourInfo.BehavioursEnabled);
 
 		return new TenItemTuple<byte, string, float, float, bool, bool, bool, int, string, PlayerDetails<bool, byte, string, int, bool, int, bool, bool, bool, int, bool, string, IEnumerable<IdNamePair<Guid, string>>, bool>>(
@@ -109,7 +102,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 	{
 		// -1 stands for "no colour index" and the hunter is left null for entries built only from
 		// a tag.
-		return new ColorNameHunter<int, string, string>(-1, tag.cbq, null);
+		return new ColorNameHunter<int, string, string>(-1, tag.value, null);
 	}
 
 	private static float GetHunterLoot2(Hunter hunter)
@@ -145,16 +138,6 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			context.gamePlayer != null ? ColorExtensions.ToRgbHex(context.gamePlayer.GetTint(), false) : ColorExtensions.ToRgbHex(Color.Green, false));
 	}
 
-	private static ChatUserRow<string, string, int, bool, string> BuildChatUserEntry(ChatUserContext<UserInfo, LabelEntry> context)
-	{
-		return new ChatUserRow<string, string, int, bool, string>(
-			context.user.Nick,
-			context.user.Status.ToString(),
-			context.user.TimezoneOffset,
-			context.gamePlayer != null ? context.gamePlayer.GetIsVisible() : false,
-			context.gamePlayer != null ? ColorExtensions.ToRgbHex(context.gamePlayer.GetTint(), false) : ColorExtensions.ToRgbHex(Color.Green, false));
-	}
-
 	private void InitializeBrowser(object state)
 	{
 		aue().WebSession.AddDataSource(StringTable.xd(-1916523569), new BrowserDataSource());
@@ -179,17 +162,17 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		auq(StringTable.xd(-1916523565), delegate(object o, JavascriptMethodEventArgs e)
 		{
 			var mes = (string)e.Arguments[0];
-			atm.cwa(StringTable.xd(-1916532022), new Exception(mes));
+			GameHost.LogMessageException(StringTable.xd(-1916532022), new Exception(mes));
 		});
 		auq(StringTable.xd(-1916523523), delegate(object o, JavascriptMethodEventArgs e)
 		{
 			try
 			{
-				atm.cwm();
+				GameHost.ExitGame();
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916533236), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916533236), ex);
 			}
 		});
 		auq(StringTable.xd(-1916523536), OnLogin);
@@ -216,12 +199,12 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				var count = float.Parse((string)e.Arguments[1], System.Globalization.CultureInfo.InvariantCulture);
 				var surname = e.Arguments[2].ToString();
 				string errString;
-				atm.cuv.bzb(nick, count, null, null, surname, out errString);
+				GameHost.DaemonHost.bzb(nick, count, null, null, surname, out errString);
 				e.Result = errString;
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916532206), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916532206), ex);
 			}
 		});
 		auq(StringTable.xd(-1916518532), delegate(object o, JavascriptMethodEventArgs e)
@@ -230,27 +213,27 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			{
 				int w = (int)e.Arguments[0];
 				int h = (int)e.Arguments[1];
-				if (atm.cun != null)
+				if (GameHost.WorldScreen != null)
 				{
 					// Only X and Height-like fields come from the page. Y and Height are kept from
 					// the current viewport, so the page resizes just one axis.
-					atm.cun.bpn(new Viewport(w, atm.cun.bpm().Y, h, atm.cun.bpm().Height));
+					GameHost.WorldScreen.SetViewport(new Viewport(w, GameHost.WorldScreen.GetViewport().Y, h, GameHost.WorldScreen.GetViewport().Height));
 				}
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916532164), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916532164), ex);
 			}
 		});
 		auq(StringTable.xd(-1916520067), delegate(object o, JavascriptMethodEventArgs e)
 		{
 			try
 			{
-				atm.cuu.GUISettings = e.Arguments[0].ToString();
+				GameHost.GameSettings.GUISettings = e.Arguments[0].ToString();
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916532006), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916532006), ex);
 			}
 		});
 		auq(StringTable.xd(-1916524005), ResetState);
@@ -260,11 +243,11 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			try
 			{
 				var gs = JsonConvert.DeserializeObject<DTOGameSettings>(e.Arguments[0].ToString());
-				e.Result = gs.SaveToSettings(ref atm.cuu, uiScheduler);
+				e.Result = gs.SaveToSettings(ref GameHost.GameSettings, uiScheduler);
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916534106), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916534106), ex);
 			}
 		});
 		auq(StringTable.xd(-1916523822), delegate(object sender2, JavascriptMethodEventArgs e)
@@ -286,36 +269,36 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				// path drawn.
 				if (hunter != null)
 				{
-					// Only hunters of the own player are handed to the troop manager and ckq.
+					// Only hunters of the own player are handed to the troop manager and UpdateSelectedTarget.
 					// Paths and selection apply to any hunter.
 					if (hunter.Player.IsOwnPlayer)
 					{
-						GetGameStatus().MyTroopsManager.amt(hunter);
-						ckq(hunter);
+						GetGameStatus().MyTroopsManager.SelectHunter(hunter);
+						UpdateSelectedTarget(hunter);
 					}
-					PathVisualizer path = hunter.GetPath(atm.cux.acm(), atm.cun.bnd, null);
+					PathVisualizer path = hunter.GetPath(GameHost.MapController.GetMap(), GameHost.WorldScreen.Fog, null);
 					if (path != null)
 					{
 						// All selection paths share one label, so the next selection or clear
 						// replaces this path instead of adding another.
 						path.Thickness = 4f;
 						path.Label = label;
-						atm.cuy.bks(path);
+						GameHost.ConnectionManager.AddPath(path);
 					}
 					else
 					{
-						atm.cuy.bkt(label);
+						GameHost.ConnectionManager.RemovePathsNamed(label);
 					}
-					atm.cun.bpa(hunter);
+					GameHost.WorldScreen.ShowHunterSelection(hunter);
 				}
 				else
 				{
-					atm.cuy.bkt(label);
+					GameHost.ConnectionManager.RemovePathsNamed(label);
 				}
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916532085), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916532085), ex);
 			}
 		});
 		auq(StringTable.xd(-1916524163), delegate(object by, JavascriptMethodEventArgs e)
@@ -324,11 +307,11 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			{
 				var hunterIndex = (int)e.Arguments[0];
 				var promptAll = (bool)e.Arguments[1];
-				atm.cun.bqe(hunterIndex, promptAll);
+				GameHost.WorldScreen.SetTeamFlag(hunterIndex, promptAll);
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916532397), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916532397), ex);
 			}
 		});
 		auq(StringTable.xd(-1916524281), OnDeliverLoot);
@@ -342,7 +325,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916532273), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916532273), ex);
 				e.Result = false;
 			}
 		});
@@ -359,18 +342,18 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			try
 			{
 				var b = (bool)e.Arguments[0];
-				atm.cuu.SoundEnabled = b;
-				// When sound is turned off, atm.cxj() is called before saving. The setting is
+				GameHost.GameSettings.SoundEnabled = b;
+				// When sound is turned off, GameHost.StopSound() is called before saving. The setting is
 				// saved in both cases.
 				if (!b)
 				{
-					atm.cxj();
+					GameHost.StopSound();
 				}
-				atm.cuu.Save();
+				GameHost.GameSettings.Save();
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916532644), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916532644), ex);
 			}
 		});
 		auq(StringTable.xd(-1916524534), delegate(object by, JavascriptMethodEventArgs e)
@@ -385,7 +368,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916532632), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916532632), ex);
 			}
 		});
 		auq(StringTable.xd(-1916524521), OnSetOption);
@@ -394,11 +377,11 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		{
 			try
 			{
-				atm.cxf();
+				GameHost.ToggleMenu();
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916532712), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916532712), ex);
 			}
 		});
 		auq(StringTable.xd(-1916524342), OnOpenUrl);
@@ -430,7 +413,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916522370), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916522370), ex);
 			}
 		});
 		auq(StringTable.xd(-1916524372), SetChatOpacity);
@@ -450,7 +433,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916522468), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916522468), ex);
 				e.Result = string.Format(StringTable.xd(-1916522453), ex.Message);
 			}
 		});
@@ -464,7 +447,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916522302), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916522302), ex);
 			}
 		});
 		auq(StringTable.xd(-1916524674), GetChatRoomData);
@@ -479,12 +462,12 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				var id = e.Arguments[0].ToString();
 				if (id != null)
 				{
-					GetGameStatus().MyTroopsManager.amv(id);
+					GetGameStatus().MyTroopsManager.QueueHunterUpdate(id);
 				}
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916533206), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916533206), ex);
 			}
 		});
 		auq(StringTable.xd(-1916524660), UnlinkTroop);
@@ -496,16 +479,16 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			{
 				var id = e.Arguments[0].ToString();
 				var newValue = (bool)e.Arguments[1];
-				UserHunter newHunter = GetGameStatus().MyTroopsManager.ams(id);
+				UserHunter newHunter = GetGameStatus().MyTroopsManager.FindUserHunter(id);
 				if (newHunter != null)
 				{
 					newHunter.ShowPath = newValue;
-					GetGameStatus().MyTroopsManager.amq(newHunter);
+					GetGameStatus().MyTroopsManager.UpdatePathForHunter(newHunter);
 				}
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916533103), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916533103), ex);
 			}
 		});
 		auq(StringTable.xd(-1916524935), ApplyTroopSettings);
@@ -528,12 +511,12 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				if (player != null && player.IsOwnPlayer)
 				{
 					string errorString = null;
-					if (atm.cuv.byt(player, position, out errorString))
+					if (GameHost.DaemonHost.byt(player, position, out errorString))
 					{
-						// ckh(false) runs only when the transaction call reports success. The
+						// UpdateTroops(false) runs only when the transaction call reports success. The
 						// error string is returned to the page either way, so it is null on
 						// success.
-						ckh(false);
+						UpdateTroops(false);
 					}
 					e.Result = errorString;
 				}
@@ -544,7 +527,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916533408), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916533408), ex);
 				e.Result = ex.Message;
 			}
 		});
@@ -559,9 +542,9 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				if (p != null && p.IsOwnPlayer)
 				{
 					string errorString = null;
-					if (atm.cuv.byu(p, position, out errorString))
+					if (GameHost.DaemonHost.byu(p, position, out errorString))
 					{
-						ckh(false);
+						UpdateTroops(false);
 					}
 					e.Result = errorString;
 				}
@@ -572,7 +555,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916533484), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916533484), ex);
 				e.Result = ex.Message;
 			}
 		});
@@ -588,11 +571,11 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				// The ids arrive as one semicolon-separated string, for example "a;b" becomes
 				// ["a","b"]. An empty string yields one empty id.
 				string[] IDs = (e.Arguments[0].ToString() ?? string.Empty).Split(';');
-				e.Result = GetGameStatus().BotManager.afu(IDs);
+				e.Result = GetGameStatus().BotManager.GetBehavioursConfigurationNamesJson(IDs);
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916533527), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916533527), ex);
 				e.Result = JSValue.Null;
 			}
 		});
@@ -600,11 +583,11 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		{
 			try
 			{
-				e.Result = GetGameStatus().BotManager.afv();
+				e.Result = GetGameStatus().BotManager.GetBehavioursHunterNamesJson();
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916533631), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916533631), ex);
 				e.Result = JSValue.Null;
 			}
 		});
@@ -618,12 +601,12 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				// so the page always receives JSON.
 				var id = Guid.Parse(e.Arguments[0].ToString());
 				string errorString = null;
-				GetGameStatus().BotManager.afi(id, out errorString);
+				GetGameStatus().BotManager.RemoveConfiguration(id, out errorString);
 				e.Result = JsonConvert.SerializeObject(new ErrorResult<string>(errorString));
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916533781), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916533781), ex);
 				e.Result = JsonConvert.SerializeObject(new ErrorResult<string>(ex.Message));
 			}
 		});
@@ -639,16 +622,16 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				// the bot manager.
 				if (Enum.TryParse(e.Arguments[1].ToString(), out newValue))
 				{
-					e.Result = GetGameStatus().BotManager.afx(id, newValue);
+					e.Result = GetGameStatus().BotManager.GetBehaviourActionsJson(id, newValue);
 				}
 				else
 				{
-					atm.cwa(StringTable.xd(-1916533592), null);
+					GameHost.LogMessageException(StringTable.xd(-1916533592), null);
 				}
 			}
 			catch (Exception ex)
 			{
-				atm.cwa(StringTable.xd(-1916533934), ex);
+				GameHost.LogMessageException(StringTable.xd(-1916533934), ex);
 				e.Result = JSValue.Null;
 			}
 		});
@@ -659,9 +642,9 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 
 		// Saved GUI layout, chat opacity and sound flag are pushed to the page as JSON or raw
 		// strings once the handlers exist.
-		auo(StringTable.xd(-1916518431), StringTable.xd(-1916525516), new string[] { atm.cuu.GUISettings });
-		auo(StringTable.xd(-1916530895), StringTable.xd(-1916525361), new string[] { JsonConvert.SerializeObject(atm.cuu.ChatOpacity) });
-		auo(StringTable.xd(-1916518565), StringTable.xd(-1916524424), new string[] { JsonConvert.SerializeObject(atm.cuu.SoundEnabled) });
+		auo(StringTable.xd(-1916518431), StringTable.xd(-1916525516), new string[] { GameHost.GameSettings.GUISettings });
+		auo(StringTable.xd(-1916530895), StringTable.xd(-1916525361), new string[] { JsonConvert.SerializeObject(GameHost.GameSettings.ChatOpacity) });
+		auo(StringTable.xd(-1916518565), StringTable.xd(-1916524424), new string[] { JsonConvert.SerializeObject(GameHost.GameSettings.SoundEnabled) });
 		SendClientStatus(GetGameStatus().PendingPathVisibilityMode);
 		PostPointerPosition(640, 480);
 
@@ -669,9 +652,9 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		// visible only once they finish, on either branch.
 		var startup = Task.Factory.StartNew(() =>
 		{
-			if (!atm.cuw.rg())
+			if (!GameHost.ErrorReporter.rg())
 			{
-				ckr(null);
+				LoadLoginPage(null);
 			}
 			else
 			{
@@ -693,14 +676,14 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 	/// </summary>
 	private void OnStartupCompleted(Task task)
 	{
-		atm.cxc(atm.cuo);
-		atm.cun.bbd = true;
+		GameHost.RemoveComponent(GameHost.HudLayer);
+		GameHost.WorldScreen.isEnabled = true;
 		SendStartup();
 	}
 
 	private void RefreshUserInterface(object state)
 	{
-		aut(aus());
+		LoadUrl(aus());
 	}
 
 	private void ReconnectChat()
@@ -734,20 +717,20 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		{
 			try
 			{
-				var handler = new ChatCommandHandler(Owner.atm);
+				var handler = new ChatCommandHandler(Owner.GameHost);
 				string text = handler.Execute(SourceKey);
 				if (text != null)
 				{
-					// Null text skips the replacement but is still passed to ckj.
+					// Null text skips the replacement but is still passed to AddChatMessage.
 					text = text.Replace(StringTable.xd(-1916530925), StringTable.xd(-1916530901));
 				}
-				Owner.ckj(DateTime.Now, StringTable.xd(-1916530882), text, null);
+				Owner.AddChatMessage(DateTime.Now, StringTable.xd(-1916530882), text, null);
 			}
 			catch (Exception ex)
 			{
-				// Failures are reported through cvz instead of propagating out of the background
+				// Failures are reported through LogExceptionWithReport instead of propagating out of the background
 				// call.
-				Owner.atm.cvz(ex, true);
+				Owner.GameHost.LogExceptionWithReport(ex, true);
 			}
 		}
 	}

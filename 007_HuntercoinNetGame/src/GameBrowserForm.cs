@@ -9,8 +9,8 @@ using Awesomium.Core;
 using HuntercoinME.ClientServer.Chat.Arguments;
 using HuntercoinME.ClientServer.Client;
 using HuntercoinNetGame.Entity;
-using HuntercoinNetGame.Entity.HuntercoinSettings;
-using HuntercoinNetGame.Entity.SubscriptionPlans;
+using static HuntercoinNetGame.Entity.HuntercoinSettings;
+using static HuntercoinNetGame.Entity.SubscriptionPlans;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Mithril.Core.EventAggregator;
@@ -169,7 +169,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
             // If no plan matches the requested id, plan is null and is still passed to
             // RequestPayment.
-            SubscriptionPlan plan = GameHost.ErrorReporter.GetSubscriptionPlans().Plans.FirstOrDefault(selection.Matches);
+            SubscriptionPlan plan = GameHost.ErrorReporter.GetSubscriptionPlans().Plans.FirstOrDefault(selection.MatchesPlanId);
             string payment = GameHost.ErrorReporter.RequestPayment(plan, out error);
             if (error == null)
                 message = string.Format(StringTable.Get(-1916531814), payment);
@@ -206,10 +206,10 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             int x = (int)e.Arguments[0];
             int y = (int)e.Arguments[1];
 
-            // Bounds are inclusive on both ends, so GetMaxX and GetMaxY are valid tile
+            // Bounds are inclusive on both ends, so Width() - 1 and Height() - 1 are valid tile
             // coordinates; out-of-range coordinates are logged and no delivery is attempted.
-            if (x >= 0 && x <= GameHost.MapController.GetMap().GetMaxX() && y >= 0 && y <= GameHost.MapController.GetMap().GetMaxY())
-                GameHost.WorldScreen.GetPlayerController().DeliverLootTo(GameHost.MapController.GetMap().GetTile(x, y, true));
+            if (x >= 0 && x <= GameHost.MapController.GetMap().Width() - 1 && y >= 0 && y <= GameHost.MapController.GetMap().Height() - 1)
+                GameHost.WorldScreen.MoveSelectedHunter(null, new Microsoft.Xna.Framework.Point(x, y), false);
             else
                 LogError(StringTable.Get(-1916532050), StringTable.Get(-1916532039), null);
         }
@@ -285,7 +285,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             int width = (int)e.Arguments[0];
             int height = (int)e.Arguments[1];
 
-            Texture2D texture = GameHost.WorldScreen.Renderer.GetTarget().GetTexture();
+            Texture2D texture = GameHost.WorldScreen.HelpWindow.GetBehaviourPanel().GetMapTexture();
             using (MemoryStream stream = new MemoryStream())
             {
                 // The render target is saved as PNG at the size requested by the page, not at the
@@ -308,7 +308,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             string hunterName = e.Arguments[0].ToString();
             GetGameStatus().RemoveTarget(GetGameStatus().FindHunter(hunterName));
             // The target list is refreshed right after removal so the page reflects the change.
-            RefreshTargets(false);
+            UpdateTargetedHunters(false);
         }
         catch (Exception ex)
         {
@@ -337,7 +337,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         try
         {
             AlarmSettings settings = GameHost.GameSettings.AlarmsSettings;
-            InvokeScript(StringTable.Get(-1916532226), StringTable.Get(-1916532323), new string[] { settings.ToJSON() });
+            auo(StringTable.Get(-1916532226), StringTable.Get(-1916532323), new string[] { settings.ToJSON() });
         }
         catch (Exception ex)
         {
@@ -435,9 +435,9 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
                     lootOfPlayers + lootOnMap,
                     GetGameStatus().CrownHolder != null ? GetGameStatus().CrownHolder.FullName : StringTable.Get(-1916532694),
                     GetGameStatus().CrownHolder != null ? GetGameStatus().CrownHolder.loot.ToString() : StringTable.Get(-1916532694),
-                    GetGameStatus().GameStatus.LastDisasterBlock,
-                    GetGameStatus().GameStatus.LastDisasterBlock + 17280,
-                    GetGameStatus().GameStatus.CurrentBlock - GetGameStatus().GameStatus.LastDisasterBlock > 1440 ? StringTable.Get(-1916532532) : StringTable.Get(-1916532702));
+                    GetGameStatus().GameStatus.SecondsRemaining,
+                    GetGameStatus().GameStatus.SecondsRemaining + 17280,
+                    GetGameStatus().GameStatus.RoundNumber - GetGameStatus().GameStatus.SecondsRemaining > 1440 ? StringTable.Get(-1916532532) : StringTable.Get(-1916532702));
 
             e.Result = new JSValue(JsonConvert.SerializeObject(state));
         }
@@ -445,6 +445,26 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         {
             GameHost.LogMessageException(StringTable.Get(-1916532513), ex);
         }
+    }
+
+    private static float SumHunterLoot(Player player)
+    {
+        return player.Hunters.Sum(hunter => hunter.loot);
+    }
+
+    private static float GetLootAmount(Loot loot)
+    {
+        return loot.amount;
+    }
+
+    private static bool IsSecondColor(ColorScore<byte, int, float> score)
+    {
+        return score.color == 2;
+    }
+
+    private static bool IsThirdColor(ColorScore<byte, int, float> score)
+    {
+        return score.color == 3;
     }
 
     private void OnStartTask(object sender, JavascriptMethodEventArgs e)
@@ -462,7 +482,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             if (chatTask == null || chatTask.IsCompleted || new string[] { StringTable.Get(-1916532507), StringTable.Get(-1916532485) }.Contains(context.SourceKey))
                 chatTask = TaskExtensions.ObserveFaults(Task.Factory.StartNew(context.FetchAndShowText));
             else
-                LogMessage(DateTime.Now, StringTable.Get(-1916532578), StringTable.Get(-1916532564), null);
+                AddChatMessage(DateTime.Now, StringTable.Get(-1916532578), StringTable.Get(-1916532564), null);
         }
         catch (Exception ex)
         {

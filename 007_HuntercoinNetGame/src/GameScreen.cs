@@ -26,20 +26,20 @@ public sealed class GameScreen : GameScene
         lightField.Fade = 10f;
         lightField.MinLightRadius = 0.1f;
         lightField.LightRadius = 0.2f;
-        // Pos is the point the sprites and caption are placed around, and it follows the window
+        // The origin is the point the sprites and caption are placed around, and it follows the window
         // centre when the window is resized.
-        lightField.Pos = new Vector2(viewport.Width / 2, viewport.Height / 2);
-        lightField.Position = new Vector2(viewport.Width / 2, viewport.Height / 2);
+        lightField.SetOrigin(new Vector2(viewport.Width / 2, viewport.Height / 2));
+        lightField.SetPosition(new Vector2(viewport.Width / 2, viewport.Height / 2));
         lightField.ArrowRadius = 2f;
         game.Window.ClientSizeChanged += (object s, EventArgs e) => {
             Viewport v = new Viewport(0, 0, this.game.Window.ClientBounds.Width, this.game.Window.ClientBounds.Height);
-            lightField.Viewport = v;
-            lightField.Pos = new Vector2(v.Width / 2, v.Height / 2);
+            lightField.SetViewport(v);
+            lightField.SetOrigin(new Vector2(v.Width / 2, v.Height / 2));
 
             // The sprites already shown are moved as well, because they keep the position they
             // were given when spawned.
             foreach (var spriteInstance in animations.GetSprites("main"))
-                spriteInstance.Position = lightField.Pos;
+                spriteInstance.Position = lightField.GetOrigin();
         };
 
         // The clock runs once every 1.5 s, and on each run ClockEvent switches its curve, so the
@@ -58,7 +58,7 @@ public sealed class GameScreen : GameScene
         // must not fire before Initialize runs.
         this.animations = new AnimationManager(this.mainGame, 1);
         this.animations.SetSpriteBatch(MainGame.MainSpriteBatch);
-        this.animations.SetLightField(this.lightField);
+        this.animations.SetCamera(this.lightField);
 
         coinSprite = mainGame.Content.Load<AnimationLibrary.AnimatedSprite>(@"sprites\coin");
         coinSprite.SetTexture(mainGame.GetTexture(@"coin"));
@@ -96,7 +96,7 @@ public sealed class GameScreen : GameScene
 
         // The caption box is 200 px wide and centred on Pos horizontally, with its top edge at
         // Pos.
-        SpriteBatchTextExtensions.DrawCenteredString(s, this.font, "...presenter, looking for Huntercoins", new Rectangle((int)lightField.Pos.X - 200/2, (int)lightField.Pos.Y, 200, 50), TextAlignment.Bottom, Color.White);
+        SpriteBatchTextExtensions.DrawCenteredString(s, this.font, "...presenter, looking for Huntercoins", new Rectangle((int)lightField.GetOrigin().X - 200/2, (int)lightField.GetOrigin().Y, 200, 50), TextAlignment.Bottom, Color.White);
         s.End();
 
         base.Draw(gameTime);
@@ -108,17 +108,17 @@ public sealed class GameScreen : GameScene
             AnimationLibrary.AnimatedSpriteInstance spriteInstance = this.iconSprite.CreateInstance();
             spriteInstance.Group = "main";
             spriteInstance.Loop = true;
-            spriteInstance.Position = this.lightField.Pos;
-            this.animations.Dispatch(spriteInstance);
+            spriteInstance.Position = this.lightField.GetOrigin();
+            this.animations.AddInstance(0, spriteInstance);
             spriteInstance = null;
         }
 
         {
             AnimationLibrary.AnimatedSpriteInstance spriteInstance = this.coinSprite.CreateInstance();
             spriteInstance.Group = "main";
-            spriteInstance.Position = this.lightField.Pos;
+            spriteInstance.Position = this.lightField.GetOrigin();
             spriteInstance.Loop = true;
-            this.animations.Dispatch(spriteInstance);
+            this.animations.AddInstance(0, spriteInstance);
             spriteInstance = null;
         }
     }
@@ -127,7 +127,7 @@ public sealed class GameScreen : GameScene
     {
         // Every sprite in the "main" group is removed, which covers both sprites added by
         // SpawnCoin.
-        this.animations.Dismiss("main");
+        this.animations.RemoveGroup("main");
     }
 
     void ClockEvent(PulseTimer sw)

@@ -48,6 +48,10 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     private Boolean visible = true;
 
     public CrownSideWindow HelpWindow;
+    /// <summary>
+    /// Readout in the bar under the map, where the minimaps write the cell under the mouse.
+    /// </summary>
+    public Label CursorLabel;
     private bool mouseDragging;
     public PathFinder MiniMap;
     public PathFinder2 Fog;
@@ -133,9 +137,9 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     {
         // A selected hunter moves the hover and destination markers onto its tile. Without one,
         // both markers are parked off screen.
-        if (e.GetSelectedHunter() != null)
+        if (e.GetHunter() != null)
         {
-            ShowHoverMarker(e.GetSelectedHunter().Hunter.x, e.GetSelectedHunter().Hunter.y);
+            ShowHoverMarker(e.GetHunter().Hunter.x, e.GetHunter().Hunter.y);
             return;
         }
         HideHoverMarker();
@@ -166,7 +170,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         Vector2 displacementInScreenPosition = camera.GetWorldPositionFromScreenPosition(originPosition);
         float xDifference = displacementInScreenPosition.X - mouseStartDragPosition.X;
         float yDifference = displacementInScreenPosition.Y - mouseStartDragPosition.Y;
-        camera.MoveTo((int)(camera.GetPosition().X - xDifference), (int)(camera.GetPosition().Y - yDifference));
+        camera.SetPosition(new Vector2((int)(camera.GetPosition().X - xDifference), (int)(camera.GetPosition().Y - yDifference)));
 
         // The marker lift shrinks as you zoom in but is capped once zoom reaches 1. For example,
         // zoom 0.5 gives 25 / 0.5 = 50 world units, while zoom 2 is clamped to 1 and gives 25.
@@ -214,7 +218,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         {
             for (int column = 0; column < grid.Width(); column++)
             {
-                Cell cell = grid.rows[row].Cells[column];
+                Cell cell = grid.rows[row].Entries[column];
                 if (cell.IsOwn)
                 {
                     AnimatedSpriteInstance instance = markerSprite.CreateInstance();
@@ -231,7 +235,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                     // HasFriendly is taken to mean this finds a hunter. If no label is found for
                     // the user, the marker falls back to green.
                     Hunter friendly = cell.Hunters.FirstOrDefault(hunter => hunter.Player.IsFriendlyPlayer);
-                    LabelEntry label = GetGameStatus().GamePlayerManager.GetLabelEntry(friendly.Player.FriendlyPlayerDetail.User);
+                    LabelEntry label = GetGameStatus().GamePlayerManager.GetPlayer(friendly.Player.FriendlyPlayerDetail.User);
                     AnimatedSpriteInstance instance = markerSprite.CreateInstance();
                     instance.Scale = 0.6f / GetCamera().GetZoom();
                     if (label != null)
@@ -343,11 +347,11 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         {
             for (int column = 0; column < grid.Width(); column++)
             {
-                Cell cell = grid.rows[row].Cells[column];
+                Cell cell = grid.rows[row].Entries[column];
                 TileRenderState lm = cell.RenderState;
                 lm.Reset();
                 lm.showItems = cell.HasItems && detailsButton.IsToggled();
-                lm.showDeaths = cell.HasDeaths() && highlightButton.IsToggled();
+                lm.showDeaths = cell.HasSpawnCoin && highlightButton.IsToggled();
                 bool anyMark = false;
                 for (int team = 0; team < 4; team++)
                 {
@@ -378,13 +382,13 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                 lm.showDetails = detailsButton.IsToggled();
                 // Detail overlays disappear when zoomed out. Hunter counts, XP and names need zoom
                 // above 0.3, while the icons only need 0.25 or more.
-                lm.xp = cell.XP > 0f && detailsButton.IsToggled() && anyMark && GetCamera().GetZoom() > 0.3f;
-                lm.immuneToFire = cell.ImmuneToFire && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
-                lm.cantMove = cell.CantMove && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
+                lm.xp = cell.CoinValue > 0f && detailsButton.IsToggled() && anyMark && GetCamera().GetZoom() > 0.3f;
+                lm.immuneToFire = cell.IsSpawnArea && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
+                lm.cantMove = cell.HasGeneral && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
                 lm.showHunters = cell.Hunters.Count > 0 && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
                 lm.showHunterCounts = cell.Hunters.Count > 0 && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.3f;
                 lm.walkable = cell.IsWalkable;
-                lm.peaceful = cell.IsPeaceful;
+                lm.peaceful = cell.IsSpawnArea;
                 lm.hasMarks = anyMark;
                 lm.showHunterNames = anyMark && namesButton.IsToggled() && GetCamera().GetZoom() > 0.3f;
                 lm.setLifeStatVisible(cell.HasLife() && GetCamera().GetZoom() > 0.3f);
@@ -451,7 +455,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         {
             for (int column = 0; column < grid.Width(); column++)
             {
-                Cell cell = grid.rows[row].Cells[column];
+                Cell cell = grid.rows[row].Entries[column];
                 if (cell.HasLife())
                 {
                     AddLifeMarker(cell, offset);
@@ -483,10 +487,10 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         int alpha;
         // Life above 50 is fully opaque. Below that, each missing point removes 4 from alpha. For
         // example, life 50 gives 255, life 30 gives 175, and life 0 gives 55.
-        if (cell.Life.life > 50)
+        if (cell.Bank.life > 50)
             alpha = 255;
         else
-            alpha = 255 - (50 - cell.Life.life) * 4;
+            alpha = 255 - (50 - cell.Bank.life) * 4;
         instance.Tint = new Color((int)tint.R, (int)tint.G, (int)tint.B, alpha);
         instance.StateName = StringTable.Get(-1916508271);
         instance.Position = cell.GetPosition(true) - offset;
@@ -568,7 +572,8 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         {
             if (GetGameStatus().MyTroopsManager.GetSelectedHunter() == null)
                 return;
-            GetGameStatus().MyTroopsManager.FollowHunter(GetGameStatus().MyTroopsManager.GetSelectedHunter().Hunter.Name);
+            Hunter followed = GetGameStatus().MyTroopsManager.GetSelectedHunter().Hunter;
+            SelectTile(followed.x, followed.y, followed, true);
         })));
         toolbar.AddChild(new UiElement(StringTable.Get(-1916508516), buttonSheet, 2, new PayloadHandler(button =>
         {
@@ -627,13 +632,13 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     /// Does nothing without a selected hunter or when the troop manager refuses the move. queue is
     /// passed straight through to MoveHunter.
     /// </summary>
-    private void MoveSelectedHunter(UiElement source, Point target, bool queue)
+    public void MoveSelectedHunter(UiElement source, Point target, bool queue)
     {
         if (GetGameStatus().MyTroopsManager.GetSelectedHunter() == null)
             return;
 
         Hunter hunter = GetGameStatus().MyTroopsManager.GetSelectedHunter().Hunter;
-        if (GetGameStatus().MyTroopsManager.CanMove(hunter))
+        if (GetGameStatus().MyTroopsManager.CanHunterMove(hunter))
         {
             Point destination = target;
             // A target of Point.Zero is read as "use the tile under the mouse", so cell (0, 0)
@@ -641,10 +646,10 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             if (destination == Point.Zero)
             {
                 int gridX, gridY;
-                grid.ToCell(camera.GetWorldPositionFromScreenPosition(game.PauseMenu.MousePosition), out gridX, out gridY);
+                grid.ToCell(camera.GetWorldPositionFromScreenPosition(game.PauseMenu.position), out gridX, out gridY);
                 destination = new Point(gridX, gridY);
             }
-            GetGameStatus().MyTroopsManager.MoveHunter(hunter, destination, queue);
+            GetGameStatus().MyTroopsManager.TryMoveHunter(hunter, destination, queue);
         }
     }
 
@@ -769,6 +774,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
 
         CreateCamera();
         CreateHelpWindow();
+        CreateCursorLabel();
         game.TimerService.SetCamera(camera);
         MiniMap = new PathFinder(grid);
         Fog = new PathFinder2(grid);
@@ -839,7 +845,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             Vector2 displacementInScreenPosition = camera.GetWorldPositionFromScreenPosition(originPosition);
             float xDifference = displacementInScreenPosition.X - mouseStartDragPosition.X;
             float yDifference = displacementInScreenPosition.Y - mouseStartDragPosition.Y;
-            camera.MoveTo((int)(camera.GetPosition().X - xDifference), (int)(camera.GetPosition().Y - yDifference));
+            camera.SetPosition(new Vector2((int)(camera.GetPosition().X - xDifference), (int)(camera.GetPosition().Y - yDifference)));
             RefreshTileStates();
         }));
         camera.SubscribeZoomChanged(new System.EventHandler(HandleCameraZoom));
@@ -865,6 +871,16 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         MainGame.GuiManager.Add(HelpWindow);
     }
 
+    private void CreateCursorLabel()
+    {
+        CursorLabel = new Label(MainGame.GuiManager);
+        CursorLabel.Init();
+        CursorLabel.Passive = true;
+        CursorLabel.SetPosition(mapViewport.X, mapViewport.Y + mapViewport.Height);
+        CursorLabel.SetSize(200, 20);
+        MainGame.GuiManager.Add(CursorLabel);
+    }
+
     #endregion Initialization
 
     #region Mouse Check/Handling
@@ -884,7 +900,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             return !game.MessagePanel.IsAvailable();
         };
 
-        if (checkControlsAreNotVisible() && !game.PauseMenu.IsActive())
+        if (checkControlsAreNotVisible() && !game.PauseMenu.IsMenuOpen())
         {
             Viewport viewport = GetCamera().GetViewport();
             if (viewport.Bounds.Contains(e.Position))
@@ -929,7 +945,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             // axis, so a small jitter still counts as a click.
             if (xDifference > minScrollMove || yDifference > minScrollMove)
             {
-                if (CanHandleMouse(args) && !game.PauseMenu.IsActive())
+                if (CanHandleMouse(args) && !game.PauseMenu.IsMenuOpen())
                     mouseDragging = true;
             }
         }
@@ -966,7 +982,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             Cell selected = grid.GetCell((short)gridX, (short)gridY);
             if (args.Button == MouseButton.Left)
             {
-                if (selected.IsSelectable)
+                if (selected.IsWalkable)
                 {
                     SelectTile(selected.GetX(), selected.GetY(), null, false);
                     args.Handled = true;
@@ -1005,7 +1021,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         {
             if (!game.MessagePanel.IsAvailable())
             {
-                return !game.PauseMenu.IsActive() || args.Button == MouseButton.Right;
+                return !game.PauseMenu.IsMenuOpen() || args.Button == MouseButton.Right;
             }
         }
         return false;
@@ -1126,11 +1142,11 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             if (lm.showDeaths)
             {
                 spriteBatch.Draw(killedMesh, absolutePosition, Color.White);
-                SpriteBatchTextExtensions.DrawCenteredString(spriteBatch, fontBig, sq.DeathCount.ToString(StringTable.Get(-1916508935)), new Rectangle((int)absolutePosition.X, (int)absolutePosition.Y, grid.CellWidth(), grid.CellHeight()), TextAlignment.Center, Color.Black);
+                SpriteBatchTextExtensions.DrawCenteredString(spriteBatch, fontBig, sq.SpawnCoinValue.ToString(StringTable.Get(-1916508935)), new Rectangle((int)absolutePosition.X, (int)absolutePosition.Y, grid.CellWidth(), grid.CellHeight()), TextAlignment.Center, Color.Black);
             }
-            else if (sq.HadDeaths)
+            else if (sq.HasSpawnCoin)
                 spriteBatch.Draw(killedMesh, absolutePosition, new Color(80, 80, 80, 80));
-            if (sq.IsMissed)
+            if (sq.HasHeart)
             {
                 spriteBatch.Draw(missedMesh, absolutePosition, Color.White);
             }
@@ -1181,9 +1197,9 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             // Index 0 in the visibility values means no wall or door. Peaceful cells draw them
             // faded.
             if (sq.VisibilityValues[1] != 0) //Draw walls
-                spriteBatch.Draw(grid.GetTileSheet().Texture, absolutePosition, grid.GetTileSheet().GetFrameRectangle(sq.VisibilityValues[1]), sq.IsPeaceful ? new Color(60, 60, 60, 60) : Color.White);
+                spriteBatch.Draw(grid.GetTileSheet().Texture, absolutePosition, grid.GetTileSheet().GetFrameRectangle(sq.VisibilityValues[1]), sq.IsSpawnArea ? new Color(60, 60, 60, 60) : Color.White);
             if (sq.VisibilityValues[2] != 0) //Draw door
-                spriteBatch.Draw(grid.GetTileSheet().Texture, absolutePosition, grid.GetTileSheet().GetFrameRectangle(sq.VisibilityValues[2]), sq.IsPeaceful ? new Color(60, 60, 60, 60) : Color.White);
+                spriteBatch.Draw(grid.GetTileSheet().Texture, absolutePosition, grid.GetTileSheet().GetFrameRectangle(sq.VisibilityValues[2]), sq.IsSpawnArea ? new Color(60, 60, 60, 60) : Color.White);
         }
 
         for (int i = 0; i < squares.Count; i++)
@@ -1200,32 +1216,32 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                 Color xpColor;
                 // XP bands go from small orange text up to large yellow text. For example, XP 3 is
                 // drawn at scale 0.9, and XP 30 at scale 1.5.
-                if (sq.XP <= 1f)
+                if (sq.CoinValue <= 1f)
                 {
                     xpScale = 0.7f;
                     xpColor = new Color(255, 150, 0, 255);
                 }
-                else if (sq.XP < 2f)
+                else if (sq.CoinValue < 2f)
                 {
                     xpScale = 0.85f;
                     xpColor = new Color(255, 170, 0, 255);
                 }
-                else if (sq.XP < 4f)
+                else if (sq.CoinValue < 4f)
                 {
                     xpScale = 0.9f;
                     xpColor = new Color(255, 200, 0, 255);
                 }
-                else if (sq.XP < 10f)
+                else if (sq.CoinValue < 10f)
                 {
                     xpScale = 1f;
                     xpColor = new Color(255, 215, 0, 255);
                 }
-                else if (sq.XP < 15f)
+                else if (sq.CoinValue < 15f)
                 {
                     xpScale = 1.1f;
                     xpColor = new Color(255, 230, 0, 255);
                 }
-                else if (sq.XP < 25f)
+                else if (sq.CoinValue < 25f)
                 {
                     xpScale = 1.3f;
                     xpColor = new Color(255, 255, 0, 255);
@@ -1235,7 +1251,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                     xpScale = 1.5f;
                     xpColor = new Color(255, 255, 0, 255);
                 }
-                SpriteBatchTextExtensions.DrawCenteredString(spriteBatch, fontBig, sq.XP.ToString(StringTable.Get(-1916508935)), new Rectangle((int)absolutePosition.X, (int)absolutePosition.Y - (tileFont.LineSpacing >> 1), grid.CellWidth(), tileFont.LineSpacing), TextAlignment.Center, xpColor, xpScale);
+                SpriteBatchTextExtensions.DrawCenteredString(spriteBatch, fontBig, sq.CoinValue.ToString(StringTable.Get(-1916508935)), new Rectangle((int)absolutePosition.X, (int)absolutePosition.Y - (tileFont.LineSpacing >> 1), grid.CellWidth(), tileFont.LineSpacing), TextAlignment.Center, xpColor, xpScale);
             }
             if (lm.isLifeStatVisible())
             {
@@ -1243,22 +1259,22 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                 Color lifeColor;
                 // Low life is drawn larger and in warning colours. For example, life 3 is drawn at
                 // scale 1.6 in coral, and life 60 at scale 1 in white.
-                if (sq.Life.life < 5)
+                if (sq.Bank.life < 5)
                 {
                     lifeScale = 1.6f;
                     lifeColor = Color.LightCoral;
                 }
-                else if (sq.Life.life < 10)
+                else if (sq.Bank.life < 10)
                 {
                     lifeScale = 1.4f;
                     lifeColor = Color.LightSeaGreen;
                 }
-                else if (sq.Life.life < 25)
+                else if (sq.Bank.life < 25)
                 {
                     lifeScale = 1.2f;
                     lifeColor = Color.LightGray;
                 }
-                else if (sq.Life.life < 50)
+                else if (sq.Bank.life < 50)
                 {
                     lifeScale = 1f;
                     lifeColor = Color.Gold;
@@ -1268,7 +1284,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                     lifeScale = 1f;
                     lifeColor = Color.White;
                 }
-                SpriteBatchTextExtensions.DrawCenteredString(spriteBatch, fontBig, sq.Life.life.ToString(), new Rectangle((int)absolutePosition.X, (int)absolutePosition.Y + grid.CellHeight() - (tileFont.LineSpacing >> 1), grid.CellWidth(), tileFont.LineSpacing), TextAlignment.TopCenter, lifeColor, lifeScale);
+                SpriteBatchTextExtensions.DrawCenteredString(spriteBatch, fontBig, sq.Bank.life.ToString(), new Rectangle((int)absolutePosition.X, (int)absolutePosition.Y + grid.CellHeight() - (tileFont.LineSpacing >> 1), grid.CellWidth(), tileFont.LineSpacing), TextAlignment.TopCenter, lifeColor, lifeScale);
             }
             if (lm.showHunterNames)
             {
@@ -1290,11 +1306,11 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             }
 
             // Draw in the resulting animation(s).
-            if (sq.RenderState.showHunterNames && sq.GetResultingAnimations().Count > 0)
+            if (sq.RenderState.showHunterNames && sq.GetOverlays().Count > 0)
             {
-                for (int k = 0; k < sq.GetResultingAnimations().Count; k++)
+                for (int k = 0; k < sq.GetOverlays().Count; k++)
                 {
-                    sq.GetResultingAnimations()[k].Draw(gameTime, spriteBatch, GetCamera().GetZoom());
+                    sq.GetOverlays()[k].DrawImages(gameTime, spriteBatch, GetCamera().GetZoom());
                 }
             }
         }

@@ -128,25 +128,25 @@ public sealed class HuntGrid
 				row.Entries.Add(item);
 				if ((num4 == 0 && num3 >= 0 && num3 < num2) || (num3 == 0 && num4 >= 0 && num4 < num2))
 				{
-					item.axx = true;
-					item.axy = Color.Yellow;
+					item.IsSpawnArea = true;
+					item.SpawnColor = Color.Yellow;
 				}
 				// This chain is separate from the yellow check, so a cell matching both keeps the
 				// later color.
 				if ((num4 == Width() - 1 && num3 >= 0 && num3 < num2) || (num3 == 0 && num4 >= Width() - num2 && num4 < Width()))
 				{
-					item.axx = true;
-					item.axy = Color.LightCoral;
+					item.IsSpawnArea = true;
+					item.SpawnColor = Color.LightCoral;
 				}
 				else if ((num4 == Width() - 1 && num3 >= Height() - num2 && num3 < Height()) || (num3 == Height() - 1 && num4 >= Width() - num2 && num4 < Width()))
 				{
-					item.axx = true;
-					item.axy = Color.LightGreen;
+					item.IsSpawnArea = true;
+					item.SpawnColor = Color.LightGreen;
 				}
 				else if ((num4 == 0 && num3 >= Height() - num2 && num3 < Height()) || (num3 == Height() - 1 && num4 >= 0 && num4 < 15))
 				{
-					item.axx = true;
-					item.axy = Color.LightBlue;
+					item.IsSpawnArea = true;
+					item.SpawnColor = Color.LightBlue;
 				}
 			}
 			rows.Add(row);
@@ -170,7 +170,7 @@ public sealed class HuntGrid
 						// remaining cells unchanged, and a bad number throws out of the
 						// constructor.
 						int bombRadius = int.Parse(array2[(int)num6]);
-						rows[(int)num5].Entries[(int)num6].azh(bombRadius);
+						rows[(int)num5].Entries[(int)num6].AddVisibilityValue(bombRadius);
 					}
 					num5 += 1;
 				}
@@ -198,7 +198,7 @@ public sealed class HuntGrid
 						for (short num8 = 0; num8 < array3.Length; num8 += 1)
 						{
 							int bombRadius2 = int.Parse(array3[(int)num8]);
-							rows[(int)num7].Entries[(int)num8].azh(bombRadius2);
+							rows[(int)num7].Entries[(int)num8].AddVisibilityValue(bombRadius2);
 						}
 						num7 += 1;
 					}
@@ -226,7 +226,7 @@ public sealed class HuntGrid
 							for (short num10 = 0; num10 < array4.Length; num10 += 1)
 							{
 								int bombRadius3 = int.Parse(array4[(int)num10]);
-								rows[(int)num9].Entries[(int)num10].azh(bombRadius3);
+								rows[(int)num9].Entries[(int)num10].AddVisibilityValue(bombRadius3);
 							}
 							num9 += 1;
 						}
@@ -260,8 +260,8 @@ public sealed class HuntGrid
 								for (int i = 0; i < array5.Length; i += 2)
 								{
 									Cell cellInfo = this.GetCell(short.Parse(array5[i]), short.Parse(array5[i + 1]));
-									cellInfo.axz = true;
-									cellInfo.aya = ageCollapse;
+									cellInfo.HasSpawnCoin = true;
+									cellInfo.SpawnCoinValue = ageCollapse;
 								}
 							}
 						}
@@ -288,14 +288,14 @@ public sealed class HuntGrid
 			this.ClearSelection();
 		}
 		Cell item = this.rows[y].Entries[x];
-		item.axv = true;
+		item.IsSelected = true;
 		this.playerCells.Add(this.rows[y].Entries[x]);
 	}
 	public void ClearSelection()
 	{
 		for (int i = 0; i < this.playerCells.Count; i++)
 		{
-			this.playerCells[i].axv = false;
+			this.playerCells[i].IsSelected = false;
 		}
 		this.playerCells.Clear();
 	}
@@ -388,7 +388,7 @@ public sealed class HuntGrid
 			EntryHolder row = this.rows[i];
 			for (int j = 0; j < row.Entries.Count; j++)
 			{
-				row.Entries[j].azi();
+				row.Entries[j].Reset();
 			}
 		}
 	}
@@ -398,11 +398,11 @@ public sealed class HuntGrid
 	/// </summary>
 	internal List<Cell> GetCellsInView(Camera camera)
 	{
-		Rectangle bounds = camera.dcu().Bounds;
-		Vector2 vector = camera.ddt(new Vector2(0f, 0f));
-		Vector2 vector2 = camera.ddt(new Vector2((float)bounds.Width, 0f));
-		Vector2 vector3 = camera.ddt(new Vector2((float)bounds.Width, (float)bounds.Height));
-		Vector2 vector4 = camera.ddt(new Vector2(0f, (float)bounds.Height));
+		Rectangle bounds = camera.GetViewport().Bounds;
+		Vector2 vector = camera.GetWorldPositionFromScreenPosition(new Vector2(0f, 0f));
+		Vector2 vector2 = camera.GetWorldPositionFromScreenPosition(new Vector2((float)bounds.Width, 0f));
+		Vector2 vector3 = camera.GetWorldPositionFromScreenPosition(new Vector2((float)bounds.Width, (float)bounds.Height));
+		Vector2 vector4 = camera.GetWorldPositionFromScreenPosition(new Vector2(0f, (float)bounds.Height));
 		float num = Math.Min(vector.X, vector2.X);
 		num = Math.Min(num, vector3.X);
 		num = Math.Min(num, vector4.X);

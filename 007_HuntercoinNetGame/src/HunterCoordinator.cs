@@ -348,7 +348,7 @@ public sealed class HunterCoordinator
 
         // Nothing is queued when the destination equals the start or the target cell cannot be
         // walked on.
-        if (lastPosition != destination && _world.GetCell((short) destination.X, (short) destination.Y).Walkable)
+        if (lastPosition != destination && _world.GetCell((short) destination.X, (short) destination.Y).IsWalkable)
         {
             var pathForLast = _gridPathFinder.FindPath(lastPosition, destination);
             if (pathForLast.Count > 0)
@@ -393,7 +393,7 @@ public sealed class HunterCoordinator
         try
         {
             var path = _pathFinder.BuildPath(
-                view.startPoint,
+                view.lastMovement,
                 view.points.ToList(),
                 Path2.PathMode.Road);
 
@@ -433,11 +433,11 @@ public sealed class HunterCoordinator
 
         // Despite the name, this holds the names of the players present in the new round. A
         // tracked player missing from it is treated as dead.
-        string[] oldPlayersThatNotExistNow = context.RoundPlayers.Select(v => v.Name).ToArray();
+        string[] oldPlayersThatNotExistNow = context.AlivePlayers.Select(v => v.Name).ToArray();
         // Names tracked before this sync. Any round player not in it counts as newly joined.
         string[] newPlayersInFlight = GetUserPlayers().Select(v => v.Player.Name).ToArray();
 
-        var newPlayersConnect = context.RoundPlayers.Where(v => !newPlayersInFlight.Contains(v.Name)).ToList();
+        var newPlayersConnect = context.AlivePlayers.Where(v => !newPlayersInFlight.Contains(v.Name)).ToList();
         // The join alarm is muted when the connection was lost, so a reconnect that re-adds every
         // player does not sound it.
         if (newPlayersConnect.Count > 0 && !lostConnection)
@@ -499,7 +499,7 @@ public sealed class HunterCoordinator
 
             // The player object is replaced by the fresh snapshot copy. Find cannot return null
             // here, because the name was taken from RoundPlayers.
-            oldPlayer.Player = context.RoundPlayers.Find((by) => oldPlayer.Player.Name == by.Name);
+            oldPlayer.Player = context.AlivePlayers.Find((by) => oldPlayer.Player.Name == by.Name);
 
 
             // Once the chain reports no pending transaction, entries still marked Pending are
@@ -525,9 +525,8 @@ public sealed class HunterCoordinator
                 {
                     needLost = true;
 
-                    // FlushQueuedUpdates is passed the bare hunter name, not the full name, so its
-                    // player lookup depends on what Player.GetPlayerName returns for that input.
-                    FlushQueuedUpdates(userHunter.Hunter.Name);
+                    // The full name finds the player, so the dead hunter's queued paths go too.
+                    FlushQueuedUpdates(userHunter.Hunter.FullName);
 
                     oldPlayer.UserHunters.RemoveAt(i);
                     oldPlayer.DeadUserHuntersNames.Add(userHunter.Hunter.FullName);
@@ -565,7 +564,7 @@ public sealed class HunterCoordinator
 
                 // The hunter's cell is marked as occupied overall and also occupied for this
                 // player's color index, in one chained assignment.
-                cell.occupied = cell.occupiedByColor[(int) oldPlayer.Player.color] = true;
+                cell.IsOwn = cell.OwnTeams[(int) oldPlayer.Player.color] = true;
 
                 this.UpdatePathForHunter(oldHunter);
             }
@@ -608,7 +607,7 @@ public sealed class HunterCoordinator
                 Vector2 wayPoint = new Vector2(hunter.Waypoints[0], hunter.Waypoints[1]);
                 _pathFinder.AdvanceAlongPath(ref postPos, ref oldPos, new List<Vector2> {wayPoint});
 
-                view.startPoint = oldPos;
+                view.lastMovement = oldPos;
                 var lastPosition = new Point((int) oldPos.X, (int) oldPos.Y);
 
                 // A path that was never extended is re-routed directly from the new start to its
@@ -619,7 +618,7 @@ public sealed class HunterCoordinator
                         lastPosition,
                         new Point((int)view.points.Last().X, (int)view.points.Last().Y));
                     view.points = _pathFinder.SimplifyPath(
-                        new Vector2(view.startPoint.X, view.startPoint.Y),
+                        new Vector2(view.lastMovement.X, view.lastMovement.Y),
                         listForShow);
                 }
                 else
@@ -642,7 +641,7 @@ public sealed class HunterCoordinator
                         new Point((int)wayPointer.X, (int)wayPointer.Y));
 
                     view.points = _pathFinder.SimplifyPath(
-                        new Vector2(view.startPoint.X, view.startPoint.Y),
+                        new Vector2(view.lastMovement.X, view.lastMovement.Y),
                         listForShow);
 
                     for (int i = pointerIterator; i < view.endpoints.Count; i++)
@@ -771,7 +770,7 @@ public sealed class HunterCoordinator
         if (errorResult == null)
         {
             GetReservedPlayers().Add(
-                new ReservedPlayer(name, nameNewTransaction, privateKey));
+                new ReservedPlayer(name, privateKey, nameNewTransaction));
 
             SaveReservedPlayers();
 

@@ -57,7 +57,7 @@ public class JsonRpcClient : IConfigStore
     public void ClearEntry(string s)
     { Invoke("generate", s); }
 
-    public string getaccountaddress(string s)
+    public string GetValue(string s)
     { return Invoke("getaccountaddress", s)["result"].ToString(); }
 
     public string GetDisplayName(string sName)
@@ -109,7 +109,7 @@ public class JsonRpcClient : IConfigStore
     public string GetSectionName(string sName)
     { return Invoke("rpc_method_placeholder_2", sName)["result"].ToString(); }
 
-    public float get_speed(string sName, int nmMinimalConfirmations = 1)
+    public float GetAdjustedValue(string sName, int nmMinimalConfirmations = 1)
     { return (float)Invoke("get_speed", sName, nmMinimalConfirmations)["result"]; }
 
     public float GetBaseValue(string sName, int nmMinimalConfirmations = 1)
@@ -128,10 +128,10 @@ public class JsonRpcClient : IConfigStore
     public bool HasKey(string sName)
     { return (bool)Invoke("rpc_method_placeholder_3", sName)["result"]; }
 
-    public string GetTextResult(string sValue = "")
+    public string GetDescription(string sValue = "")
     { return Invoke("rpc_method_placeholder_4", sValue)["result"].ToString(); }
 
-    public JObject getmymemo(int nmTreasures = 1)
+    public JObject GetItemDetails(int nmTreasures = 1)
     { return Invoke("getmymemo", nmTreasures)["result"] as JObject; }
 
     public JArray GetItemList(int nmTreasures = 1, bool bAddEnemiesMemo = false)
@@ -139,7 +139,7 @@ public class JsonRpcClient : IConfigStore
     public JArray GetFilteredItemList(int nmTreasures = 1, bool bAddEnemiesMemo = false)
     { return Invoke("getmymemora_fast", nmTreasures, bAddEnemiesMemo)["result"] as JArray; }
 
-    public JArray getrichlist(string sKind, int nmLastSeconds = 10)
+    public JArray GetEntries(string sKind, int nmLastSeconds = 10)
     { return Invoke("getrichlist", sKind, nmLastSeconds)["result"] as JArray; }
 
     public bool TryApplyRule(string sAccount, string sAddress, float nmMoveHuncoins, int minconf = 1, string comment = "")

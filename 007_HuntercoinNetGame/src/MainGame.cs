@@ -51,16 +51,16 @@ public sealed class MainGame : Game,
 	public PlayerSession ErrorReporter;
 	public MapComponent MapController;
 	public PathOverlayComponent ConnectionManager;
-	public ChatOverlay ChatPanel;
+	public FpsCounter ChatPanel;
 	public AnimationManager TimerService;
 	public ClientGameStatus GameStatus;
 	public AlarmSoundPlayer MenuScreen;
 	public ParallaxBackground DebugWindow;
 	public HunterOverlayManager AudioManager;
 	public CountdownComponent ScoreBoard;
-	public OptionsScreen PauseMenu;
+	public CursorOverlay PauseMenu;
 	public GameBrowserForm MessagePanel;
-	public MatchLauncherService MatchLauncher;
+	public UriCommandHandler MatchLauncher;
 	public Wallet Wallet;
 	public static Logger Log;
 	public List<GameScene> GameLayers;
@@ -241,7 +241,7 @@ public sealed class MainGame : Game,
 		{
 			try
 			{
-				MessagePanel.AppendTextToChat(DateTime.Now, StringTable.Get(-1916518906), logmsg, null);
+				MessagePanel.AddChatMessage(DateTime.Now, StringTable.Get(-1916518906), logmsg, null);
 				// While the daemon is not Ready, errors are also pushed to the status display, so
 				// a failed startup is visible to the player.
 				if (DaemonHost.GetState() != ClientStates.LoadState.Ready)
@@ -278,7 +278,7 @@ public sealed class MainGame : Game,
 		}
 		if (MessagePanel != null)
 		{
-			MessagePanel.AppendTextToChat(DateTime.Now, StringTable.Get(-1916530882), message, null);
+			MessagePanel.AddChatMessage(DateTime.Now, StringTable.Get(-1916530882), message, null);
 			if (DaemonHost.GetState() != ClientStates.LoadState.Ready)
 			{
 				MessagePanel.SendKeyValueUpdate(StringTable.Get(-1916509403), message);
@@ -437,11 +437,11 @@ public sealed class MainGame : Game,
 		ConnectionManager = new PathOverlayComponent(this);
 		AudioManager = new HunterOverlayManager(this);
 
-		PauseMenu = new OptionsScreen(this);
+		PauseMenu = new CursorOverlay(this);
 		PauseMenu.Enabled = false;
 		PauseMenu.Visible = false;
 
-		ChatPanel = new ChatOverlay(this);
+		ChatPanel = new FpsCounter(this);
 		ChatPanel.Enabled = false;
 		ChatPanel.Visible = false;
 
@@ -459,7 +459,7 @@ public sealed class MainGame : Game,
 		MessagePanel.Enabled = true;
 		MessagePanel.Visible = true;
 
-		MatchLauncher = new MatchLauncherService(this, MessagePanel);
+		MatchLauncher = new UriCommandHandler(this, MessagePanel);
 
 		DaemonHost = new ClientStates(this, GameStatus);
 		// The daemon component stays disabled until a connection event enables it.
@@ -478,7 +478,7 @@ public sealed class MainGame : Game,
 		Components.Add(PauseMenu);
 		Components.Add(GameStatus);
 		Components.Add(MessagePanel);
-		Components.Add(new Scroll(this, GuiManager));
+		Components.Add(new GuiComponent(this, GuiManager));
 		Components.Add(ChatPanel);
 		Components.Add(ScoreBoard);
 		// Gives this component a fixed position in the draw order relative to the other
@@ -509,7 +509,7 @@ public sealed class MainGame : Game,
 				MessagePanel.RequestStatus();
 				// The panel is expected to call ExitGame once logout completes. Otherwise the game
 				// stays open.
-				MessagePanel.GameNetworkSendLogoutRequestAndDisconnect();
+				MessagePanel.Logout();
 			}
 			else
 			{
@@ -520,9 +520,9 @@ public sealed class MainGame : Game,
 
 	private void OnKeyPress(Object sender, TomShane.Neoforce.Controls.KeyEventArgs e)
 	{
-		if ((e.Key == Keys.Escape) && (!e.Handled) && PauseMenu.CheckVisible())
+		if ((e.Key == Keys.Escape) && (!e.Handled) && PauseMenu.IsMenuOpen())
 		{
-			PauseMenu.Escape();
+			PauseMenu.Hide();
 		}
 	}
 
@@ -687,25 +687,25 @@ public sealed class MainGame : Game,
 		{
 			if (buttonPress(ks, Keys.F1))
 			{
-				MessagePanel.ShowAbout();
+				MessagePanel.ToggleSound();
 			}
 			else if (buttonPress(ks, Keys.F5))
 			{
 				// F5 to F8 centre the camera on the map corners, cells (0,0), (501,0), (501,501)
 				// and (0,501). This assumes a map with at least 502 cells on each side.
-				WorldScreen.GetCamera().LookAt(MapController.GetMap().GetCellPosition(0, 0, true));
+				WorldScreen.GetCamera().SetPosition(MapController.GetMap().CellToPosition(0, 0, true));
 			}
 			else if (buttonPress(ks, Keys.F6))
 			{
-				WorldScreen.GetCamera().LookAt(MapController.GetMap().GetCellPosition(501, 0, true));
+				WorldScreen.GetCamera().SetPosition(MapController.GetMap().CellToPosition(501, 0, true));
 			}
 			else if (buttonPress(ks, Keys.F7))
 			{
-				WorldScreen.GetCamera().LookAt(MapController.GetMap().GetCellPosition(501, 501, true));
+				WorldScreen.GetCamera().SetPosition(MapController.GetMap().CellToPosition(501, 501, true));
 			}
 			else if (buttonPress(ks, Keys.F8))
 			{
-				WorldScreen.GetCamera().LookAt(MapController.GetMap().GetCellPosition(0, 501, true));
+				WorldScreen.GetCamera().SetPosition(MapController.GetMap().CellToPosition(0, 501, true));
 			}
 			else if (buttonPress(ks, Keys.F12)) {
 				drawScreenshot = true;
@@ -939,14 +939,14 @@ public sealed class MainGame : Game,
 
 	public void ToggleMenu() {
 		if (WorldScreen != null) {
-			if (WorldScreen.HelpWindow.IsHidden()) {
+			if (!WorldScreen.HelpWindow.Visible) {
 				WorldScreen.HelpWindow.Visible = true;
 				WorldScreen.HelpWindow.CenterIn(WorldScreen.GetViewport().Bounds);
-				WorldScreen.HelpWindow.Activate();
+				WorldScreen.HelpWindow.Expand();
 				return;
 			}
 			WorldScreen.HelpWindow.Visible = false;
-			WorldScreen.HelpWindow.Deactivate();
+			WorldScreen.HelpWindow.Collapse();
 		}
 	}
 
@@ -1068,14 +1068,14 @@ public sealed class MainGame : Game,
 
 	public void Handle(GameEventMessage e)
 	{
-		MessagePanel.RefreshState();
+		MessagePanel.NotifyConnectionLost();
 	}
 
 	public void Handle(SecondaryEvent e)
 	{
-		MessagePanel.ResetPlayers();
+		MessagePanel.NotifyConnectionRestored();
 		MessagePanel.RequestPlayerList();
-		MessagePanel.ShowAbout();
+		MessagePanel.ToggleSound();
 	}
 
 	public void Handle(GameLoadFail e)
@@ -1091,19 +1091,19 @@ public sealed class MainGame : Game,
 	public void Handle(ConnectSuccess e)
 	{
 		DaemonHost.Enabled = true;
-		MessagePanel.OnConnected();
+		MessagePanel.HidePlans();
 	}
 
 	public void Handle(ConnectionEvent e)
 	{
 		DaemonHost.Enabled = false;
-		MessagePanel.SetConnectionState(false, null, null);
+		MessagePanel.ShowPlans(false, null, null);
 	}
 
 	public void Handle(PrimaryEvent e)
 	{
 		DaemonHost.Enabled = false;
-		MessagePanel.SetConnectionState(false, null, null);
+		MessagePanel.ShowPlans(false, null, null);
 	}
 
 	public void Handle(NamedEvent2 e)
@@ -1126,12 +1126,12 @@ public sealed class MainGame : Game,
 		{
 			status = string.Format(StringTable.Get(-1916509920), e.GetNumber());
 		}
-		MessagePanel.SetConnectionState(true, null, status);
+		MessagePanel.ShowPlans(true, null, status);
 	}
 
 	public void Handle(MessageEvent e)
 	{
-		MessagePanel.ShowNotice(string.Format(StringTable.Get(-1916509716), e.GetMessage()));
+		MessagePanel.LoadLoginPage(string.Format(StringTable.Get(-1916509716), e.GetMessage()));
 	}
 
 	#endregion

@@ -80,7 +80,7 @@ public sealed class MiniMap : Container {
         int y = (int)Math.Round(_scaleY * mea.Position.Y, 0);
 
 
-        _gameCore.WorldScreen.GetGameComponent().GoToPosition(x, y);
+        _gameCore.WorldScreen.GetCamera().SetPosition(new Vector2(x, y));
         mea.Handled = true;
     }
 
@@ -90,7 +90,7 @@ public sealed class MiniMap : Container {
 
         // Clamped so the readout never shows a position outside the grid.
         Vector2 position = _kingdomGame.ClampToGrid(new Vector2(x, y));
-        _gameCore.WorldScreen.MousePositionText.Text = string.Format("X:{0}, Y:{1}", (int)position.X, (int)position.Y);
+        _gameCore.WorldScreen.CursorLabel.Text = string.Format("X:{0}, Y:{1}", (int)position.X, (int)position.Y);
         
     }
 
@@ -115,7 +115,7 @@ public sealed class MiniMap : Container {
         for (short x = 0; x < _kingdomGame.Width(); x++) {
             for (short y = 0; y < _kingdomGame.Height(); y++) {
                 Cell t = _kingdomGame.GetCell(x, y);
-                Vector2 pos = t.GetTopLeftCordinatesAsVector(false);
+                Vector2 pos = t.GetPosition(false);
                 // Dividing by the scale maps world pixels to cache pixels; with 3 pixels per cell
                 // each cell lands on a 3x3 block.
                 int xC = (int)(pos.X / _scaleX);
@@ -124,12 +124,12 @@ public sealed class MiniMap : Container {
                 Rectangle destination = new Rectangle(xC, yC, _baseMapCacheScale, _baseMapCacheScale);
                 // Layer 0 is always drawn; layers 1 and 2 only when non-zero, so zero means an
                 // empty layer.
-                sB.Draw(_kingdomGame.GetTileSheet().Sprite, destination, _kingdomGame.GetTileSheet().GetSourceRectangle(t.BackgroundImage[0]), Color.White);
-                if(t.BackgroundImage[1] != 0) {
-                    sB.Draw(_kingdomGame.GetTileSheet().Sprite, destination, _kingdomGame.GetTileSheet().GetSourceRectangle(t.BackgroundImage[1]), Color.White);
+                sB.Draw(_kingdomGame.GetTileSheet().Texture, destination, _kingdomGame.GetTileSheet().GetFrameRectangle(t.VisibilityValues[0]), Color.White);
+                if(t.VisibilityValues[1] != 0) {
+                    sB.Draw(_kingdomGame.GetTileSheet().Texture, destination, _kingdomGame.GetTileSheet().GetFrameRectangle(t.VisibilityValues[1]), Color.White);
                 }
-                if (t.BackgroundImage[2] != 0) {
-                    sB.Draw(_kingdomGame.GetTileSheet().Sprite, destination, _kingdomGame.GetTileSheet().GetSourceRectangle(t.BackgroundImage[2]), Color.White);
+                if (t.VisibilityValues[2] != 0) {
+                    sB.Draw(_kingdomGame.GetTileSheet().Texture, destination, _kingdomGame.GetTileSheet().GetFrameRectangle(t.VisibilityValues[2]), Color.White);
                 }
             }
         }
@@ -192,32 +192,32 @@ public sealed class MiniMap : Container {
         for (int i = 0; i < _eventTiles.Count; i++) {
             Cell tile = _eventTiles[i];
 
-            if (GetShowMarkers() && tile.HasHunter) {
-                Vector2 ePosition = Vector2.Subtract((tile.GetTopLeftCordinatesAsVector(true) / scale), heroMarkerOffset);
+            if (GetShowMarkers() && tile.Hunters.Count > 0) {
+                Vector2 ePosition = Vector2.Subtract((tile.GetPosition(true) / scale), heroMarkerOffset);
                 renderer.SpriteBatch.Draw(_hunterMarker, new Rectangle((int)ePosition.X, (int)ePosition.Y, eSizeX, eSizeY), Color.White);
             }
 
-            if (GetShowRoutes() && tile.HasGameEvent()) {
-                Vector2 iPosition = Vector2.Subtract((tile.GetTopLeftCordinatesAsVector(true) / scale), iOffset);
+            if (GetShowRoutes() && tile.HasMovingHunters) {
+                Vector2 iPosition = Vector2.Subtract((tile.GetPosition(true) / scale), iOffset);
                 renderer.SpriteBatch.Draw(_eventMarker, new Rectangle((int)iPosition.X, (int)iPosition.Y, iSizeX, iSizeY), Color.White);
             }
 
-            if (GetShowTimers() && tile.CrownCount > 0) {
+            if (GetShowTimers() && tile.CoinValue > 0) {
                 // A count of 1500 gives 150, reduced by 90 to 60, so the marker is 61 times ratioX
                 // pixels wide; the loop keeps the size at or under 100 before the 1 is added.
-                float crownCount = tile.CrownCount / 10f;
+                float crownCount = tile.CoinValue / 10f;
                 for (; crownCount > 100f; crownCount -= 90f) {
                 }
 
                 yCSizeX = yCSizeY = (int)Math.Round(((1f + crownCount) * ratioX), 0);
                 eOffset = new Vector2(yCSizeX / 2, yCSizeY / 2);
-                Vector2 yCPosition = Vector2.Subtract((tile.GetTopLeftCordinatesAsVector(true) / scale), eOffset);
+                Vector2 yCPosition = Vector2.Subtract((tile.GetPosition(true) / scale), eOffset);
                 renderer.SpriteBatch.Draw(_yourCrownMarker, new Rectangle((int)yCPosition.X, (int)yCPosition.Y, yCSizeX, yCSizeY), Color.White);
             }
         }
 
         if (_gameCore.GameStatus.CrownInfo != null) {
-            Vector2 yCPosition = Vector2.Subtract(_kingdomGame.GetCell(_gameCore.GameStatus.CrownInfo.X, _gameCore.GameStatus.CrownInfo.Y).GetTopLeftCordinatesAsVector(true) / scale, yCOffset);
+            Vector2 yCPosition = Vector2.Subtract(_kingdomGame.GetCell(_gameCore.GameStatus.CrownInfo.X, _gameCore.GameStatus.CrownInfo.Y).GetPosition(true) / scale, yCOffset);
             renderer.SpriteBatch.Draw(_crownInfoMarker, new Rectangle((int)yCPosition.X, (int)yCPosition.Y, x, y), Color.White);
         }
 
@@ -236,7 +236,7 @@ public sealed class MiniMap : Container {
         for (short x = 0; x < _kingdomGame.Width(); x++) {
             for (short y = 0; y < _kingdomGame.Height(); y++) {
                 Cell tile = _kingdomGame.GetCell(x, y);
-                if (tile.HasHunter || tile.HasGameEvent() || (tile.CrownCount > 0)) {
+                if (tile.Hunters.Count > 0 || tile.HasMovingHunters || (tile.CoinValue > 0)) {
                     _eventTiles.Add(tile);
                 }
             }

@@ -74,23 +74,22 @@ public sealed class MinimapControl : Container
 
     public override void Init()
     {
-        // On resize the camera viewport follows the client rect and the camera position is reset
-        // to the panel centre.
+        // On resize the camera viewport follows the client rect and the camera origin is put at
+        // the panel centre.
         this.Resize += (s, e) =>
         {
             this.camera.SetViewport(new Viewport(this.ClientRect));
-            this.camera.SetPos(new Vector2(this.Width / 2, this.Height / 2));
+            this.camera.SetOrigin(new Vector2(this.Width / 2, this.Height / 2));
         };
         this.camera = new Camera(new Viewport(this.AbsoluteRect));
-        // 1.0 lies above the 0.2 maximum set below; what the camera does with it depends on
-        // Camera.
-        this.camera.setZoom(1.0f);
-        this.camera.setMinZoom(0.025f);
-        this.camera.setMaxZoom(0.2f);
-        this.camera.setBorders(new Rectangle(0, 0, this.map.PixelWidth(), this.map.PixelHeight()));
-        this.camera.SetPos(new Vector2(this.Width / 2, this.Height / 2));
+        // 1.0 lies above the 0.2 maximum set below, which then brings the zoom down to 0.2.
+        this.camera.SetZoom(1.0f);
+        this.camera.SetMinZoom(0.025f);
+        this.camera.SetMaxZoom(0.2f);
+        this.camera.SetLimits(new Rectangle(0, 0, this.map.PixelWidth(), this.map.PixelHeight()));
+        this.camera.SetOrigin(new Vector2(this.Width / 2, this.Height / 2));
         // Starts centred on the middle of the map in pixels.
-        this.camera.MoveTo(new Vector2(this.map.PixelWidth() / 2, this.map.PixelHeight() / 2));
+        this.camera.SetPosition(new Vector2(this.map.PixelWidth() / 2, this.map.PixelHeight() / 2));
         this.textureFace = this.game.GetTexture("FormHolder_face");
         this.textureCrown = this.game.GetTexture("FormHolder_crown");
         this.textureCrownWhite = this.game.GetTexture("FormHolder_crownWhite");
@@ -124,7 +123,7 @@ public sealed class MinimapControl : Container
         var a = e as MouseEventArgs;
         if (a.Button == MouseButton.Left)
         {
-            this.game.WorldScreen.getCamera().MoveTo(this.camera.ScreenToWorld(new Vector2(a.Position.X, a.Position.Y)));
+            this.game.WorldScreen.GetCamera().SetPosition(this.camera.GetWorldPositionFromScreenPosition(new Vector2(a.Position.X, a.Position.Y)));
             a.Handled = true;
         }
     }
@@ -146,7 +145,7 @@ public sealed class MinimapControl : Container
             var v = new Vector2(e.Difference.X, e.Difference.Y);
             // Mouse delta is in screen pixels; dividing by zoom turns it into world units. At zoom
             // 0.1 a 5-pixel drag moves the camera 50 world units.
-            this.camera.MoveTo(this.camera.GetPos() - v / this.camera.getZoom());
+            this.camera.SetPosition(this.camera.GetPosition() - v / this.camera.GetZoom());
             this.Refresh();
         }
         else
@@ -155,7 +154,7 @@ public sealed class MinimapControl : Container
             int y;
             // When not panning, the cursor's cell coordinates are shown in the world screen's
             // cursor label.
-            this.map.ToCell(this.camera.ScreenToWorld(new Vector2(e.Position.X, e.Position.Y)), out x, out y);
+            this.map.ToCell(this.camera.GetWorldPositionFromScreenPosition(new Vector2(e.Position.X, e.Position.Y)), out x, out y);
             this.game.WorldScreen.CursorLabel.Text = string.Format("{0} {1}", x, y);
         }
     }
@@ -164,15 +163,15 @@ public sealed class MinimapControl : Container
     {
         this.Focused = true;
         Vector2 pos = new Vector2(e.Position.X, e.Position.Y);
-        Vector2 pre = this.camera.ScreenToWorld(pos);
+        Vector2 pre = this.camera.GetWorldPositionFromScreenPosition(pos);
         // Zoom changes by a fraction of itself set by the zoom rocker, up for scroll up, down for
         // scroll down.
-        this.camera.SetZoom(this.camera.getZoom() + (this.camera.getZoom() * this.camera.getZoomRocker() * (e.ScrollDirection == MouseScrollDirection.Up ? 1 : -1)));
+        this.camera.SetZoom(this.camera.GetZoom() + (this.camera.GetZoom() * this.camera.GetZoomIncrement() * (e.ScrollDirection == MouseScrollDirection.Up ? 1 : -1)));
         // The world point under the cursor is measured before and after zooming; shifting the
         // camera by the difference keeps that point under the cursor.
-        Vector2 post = this.camera.ScreenToWorld(pos);
+        Vector2 post = this.camera.GetWorldPositionFromScreenPosition(pos);
         float x = post.X - pre.X, y = post.Y - pre.Y;
-        this.camera.SetPos((int)(this.camera.GetPos().X - x), (int)(this.camera.GetPos().Y - y));
+        this.camera.SetPosition(new Vector2((int)(this.camera.GetPosition().X - x), (int)(this.camera.GetPosition().Y - y)));
         this.Refresh();
         // Direction is inverted and the event marked handled, so parent controls do not also
         // scroll.
@@ -190,19 +189,19 @@ public sealed class MinimapControl : Container
             case Keys.A:
                 // Each key press moves one cell in screen terms; dividing by zoom converts to
                 // world units.
-                this.camera.MoveTo(this.camera.GetPos() + new Vector2(this.map.CellWidth() / this.camera.getZoom(), 0));
+                this.camera.SetPosition(this.camera.GetPosition() + new Vector2(this.map.CellWidth() / this.camera.GetZoom(), 0));
                 break;
             case Keys.Right:
             case Keys.D:
-                this.camera.MoveTo(this.camera.GetPos() - new Vector2(this.map.CellWidth() / this.camera.getZoom(), 0));
+                this.camera.SetPosition(this.camera.GetPosition() - new Vector2(this.map.CellWidth() / this.camera.GetZoom(), 0));
                 break;
             case Keys.Up:
             case Keys.W:
-                this.camera.MoveTo(this.camera.GetPos() + new Vector2(0, this.map.CellHeight() / this.camera.getZoom()));
+                this.camera.SetPosition(this.camera.GetPosition() + new Vector2(0, this.map.CellHeight() / this.camera.GetZoom()));
                 break;
             case Keys.Down:
             case Keys.S:
-                this.camera.MoveTo(this.camera.GetPos() - new Vector2(0, this.map.CellHeight() / this.camera.getZoom()));
+                this.camera.SetPosition(this.camera.GetPosition() - new Vector2(0, this.map.CellHeight() / this.camera.GetZoom()));
                 break;
             default:
                 e.Handled = false;
@@ -220,7 +219,7 @@ public sealed class MinimapControl : Container
         renderer.End();
         var ept = this.map.GetCellsInView(this.camera);
         renderer.Manager.GraphicsDevice.Viewport = new Viewport(rect);
-        renderer.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, this.camera.getTransformation());
+        renderer.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, this.camera.GetTransform());
         int i;
         Cell t;
         Vector2 pos;
@@ -228,43 +227,43 @@ public sealed class MinimapControl : Container
         for (i = 0; i < ept.Count; i++)
         {
             t = ept[i];
-            pos = t.worldPos(false);
+            pos = t.GetPosition(false);
             x = (int)pos.X;
             y = (int)pos.Y;
-            renderer.Draw(this.map.GetTileSheet().dms, x, y, this.map.GetTileSheet().GetRect(t.atlas[0]), Color.White);
+            renderer.Draw(this.map.GetTileSheet().Texture, x, y, this.map.GetTileSheet().GetFrameRectangle(t.VisibilityValues[0]), Color.White);
             // Atlas layers 1 and 2 are optional overlays; index 0 means none. Layer 0 is always
             // drawn.
-            if (t.atlas[1] != 0)
+            if (t.VisibilityValues[1] != 0)
             {
-                renderer.Draw(this.map.GetTileSheet().dms, x, y, this.map.GetTileSheet().GetRect(t.atlas[1]), Color.White);
+                renderer.Draw(this.map.GetTileSheet().Texture, x, y, this.map.GetTileSheet().GetFrameRectangle(t.VisibilityValues[1]), Color.White);
             }
-            if (t.atlas[2] != 0)
+            if (t.VisibilityValues[2] != 0)
             {
-                renderer.Draw(this.map.GetTileSheet().dms, x, y, this.map.GetTileSheet().GetRect(t.atlas[2]), Color.White);
+                renderer.Draw(this.map.GetTileSheet().Texture, x, y, this.map.GetTileSheet().GetFrameRectangle(t.VisibilityValues[2]), Color.White);
             }
         }
         // Marker sizes are divided by zoom so sprites keep a constant screen size; the offsets are
         // half of that to centre each sprite on its cell.
-        Vector2 face_offset_pix = new Vector2(this.textureFace.Width / 2 / this.camera.getZoom(), this.textureFace.Height / 2 / this.camera.getZoom());
-        int ws_face = (int)(this.textureFace.Width / this.camera.getZoom()), hs_face = (int)(this.textureFace.Height / this.camera.getZoom());
-        Vector2 texture_eye_offset_pix = new Vector2(this.texture_eye.Width / 2 / this.camera.getZoom(), this.texture_eye.Height / 2 / this.camera.getZoom());
-        int ws_texture_eye = (int)(this.texture_eye.Width / this.camera.getZoom());
-        int hs_texture_eye = (int)(this.texture_eye.Height / this.camera.getZoom());
-        float getZoom = this.camera.getZoom();
+        Vector2 face_offset_pix = new Vector2(this.textureFace.Width / 2 / this.camera.GetZoom(), this.textureFace.Height / 2 / this.camera.GetZoom());
+        int ws_face = (int)(this.textureFace.Width / this.camera.GetZoom()), hs_face = (int)(this.textureFace.Height / this.camera.GetZoom());
+        Vector2 texture_eye_offset_pix = new Vector2(this.texture_eye.Width / 2 / this.camera.GetZoom(), this.texture_eye.Height / 2 / this.camera.GetZoom());
+        int ws_texture_eye = (int)(this.texture_eye.Width / this.camera.GetZoom());
+        int hs_texture_eye = (int)(this.texture_eye.Height / this.camera.GetZoom());
+        float getZoom = this.camera.GetZoom();
         Vector2 textureCrownWhite_pix = new Vector2(this.textureCrownWhite.Width / getZoom / 2, this.textureCrownWhite.Height / getZoom / 2);
         int ws_textureCrownWhite = (int)(this.textureCrownWhite.Width / getZoom);
         int hs_textureCrownWhite = (int)(this.textureCrownWhite.Height / getZoom);
-        int ws_textureCrown = (int)(this.textureCrown.Width / this.camera.getZoom());
-        int hs_textureCrown = (int)(this.textureCrown.Height / this.camera.getZoom());
+        int ws_textureCrown = (int)(this.textureCrown.Width / this.camera.GetZoom());
+        int hs_textureCrown = (int)(this.textureCrown.Height / this.camera.GetZoom());
 
         if (this.GetShowHunters())
         {
             for (int ih = 0; ih < ept.Count; ih++)
             {
                 Cell p = ept[ih];
-                if (p.isCheck)
+                if (p.Hunters.Count > 0)
                 {
-                    Vector2 s_pos = Vector2.Subtract(p.worldPos(true), face_offset_pix);
+                    Vector2 s_pos = Vector2.Subtract(p.GetPosition(true), face_offset_pix);
                     renderer.SpriteBatch.Draw(this.textureFace, new Rectangle((int)s_pos.X, (int)s_pos.Y, ws_face, hs_face), Color.White);
                 }
             }
@@ -274,9 +273,9 @@ public sealed class MinimapControl : Container
             for (int ih = 0; ih < ept.Count; ih++)
             {
                 Cell p = ept[ih];
-                if (p.isEye())
+                if (p.HasItems)
                 {
-                    Vector2 s_v = Vector2.Subtract(p.worldPos(true), texture_eye_offset_pix);
+                    Vector2 s_v = Vector2.Subtract(p.GetPosition(true), texture_eye_offset_pix);
                     renderer.SpriteBatch.Draw(this.texture_eye, new Rectangle((int)s_v.X, (int)s_v.Y, ws_texture_eye, hs_texture_eye), Color.White);
                 }
             }
@@ -286,9 +285,9 @@ public sealed class MinimapControl : Container
             for (int ih = 0; ih < ept.Count; ih++)
             {
                 Cell p = ept[ih];
-                if (p.isCrownZoneToTile())
+                if (p.CoinValue > 0f)
                 {
-                    Vector2 s_v = Vector2.Subtract(p.worldPos(true), textureCrownWhite_pix);
+                    Vector2 s_v = Vector2.Subtract(p.GetPosition(true), textureCrownWhite_pix);
                     renderer.SpriteBatch.Draw(this.textureCrownWhite, new Rectangle((int)s_v.X, (int)s_v.Y, ws_textureCrownWhite, hs_textureCrownWhite), Color.White);
                 }
             }
@@ -296,7 +295,7 @@ public sealed class MinimapControl : Container
         if (this.game.GameStatus.CrownInfo != null) // Draw crown
         {
             // The crown is offset with the white crown's half size, not its own.
-            Vector2 l_p = Vector2.Subtract(this.map.GetCell(this.game.GameStatus.CrownInfo.X, this.game.GameStatus.CrownInfo.Y).worldPos(true), textureCrownWhite_pix);
+            Vector2 l_p = Vector2.Subtract(this.map.GetCell(this.game.GameStatus.CrownInfo.X, this.game.GameStatus.CrownInfo.Y).GetPosition(true), textureCrownWhite_pix);
             renderer.SpriteBatch.Draw(this.textureCrown, new Rectangle((int)l_p.X, (int)l_p.Y, ws_textureCrown, hs_textureCrown), Color.White);
         }
         renderer.SpriteBatch.End();
@@ -313,13 +312,13 @@ public sealed class MinimapControl : Container
 
     public void MoveCameraTo(int x, int y)
     {
-        this.camera.SetPos(x, y);
+        this.camera.SetPosition(new Vector2(x, y));
     }
 
     private void ZoomToCrown(object sender, TomShane.Neoforce.Controls.EventArgs e)
     {
         // Centres on the first selected cell, in pixels: cell index times cell size plus half a
         // cell.
-        this.camera.SetPos(this.map.GetSelected()[0].getX() * this.map.CellWidth() + this.map.CellWidth() / 2, this.map.GetSelected()[0].getY() * this.map.CellHeight() + this.map.CellHeight() / 2);
+        this.camera.SetPosition(new Vector2(this.map.GetSelected()[0].GetX() * this.map.CellWidth() + this.map.CellWidth() / 2, this.map.GetSelected()[0].GetY() * this.map.CellHeight() + this.map.CellHeight() / 2));
     }
 }

@@ -24,8 +24,8 @@ public sealed class ParallaxBackground : DrawableGameComponent
 
     protected override void UnloadContent()
         {
-        game.UnloadFont("Assets/Content/Gfx/Particles/Sugar");
-        game.UnloadFont("Assets/Content/Gfx/Particles/Rainbow");
+        game.UnloadTexture("Assets/Content/Gfx/Particles/Sugar");
+        game.UnloadTexture("Assets/Content/Gfx/Particles/Rainbow");
         }
 
     public override void Update(GameTime gameTime)

@@ -52,6 +52,18 @@ public sealed partial class Path2 {
     }
   }
 
+  /// <summary>
+  /// Screen paths hold pixel positions; every other mode is a path of grid cells, which AddPoint
+  /// turns into cell centres.
+  /// </summary>
+  public enum PathMode {
+    Normal,
+    Screen,
+    Road = Normal,
+    NormalFilledCell = Normal,
+    StartInStandardVersion = Normal
+  }
+
   private System.Collections.Generic.List<Path2.PathPoint> points;
 
   private Path2.PathMode type;

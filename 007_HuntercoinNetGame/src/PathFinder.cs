@@ -51,7 +51,7 @@ public sealed class PathFinder
 
                 // Only cells whose flag is set get a node, and all other grid entries stay null,
                 // so they can never be part of a path.
-                node.Visited = huntGrid.GetCell(x, y).axu;
+                node.Visited = huntGrid.GetCell(x, y).IsWalkable;
 
                 if (node.Visited)
                 {

@@ -61,7 +61,7 @@ public sealed class PathFinder2
                             m.X = ZLog((int)m.Y, (int)destination.X, eax, edx2, (int)source.Y, (int)source.X);
                         }
                     }
-                    if (!this.grid.GetCell((short)m.X, (short)m.Y).Reachable)
+                    if (!this.grid.GetCell((short)m.X, (short)m.Y).IsWalkable)
                     {
                         // The walk stops here, and destination stays on the last tile that could
                         // be walked.

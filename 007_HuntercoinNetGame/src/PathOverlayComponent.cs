@@ -56,11 +56,11 @@ public sealed class PathOverlayComponent : DrawableGameComponent
         // The device viewport is swapped for the camera's and restored after End, so later
         // components draw with the full viewport.
         var viewPortOld = this.game.GraphicsDevice.Viewport;
-        this.game.GraphicsDevice.Viewport = this.game.WorldScreen.getCamera().getViewport();
+        this.game.GraphicsDevice.Viewport = this.game.WorldScreen.GetCamera().GetViewport();
         SpriteBatch spriteBatch = MainGame.MainSpriteBatch;
-        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, this.game.WorldScreen.getCamera().getTransformation());
+        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, this.game.WorldScreen.GetCamera().GetTransform());
         // Each path gets the current zoom, so it can scale its drawing to it.
-        float tt = this.game.WorldScreen.getCamera().getZoom();
+        float tt = this.game.WorldScreen.GetCamera().GetZoom();
         for (int i = 0; i < this.paths.Count; i++)
         {
             this.paths[i].Draw(this, gameTime, spriteBatch, this.toolTipFont, tt);
@@ -93,7 +93,7 @@ public sealed class PathOverlayComponent : DrawableGameComponent
                     {
                         // Live hunters get their path rebuilt from current waypoints, replacing
                         // the stored visualizer in place.
-                        this.paths[i] = h.GetPath(this.game.MapController.GetMyselfHunter(), this.game.WorldScreen.map, null);
+                        this.paths[i] = h.GetPath(this.game.MapController.GetMap(), this.game.WorldScreen.Fog, null);
                     }
                     break;
                 case PathVisualizer.PathViewMode.MyQueued:

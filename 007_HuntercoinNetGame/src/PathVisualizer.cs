@@ -6,6 +6,30 @@ using Microsoft.Xna.Framework;
 
 public sealed partial class PathVisualizer
 {
+    /// <summary>
+    /// PathOverlayComponent prunes by the first names; the paths are made under the second ones
+    /// (Hunter.GetPath, HunterCoordinator, HunterManager, PendingNameSyncer), which share the values.
+    /// </summary>
+    public enum PathViewMode
+    {
+        Normal,
+        MoveAction,
+        TransferAction,
+        MyQueued,
+        MyPending,
+        Pending,
+        All,
+        oneway_backward,
+        UserHunter = Normal,
+        FriendlyPlayerHunters = MoveAction,
+        PendingTarget = TransferAction,
+        QueuedRoute = MyQueued,
+        PendingRoute = MyPending,
+        PlannedRoute = MyPending,
+        NewPlayer = Pending,
+        HunterRoute = All
+    }
+
     public string Label;
     public Path2 Path;
     public Color Tint;

@@ -158,7 +158,7 @@ public sealed class PendingNameSyncer
 		try
 		{
 			// An update older than the current block does not shift the start point.
-			if (display_pending_move && pending_update.cua().CurrentBlockHeight < current_block_height)
+			if (display_pending_move && pending_update.GetSource().CurrentBlockHeight < current_block_height)
 			{
 				display_pending_move = false;
 			}
@@ -179,9 +179,9 @@ public sealed class PendingNameSyncer
 			list.Add(position2);
 			// Coordinates are read as x,y pairs; an odd trailing value is ignored, e.g. length 5
 			// gives two points.
-			for (int i = 0; i < pending_update.cty().Length - 1; i += 2)
+			for (int i = 0; i < pending_update.GetPathPoints().Length - 1; i += 2)
 			{
-				list.Add(new Vector2((float)pending_update.cty()[i], (float)pending_update.cty()[i + 1]));
+				list.Add(new Vector2((float)pending_update.GetPathPoints()[i], (float)pending_update.GetPathPoints()[i + 1]));
 			}
 			Path2 path = path_finder.BuildPath(position2, list.ToList(), Path2.PathMode.NormalFilledCell);
 			return new PathVisualizer(BuildLabel(hunter.FullName), path, Color.Black, 4f, true, PathVisualizer.PathViewMode.NewPlayer);

@@ -51,4 +51,12 @@ public sealed partial class TaggedList
 			this.value = value;
 		}
 	}
+	/// <summary>
+	/// A pending transaction's state; the troop report lists the tags in either state.
+	/// </summary>
+	public enum TagPayload
+	{
+		Blocked,
+		Ignored
+	}
 }

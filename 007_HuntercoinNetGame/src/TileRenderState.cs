@@ -1,78 +1,78 @@
 /// <summary>
-/// Per-tile display flags. Each of the four slots has a flag and a target, and a target of -1 means
-/// none.
+/// Per-tile display flags. Each of the four teams has a mark and a hunter frame, and a frame of -1
+/// means none.
 /// </summary>
 public sealed class TileRenderState
 {
-    public bool[] slotFlags = new bool[4];
+    public bool[] teamMarks = new bool[4];
 
-    public int[] slotTargets = new int[4] { -1, -1, -1, -1 };
+    public int[] teamFrames = new int[4] { -1, -1, -1, -1 };
 
-    public bool Attacking;
+    public bool showItems;
 
-    public bool Defending;
+    public bool showDeaths;
 
-    public bool Hidden;
+    public bool showDetails;
 
-    public bool Stunned;
+    public bool xp;
 
-    public bool Frozen;
+    public bool immuneToFire;
 
-    public bool Poisoned;
+    public bool cantMove;
 
-    public bool Silenced;
+    public bool showHunters;
 
-    public bool Visible;
+    public bool showHunterCounts;
 
-    public bool Ready;
+    public bool walkable;
 
-    public bool Locked;
+    public bool peaceful;
 
-    public bool Selected;
+    public bool hasMarks;
 
-    public bool Marked;
+    public bool showHunterNames;
 
-    private bool pending;
+    private bool lifeStatVisible;
 
     public TileRenderState()
     {
-        ResetFlags();
+        Reset();
     }
 
-    public bool GetPending()
+    public bool isLifeStatVisible()
     {
-        return pending;
+        return lifeStatVisible;
     }
 
-    public void SetPending(bool value)
+    public void setLifeStatVisible(bool value)
     {
-        pending = value;
+        lifeStatVisible = value;
     }
 
     /// <summary>
     /// Returns every field to its constructor state. The arrays are cleared in place rather than
     /// reallocated, so holders of the same arrays see the reset.
     /// </summary>
-    public void ResetFlags()
+    public void Reset()
     {
-        Attacking = false;
-        Defending = false;
-        Hidden = false;
-        Stunned = false;
-        Frozen = false;
-        Poisoned = false;
-        Silenced = false;
-        SetPending(false);
+        showItems = false;
+        showDeaths = false;
+        showDetails = false;
+        xp = false;
+        immuneToFire = false;
+        cantMove = false;
+        showHunters = false;
+        setLifeStatVisible(false);
         for (int i = 0; i < 4; i++)
         {
-            slotFlags[i] = false;
-            slotTargets[i] = -1;
+            teamMarks[i] = false;
+            teamFrames[i] = -1;
         }
 
-        Visible = false;
-        Ready = false;
-        Locked = false;
-        Selected = false;
-        Marked = false;
+        showHunterCounts = false;
+        walkable = false;
+        peaceful = false;
+        hasMarks = false;
+        showHunterNames = false;
     }
 }

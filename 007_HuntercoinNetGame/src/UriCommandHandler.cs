@@ -136,11 +136,11 @@ public sealed class UriCommandHandler
     private void HandleSelectHunter(NameValueCollection parameters)
     {
         string text = parameters[StringTable.GetString(-1916526097)];
-        // Zoom is optional. Without it the hunter is still selected, but bpt is not called.
+        // Zoom is optional. Without it the hunter is still selected, but ZoomAt is not called.
         float? zoom = QueryStringExtensions.GetValueOrNull<float>(parameters, StringTable.GetString(-1916507436));
         if (browser.SelectHunter(text) && zoom.HasValue)
         {
-            game.WorldScreen.bpt(zoom.Value, new Vector2(-1f, -1f));
+            game.WorldScreen.ZoomAt(zoom.Value, new Vector2(-1f, -1f));
         }
     }
 
@@ -152,19 +152,19 @@ public sealed class UriCommandHandler
         // A link missing either coordinate is ignored, with no message.
         if (x.HasValue && y.HasValue)
         {
-            // Only coordinates accepted by cdy are selected. For any other pair, the error also
-            // reports the values of cdc and cde.
-            if (game.MapController.acm().cdy(x.Value, y.Value))
+            // Only coordinates inside the map are selected. For any other pair, the error also
+            // reports the map's width and height.
+            if (game.MapController.GetMap().IsInBounds(x.Value, y.Value))
             {
                 browser.SelectTile(x.Value, y.Value);
                 if (zoom.HasValue)
                 {
-                    game.WorldScreen.bpt(zoom.Value, new Vector2(-1f, -1f));
+                    game.WorldScreen.ZoomAt(zoom.Value, new Vector2(-1f, -1f));
                 }
             }
             else
             {
-                browser.LogError(StringTable.GetString(-1916507393), string.Format(StringTable.GetString(-1916507519), x.Value, y.Value, game.MapController.acm().cdc(), game.MapController.acm().cde()), null);
+                browser.LogError(StringTable.GetString(-1916507393), string.Format(StringTable.GetString(-1916507519), x.Value, y.Value, game.MapController.GetMap().Width(), game.MapController.GetMap().Height()), null);
             }
         }
     }
@@ -231,7 +231,7 @@ public sealed class UriCommandHandler
             // path.
             foreach (Point item in list)
             {
-                if (!game.MapController.acm().cdy((short)item.X, (short)item.Y) || !game.MapController.acm().cdx((short)item.X, (short)item.Y).axu)
+                if (!game.MapController.GetMap().IsInBounds((short)item.X, (short)item.Y) || !game.MapController.GetMap().GetCell((short)item.X, (short)item.Y).IsWalkable)
                 {
                     browser.LogError(StringTable.GetString(-1916508069), string.Format(StringTable.GetString(-1916508036), item.X, item.Y), null);
                     return;

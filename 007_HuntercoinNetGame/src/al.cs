@@ -200,9 +200,9 @@ public sealed class HunterManager {
 					userPlayer.UserHunters.Add(userHunter);
 				}
 				Cell cell = grid.GetCell(hunter.x, hunter.y);
-				// Marks the hunter's cell in the slot for its player's color. This also sets aym
+				// Marks the hunter's cell in the slot for its player's color. This also sets HasFriendly
 				// to true through the chained assignment.
-				cell.aym = cell.ayl[(int)userPlayer.Player.color] = true;
+				cell.HasFriendly = cell.FriendlyTeams[(int)userPlayer.Player.color] = true;
 			}
 			updatedPlayers.Add(userPlayer);
 		}

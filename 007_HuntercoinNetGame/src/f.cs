@@ -19,8 +19,8 @@ using Vereyon.Web;
 using Mithril.Core.EventAggregator;
 
 /// <summary>
-/// Update forwards to the Neoforce manager. Draw only copies the manager's render target to the
-/// screen origin, and draws nothing while that target is null.
+/// Draw only copies the Neoforce manager's render target to the screen origin, and draws nothing
+/// while that target is null. MainGame.Update updates the manager, once a frame.
 /// </summary>
 public sealed class GuiComponent : DrawableGameComponent {
     private MainGame game;
@@ -29,11 +29,6 @@ public sealed class GuiComponent : DrawableGameComponent {
     public GuiComponent(MainGame game, Manager manager) : base(game) {
         this.game = game;
         this.manager = manager;
-    }
-
-    public override void Update(GameTime gameTime) {
-        base.Update(gameTime);
-        manager.Update(gameTime);
     }
 
     public override void Draw(GameTime gameTime) {

@@ -14,10 +14,11 @@ using Awesomium.Core.Data;
 using HuntercoinME.Behaviour.SDK.Model;
 using HuntercoinME.ClientServer.Client;
 using HuntercoinNetGame.Entity;
-using HuntercoinNetGame.Entity.SubscriptionPlans;
+using static HuntercoinNetGame.Entity.SubscriptionPlans;
 using Interface;
 using Mithril.Core.EventAggregator;
 using Newtonsoft.Json;
+using Path = System.IO.Path;
 
 public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEventA>, IEventHandler<SelectionChangedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<ChatEventL>
 {
@@ -56,7 +57,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
                     MemoryStream memoryStream = new MemoryStream(this.ImageBytes);
                     try
                     {
-                        this.Owner.atm.cve.AddOverlayTexture(this.Hunter, this.Owner.CropTexture(this.ImageBytes, this.Owner.GetSurface().Width, this.Owner.GetSurface().Height), this.Map, this.Route);
+                        this.Owner.GameHost.AudioManager.AddOverlayTexture(this.Hunter, this.Owner.CropTexture(this.ImageBytes, this.Owner.GetSurface().Width, this.Owner.GetSurface().Height), this.Map, this.Route);
                     }
                     finally
                     {
@@ -69,9 +70,9 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             }
             catch (Exception value)
             {
-                // Script, cast or copy failures are handed to atm.cvy, so this callback never
+                // Script, cast or copy failures are handed to LogException, so this callback never
                 // throws to its caller.
-                this.Owner.atm.cvy(value);
+                this.Owner.GameHost.LogException(value);
             }
         }
     }
@@ -112,7 +113,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             {
                 this.Host.auo(StringTable.GetString(-1916530895), StringTable.GetString(-1916530725), new string[]
                 {
-                JsonConvert.SerializeObject(new NamedItem<string>(this.DisconnectArgs.Nick))
+                JsonConvert.SerializeObject(new MessageHolder<string>(this.DisconnectArgs.Nick))
                 });
             }
         }
@@ -223,7 +224,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         /// </summary>
         public bool IsOwnHunter(MapItemCollection.MapItem item)
         {
-            return item.Name == this.Source.Hunter.Unit.GetKey().Value.Name && item is MapItemCollection.MarkerItem;
+            return item.Name == this.Source.Hunter.dlh.GetKey().Value.Name && item is MapItemCollection.MarkerItem;
         }
     }
 
@@ -247,7 +248,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         /// </summary>
         public ChatMessageDto<string, DateTime, string, bool, string> ToMessageTuple(ClientChatMessage message)
         {
-            return new ChatMessageDto<string, DateTime, string, bool, string>(message.Message.Sender, message.Date, this.Host.FormatChatMessage(message.Message), message.Message.Sender == this.Host.atm.cuu.UserName, this.RoomName);
+            return new ChatMessageDto<string, DateTime, string, bool, string>(message.Message.Sender, message.Date, this.Host.FormatChatMessage(message.Message), message.Message.Sender == this.Host.GameHost.GameSettings.UserName, this.RoomName);
         }
     }
 

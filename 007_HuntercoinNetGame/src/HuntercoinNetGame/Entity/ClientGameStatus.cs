@@ -63,33 +63,33 @@ namespace HuntercoinNetGame.Entity
             for (int i = 0; i < pendingNameUpdates.Count; i++)
             {
                 PendingNameUpdate move = pendingNameUpdates[i];
-                Hunter hunter = this.FindHunter(move.ctr());
+                Hunter hunter = this.FindHunter(move.GetFullName());
                 if (hunter != null)
                 {
-                    if (move.ctx())
+                    if (move.HasAnyData())
                     {
                         this._eventAggregator.Publish(new HunterPendingEvent(this, move, hunter));
                         // flag records whether any targeted hunter changed, so the panel is
                         // refreshed once after the loop.
                         if (this._ShowPendingTargetHuntersPaths)
                         {
-                            TargetedHunter hunter2 = this.TargetedHunterManager.dbg(move.ctr());
+                            TargetedHunter hunter2 = this.TargetedHunterManager.FindByName(move.GetFullName());
                             if (hunter2 != null)
                             {
                                 flag = true;
                                 hunter2.HasPending = true;
-                                if (move.ctv())
+                                if (move.HasList())
                                 {
-                                    this._screenManager.ConnectionManager.bks(this.PendingTrackerManager.CreateRoute(this.GameStatus.RoundNumber, this._screenManager.WorldScreen.bnd, hunter, move, this._StartPendingPathFromNextHunterPosition));
+                                    this._screenManager.ConnectionManager.AddPath(this.PendingTrackerManager.CreateRoute(this.GameStatus.RoundNumber, this._screenManager.WorldScreen.Fog, hunter, move, this._StartPendingPathFromNextHunterPosition));
                                 }
-                                if (move.ctt())
+                                if (move.HasValue())
                                 {
                                     hunter2.PendingDestruct = true;
                                 }
-                                this._screenManager.MessagePanel.cln(move);
+                                this._screenManager.MessagePanel.SendSessionInfo(move);
                                 // The destruct alarm plays once for each destruct update, after
                                 // the message is posted.
-                                if (move.ctt())
+                                if (move.HasValue())
                                 {
                                     this._screenManager.MenuScreen.PlayAlarm(AlarmSoundPlayer.AlarmType.PendingDestruct);
                                 }
@@ -98,11 +98,11 @@ namespace HuntercoinNetGame.Entity
                     }
                     continue;
                 }
-                move.ctx();
+                move.HasAnyData();
             }
             if (flag)
             {
-                this._screenManager.MessagePanel.cke(false);
+                this._screenManager.MessagePanel.UpdateTargetedHunters(false);
             }
         }
 
@@ -120,18 +120,18 @@ namespace HuntercoinNetGame.Entity
             for (int i = 0; i < pendingNameUpdates.Count; i++)
             {
                 PendingNameUpdate update = pendingNameUpdates[i];
-                if (update.ctx())
+                if (update.HasAnyData())
                 {
-                    if (update.ctv())
+                    if (update.HasList())
                     {
-                        this._screenManager.ConnectionManager.bkt(PendingNameSyncer.BuildLabel(update.ctr()));
+                        this._screenManager.ConnectionManager.RemovePathsNamed(PendingNameSyncer.BuildLabel(update.GetFullName()));
                     }
-                    TargetedHunter hunter = this.TargetedHunterManager.dbg(update.ctr());
+                    TargetedHunter hunter = this.TargetedHunterManager.FindByName(update.GetFullName());
                     if (hunter != null)
                     {
                         flag = true;
                         hunter.HasPending = false;
-                        if (update.ctt())
+                        if (update.HasValue())
                         {
                             hunter.PendingDestruct = false;
                         }
@@ -140,14 +140,14 @@ namespace HuntercoinNetGame.Entity
             }
             if (flag)
             {
-                this._screenManager.MessagePanel.cke(false);
+                this._screenManager.MessagePanel.UpdateTargetedHunters(false);
             }
         }
 
         public bool UpdatingGameStatus { get; private set; }
 
         public List<Player> OwnPlayers =>
-            this._currentGameStatus.buf;
+            this._currentGameStatus.AlivePlayers;
 
         public List<Player> PlayersOnMap =>
             this._currentGameStatus.Players;
@@ -212,7 +212,7 @@ namespace HuntercoinNetGame.Entity
                     this.DrawAllTargetPendingPaths();
                     return;
                 }
-                this._screenManager.ConnectionManager.bku(PathVisualizer.PathViewMode.Pending);
+                this._screenManager.ConnectionManager.RemovePathsOfKind(PathVisualizer.PathViewMode.Pending);
             }
         }
 
@@ -229,9 +229,9 @@ namespace HuntercoinNetGame.Entity
         public override void Initialize()
         {
             this.PendingTrackerManager.Initialize(this, this._screenManager.DaemonHost);
-            this.TargetedHunterManager = new TargetedHunterTracker(this._screenManager.MapController.acm(), this._screenManager.ConnectionManager, this.PendingTrackerManager);
-            this.MyTroopsManager = new HunterCoordinator(this._screenManager.MapController.acm(), this._screenManager.ConnectionManager, this._screenManager.DaemonHost, this._screenManager.MenuScreen);
-            this.FriendlyTroopsManager = new HunterManager(this, this._screenManager.MapController.acm(), this._screenManager.ConnectionManager, this._screenManager.DaemonHost, this._screenManager.MenuScreen);
+            this.TargetedHunterManager = new TargetedHunterTracker(this._screenManager.MapController.GetMap(), this._screenManager.ConnectionManager, this.PendingTrackerManager);
+            this.MyTroopsManager = new HunterCoordinator(this._screenManager.MapController.GetMap(), this._screenManager.ConnectionManager, this._screenManager.DaemonHost, this._screenManager.MenuScreen);
+            this.FriendlyTroopsManager = new HunterManager(this, this._screenManager.MapController.GetMap(), this._screenManager.ConnectionManager, this._screenManager.DaemonHost, this._screenManager.MenuScreen);
             this.BotManager = new GameBehaviourService(this._screenManager, this);
             this.BotManager.InitializeBehaviours();
             // Starts the pending tracker with 0x1388, which is 5000.
@@ -315,8 +315,8 @@ namespace HuntercoinNetGame.Entity
                 this.UpdatingGameStatus = true;
                 try
                 {
-                    HuntGrid map = this._screenManager.MapController.acm();
-                    CrownSideWindow mapAcrossScreens = this._screenManager.WorldScreen.bna;
+                    HuntGrid map = this._screenManager.MapController.GetMap();
+                    CrownSideWindow mapAcrossScreens = this._screenManager.WorldScreen.HelpWindow;
                     // The new snapshot replaces the old one, so held Hunter objects are looked up
                     // again by full name. Selections that no longer exist become null.
                     this._currentGameStatus = this.GameStatus.TakePendingSnapshot();
@@ -329,7 +329,7 @@ namespace HuntercoinNetGame.Entity
                     map.ResetCells();
                     if (this._currentGameStatus.Crown != null)
                     {
-                        map.GetCell(this._currentGameStatus.Crown.X, this._currentGameStatus.Crown.Y).ayb = true;
+                        map.GetCell(this._currentGameStatus.Crown.X, this._currentGameStatus.Crown.Y).HasCrown = true;
                     }
                     for (int playerIndex = 0; playerIndex < this._currentGameStatus.Players.Count; playerIndex++)
                     {
@@ -340,31 +340,31 @@ namespace HuntercoinNetGame.Entity
                             Cell cellStatus = map.GetCell(hunter.x, hunter.y);
                             // Counts hunters per player color in each cell, and also sets own or
                             // friendly flags for that color.
-                            cellStatus.ayi[player.color]++;
+                            cellStatus.HunterCounts[player.color]++;
                             if (player.IsOwnPlayer)
                             {
-                                cellStatus.ayk = cellStatus.ayj[player.color] = true;
+                                cellStatus.IsOwn = cellStatus.OwnTeams[player.color] = true;
                             }
                             else if (player.IsFriendlyPlayer)
                             {
-                                cellStatus.aym = cellStatus.ayl[player.color] = true;
+                                cellStatus.HasFriendly = cellStatus.FriendlyTeams[player.color] = true;
                             }
-                            cellStatus.ayp.Add(hunter);
+                            cellStatus.Hunters.Add(hunter);
                             if (hunter.loot > 0f)
                             {
                                 // Cell value adds carried loot, plus the player's value for a
                                 // general, plus ground loot below. Only positive hunter loot
                                 // counts.
-                                cellStatus.ayg += hunter.loot;
+                                cellStatus.CoinValue += hunter.loot;
                             }
                             if (hunter.Waypoints != null)
                             {
-                                cellStatus.aye = true;
+                                cellStatus.HasMovingHunters = true;
                             }
                             if (hunter.IsGeneral)
                             {
-                                cellStatus.ayd = true;
-                                cellStatus.ayg += player.value;
+                                cellStatus.HasGeneral = true;
+                                cellStatus.CoinValue += player.value;
                             }
                         }
                     }
@@ -372,30 +372,30 @@ namespace HuntercoinNetGame.Entity
                     for (int heartIndex = 0; heartIndex < this._currentGameStatus.Hearts.Count; heartIndex++)
                     {
                         Heart heart = this._currentGameStatus.Hearts[heartIndex];
-                        map.GetCell(heart.x, heart.y).ayc = true;
+                        map.GetCell(heart.x, heart.y).HasHeart = true;
                     }
                     for (int bankIndex = 0; bankIndex < this._currentGameStatus.Banks.Count; bankIndex++)
                     {
                         Bank targetBank = this._currentGameStatus.Banks[bankIndex];
-                        map.GetCell(targetBank.x, targetBank.y).ayq = targetBank;
+                        map.GetCell(targetBank.x, targetBank.y).Bank = targetBank;
                     }
                     for (int lootIndex = 0; lootIndex < this._currentGameStatus.Loots.Count; lootIndex++)
                     {
                         Loot loot = this._currentGameStatus.Loots[lootIndex];
                         Cell lootCell = map.GetCell(loot.x, loot.y);
-                        lootCell.ayh = loot.amount;
-                        lootCell.ayg += loot.amount;
+                        lootCell.LootValue = loot.amount;
+                        lootCell.CoinValue += loot.amount;
                     }
                     // The trackers run after the grid is filled, and the hostile check reads cell
                     // hunter lists built above.
-                    this.TargetedHunterManager.dbj(this._currentGameStatus);
+                    this.TargetedHunterManager.Refresh(this._currentGameStatus);
                     this.MyTroopsManager.SyncRoundState(this._currentGameStatus, this._isFirstUpdate);
                     this.FriendlyTroopsManager.UpdatePlayers(this._currentGameStatus, this._isFirstUpdate);
-                    this.Awards.bcy();
+                    this.Awards.Refresh();
                     this.CheckForHostileHunters();
                     this.CheckForReachedDestination();
                     this.BotManager.ProcessBlockUpdate(this.GameStatus);
-                    this._screenManager.AudioManager.bfl(this);
+                    this._screenManager.AudioManager.SyncOverlays(this);
                     this._eventAggregator.Publish(new ChatEventD(this));
                     // Follow-crown overrides any selection the user made in this update.
                     if (mapAcrossScreens.GetFollowCrown() && (this.CrownHolder != null))
@@ -403,7 +403,7 @@ namespace HuntercoinNetGame.Entity
                         this.SelectedTarget = this.CrownHolder;
                     }
                     MainGame.Log.Debug(StringTable.xd(-1916505321));
-                    this._screenManager.ConnectionManager.bkr();
+                    this._screenManager.ConnectionManager.PruneFinishedPaths();
                     MainGame.Log.Debug(StringTable.xd(-1916505289));
                     mapAcrossScreens.RefreshPanel();
                     MainGame.Log.Debug(StringTable.xd(-1916505133));
@@ -418,10 +418,10 @@ namespace HuntercoinNetGame.Entity
                     // These steps always run, even after an exception, so the screens refresh and
                     // the next update can proceed.
                     this._isFirstUpdate = false;
-                    this._screenManager.WorldScreen.boy();
-                    this._screenManager.WorldScreen.bot();
-                    this._screenManager.WorldScreen.bpb();
-                    this._screenManager.WorldScreen.boz();
+                    this._screenManager.WorldScreen.RefreshTileStates();
+                    this._screenManager.WorldScreen.RebuildHunterSprites();
+                    this._screenManager.WorldScreen.RebuildLifeSprites();
+                    this._screenManager.WorldScreen.PositionHeartSeeker();
                     this.UpdatingGameStatus = false;
                     this.ReadyToUpdate = false;
                     this._eventAggregator.Publish(new ClientGameStatusEvent2(this));
@@ -432,7 +432,7 @@ namespace HuntercoinNetGame.Entity
         public void SetAsTarget(Hunter target)
         {
             this.SelectedTarget = target;
-            this.TargetedHunterManager.dbh(target);
+            this.TargetedHunterManager.AddTarget(target);
             this.RefreshTargetPendingPaths();
         }
 
@@ -440,8 +440,8 @@ namespace HuntercoinNetGame.Entity
         {
             this.SelectedTarget = null;
             // The target's drawn route is removed by label before the target is dropped.
-            this._screenManager.ConnectionManager.bkt(PendingNameSyncer.BuildLabel(target.FullName));
-            this.TargetedHunterManager.dbi(target);
+            this._screenManager.ConnectionManager.RemovePathsNamed(PendingNameSyncer.BuildLabel(target.FullName));
+            this.TargetedHunterManager.RemoveTarget(target);
             this.RefreshTargetPendingPaths();
         }
 
@@ -451,7 +451,7 @@ namespace HuntercoinNetGame.Entity
             {
                 bool flag = false;
                 short enemyApproachingRange = this._screenManager.GameSettings.AlarmsSettings.EnemyApproachRange;
-                HuntGrid map = this._screenManager.MapController.acm();
+                HuntGrid map = this._screenManager.MapController.GetMap();
                 List<Hunter> list = new List<Hunter>();
                 // Holds the smallest enemy distance over all own hunters; it stays int.MaxValue
                 // when no enemy is near.
@@ -464,8 +464,8 @@ namespace HuntercoinNetGame.Entity
                         int minimum;
                         // Checks the square of radius EnemyApproachRange around each own hunter.
                         // Hunters of another color that are not flagged IsOwn count as enemies.
-                        IEnumerable<Cell> source = from c in map.GetCellsAround(hunter.Hunter.x, hunter.Hunter.y, enemyApproachingRange) where c.ayp.Count > 0 select c;
-                        IEnumerable<CellPair<Cell, Hunter>> enumerable2 = source.SelectMany<Cell, Hunter, CellPair<Cell, Hunter>>(((Func<Cell, IEnumerable<Hunter>>) (cell => cell.ayp)), new Func<Cell, Hunter, CellPair<Cell, Hunter>>((cell, cellHunter) => new CellPair<Cell, Hunter>(cell, cellHunter)));
+                        IEnumerable<Cell> source = from c in map.GetCellsAround(hunter.Hunter.x, hunter.Hunter.y, enemyApproachingRange) where c.Hunters.Count > 0 select c;
+                        IEnumerable<CellPair<Cell, Hunter>> enumerable2 = source.SelectMany<Cell, Hunter, CellPair<Cell, Hunter>>(((Func<Cell, IEnumerable<Hunter>>) (cell => cell.Hunters)), new Func<Cell, Hunter, CellPair<Cell, Hunter>>((cell, cellHunter) => new CellPair<Cell, Hunter>(cell, cellHunter)));
                         Func<CellPair<Cell, Hunter>, bool> predicate = new Func<CellPair<Cell, Hunter>, bool>((c) => c.cellHunter.IsOwn == false && c.cellHunter.Player.color != color);
                         IEnumerable<Hunter> enumerable = (from c in enumerable2.Where<CellPair<Cell, Hunter>>(predicate) select c.cellHunter).ToList<Hunter>();
                         hunter.EnemiesNear = enumerable.Count<Hunter>();
@@ -477,7 +477,7 @@ namespace HuntercoinNetGame.Entity
                             minimum = enumerable.Min<Hunter>(c => Math.Max(Math.Abs(c.x - hunter.Hunter.x), Math.Abs(c.y - hunter.Hunter.y)));
                             num2 = Math.Min(num2, minimum);
                             flag = true;
-                            this._screenManager.MessagePanel.cka(StringTable.xd(-1916505090), string.Format(StringTable.xd(-1916505186), hunter.Hunter.FullName, hunter.EnemiesNear, minimum), StringTable.xd(-1916532578));
+                            this._screenManager.MessagePanel.LogNotice(StringTable.xd(-1916505090), string.Format(StringTable.xd(-1916505186), hunter.Hunter.FullName, hunter.EnemiesNear, minimum), StringTable.xd(-1916532578));
                         }
                     }
                 }
@@ -505,7 +505,7 @@ namespace HuntercoinNetGame.Entity
                 if (this._screenManager.GameSettings.AlarmsSettings.DestinationReached)
                 {
                     bool flag = false;
-                    HuntGrid map = this._screenManager.MapController.acm();
+                    HuntGrid map = this._screenManager.MapController.GetMap();
                     foreach (UserPlayer player in this.MyTroopsManager.GetUserPlayers())
                     {
                         byte color = player.Player.color;
@@ -517,7 +517,7 @@ namespace HuntercoinNetGame.Entity
                             if ((hunter2.Waypoints != null) && (hunter.BlocksToDestination == 1))
                             {
                                 flag = true;
-                                this._screenManager.MessagePanel.cjz(StringTable.xd(-1916505407), string.Format(StringTable.xd(-1916505372), hunter2.FullName), StringTable.xd(-1916518472));
+                                this._screenManager.MessagePanel.LogSuccess(StringTable.xd(-1916505407), string.Format(StringTable.xd(-1916505372), hunter2.FullName), StringTable.xd(-1916518472));
                             }
                         }
                     }
@@ -540,20 +540,20 @@ namespace HuntercoinNetGame.Entity
         private void DrawAllTargetPendingPaths()
         {
             int num = this.GameStatus.RoundNumber;
-            List<string> huntersFullNames = (from t in this.TargetedHunterManager.daz() select t.Hunter.FullName).ToList<string>();
+            List<string> huntersFullNames = (from t in this.TargetedHunterManager.GetTargets() select t.Hunter.FullName).ToList<string>();
             // Collects valid-or-not pending moves for targeted hunters from all tracked pending
             // entries; only moves with a valid cua() are then drawn.
-            IEnumerable<PendingNameUpdate> enumerable = (from c in this.PendingTrackerManager.GetPending().Values.SelectMany<PendingName, PendingNameUpdate, PositionMove<PendingName, PendingNameUpdate>>(new Func<PendingName, IEnumerable<PendingNameUpdate>>((p) => p.PendingNameUpdates), new Func<PendingName, PendingNameUpdate, PositionMove<PendingName, PendingNameUpdate>>((p, move) => new PositionMove<PendingName, PendingNameUpdate>(p, move))).Where<PositionMove<PendingName, PendingNameUpdate>>(new Func<PositionMove<PendingName, PendingNameUpdate>, bool>((c) => (c.Move.ctx() && huntersFullNames.Contains(c.Move.ctr())))) select c.Move);
+            IEnumerable<PendingNameUpdate> enumerable = (from c in this.PendingTrackerManager.GetPending().Values.SelectMany<PendingName, PendingNameUpdate, PositionMove<PendingName, PendingNameUpdate>>(new Func<PendingName, IEnumerable<PendingNameUpdate>>((p) => p.PendingNameUpdates), new Func<PendingName, PendingNameUpdate, PositionMove<PendingName, PendingNameUpdate>>((p, move) => new PositionMove<PendingName, PendingNameUpdate>(p, move))).Where<PositionMove<PendingName, PendingNameUpdate>>(new Func<PositionMove<PendingName, PendingNameUpdate>, bool>((c) => (c.Move.HasAnyData() && huntersFullNames.Contains(c.Move.GetFullName())))) select c.Move);
             foreach (PendingNameUpdate move in enumerable)
             {
-                TargetedHunter hunter = this.TargetedHunterManager.dbg(move.ctr());
-                if (move.cua().IsValid)
+                TargetedHunter hunter = this.TargetedHunterManager.FindByName(move.GetFullName());
+                if (move.GetSource().IsValid)
                 {
-                    if (move.ctv())
+                    if (move.HasList())
                     {
-                        this._screenManager.ConnectionManager.bks(this.PendingTrackerManager.CreateRoute(num, this._screenManager.WorldScreen.bnd, hunter.Hunter, move, this._StartPendingPathFromNextHunterPosition));
+                        this._screenManager.ConnectionManager.AddPath(this.PendingTrackerManager.CreateRoute(num, this._screenManager.WorldScreen.Fog, hunter.Hunter, move, this._StartPendingPathFromNextHunterPosition));
                     }
-                    hunter.PendingDestruct = move.ctt();
+                    hunter.PendingDestruct = move.HasValue();
                     hunter.HasPending = true;
                 }
             }

@@ -95,7 +95,7 @@ namespace HuntercoinNetGame.Entity
             HuntercoinSettings settings = null;
             try
             {
-                settings = ServerControl.arj<HuntercoinSettings>(screenManager, FILE_NAME);
+                settings = ServerControl.LoadFromFile<HuntercoinSettings>(screenManager, FILE_NAME);
             }
             catch (Exception exception)
             {
@@ -115,7 +115,7 @@ namespace HuntercoinNetGame.Entity
 
         public void Save()
         {
-            ServerControl.ari<HuntercoinSettings>(this._screenManager, FILE_NAME, this);
+            ServerControl.SaveToFile<HuntercoinSettings>(this._screenManager, FILE_NAME, this);
         }
 
         /// <summary>
@@ -137,6 +137,11 @@ namespace HuntercoinNetGame.Entity
         public string RPCPassword { get; set; }
 
         public Uri RPCAddress { get; set; }
+
+        /// <summary>
+        /// Root address of the account web API that PlayerSession talks to; unset until configured.
+        /// </summary>
+        public Uri ApiAddress { get; set; }
 
         public string OtherCommandLineArgs { get; set; }
 

@@ -35,7 +35,7 @@ namespace HuntercoinNetGame.Entity
                 {
                     try
                     {
-                        pendingNameUpdate = PendingNameUpdate.cuc(pendingName, property);
+                        pendingNameUpdate = PendingNameUpdate.Create(pendingName, property);
                         if (pendingNameUpdate != null)
                         {
                             pendingName.PendingNameUpdates.Add(pendingNameUpdate);

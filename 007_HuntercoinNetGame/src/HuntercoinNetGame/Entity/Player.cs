@@ -31,7 +31,7 @@ namespace HuntercoinNetGame.Entity
             Player player = new Player();
             player.Name = property.Name;
             player.Hunters = new List<Hunter>();
-            foreach (JToken token in property.Values<JProperty>())
+            foreach (JToken token in property.Value.Children<JProperty>())
             {
                 JProperty property2 = (JProperty) token;
                 int num;

@@ -7,7 +7,7 @@ namespace HuntercoinNetGame.Entity
     /// </summary>
     public class TargetedHunter
     {
-        private const string PATH_PREFIX = "target_";
+        public const string PATH_PREFIX = "target_";
 
         public TargetedHunter(Hunter hunter, bool showPath, Color pathColor)
         {

@@ -279,6 +279,19 @@ namespace HuntercoinNetGame.Windows
             this.Invalidate();
         }
 
+        /// <summary>
+        /// Centres the expanded bounds in the rectangle; an expanded window moves there at once.
+        /// </summary>
+        public void CenterIn(Rectangle bounds)
+        {
+            Rectangle expanded = GetExpandedBounds();
+            SetExpandedBounds(new Rectangle(bounds.X + (bounds.Width - expanded.Width) / 2, bounds.Y + (bounds.Height - expanded.Height) / 2, expanded.Width, expanded.Height));
+            if (!IsCollapsedState())
+            {
+                this.SetPosition(GetExpandedBounds().Left, GetExpandedBounds().Top);
+            }
+        }
+
         internal void ApplyDocking()
         {
             // Docking measures against the parent's client area, or the whole screen for a

@@ -1,0 +1,9 @@
+/// <summary>
+/// File names of the behaviour configurations in the Behaviours folder. Their texts are not in the
+/// first commit, so each value is its member name.
+/// </summary>
+public static class GlobalSettings
+{
+    public const string BehavioursConfigurationFilename = "BehavioursConfigurationFilename";
+    public const string BehavioursHunterConfigurationFilename = "BehavioursHunterConfigurationFilename";
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// Immutable record. A hunter's updates with its first queued path (null when none).
+/// </summary>
+internal sealed class HunterPathSource<T0, T1>
+{
+    public HunterPathSource(T0 dlh, T1 queuedMove)
+    {
+        this.dlh = dlh;
+        this.queuedMove = queuedMove;
+    }
+
+    public T0 dlh { get; }
+
+    public T1 queuedMove { get; }
+}

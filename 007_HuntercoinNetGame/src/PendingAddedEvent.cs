@@ -1,0 +1,20 @@
+using HuntercoinNetGame.Entity;
+using Mithril.Core.EventAggregator;
+
+/// <summary>
+/// Published by the pending-name syncer for each pending name it sees for the first time.
+/// </summary>
+public sealed class PendingAddedEvent : EventBase<PendingNameSyncer>
+{
+    private readonly PendingName pendingName;
+
+    public PendingAddedEvent(PendingNameSyncer syncer, PendingName pendingName) : base(syncer)
+    {
+        this.pendingName = pendingName;
+    }
+
+    public PendingName bde()
+    {
+        return this.pendingName;
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Settings that ServerControl.LoadFromFile reads back; an interface, so that it can stand beside
+/// the class constraint there.
+/// </summary>
+public interface SettingsBase
+{
+    void Save();
+}
