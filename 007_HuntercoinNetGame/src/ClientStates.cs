@@ -387,9 +387,37 @@ public sealed class ClientStates : GameComponent
         return Try(() => this.Call("name_update", player.Name, new MapItemCollection(player.Name).ToJson(null).ToString(Formatting.None), address), out error);
     }
 
+    /// <summary>
+    /// Sets the player's message.
+    /// </summary>
+    public bool TestPathVisibility(Player player, string message, out string error)
+    {
+        return Try(() => this.Call("name_update", player.Name, new JObject { ["msg"] = message }.ToString(Formatting.None)), out error);
+    }
+
+    /// <summary>
+    /// Sends the queued moves of every own player that has some.
+    /// </summary>
+    public void AssignTroopsToMyBot()
+    {
+        HunterCoordinator troops = this.status.MyTroopsManager;
+        foreach (UserPlayer player in troops.GetUserPlayers().Where(p => p.QueuedUpdates.GetAllItems().Any(i => i.state == MapItemCollection.ItemState.Queued)).ToList())
+        {
+            troops.SubmitTransaction(player.Player.Name, null);
+        }
+    }
+
     #endregion
 
     #region Wallet
+
+    /// <summary>
+    /// Opens the wallet account, giving it a receiving address when it has none.
+    /// </summary>
+    public bool AcceptTrajectory(string account, out string error)
+    {
+        return Try(() => this.rpc.GetValue(account), out error);
+    }
 
     public List<Address> byx(out string error)
     {

@@ -872,15 +872,15 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 
 	public Coordinate GetSpawnCoordinate(TeamColor color) {
 		switch (color) {
-			case TeamColor.GREEN:
+			case TeamColor.Green:
 				return new Coordinate((short) 0, (short) 0);
-			case TeamColor.RED:
+			case TeamColor.Red:
 				// Spawn corners use the last valid index, Width()-1 and Height()-1, for the far
 				// edges. An unknown colour returns Coordinate.Null.
 				return new Coordinate((short) (mapModel.Width() - 1), (short) 0);
-			case TeamColor.BLUE:
+			case TeamColor.Blue:
 				return new Coordinate((short) (mapModel.Width() - 1), (short) (mapModel.Height() - 1));
-			case TeamColor.PURPLE:
+			case TeamColor.Yellow:
 				return new Coordinate((short) 0, (short) (mapModel.Height() - 1));
 			default:
 				return Coordinate.Null;

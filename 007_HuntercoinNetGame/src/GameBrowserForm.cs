@@ -449,7 +449,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
     private static float SumHunterLoot(Player player)
     {
-        return player.Hunters.Sum(hunter => hunter.loot);
+        return player.Hunters.Sum(GetHunterLoot2);
     }
 
     private static float GetLootAmount(Loot loot)
