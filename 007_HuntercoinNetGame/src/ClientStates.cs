@@ -191,7 +191,7 @@ public sealed class ClientStates : GameComponent
 
     private JToken GetGameState(int? height)
     {
-        return height.HasValue ? this.Call("game_getstate", height.Value) : this.Call("game_getstate");
+        return height.HasValue ? this.Call("gethunterslistfull", height.Value) : this.Call("gethunterslistfull");
     }
 
     /// <summary>

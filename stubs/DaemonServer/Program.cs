@@ -199,6 +199,11 @@ namespace DaemonServer
                 case "name_firstupdate":
                     // [name, rand, txid, value] after a name_new, or [name, value] for a new player.
                     return NameOperation((string)p[0], "name_firstupdate", Text(p[p.Count >= 4 ? 3 : 1]));
+                case "name_register":
+                    // [name, value(, address)]: a new player in one step, confirmed like a first update.
+                    return NameOperation((string)p[0], "name_firstupdate", Text(p[1]));
+                case "gettransaction":
+                    return wallet["transactions"].FirstOrDefault(t => (string)t["txid"] == (string)p[0]) ?? throw new RpcException(-5, "Invalid or non-wallet transaction id");
                 case "name_update":
                     return NameOperation((string)p[0], "name_update", Text(p[1]));
                 case "stop":
