@@ -407,8 +407,8 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
         }
 
         internal void DisposeTexture() {
-            // Throws if the texture is null.
-            GetTexture().Dispose();
+            // A label the page left blank was cropped to no texture.
+            GetTexture()?.Dispose();
         }
     }
 }

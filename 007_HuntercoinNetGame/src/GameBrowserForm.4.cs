@@ -215,6 +215,8 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 		GetChatClient().RoomListReceived += OnRoomListReceived;
 
+		GetChatClient().UserListReceived += PushChatUsers;
+
 		GetChatClient().NewChatRoom += (sender, e) =>
 		{
 			auo(StringTable.Get(-1916530895), StringTable.Get(-1916521030), JsonConvert.SerializeObject(new { name = e.ChatRoom.Name, hasPassword = e.ChatRoom.HasPassword, userCount = e.ChatRoom.UsersCount }));

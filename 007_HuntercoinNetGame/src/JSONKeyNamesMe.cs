@@ -1,12 +1,13 @@
 namespace HuntercoinMithrilEdition
 {
     /// <summary>
-    /// JSON property names; not in the first commit, so each value is its own member name.
+    /// JSON property names; not in the first commit, so the id is its own member name. A move's path
+    /// and destruct keys are the ones PendingNameUpdate.Create reads back from the pending list.
     /// </summary>
     public static class JSONKeyNamesMe
     {
         public const string botManagerId = nameof(botManagerId);
-        public const string botManagerPath = nameof(botManagerPath);
-        public const string botManagerPathIntraMaps = nameof(botManagerPathIntraMaps);
+        public static readonly string botManagerPath = StringTable.GetString(-1916506820);
+        public static readonly string botManagerPathIntraMaps = StringTable.GetString(-1916505880);
     }
 }

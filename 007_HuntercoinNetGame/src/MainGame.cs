@@ -310,7 +310,7 @@ public sealed class MainGame : Game,
 	{
 		FileTarget fileTarget = new FileTarget();
 
-		fileTarget.FileName = AppFolders.GetFolderPath(AppFolders.Folders.Log) + StringTable.Get(-1916509392);
+		fileTarget.FileName = Path.Combine(AppFolders.GetFolderPath(AppFolders.Folders.Log), StringTable.Get(-1916509392));
 		fileTarget.KeepFileOpen = true;
 		fileTarget.ConcurrentWrites = true;
 		fileTarget.ArchiveNumbering = ArchiveNumberingMode.Date;
@@ -318,19 +318,19 @@ public sealed class MainGame : Game,
 		fileTarget.MaxArchiveFiles = 3;
 		fileTarget.CreateDirs = true;
 		fileTarget.ArchiveEvery = FileArchivePeriod.Day;
-		fileTarget.ArchiveFileName = AppFolders.GetFolderPath(AppFolders.Folders.Log) + StringTable.Get(-1916509247);
+		fileTarget.ArchiveFileName = Path.Combine(AppFolders.GetFolderPath(AppFolders.Folders.Log), StringTable.Get(-1916509247));
 		fileTarget.Layout = new NLog.Layouts.SimpleLayout(StringTable.Get(-1916511141));
 
 		FileTarget fileErrorTarget = new FileTarget();
 
-		fileErrorTarget.FileName = AppFolders.GetFolderPath(AppFolders.Folders.Log) + StringTable.Get(-1916509202);
+		fileErrorTarget.FileName = Path.Combine(AppFolders.GetFolderPath(AppFolders.Folders.Log), StringTable.Get(-1916509202));
 		fileErrorTarget.KeepFileOpen = true;
 		fileErrorTarget.ConcurrentWrites = true;
 		fileErrorTarget.ArchiveNumbering = ArchiveNumberingMode.Date;
 		fileErrorTarget.MaxArchiveFiles = 3;
 		fileErrorTarget.CreateDirs = true;
 		fileErrorTarget.ArchiveEvery = FileArchivePeriod.Day;
-		fileErrorTarget.ArchiveFileName = AppFolders.GetFolderPath(AppFolders.Folders.Log) + StringTable.Get(-1916509192);
+		fileErrorTarget.ArchiveFileName = Path.Combine(AppFolders.GetFolderPath(AppFolders.Folders.Log), StringTable.Get(-1916509192));
 		fileErrorTarget.Layout = new NLog.Layouts.SimpleLayout(StringTable.Get(-1916511141));
 
 		
@@ -961,13 +961,12 @@ public sealed class MainGame : Game,
 			string fn;
 			int i = 0;
 			// Tries suffixes 1, 2, 3 and so on, and picks the first name with no existing file. If
-			// files 1 and 2 already exist, file 3 is written. The format string has to carry a {0}
-			// placeholder, or every pass produces the same name and the loop never ends once that
-			// file exists.
+			// files 1 and 2 already exist, file 3 is written. A pattern without a {0} placeholder
+			// gives one name, which is then written over.
 			do
 			{
 				fn = string.Format(filePath, ++i);
-			} while (File.Exists(fn));
+			} while (File.Exists(fn) && fn != filePath);
 
 			ScreenshotExtensions.SaveScreenshot(this.GraphicsDevice, fn);
 		}

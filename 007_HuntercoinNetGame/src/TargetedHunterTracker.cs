@@ -39,7 +39,7 @@ public sealed class TargetedHunterTracker
     /// </summary>
     public void AddTarget(Hunter hunter)
     {
-        if (FindByName(hunter.FullName) != null)
+        if (targets.Any(target => target.Hunter.Equals(hunter)))
         {
             return;
         }
@@ -52,7 +52,7 @@ public sealed class TargetedHunterTracker
 
     public void RemoveTarget(Hunter hunter)
     {
-        TargetedHunter target = FindByName(hunter.FullName);
+        TargetedHunter target = targets.FirstOrDefault(t => t.Hunter.Equals(hunter));
         if (target == null)
         {
             return;
@@ -84,7 +84,7 @@ public sealed class TargetedHunterTracker
         foreach (TargetedHunter target in targets.ToList())
         {
             string fullName = target.Hunter.FullName;
-            Hunter hunter = snapshot.Players.SelectMany(player => player.Hunters).FirstOrDefault(h => h.FullName == fullName);
+            Hunter hunter = snapshot.Players.SelectMany(player => player.Hunters).FirstOrDefault(h => h.Equals(target.Hunter));
             if (hunter == null)
             {
                 targets.Remove(target);

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Hik.Communication.ScsServices.Service;
 using HuntercoinME.ClientServer.Chat.Arguments;
 using HuntercoinME.ClientServer.Chat.Contracts;
@@ -55,8 +56,8 @@ namespace ChatServer
             }
 
             client.Disconnected += (sender, e) => this.Logout(client.ClientId);
-            user.Client.Initialize(userInfo);
-            user.Client.GetRoomList(roomList);
+            Notify(new[] { user }, c => c.Initialize(userInfo));
+            Notify(new[] { user }, c => c.GetRoomList(roomList));
             Notify(others, c => c.OnUserLogin(userInfo));
         }
 
@@ -164,7 +165,7 @@ namespace ChatServer
             User user;
             Room room = this.Find(chatRoomName, out user);
             this.Leave(room, user);
-            user.Client.OnLeftRoom(chatRoomName);
+            Notify(new[] { user }, c => c.OnLeftRoom(chatRoomName));
         }
 
         public void BroadcastPlayers(string chatRoomName, UserPlayers userPlayers)
@@ -186,17 +187,28 @@ namespace ChatServer
             Notify(others, c => c.OnHunterMessage(message));
         }
 
+        /// <summary>
+        /// Queues the callback for each recipient: a user's callbacks run in order, after the call
+        /// that caused them has been answered, so a client waiting for that answer is not called
+        /// back meanwhile.
+        /// </summary>
         private static void Notify(IEnumerable<User> recipients, Action<IChatClient> callback)
         {
             foreach (User recipient in recipients)
             {
-                try
+                lock (recipient)
                 {
-                    callback(recipient.Client);
-                }
-                catch (Exception)
-                {
-                    // A client that went away; it is logged out when its connection closes.
+                    recipient.Callbacks = recipient.Callbacks.ContinueWith(t =>
+                    {
+                        try
+                        {
+                            callback(recipient.Client);
+                        }
+                        catch (Exception)
+                        {
+                            // A client that went away; it is logged out when its connection closes.
+                        }
+                    }, TaskScheduler.Default);
                 }
             }
         }
@@ -289,6 +301,8 @@ namespace ChatServer
             public UserInfo Info;
 
             public IChatClient Client;
+
+            public Task Callbacks = Task.FromResult(0);
         }
 
         private sealed class Room

@@ -83,12 +83,14 @@ namespace Tests.Chat
             var annPrivate = new BlockingCollection<ChatClient.PrivateMessageReceivedEventArgs>();
             var annLeaves = new BlockingCollection<ChatClient.UserLeftChatRoomEventArgs>();
             var bobLeft = new BlockingCollection<ChatClient.LeftChatRoomEventArgs>();
+            var bobJoined = new BlockingCollection<ChatClient.JoinedChatRoomEventArgs>();
             bob.NewChatRoom += (s, e) => bobRooms.Add(e);
             ann.UserJoinedChatRoom += (s, e) => annJoins.Add(e);
             bob.ChatRoomMessageReceived += (s, e) => bobMessages.Add(e);
             ann.PrivateMessageReceived += (s, e) => annPrivate.Add(e);
             ann.UserLeftChatRoom += (s, e) => annLeaves.Add(e);
             bob.LeftChatRoom += (s, e) => bobLeft.Add(e);
+            bob.JoinedChatRoom += (s, e) => bobJoined.Add(e);
 
             ann.CreateChatRoom(new ChatRoom { Name = "hunters" }, "secret");
             Assert.True(Next(bobRooms).ChatRoom.HasPassword);
@@ -99,7 +101,7 @@ namespace Tests.Chat
             Assert.False(bob.ChatRooms.Single(r => r.Name == "hunters").IsUserConnected);
 
             bob.JoinChatRoom("hunters", "secret");
-            Assert.True(bob.ChatRooms.Single(r => r.Name == "hunters").IsUserConnected);
+            Assert.True(Next(bobJoined).ChatRoom.IsUserConnected);
             Assert.Equal("bob", Next(annJoins).User.Nick);
             Assert.Equal(new[] { "ann", "bob" }, ann.ChatRooms.Single(r => r.Name == "hunters").GetUsers().Select(u => u.Nick).OrderBy(n => n));
 

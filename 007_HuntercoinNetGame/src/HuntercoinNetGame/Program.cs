@@ -28,7 +28,9 @@ namespace HuntercoinNetGame
                 {
                     // A second launch with no argument, or with an argument that is not a valid
                     // URI, still starts a full program.
-                    if (!mutex.WaitOne(0, false) && (args.Length > 0))
+                    // Under Mono a named mutex is local to its process, so there a launch with an
+                    // argument always offers it to a first copy, and starts one when none listens.
+                    if ((!mutex.WaitOne(0, false) || Type.GetType("Mono.Runtime") != null) && (args.Length > 0))
                     {
                         Uri uri = null;
                         try

@@ -21,6 +21,16 @@ namespace Microsoft.Xna.Framework
                     ClientSizeChanged?.Invoke(this, EventArgs.Empty);
                 }
             };
+            // Minimizing and restoring keep the client size under Mono; XNA reports them as size changes too.
+            FormWindowState state = form.WindowState;
+            form.Resize += (sender, e) =>
+            {
+                if (form.WindowState != state)
+                {
+                    state = form.WindowState;
+                    ClientSizeChanged?.Invoke(this, EventArgs.Empty);
+                }
+            };
         }
 
         public IntPtr Handle => form.Handle;
@@ -51,7 +61,7 @@ namespace Microsoft.Xna.Framework
             set { form.Text = value; }
         }
 
-        /// <summary>Raised when the user (or the window manager) changes the client size, not when the device sets it.</summary>
+        /// <summary>Raised when the user (or the window manager) changes the client size or minimizes or restores the window, not when the device sets the size.</summary>
         public event EventHandler<EventArgs> ClientSizeChanged;
 
         /// <summary>The GraphicsDeviceManager's resize of the back buffer, run before ClientSizeChanged.</summary>

@@ -15,7 +15,7 @@ namespace HuntercoinNetGame.Entity
     /// </summary>
     public class HuntercoinSettings : SettingsBase
     {
-        private static string FILE_NAME = string.Concat(AppFolders.GetFolderPath(AppFolders.Folders.Data), StringTable.xd(-1916506474));
+        private static string FILE_NAME = System.IO.Path.Combine(AppFolders.GetFolderPath(AppFolders.Folders.Data), StringTable.xd(-1916506474));
 
         private MainGame _screenManager;
 
@@ -29,7 +29,8 @@ namespace HuntercoinNetGame.Entity
             this.DaemonPath = StringTable.xd(-1916505935);
             this.RPCUserName = StringTable.xd(-1916506259);
             this.RPCPassword = StringTable.xd(-1916506244);
-            this.RPCAddress = new Uri(StringTable.xd(-1916506253));
+            // The default address is hidden text, which this build keeps as a relative Uri.
+            this.RPCAddress = new Uri(StringTable.xd(-1916506253), UriKind.RelativeOrAbsolute);
             this.OtherCommandLineArgs = StringTable.xd(-1916506345);
             this.WindowSettings = new Dictionary<string, WindowSetting>();
             this.UseTestnet = false;

@@ -1,5 +1,5 @@
 // Stand-in for XNA 4.0 (Microsoft.Xna.Framework.Audio.SoundEffect): a silent sound. It keeps its
-// name and volume settings and plays nothing.
+// name and volume settings and plays nothing; the copies it starts keep their state.
 
 namespace Microsoft.Xna.Framework.Audio
 {
@@ -20,9 +20,16 @@ namespace Microsoft.Xna.Framework.Audio
 
         public string Name { get; set; }
 
-        public SoundEffectInstance CreateInstance() => new SoundEffectInstance();
+        /// <summary>The copy made last by CreateInstance or Play; silent, it keeps its state.</summary>
+        public SoundEffectInstance LastInstance { get; private set; }
 
-        /// <summary>Fire and forget; silent here, and true as a sound that could start.</summary>
-        public bool Play() => true;
+        public SoundEffectInstance CreateInstance() => LastInstance = new SoundEffectInstance();
+
+        /// <summary>Fire and forget: starts a new copy, as XNA does; true as a sound that could start.</summary>
+        public bool Play()
+        {
+            CreateInstance().Play();
+            return true;
+        }
     }
 }

@@ -4,6 +4,7 @@
 // SpriteFont: <asset>.spritefont (XNA's XML: FontName, Size, Spacing, Style), else the default font.
 // SoundEffect: always a silent sound. Texture3D and Model: placeholders. Any other type: the file
 // <asset>.xnb read by the ContentTypeReader<T> found in the loaded assemblies, else ContentLoadException.
+// An <asset>.xml file is read as the XML payload of such an .xnb (the reader gets the type name, then the XML).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -91,7 +92,7 @@ namespace Microsoft.Xna.Framework.Content
             {
                 return new Model();
             }
-            string data = Find(path, ".xnb");
+            string data = Find(path, ".xnb", ".xml");
             ContentTypeReader reader = AppDomain.CurrentDomain.GetAssemblies()
                 .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
                 .Where(t => !t.IsAbstract && typeof(ContentTypeReader).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
@@ -101,10 +102,21 @@ namespace Microsoft.Xna.Framework.Content
             {
                 throw new ContentLoadException("Error loading \"" + assetName + "\". " + (data == null ? "File not found." : "No reader for " + type.Name + "."));
             }
-            using (ContentReader input = new ContentReader(File.OpenRead(data), assetName))
+            using (ContentReader input = new ContentReader(data.EndsWith(".xml") ? XmlAsset(type, data) : File.OpenRead(data), assetName))
             {
                 return reader.Read(input, null);
             }
+        }
+
+        private static Stream XmlAsset(Type type, string file)
+        {
+            MemoryStream stream = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(stream);
+            writer.Write(type.FullName);
+            writer.Write(File.ReadAllText(file));
+            writer.Flush();
+            stream.Position = 0;
+            return stream;
         }
 
         private static string Find(string path, params string[] extensions) =>
