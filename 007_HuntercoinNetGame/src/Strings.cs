@@ -1,11 +1,11 @@
 /// <summary>
 /// Names and messages of the game's own code. Their texts are not in the first commit, so each
-/// value is its member name; a format keeps the placeholders its callers fill.
+/// value is its member name.
 /// </summary>
 public static class Strings
 {
     public const string PathProperty = "PathProperty";
-    public const string PathQueuedProperty = "PathQueuedProperty{0}{1}{2}";
+    public const string PathQueuedProperty = "PathQueuedProperty";
     public const string HavePendingTransactionSuccess = "HavePendingTransactionSuccess";
     public const string WriteEnterName = "WriteEnterName";
     public const string WriteAlreadyContains = "WriteAlreadyContains";
