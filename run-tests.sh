@@ -6,7 +6,9 @@ cd "$(dirname "$0")"
 dotnet build HuntercoinNetGame.sln -c Release -nologo -v quiet
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 run=(mono "$runner" tests/bin/Release/net48/HuntercoinNetGame.Tests.dll -noshadow -parallel none "$@")
-if [ -z "${DISPLAY:-}" ]; then run=(xvfb-run -a "${run[@]}"); fi
+# The game needs a display: Xvfb gives it one wherever xvfb-run is found, as a DISPLAY set with no
+# X server behind it (CI) fails the game at its first window.
+if command -v xvfb-run >/dev/null; then run=(xvfb-run -a "${run[@]}"); fi
 output=$(mktemp)
 set +e
 "${run[@]}" 2>&1 | tee "$output"
