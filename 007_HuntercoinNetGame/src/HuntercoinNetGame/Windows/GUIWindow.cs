@@ -285,10 +285,11 @@ namespace HuntercoinNetGame.Windows
         public void CenterIn(Rectangle bounds)
         {
             Rectangle expanded = GetExpandedBounds();
-            SetExpandedBounds(new Rectangle(bounds.X + (bounds.Width - expanded.Width) / 2, bounds.Y + (bounds.Height - expanded.Height) / 2, expanded.Width, expanded.Height));
+            Rectangle centred = new Rectangle(bounds.X + (bounds.Width - expanded.Width) / 2, bounds.Y + (bounds.Height - expanded.Height) / 2, expanded.Width, expanded.Height);
+            SetExpandedBounds(centred);
             if (!IsCollapsedState())
             {
-                this.SetPosition(GetExpandedBounds().Left, GetExpandedBounds().Top);
+                this.SetPosition(centred.Left, centred.Top);
             }
         }
 
