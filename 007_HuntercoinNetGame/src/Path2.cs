@@ -53,15 +53,16 @@ public sealed partial class Path2 {
   }
 
   /// <summary>
-  /// Screen paths hold pixel positions; every other mode is a path of grid cells, which AddPoint
-  /// turns into cell centres.
+  /// Screen keeps the points as given, so the behaviour service's Normal paths stay in grid cells,
+  /// as the SDK reads them. The drawn paths (Road, NormalFilledCell, StartInStandardVersion) are
+  /// grid cells that AddPoint turns into the pixel positions of cell centres.
   /// </summary>
   public enum PathMode {
-    Normal,
     Screen,
-    Road = Normal,
-    NormalFilledCell = Normal,
-    StartInStandardVersion = Normal
+    Normal = Screen,
+    Road,
+    NormalFilledCell = Road,
+    StartInStandardVersion = Road
   }
 
   private System.Collections.Generic.List<Path2.PathPoint> points;

@@ -25,8 +25,9 @@ namespace Tests.Game
         }
 
         /// <summary>
-        /// With the range widened to reach the enemies, the next block sounds the enemy alarm while
-        /// the settings enable it, and not once they disable it.
+        /// With the range widened to reach the enemies, the next block sounds the enemy alarm and
+        /// shows the enemy-near tray icon while the settings enable it, and no alarm once they
+        /// disable it.
         /// </summary>
         [Fact]
         public void EnemyAlarmPlaysOnlyWhileTheSettingsEnableIt()
@@ -41,6 +42,8 @@ namespace Tests.Game
                 this.f.WaitForScript(mark, "-1916532226", "\"EnemyApproachRange\":20");
                 this.WaitForNextBlock();
                 Assert.Equal(SoundState.Playing, sound.LastInstance?.State);
+                // The tray shows the enemy-near icon (the game's embedded resource) in place of the window's.
+                Assert.NotNull(this.f.OnUi(() => this.f.Game.GetTrayIcon().Icon));
 
                 this.f.Call(SetAlarmSettings, AlarmSettingsJson(false, 20));
                 SoundEffectInstance last = sound.LastInstance;

@@ -26,6 +26,7 @@ namespace Tests.Game
         private const string PerformAction = "-1916525467";
         private const string GridEvent = "-1916525558";
         private const string TeamBehavioursEnabled = "-1916524834";
+        private const string HunterActions = "-1916525142";
 
         private readonly GameFixture f;
 
@@ -113,6 +114,22 @@ namespace Tests.Game
 
             Assert.Equal(new[] { 4, 4, 5, 5 }, updates.Single(u => u.GetName() == "1").GetPathPoints());
             Assert.True(updates.Single(u => u.GetName() == "2").HasValue());
+        }
+
+        /// <summary>
+        /// The action sums the loot on the tiles of the hunter's path, which the SDK reads in grid
+        /// cells: Ruby.1 walks from 18;6 to 14;8, where 1 HUC lies.
+        /// </summary>
+        [Fact]
+        public void EstimateLootOnAnEnemySumsTheLootOnItsPath()
+        {
+            JObject estimate = (JObject)JArray.Parse((string)this.f.Call(HunterActions, "Ruby.1", "EnemyHunter")).Single(a => (string)a["name"] == "Estimate Loot");
+            JObject request = JObject.Parse(Request(estimate, "Estimate Loot"));
+            request["Context"] = "EnemyHunter";
+            request["ContextId"] = "Ruby.1";
+            int mark = this.f.ScriptMark();
+            this.f.Call(PerformAction, request.ToString());
+            this.f.WaitForScript(mark, "Ruby.1's path", "Actual: 1 HUC");
         }
 
         private static string Request(JObject action, string name)
