@@ -111,7 +111,7 @@ namespace AnimationLibrary
 			if (ShowFrameNumberStatus)
 			{
 				// place the number to the right of the sprite, with : as the separator.
-				Vector2 frameNumberPosition = new Vector2(Position.X + (PresentState.SpriteSourceList[0].SourceRectangle.Width * Scale), Position.Y * Scale);
+				Vector2 frameNumberPosition = new Vector2(Position.X + (PresentState.SpriteSourceList[0].SourceRectangle.Width * Scale), Position.Y);
 
 				// Uses the first frame's width for the offset, so frames of differing widths get
 				// the label at one fixed distance.
@@ -238,11 +238,13 @@ namespace AnimationLibrary
 			}
 
 			// we don't know if the time sizzle is going to be higher than one cycle.  Just in case,
-			// we'll use a while loop to kill all excess cycles.
-			while (_timeOffset >= PresentState.TotalLength)
+			// we'll use a while loop to kill all excess cycles. A state with zero total length has
+			// no cycle to remove, and its offset stays at the start, on its first frame.
+			if (PresentState.TotalLength == TimeSpan.Zero)
+				_timeOffset = TimeSpan.Zero;
+			while (PresentState.TotalLength > TimeSpan.Zero && _timeOffset >= PresentState.TotalLength)
 			{
-				// Example: length 300 ms, offset 650 ms gives 350 then 50. A state with zero total
-				// length would never leave this loop.
+				// Example: length 300 ms, offset 650 ms gives 350 then 50.
 				_timeOffset -= PresentState.TotalLength;
 			}
 		}
@@ -262,6 +264,7 @@ namespace AnimationLibrary
 
 			// now render
 			targetBatch.Draw(TextureOverride ?? Parent.CurrentTexture, Position, drawBox, Tint, 0f, origin, Scale, SpriteEffects.None, 0);
+			DisplayFrameInfo(targetBatch);
 		}
 
 		/// <summary>

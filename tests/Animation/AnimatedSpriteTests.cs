@@ -11,7 +11,8 @@ namespace Tests.Animation
 {
     public class AnimatedSpriteTests
     {
-        // Two states: "walk" of three 100 ms frames side by side, "die" of two 50 ms frames.
+        // Three states: "walk" of three 100 ms frames side by side, "die" of two 50 ms frames and
+        // "still" of one frame with no length.
         private const string Payload = @"<?xml version=""1.0""?>
 <AnimatedSprite>
   <Name>hunter</Name>
@@ -24,6 +25,9 @@ namespace Tests.Animation
     <VisualState><Name>die</Name><SpriteSourceList>
       <SpriteSource><FrameLengthSeconds>0.05</FrameLengthSeconds><SourceRectangle><X>12</X><Y>0</Y><Width>4</Width><Height>4</Height></SourceRectangle></SpriteSource>
       <SpriteSource><FrameLengthSeconds>0.05</FrameLengthSeconds><SourceRectangle><X>16</X><Y>0</Y><Width>4</Width><Height>4</Height></SourceRectangle></SpriteSource>
+    </SpriteSourceList></VisualState>
+    <VisualState><Name>still</Name><SpriteSourceList>
+      <SpriteSource><FrameLengthSeconds>0</FrameLengthSeconds><SourceRectangle><X>8</X><Y>0</Y><Width>4</Width><Height>4</Height></SourceRectangle></SpriteSource>
     </SpriteSourceList></VisualState>
   </VisualStateList>
 </AnimatedSprite>";
@@ -92,6 +96,12 @@ namespace Tests.Animation
             Assert.Equal(4, DrawnFrame(instance, device));
             Tick(instance, 60);
             Assert.Equal(4, DrawnFrame(instance, device)); // the last frame is held
+
+            // A looping state with no length shows its frame and the update returns.
+            instance.StateName = "still";
+            instance.Loop = true;
+            Assert.True(System.Threading.Tasks.Task.Run(() => Tick(instance, 60)).Wait(TimeSpan.FromSeconds(10)), "Update did not return.");
+            Assert.Equal(2, DrawnFrame(instance, device));
         }
 
         [Fact]
