@@ -177,8 +177,9 @@ namespace HuntercoinME.Behaviour.SDK
         /// <param name="folderPath">The folder path.</param>
         public void ScanBehavioursFolder(string folderPath)
         {
-            // Only plug-in assemblies whose full public key equals this SDK assembly's own key are
-            // loaded. An unsigned assembly has a null key and is rejected before the comparison.
+            // Only plug-in assemblies whose full public key equals this SDK assembly's own key, and
+            // whose strong-name signature that key verifies, are loaded. An unsigned assembly has
+            // a null key and is rejected before the comparison.
             var sdkKeyToCheck = GetType().Assembly.GetName().GetPublicKey();
             if (Directory.Exists(folderPath))
             {
@@ -194,7 +195,7 @@ namespace HuntercoinME.Behaviour.SDK
                         AssemblyName assemblyName = AssemblyName.GetAssemblyName(behaviourAssemblyFile);
                         var publicKeyToken = assemblyName.GetPublicKey();
 
-                        if (publicKeyToken!=null && publicKeyToken.SequenceEqual(sdkKeyToCheck))
+                        if (publicKeyToken!=null && publicKeyToken.SequenceEqual(sdkKeyToCheck) && IsStrongNameSigned(behaviourAssemblyFile, publicKeyToken))
                         {
                             // Assembly.LoadFile requires an absolute path, hence GetFullPath.
                             ScanBehavioursAssembly(Assembly.LoadFile(System.IO.Path.GetFullPath(behaviourAssemblyFile)));
@@ -223,6 +224,73 @@ namespace HuntercoinME.Behaviour.SDK
             }
             else
                 GameBehaviourService.LogError("BehavioursManager Initialization error: Folder {0} not found", null, folderPath??"");
+        }
+
+        /// <summary>
+        /// Checks the file's strong-name signature with the public key: the SHA-1 hash of the
+        /// headers up to the section table's end and of each section, the checksum and the
+        /// certificate table entry read as zeros and the signature itself left out, must be what
+        /// the key's RSA signature signs.
+        /// </summary>
+        private static bool IsStrongNameSigned(string file, byte[] publicKey)
+        {
+            byte[] image = File.ReadAllBytes(file);
+            int pe = BitConverter.ToInt32(image, 0x3C);
+            int sections = BitConverter.ToUInt16(image, pe + 6);
+            int optionalHeader = pe + 24;
+            int optionalHeaderSize = BitConverter.ToUInt16(image, pe + 20);
+            // Data directories start at 96 in a PE32 optional header and at 112 in a PE32+ one.
+            int directories = optionalHeader + (BitConverter.ToUInt16(image, optionalHeader) == 0x20B ? 112 : 96);
+            int certificateEntry = directories + 4 * 8;
+            Func<int, int> offsetOf = rva =>
+            {
+                for (int i = 0; i < sections; i++)
+                {
+                    int section = optionalHeader + optionalHeaderSize + i * 40;
+                    int start = BitConverter.ToInt32(image, section + 12);
+                    if (rva >= start && rva < start + BitConverter.ToInt32(image, section + 16))
+                        return rva - start + BitConverter.ToInt32(image, section + 20);
+                }
+                return -1;
+            };
+            int cliHeader = offsetOf(BitConverter.ToInt32(image, directories + 14 * 8));
+            if (cliHeader < 0)
+                return false;
+            int signature = offsetOf(BitConverter.ToInt32(image, cliHeader + 32));
+            int signatureSize = BitConverter.ToInt32(image, cliHeader + 36);
+            if (signature < 0 || signatureSize == 0)
+                return false;
+
+            // Each hashed range: the headers, then the sections in file order.
+            var hashed = new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(0, optionalHeader + optionalHeaderSize + sections * 40) };
+            for (int i = 0; i < sections; i++)
+            {
+                int section = optionalHeader + optionalHeaderSize + i * 40;
+                hashed.Add(new KeyValuePair<int, int>(BitConverter.ToInt32(image, section + 20), BitConverter.ToInt32(image, section + 16)));
+            }
+            byte[] signed = image.Skip(signature).Take(signatureSize).Reverse().ToArray();
+            Array.Clear(image, optionalHeader + 64, 4);
+            Array.Clear(image, certificateEntry, 8);
+            using (SHA1 sha1 = SHA1.Create())
+            using (var rsa = new RSACryptoServiceProvider())
+            {
+                foreach (var range in hashed.OrderBy(r => r.Key))
+                {
+                    int end = range.Key + range.Value;
+                    if (signature >= range.Key && signature < end)
+                    {
+                        sha1.TransformBlock(image, range.Key, signature - range.Key, null, 0);
+                        sha1.TransformBlock(image, signature + signatureSize, end - signature - signatureSize, null, 0);
+                    }
+                    else
+                        sha1.TransformBlock(image, range.Key, range.Value, null, 0);
+                }
+                sha1.TransformFinalBlock(image, 0, 0);
+
+                // The key blob follows a 12-byte header; the signature is stored little-endian.
+                rsa.ImportCspBlob(publicKey.Skip(12).ToArray());
+                return rsa.VerifyHash(sha1.Hash, CryptoConfig.MapNameToOID("SHA1"), signed);
+            }
         }
 
         private void ScanBehavioursAssembly(Assembly behaviourAssembly)
@@ -316,10 +384,9 @@ namespace HuntercoinME.Behaviour.SDK
                 HunterBehaviour behaviourInstance = CreateHunterBehaviour(hunter, behaviourConfiguration);
                 if (behaviourInstance!=null)
                 {
-                    // The order is read before the Add, so it equals the old count minus one. With
-                    // two behaviours already assigned, the new one gets 1; on an empty list it
-                    // gets -1.
-                    behaviourInstance.ExecutionOrder = hunter.Behaviours.Count - 1;
+                    // The order is read before the Add, so it equals the old count. With two
+                    // behaviours already assigned, the new one gets 2; on an empty list it gets 0.
+                    behaviourInstance.ExecutionOrder = hunter.Behaviours.Count;
                     hunter.Behaviours.Add(behaviourInstance);
                     LogDebugExplicit(0, hunter.Team.Name, hunter.Name, behaviourConfiguration.BehaviourName, "Behaviour {0} with configuration {1} assigned to hunter {2}", behaviourConfiguration.BehaviourName, behaviourConfiguration.ConfigurationName, hunter.Name);
                     return behaviourInstance;
@@ -739,9 +806,9 @@ namespace HuntercoinME.Behaviour.SDK
                     return;
                 }
                 
-                // File.Open with only a mode asks for read/write access and no sharing. A
-                // read-only file or one held open elsewhere ends in the catch below.
-                using (FileStream fs = File.Open(behavioursFilePath, FileMode.Open))
+                // Opened for reading only, sharing it with writers, so a read-only file or one held
+                // open elsewhere is still read.
+                using (FileStream fs = File.Open(behavioursFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 using (StreamReader sr = new StreamReader(fs))
                 using (JsonReader reader = new JsonTextReader(sr))
                 {
@@ -790,8 +857,7 @@ namespace HuntercoinME.Behaviour.SDK
             }
             catch (Exception ex)
             {
-                // Load errors are logged at debug level, not as errors.
-                GameBehaviourService.LogDebug("LoadBehavioursConfigurations Error", ex);
+                GameBehaviourService.LogError("LoadBehavioursConfigurations Error", ex);
             }
 
 

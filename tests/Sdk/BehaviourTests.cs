@@ -13,12 +13,14 @@ namespace Tests.Sdk
         private const string CommanderId = "11111111-1111-1111-1111-111111111111";
         private const string CollectorId = "22222222-2222-2222-2222-222222222222";
         private const string ScaryId = "33333333-3333-3333-3333-333333333333";
+        private const string DepositorId = "44444444-4444-4444-4444-444444444444";
 
         private const string Configurations = @"[
   { ""Id"": """ + CommanderId + @""", ""BehaviourName"": ""Commander"", ""ConfigurationName"": ""cmd"", ""Properties"": { ""Active"": ""on"", ""ScaryActionEnabled"": ""false"" } },
   { ""Id"": """ + CollectorId + @""", ""BehaviourName"": ""Collector"", ""ConfigurationName"": ""col"",
     ""Properties"": { ""TargetAreaX"": ""10"", ""TargetAreaY"": ""12"", ""MaxDistanceFromTargetArea"": ""2"", ""MaxLoot"": ""5"", ""MaxBankDistance"": ""30"" } },
-  { ""Id"": """ + ScaryId + @""", ""BehaviourName"": ""Scary"", ""ConfigurationName"": ""shy"", ""Properties"": { } }
+  { ""Id"": """ + ScaryId + @""", ""BehaviourName"": ""Scary"", ""ConfigurationName"": ""shy"", ""Properties"": { } },
+  { ""Id"": """ + DepositorId + @""", ""BehaviourName"": ""Depositor"", ""ConfigurationName"": ""dep"", ""Properties"": { ""Home"": ""1;1"" } }
 ]";
 
         private static BehaviourConfiguration Configuration(TestGameService service, string id)
@@ -40,6 +42,19 @@ namespace Tests.Sdk
             Assert.Equal(new[] { "Collector", "Commander", "Commander_Follower", "Commander_GoAndDestroy", "Depositor", "Scary" },
                 manager.GetAssignableBehavioursDefinitions(false).Select(d => d.Name).OrderBy(n => n));
             Assert.Contains(service.Errors, e => e.Contains("AnimationLibrary.dll") && e.Contains("isn't signed with expected key"));
+
+            // A copy changed after signing still declares the key, but its signature fails.
+            var tampered = Directory.CreateDirectory(folder + "-tampered").FullName;
+            var plugin = System.IO.Path.Combine(tampered, "HuntercoinME.dll");
+            byte[] image = File.ReadAllBytes(typeof(HuntercoinME.GalteRen.Scary.Scary).Assembly.Location);
+            int text = System.Text.Encoding.ASCII.GetString(image).IndexOf("reachable bank", StringComparison.Ordinal);
+            image[text] = (byte)'R';
+            File.WriteAllBytes(plugin, image);
+            service = new TestGameService();
+            manager = new BehavioursManager(service);
+            manager.ScanBehavioursFolder(tampered);
+            Assert.Empty(manager.GetAssignableBehavioursDefinitions(false));
+            Assert.Contains(service.Errors, e => e.Contains(plugin) && e.Contains("isn't signed with expected key"));
         }
 
         [Fact]
@@ -54,6 +69,13 @@ namespace Tests.Sdk
             Assert.Equal(new[] { "Go To Bank", "Collect", "Estimate Loot", "Expand Path", "Follow", "Go And Destroy", "Go To Coordinate" },
                 manager.GetGenericBehavioursActions(BehaviourActionContext.MyHunter).Select(a => a.Name));
             Assert.Contains("\"Show Enemy List\"", manager.GetJsonBehavioursActions(null, BehaviourActionContext.Players));
+
+            // A configuration file that another program holds open for reading is still read.
+            var file = System.IO.Path.GetTempFileName();
+            File.WriteAllText(file, Configurations.Replace("\"col\"", "\"held\""));
+            using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+                manager.LoadConfigurationFromFile(file);
+            Assert.Equal("held", Configuration(service, CollectorId).ConfigurationName);
         }
 
         [Fact]
@@ -91,6 +113,22 @@ namespace Tests.Sdk
             Assert.Equal(new[] { targetArea }, moves[1].Item2);
             Assert.True(moves[1].Item3);
             Assert.Single(service.FindMyHunter("alpha.0").Behaviours);
+        }
+
+        [Fact]
+        public void Depositor_left_at_its_defaults_stays_in_the_bank_to_recycle()
+        {
+            var service = TestGameService.WithManager(Configurations);
+            var state = TestGameService.State(1);
+            state.Banks.Add(new Bank(15, 10, 20));
+            state.GetAt(new Coordinate(15, 10)).BankLife = 20;
+
+            service.Manager.UpdateGameStatus(new List<MyTeam> { TestGameService.MyTeam(true, 15, 10, 6) }, state);
+            service.Manager.AssignBehaviour("alpha.0", Configuration(service, DepositorId));
+            service.Manager.ProcessBehaviours();
+            service.Manager.ProcessBehaviours();
+
+            Assert.Empty(service.Moves);
         }
 
         [Fact]
