@@ -76,6 +76,8 @@ namespace HuntercoinME.ClientServer.Client
             if (chatRoom == null)
                 return;
 
+            // The list is the room's whole user list, so users who left are dropped.
+            chatRoom.Users.ClearAll();
             foreach (var user in users)
             {
                 if (user.Nick == CurrentUser.Nick)

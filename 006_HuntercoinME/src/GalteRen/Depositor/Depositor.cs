@@ -37,7 +37,7 @@ namespace HuntercoinME.GalteRen.Depositor {
         protected override void InitializeProperties() {
             Home = Coordinate.Null;
             MaxBankDistance = 70;
-            WhenArrivedAtBank = WhenArrivedAtBankAction.ReturnToHome;
+            WhenArrivedAtBank = WhenArrivedAtBankAction.Recycle;
         }
 
         /// <summary>

@@ -133,17 +133,17 @@ $enemy$ i hate you!!!
             }
         }
         /// <summary>
-        /// Keeps hunters of another colour whose straight distance, then path length, is strictly
-        /// below WarningDistance. Both use next positions, so obstacles can push a close hunter out
+        /// Keeps hunters of another colour whose straight distance, then path length, is at most
+        /// WarningDistance. Both use next positions, so obstacles can push a close hunter out
         /// of range. CurrentDistance uses current positions.
         /// </summary>
         private void GetEnemiesInWarningRange() {
             // Get the enemies in WarningDistance range
             this.EnemiesInWarningRange =
                 this.CurrentGameState.GetEnemiesInRange(this.AutomatedHunter.NextPosition, this.WarningDistance)
-                .Where(e => e.Team.Color != this.AutomatedHunter.Color && e.NextPosition.Distance(this.AutomatedHunter.NextPosition) < this.WarningDistance)
+                .Where(e => e.Team.Color != this.AutomatedHunter.Color && e.NextPosition.Distance(this.AutomatedHunter.NextPosition) <= this.WarningDistance)
                 .Select(probableEnemy => new { probableEnemy, nextBlockRealDistance = this.GameBehaviourService.ComputePath(probableEnemy.NextPosition, this.AutomatedHunter.NextPosition).Length })
-                .Where(b => b.nextBlockRealDistance < this.WarningDistance)
+                .Where(b => b.nextBlockRealDistance <= this.WarningDistance)
                 .Select(b => new EnemyInRange() {
                     HunterName = b.probableEnemy.GetFullName(),
                     CurrentDistance = (short)this.GameBehaviourService.ComputePath(b.probableEnemy.CurrentPosition, this.AutomatedHunter.CurrentPosition).Length,
