@@ -420,7 +420,7 @@ public sealed class MapItemCollection
 
         public PathItem(string ownerName, string name, Vector2 fromPosition, List<Vector2> points, ItemState state) : base(ownerName, name, state)
         {
-            this.points = new List<Vector2>(points);
+            this.points = points != null ? new List<Vector2>(points) : new List<Vector2>();
 
             this.endpoints = new List<Vector2>();
 

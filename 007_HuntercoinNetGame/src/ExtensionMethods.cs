@@ -250,9 +250,14 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
                             broadcast.SetActive(false);
                         }
                     }
-                    // Adds this overlay to the cell at the hunter's current position so the
+                    // Moves this overlay to the cell at the hunter's current position so the
                     // drawing follows the hunter.
-                    mapComponent.GetMap().GetCell(hunter.x, hunter.y).GetOverlays().Add(this);
+                    Cell cell = mapComponent.GetMap().GetCell(hunter.x, hunter.y);
+                    if (cell != _tile) {
+                        _tile.GetOverlays().Remove(this);
+                        _tile = cell;
+                        _tile.GetOverlays().Add(this);
+                    }
                 } else {
                     foreach (OverlayImage inf in _broadCastInfo) {
                         inf.SetActive(false);
@@ -282,6 +287,7 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
         }
 
         public void DrawImages(GameTime gameTime, SpriteBatch spriteBatch, float scaleSize) {
+            lock (SyncLock)
             try {
                 if (_broadCastInfo.Count > 0) {
                     // Draws only the first active image in the list.

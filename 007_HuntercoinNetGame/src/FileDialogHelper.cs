@@ -67,12 +67,6 @@ public sealed class FileDialogHelper {
   public FileDialogHelper(Form form) {
     Owner = form;
     Dialog = new OpenFileDialog();
-    // The thread is created once per helper, and a Thread can be started only once, so
-    // ShowDialogOnThread works a single time per instance.
-    dialogThread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(ShowDialogCore));
-    // Common dialogs need a single-threaded apartment, so this must be set before the thread
-    // starts.
-    dialogThread.SetApartmentState(System.Threading.ApartmentState.STA);
     dialogResult = DialogResult.None;
   }
 
@@ -143,6 +137,17 @@ public sealed class FileDialogHelper {
   /// Blocks the caller until the dialog thread finishes, then returns the result it stored.
   /// </summary>
   public DialogResult ShowDialogOnThread(string filter) {
+    // On the owner's own thread the dialog is shown right here: a worker would invoke back onto
+    // this thread while it waits in Join.
+    if (Owner != null && !Owner.InvokeRequired) {
+      ShowDialogCore(filter);
+      return dialogResult;
+    }
+    // A Thread can be started only once, so each call gets its own.
+    dialogThread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(ShowDialogCore));
+    // Common dialogs need a single-threaded apartment, so this must be set before the thread
+    // starts.
+    dialogThread.SetApartmentState(System.Threading.ApartmentState.STA);
     dialogThread.Start((object) filter);
     dialogThread.Join();
     return dialogResult;
@@ -150,8 +155,8 @@ public sealed class FileDialogHelper {
 
   private void ShowDialogCore(object filter) {
     // When the owner form belongs to another thread, the dialog is marshalled onto that form's UI
-    // thread instead of the STA worker. The caller is joined on the worker, so if the caller is
-    // itself that UI thread, Invoke waits on a thread that is blocked.
+    // thread instead of the STA worker. ShowDialogOnThread starts no worker when it runs on that
+    // UI thread itself.
     if (Owner != null && Owner.InvokeRequired) {
       Owner.Invoke(new Action(() => ShowDialogCore(filter)));
       return;

@@ -15,21 +15,21 @@ internal sealed class FtpDownloader
         // them.
         output = file.Exists ? new FileStream(destination, FileMode.Append, FileAccess.Write) : new FileStream(destination, FileMode.Create, FileAccess.Write);
 
-        WebResponse response = request.GetResponse(); /* Now that we know where the download location is, let's get to the resource.*/
-        Stream input = response.GetResponseStream();
-        Byte[] buffer = new Byte[1024];
-        // A read of zero bytes marks the end of the stream; each pass copies at most 1024 bytes.
-        Int32 bytesRead = input.Read(buffer, 0, 1024);
-        
-        while (bytesRead != 0)
+        // Closing the output flushes what was written; the streams and the response are closed
+        // when a request, read or write throws as well.
+        using (output)
+        using (WebResponse response = request.GetResponse()) /* Now that we know where the download location is, let's get to the resource.*/
+        using (Stream input = response.GetResponseStream())
             {
-            output.Write(buffer, 0, bytesRead);
-            bytesRead = input.Read(buffer, 0, 1024);
-            }
+            Byte[] buffer = new Byte[1024];
+            // A read of zero bytes marks the end of the stream; each pass copies at most 1024 bytes.
+            Int32 bytesRead = input.Read(buffer, 0, 1024);
 
-        // Closing the output flushes what was written; if a read or write throws, neither stream
-        // is closed.
-        output.Close();
-        input.Close();
+            while (bytesRead != 0)
+                {
+                output.Write(buffer, 0, bytesRead);
+                bytesRead = input.Read(buffer, 0, 1024);
+                }
+            }
         }
     }

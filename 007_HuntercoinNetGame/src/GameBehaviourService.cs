@@ -727,11 +727,14 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 			hubForm.LogDebug(message);
 			return true;
 		} catch (System.Net.Sockets.SocketException e) {
+			// The service that did not start takes no more logs; they go to the file again.
+			remoteDebuggerService = null;
 			var message = "Remote debugger could not start";
 			LogError(message, e);
 			hubForm.LogMessageException(message, e);
 			return false;
 		} catch (Exception e) {
+			remoteDebuggerService = null;
 			var message = "Remote debugger could not start";
 			LogError(message, e);
 			hubForm.LogMessageException(message, e);
@@ -989,7 +992,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 		var waypoints = GetHunterQueuedPath(hunterName);
 		var sb = string.Empty;
 		foreach (var cel in waypoints) {
-			sb += string.Format(@"X:{0} y: {1}\n", cel.X, cel.Y);
+			sb += string.Format("X:{0} y: {1}\n", cel.X, cel.Y);
 		}
 		if (sb != string.Empty) {
 			LogDebug("Queued path is: {0}", sb);
@@ -997,7 +1000,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 	}
 
 	public string GenerateTeamName(string prefix, string suffix, string onlyThisChars, int numberOfAttempts) {
-		string teamName = "F";
+		string teamName = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
 		if (!string.IsNullOrEmpty(onlyThisChars)) {
 			// The character pool is intersected with onlyThisChars. If they share no character,
 			// the pool is empty and teamName[...] below throws.

@@ -329,9 +329,8 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		if (player != null)
 		{
 			player.SetVisible(isOk);
+			SendPlayerStatus(player);
 		}
-
-		SendPlayerStatus(player);
 	}
 
 	private void SendPlayerStatus(LabelEntry player)
@@ -401,8 +400,9 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 					})));
 			}
 		}
-		catch (Exception)
+		catch (Exception ex)
 		{
+			GameHost.LogException(ex);
 		}
 	}
 

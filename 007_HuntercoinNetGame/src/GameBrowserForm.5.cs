@@ -421,13 +421,14 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				break;
 			}
 		}
-		int croppedWidth = right - left;
-		int croppedHeight = bottom - top;
+		// right and bottom are the last opaque column and row, so both count.
+		int croppedWidth = right - left + 1;
+		int croppedHeight = bottom - top + 1;
 		int targetRow = 0;
 		// The cropped buffer holds croppedWidth * croppedHeight pixels at 4 bytes each, in the
 		// same layout as the source.
 		byte[] array = new byte[croppedWidth * croppedHeight << 2];
-		for(int sourceRow = top; sourceRow < bottom; sourceRow++)
+		for(int sourceRow = top; sourceRow <= bottom; sourceRow++)
 		{
 			// Each source row is copied from its left edge, croppedWidth * 4 bytes at a time, into
 			// the next row of the target.
@@ -485,9 +486,9 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 	public void SelectTile(short x, short y)
 	{
-		// Both bounds include the map's width and height. Coordinates outside them only log an
-		// error and do not move the view.
-		if(x >= 0 && x <= GameHost.MapController.GetMap().Width() && y >= 0 && y <= GameHost.MapController.GetMap().Height())
+		// Cells run from 0 to the map's width and height less one. Coordinates outside them only
+		// log an error and do not move the view.
+		if(x >= 0 && x < GameHost.MapController.GetMap().Width() && y >= 0 && y < GameHost.MapController.GetMap().Height())
 		{
 			GameHost.WorldScreen.SelectTile(x, y, null, false);
 			GameHost.WorldScreen.GetCamera().SetPosition(GameHost.MapController.GetMap().CellToPosition(x, y, true));
@@ -573,10 +574,10 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 	private void HandleBeginNavigation(object sender, NavigationEventArgs e)
 	{
-		// Only the "abc" scheme may load inside the panel. Any other navigation is cancelled. Of
-		// those, only http and https links are opened externally, and the rest are dropped
-		// silently.
-		if(e.Url.Scheme != "abc")
+		// Only the "app" scheme of the chat page and its links may load inside the panel. Any other
+		// navigation is cancelled. Of those, only http and https links are opened externally, and
+		// the rest are dropped silently.
+		if(e.Url.Scheme != "app")
 		{
 			e.Cancel = true;
 			if(e.Url.Scheme == Uri.UriSchemeHttp || e.Url.Scheme == Uri.UriSchemeHttps)
@@ -713,8 +714,8 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		this.LogInfo("You're Online", string.Format("You have joined {0} seconds ago. {1}{2} connected. Timeout in {3} seconds.", new object[]{e.GetElapsed(),
 			e.GetConnectionCount(),
-			e.GetTimeout().TotalSeconds,
 			e.HasPeak() ? " / Peak: " + e.GetPeak() : "",
+			e.GetTimeout().TotalSeconds,
 			e.GetUptime().ToString()}), null);
 		this.SetGameRunning(true);
 	}

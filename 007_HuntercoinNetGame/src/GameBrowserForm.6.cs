@@ -663,7 +663,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				OnLoggedIn(GetChatClient(), EventArgs.Empty);
 				OnRoomListReceived(GetChatClient(), new HuntercoinME.ClientServer.Client.ChatClient.GetRoomListEventArgs(GetChatClient().ChatRooms));
 			}
-			base.Visible = true;
+			this.UiContext.Post(state => base.Visible = true, null);
 		});
 		// The continuation is scheduled on uiScheduler, so OnStartupCompleted touches game state
 		// on the UI thread. ObserveFaults keeps a failed startup task from going unobserved.

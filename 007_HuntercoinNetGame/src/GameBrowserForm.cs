@@ -155,6 +155,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         catch (Exception ex)
         {
             GameHost.LogMessageException(StringTable.Get(-1916531827), ex);
+            e.Result = new JSValue(ex.Message);
         }
     }
 

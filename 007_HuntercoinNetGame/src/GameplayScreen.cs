@@ -449,7 +449,8 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     public void RebuildLifeSprites()
     {
         AnimationManager manager = game.TimerService;
-        Vector2 offset = new Vector2(0f, 12.5f / MathHelper.Clamp(GetCamera().GetZoom(), GetCamera().GetMinZoom(), 1f));
+        // The lift of RepositionLifeSprites, so the markers stay put at the next zoom.
+        Vector2 offset = new Vector2(0f, 25f * MathHelper.Clamp(GetCamera().GetZoom(), GetCamera().GetMinZoom(), 1f));
         ClearInstances(manager, lifeSprites);
         for (int row = 0; row < grid.Height(); row++)
         {
@@ -547,7 +548,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
 
         UiElement names = new UiElement(StringTable.Get(-1916508466), buttonSheet, 16, 17, new PayloadHandler(button =>
         {
-            namesButton.SetLabel(namesButton.IsToggled() ? StringTable.Get(-1916509356) : StringTable.Get(-1916508466));
+            namesButton.SetLabel(namesButton.IsToggled() ? StringTable.Get(-1916508466) : StringTable.Get(-1916509356));
             RefreshTileStates();
         }));
         names.SetToggled(true);
@@ -796,10 +797,10 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         MainGame.GuiManager.Input.MouseUp += (sender, e) =>
         {
             // A second release of the same button within the GUI double-click time counts as a
-            // double click and resets the timer. A different button inside that window cancels the
-            // pair.
+            // double click and resets the timer. A different button inside that window is a new
+            // click.
             long now = (long)TimeSpan.FromTicks(DateTime.Now.Ticks).TotalMilliseconds;
-            if (DoubleClickTime == 0 || now - DoubleClickTime > MainGame.GuiManager.DoubleClickTime)
+            if (DoubleClickTime == 0 || now - DoubleClickTime > MainGame.GuiManager.DoubleClickTime || e.Button != clickButton)
             {
                 DoubleClickTime = (long)new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds;
                 clickButton = e.Button;
@@ -926,7 +927,8 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             currentViewPort = GetCamera().GetViewport();
             bounds = currentViewPort.Bounds;
 
-            screenPosition = new Vector2(bounds.Center.X, GetCamera().GetViewport().Bounds.Center.Y);
+            // Anchors are relative to the viewport, as the wheel's are.
+            screenPosition = new Vector2(bounds.Center.X - bounds.X, bounds.Center.Y - bounds.Y);
         }
 
         originPosition = new Vector2(screenPosition.X, screenPosition.Y);
@@ -1319,8 +1321,8 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         {
             int imageWidth = crownTexture.Width / 2, imageHeight = crownTexture.Height / 2;
             // Crown coordinates are in units of the full texture size, and the crown is drawn at
-            // half size.
-            int imageX = GetGameStatus().CrownInfo.X * crownTexture.Width + imageWidth / 2, imageY = GetGameStatus().CrownInfo.Y * crownTexture.Height - imageHeight / 2;
+            // half size, centred in its cell.
+            int imageX = GetGameStatus().CrownInfo.X * crownTexture.Width + imageWidth / 2, imageY = GetGameStatus().CrownInfo.Y * crownTexture.Height + imageHeight / 2;
             spriteBatch.Draw(crownTexture, new Rectangle(imageX, imageY, imageWidth, imageHeight), Color.White);
         }
 

@@ -317,9 +317,13 @@ public sealed class HunterCoordinator
         var queue = player.QueuedUpdates;
         var queuedStart = queue.GetPaths().FirstOrDefault(s => s.Name == hunter.Name);
 
-        // When the move does not continue an existing queued route, it replaces that route.
+        // When the move does not continue an existing queued route, it replaces that route and
+        // its overlay.
         if (!continueToQueued && queuedStart != null)
+        {
+            _pathOverlay.RemovePathsNamed(GetPathKeyForQueuedUpdate(queuedStart));
             queue.RemovePathsByName(hunter.Name);
+        }
 
         Point lastPosition;
 
@@ -456,6 +460,10 @@ public sealed class HunterCoordinator
             foreach (var player in oldPlayersThatDie)
             {
                 GetKilledPlayerNames().Add(player.Player.Name);
+
+                // The player's queued and pending routes go with it.
+                foreach (var view in player.QueuedUpdates.GetAllItems())
+                    _pathOverlay.RemovePathsNamed(GetPathKeyForQueuedUpdate(view));
 
                 Publisher.Publish<ChatEventI>(new ChatEventI(this, player));
             }

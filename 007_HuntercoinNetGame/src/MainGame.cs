@@ -246,7 +246,7 @@ public sealed class MainGame : Game,
 				// a failed startup is visible to the player.
 				if (DaemonHost.GetState() != ClientStates.LoadState.Ready)
 				{
-					MessagePanel.SendKeyValueUpdate(StringTable.Get(-1916509403), message);
+					MessagePanel.SendKeyValueUpdate(StringTable.Get(-1916509403), string.IsNullOrEmpty(message) ? logmsg : message);
 				}
 			}
 			catch (Exception ex2)
@@ -575,10 +575,10 @@ public sealed class MainGame : Game,
 			int TOP = GameLayers.Count - 1;
 
 			// Walks down from the top layer past every layer that is both paused and enabled; the
-			// first layer that is not paused, or is disabled, becomes the lowest one updated.
-			// There is no lower bound, so an empty list, or a stack in which every layer is paused
-			// and enabled, indexes below zero and throws, which the outer catch logs.
-			for (; GameLayers[TOP].isPaused && GameLayers[TOP].isEnabled; TOP--)
+			// first layer that is not paused, or is disabled, becomes the lowest one updated. The
+			// lowest layer is updated even when it is paused; an empty list throws, which the
+			// outer catch logs.
+			for (; TOP > 0 && GameLayers[TOP].isPaused && GameLayers[TOP].isEnabled; TOP--)
 			{
 				//Just continue decrementing until you find one that is not paused or is not enabled
 			}
@@ -748,9 +748,9 @@ public sealed class MainGame : Game,
 			ScreenshotExtensions.EnsureBackBufferTarget(this.GraphicsDevice);
 		}
 		int TOP = GameLayers.Count -1;
-		// Unlike Update, this skips every paused layer whether or not it is enabled. A stack that
-		// is empty or entirely paused runs past index zero and throws outside any try block.
-		for (; GameLayers[TOP].isPaused; TOP--) {}
+		// Unlike Update, this skips every paused layer whether or not it is enabled. The lowest
+		// layer is drawn even when it is paused.
+		for (; TOP > 0 && GameLayers[TOP].isPaused; TOP--) {}
 
 		// The lowest drawn layer supplies the clear colour; layers above it draw over it in list
 		// order.
@@ -1015,6 +1015,7 @@ public sealed class MainGame : Game,
 		if (EscapeSound != null)
 		{
 			EscapeSound.Stop();
+			EscapeSound.Dispose();
 			EscapeSound = null;
 			carSoundPlaying = null;
 		}

@@ -140,7 +140,7 @@ public sealed class PathFinder2
                 AdvanceAlongPath(ref edi, ref source, pEnd);
             } while (pEnd.Count > 0);
             // This makes sure the route ends exactly on the last coordinate that was reached.
-            if (bp.Points.Count == 0 || bp.Points[bp.Points.Count - 1].coordinate != source)
+            if (bp.Points.Count == 0 || bp.Points[bp.Points.Count - 1].coordinate != (pLine == Path2.PathMode.Screen ? source : this.grid.ScaleToPosition(source, true)))
                 bp.AddPoint(this.grid, source, true);
         }
         return bp;

@@ -68,7 +68,10 @@ public sealed class PendingNameSyncer
 	public void Stop()
 	{
 		SetRunning(false);
-		GetPending().Clear();
+		lock (_lock)
+		{
+			GetPending().Clear();
+		}
 	}
 	public void Start(int sleep_time)
 	{

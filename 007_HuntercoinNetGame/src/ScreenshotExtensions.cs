@@ -88,7 +88,15 @@ public static class ScreenshotExtensions
         // Release render target to be able to read it's contents
         gd.SetRenderTarget(null);
 
-        SaveTextureToFile(renderTarget, path);
+        // The target was made for this screenshot by EnsureBackBufferTarget, so it goes with it.
+        try
+        {
+            SaveTextureToFile(renderTarget, path);
+        }
+        finally
+        {
+            renderTarget.Dispose();
+        }
     }
 
     /// <summary>

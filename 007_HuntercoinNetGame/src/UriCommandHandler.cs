@@ -111,9 +111,11 @@ public sealed class UriCommandHandler
 
             // This runs even when the key already existed, so the command value is rewritten with
             // the current executable path each time.
+            RegistryKey schemeKey = registryKey;
             registryKey = registryKey.CreateSubKey(StringTable.GetString(-1916507255));
             registryKey.SetValue(string.Empty, StringTable.GetString(-1916507246) + Application.ExecutablePath + StringTable.GetString(-1916507222));
             registryKey?.Close();
+            schemeKey.Close();
         }
         catch (Exception ex)
         {

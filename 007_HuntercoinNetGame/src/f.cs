@@ -212,6 +212,7 @@ public sealed class HunterRadar : GameScene	{
 		textureRed.Dispose();
 		textureGreen.Dispose();
 		textureBlue.Dispose();
+		textureDefensiveWall.Dispose();
 	}
     #endregion
     #region Draw

@@ -358,13 +358,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
                 str = this.resourceNames[num];
             }
             byte[] array2 = null;
-            // For a name not in the assembly this stream is null, so reading Length throws and no
-            // response is sent.
+            // For a name not in the assembly this stream is null, and an empty response is sent.
             Stream manifestResourceStream = this.resourceAssembly.GetManifestResourceStream(str);
             try
             {
-                array2 = new byte[manifestResourceStream.Length];
-                manifestResourceStream.Read(array2, 0, array2.Length);
+                array2 = new byte[manifestResourceStream != null ? manifestResourceStream.Length : 0];
+                manifestResourceStream?.Read(array2, 0, array2.Length);
             }
             finally
             {

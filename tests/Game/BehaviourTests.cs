@@ -97,6 +97,14 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void GeneratedTeamNamesDifferFromOneAttemptToTheNext()
+        {
+            string[] names = this.f.OnUi(() => new[] { this.f.Status.BotManager.GenerateTeamName("T", null, null, 1), this.f.Status.BotManager.GenerateTeamName("T", null, null, 1) });
+            Assert.Equal(10, names[0].Length);
+            Assert.NotEqual(names[0], names[1]);
+        }
+
+        [Fact]
         public void MoveSentToTheDaemonComesBackPendingAsPathAndDestruct()
         {
             MapItemCollection moves = new MapItemCollection("Amber");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using HuntercoinME.ClientServer.Chat.Arguments;
 using HuntercoinME.ClientServer.Client;
 using HuntercoinNetGame.Entity;
@@ -87,6 +88,16 @@ namespace Tests.Game
                 this.f.WaitFor(() => this.f.ScriptsSince(mark).Contains(StringTable.Get(-1916531122)), "the label script");
                 this.f.WaitFor(() => this.f.Game.MapController.GetMap().GetCell(ruby.x, ruby.y).GetOverlays().Any(o => o.GetHunterName() == ruby.FullName), "the label over the hunter");
             }
+
+            // What the page painted is cut to its opaque pixels: here a 2 x 2 square.
+            byte[] pixels = new byte[4 * 4 * 4];
+            foreach (int pixel in new[] { 5, 6, 9, 10 })
+            {
+                pixels[pixel * 4 + 3] = 255;
+            }
+            MethodInfo crop = typeof(GameBrowserForm).GetMethod("CropTexture", BindingFlags.NonPublic | BindingFlags.Instance);
+            Microsoft.Xna.Framework.Graphics.Texture2D label = this.f.OnUi(() => (Microsoft.Xna.Framework.Graphics.Texture2D)crop.Invoke(this.f.Browser, new object[] { pixels, 4, 4 }));
+            Assert.Equal(new[] { 2, 2 }, new[] { label.Width, label.Height });
         }
 
         [Fact]

@@ -77,6 +77,44 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void AFrameIsDrawnWhileEveryLayerIsPausedAndADockedWindowFollowsTheScreenSize()
+        {
+            this.f.SignIn();
+            MethodInfo draw = typeof(MainGame).GetMethod("Draw", BindingFlags.NonPublic | BindingFlags.Instance);
+            this.f.OnUi(() =>
+            {
+                var running = this.f.Game.GameLayers.Where(l => !l.isPaused).ToList();
+                running.ForEach(l => l.isPaused = true);
+                try
+                {
+                    draw.Invoke(this.f.Game, new object[] { new GameTime() });
+                }
+                finally
+                {
+                    running.ForEach(l => l.isPaused = false);
+                }
+            });
+
+            // A window docked right at a smaller height takes the screen's height when it is resized.
+            HuntercoinNetGame.Windows.GUIWindow window = this.f.OnUi(() => this.f.Game.WorldScreen.HelpWindow);
+            MethodInfo resized = typeof(HuntercoinNetGame.Windows.GUIWindow).GetMethod("Graphics_DeviceReset", BindingFlags.NonPublic | BindingFlags.Instance);
+            int[] heights = this.f.OnUi(() =>
+            {
+                int height = window.Height, maximum = window.MaximumHeight;
+                window.SetDock(HuntercoinNetGame.Windows.GUIWindow.Docks.Right);
+                window.MaximumHeight = 100;
+                window.Height = 100;
+                resized.Invoke(window, new object[] { null, EventArgs.Empty });
+                int docked = window.Height;
+                window.SetDock(HuntercoinNetGame.Windows.GUIWindow.Docks.None);
+                window.MaximumHeight = maximum;
+                window.Height = height;
+                return new[] { window.Manager.ScreenHeight, docked };
+            });
+            Assert.Equal(heights[0], heights[1]);
+        }
+
+        [Fact]
         public void CellsCarryTheMarksOfTheLoadedState()
         {
             this.f.SignIn();

@@ -65,8 +65,14 @@ namespace Tests.Game
             Assert.True((bool)this.f.Call(TargetHunter, "Ruby.1"));
             Assert.True((bool)this.f.Call(TargetHunter, "Sapphire.1"));
             int height = this.f.OnUi(() => this.f.Status.GameStatus.RoundNumber);
+            Hunter before = this.f.OnUi(() => this.f.Status.FindHunter("Ruby.1"));
             this.f.Daemon("generate", "1");
             this.f.WaitForBlock(height + 1);
+
+            // The next block's copy of a hunter is the same hunter, as a key too.
+            Hunter after = this.f.OnUi(() => this.f.Status.FindHunter("Ruby.1"));
+            Assert.NotSame(before, after);
+            Assert.Single(new HashSet<Hunter> { before, after });
 
             Assert.Equal(new[] { "Ruby.1", "Sapphire.1" }, this.f.OnUi(() => this.f.Status.TargetedHunterManager.GetTargets().Select(t => t.Hunter.Player.Name + "." + t.Hunter.Name).ToList()));
             Assert.True(this.f.OnUi(() => this.f.Game.MapController.GetMap().GetCell(18, 6).TargetTeams[1]));

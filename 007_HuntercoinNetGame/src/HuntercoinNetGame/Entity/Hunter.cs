@@ -94,8 +94,7 @@ namespace HuntercoinNetGame.Entity
 
         /// <summary>
         /// Equality uses hunter name and player name only, so hunters from different snapshots
-        /// compare equal. GetHashCode is not overridden, and this matters for the GroupBy in
-        /// CheckForHostileHunters.
+        /// compare equal, and GetHashCode follows it for the GroupBy in CheckForHostileHunters.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -104,6 +103,11 @@ namespace HuntercoinNetGame.Entity
                 return false;
             }
             return (this.Name == hunter.Name) && (this.Player.Name == hunter.Player.Name);
+        }
+
+        public override int GetHashCode()
+        {
+            return (this.Name + "." + this.Player.Name).GetHashCode();
         }
 
         public PathVisualizer GetPath(HuntGrid map, PathFinder2 postPathProcessor, string pathPrefix)

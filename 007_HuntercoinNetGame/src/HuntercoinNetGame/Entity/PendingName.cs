@@ -69,13 +69,13 @@ namespace HuntercoinNetGame.Entity
         public DateTime InstanceDate { get; private set; }
 
         /// <summary>
-        /// InstanceDate is set to Now on creation, so this comparison holds for any later time.
+        /// InstanceDate is set to Now on creation; the pending name stays valid for five minutes.
         /// </summary>
         public bool IsValid
         {
             get
             {
-                return (this.InstanceDate <= DateTime.Now.AddMinutes(5.0));
+                return (this.InstanceDate.AddMinutes(5.0) >= DateTime.Now);
             }
         }
 

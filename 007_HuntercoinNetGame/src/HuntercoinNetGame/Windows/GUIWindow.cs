@@ -98,9 +98,11 @@ namespace HuntercoinNetGame.Windows
                 this.Closing -= new WindowClosingEventHandler(Me_Closing);
                 this.DoubleClick -= new TomShane.Neoforce.Controls.EventHandler(Me_DoubleClick);
                 this.Manager.WindowClosing -= new WindowClosingEventHandler(Close_WindowClosing);
-                // This removes a DeviceReset subscription, but Init attaches Graphics_DeviceReset
-                // to the client size or parent resize event instead.
-                this.Manager.Graphics.DeviceReset -= new EventHandler<System.EventArgs>(Graphics_DeviceReset);
+                // Init attached Graphics_DeviceReset to the client size or parent resize event.
+                if (this.Parent == null)
+                    host.Window.ClientSizeChanged -= new EventHandler<System.EventArgs>(Graphics_DeviceReset);
+                else
+                    this.Parent.Resize -= new ResizeEventHandler(Graphics_DeviceReset);
             }
         }
 
@@ -307,19 +309,23 @@ namespace HuntercoinNetGame.Windows
                     this.Left = 0;
 
                     // Setting the maximum with the size stops later resizing past the docked edge.
-                    this.MaximumHeight = this.Height = h;
+                    // The maximum is set first so the new size is not capped by an older one.
+                    this.MaximumHeight = h;
+                    this.Height = h;
                     break;
                 case Docks.Top:
                     this.Top = 0;
                     this.Left = 0;
 
-                    this.MaximumWidth = this.Width = w;
+                    this.MaximumWidth = w;
+                    this.Width = w;
                     break;
                 case Docks.Right:
                     this.Top = 0;
                     this.Left = w - this.Width;
 
-                    this.MaximumHeight = this.Height = h;
+                    this.MaximumHeight = h;
+                    this.Height = h;
                     break;
                 case Docks.Bottom:
                     this.Top = h - this.Height;
@@ -334,8 +340,10 @@ namespace HuntercoinNetGame.Windows
                     this.Top = 0;
                     this.Left = 0;
 
-                    this.MaximumWidth = this.Width = w;
-                    this.MaximumHeight = this.Height = h;
+                    this.MaximumWidth = w;
+                    this.Width = w;
+                    this.MaximumHeight = h;
+                    this.Height = h;
                     break;
                 case Docks.None:
                     break;
