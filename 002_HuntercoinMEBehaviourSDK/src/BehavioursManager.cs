@@ -238,7 +238,7 @@ namespace HuntercoinME.Behaviour.SDK
             int pe = BitConverter.ToInt32(image, 0x3C);
             int sections = BitConverter.ToUInt16(image, pe + 6);
             int optionalHeader = pe + 24;
-            int optionalHeaderSize = BitConverter.ToUInt16(image, pe + 20);
+            int sectionTable = optionalHeader + BitConverter.ToUInt16(image, pe + 20);
             // Data directories start at 96 in a PE32 optional header and at 112 in a PE32+ one.
             int directories = optionalHeader + (BitConverter.ToUInt16(image, optionalHeader) == 0x20B ? 112 : 96);
             int certificateEntry = directories + 4 * 8;
@@ -246,7 +246,7 @@ namespace HuntercoinME.Behaviour.SDK
             {
                 for (int i = 0; i < sections; i++)
                 {
-                    int section = optionalHeader + optionalHeaderSize + i * 40;
+                    int section = sectionTable + i * 40;
                     int start = BitConverter.ToInt32(image, section + 12);
                     if (rva >= start && rva < start + BitConverter.ToInt32(image, section + 16))
                         return rva - start + BitConverter.ToInt32(image, section + 20);
@@ -262,10 +262,10 @@ namespace HuntercoinME.Behaviour.SDK
                 return false;
 
             // Each hashed range: the headers, then the sections in file order.
-            var hashed = new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(0, optionalHeader + optionalHeaderSize + sections * 40) };
+            var hashed = new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(0, sectionTable + sections * 40) };
             for (int i = 0; i < sections; i++)
             {
-                int section = optionalHeader + optionalHeaderSize + i * 40;
+                int section = sectionTable + i * 40;
                 hashed.Add(new KeyValuePair<int, int>(BitConverter.ToInt32(image, section + 20), BitConverter.ToInt32(image, section + 16)));
             }
             byte[] signed = image.Skip(signature).Take(signatureSize).Reverse().ToArray();
