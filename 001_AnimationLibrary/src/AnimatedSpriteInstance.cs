@@ -134,7 +134,7 @@ namespace AnimationLibrary
 			set
 			{
 				// locate target state
-				VisualState target = Parent.VisualStateList.Cast<VisualState>().Where(s => s.Name.Equals(value)).FirstOrDefault();
+				VisualState target = Parent.VisualStateList.Where(s => s.Name.Equals(value)).FirstOrDefault();
 
 				// An unknown name leaves the current state and timing untouched; the time offset
 				// is not reset on a successful switch either.

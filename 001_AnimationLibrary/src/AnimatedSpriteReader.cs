@@ -31,10 +31,7 @@ namespace AnimationLibrary
             StringReader stream = new StringReader(xmlPayload);
 
             // attempt to deserialize it into an AnimatedSprite and return it.
-            AnimatedSprite returnValue = (AnimatedSprite)serializer.Deserialize(stream);
-
-            // we have our new sprite.
-            return returnValue;
+            return (AnimatedSprite)serializer.Deserialize(stream);
         }
     }
 }
