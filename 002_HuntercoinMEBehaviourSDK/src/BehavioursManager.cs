@@ -193,9 +193,9 @@ namespace HuntercoinME.Behaviour.SDK
                         // GetAssemblyName reads the name from the file's metadata without loading
                         // it. A rejected file therefore never enters the AppDomain.
                         AssemblyName assemblyName = AssemblyName.GetAssemblyName(behaviourAssemblyFile);
-                        var publicKeyToken = assemblyName.GetPublicKey();
+                        var publicKey = assemblyName.GetPublicKey();
 
-                        if (publicKeyToken!=null && publicKeyToken.SequenceEqual(sdkKeyToCheck) && IsStrongNameSigned(behaviourAssemblyFile, publicKeyToken))
+                        if (publicKey!=null && publicKey.SequenceEqual(sdkKeyToCheck) && IsStrongNameSigned(behaviourAssemblyFile, publicKey))
                         {
                             // Assembly.LoadFile requires an absolute path, hence GetFullPath.
                             ScanBehavioursAssembly(Assembly.LoadFile(System.IO.Path.GetFullPath(behaviourAssemblyFile)));
