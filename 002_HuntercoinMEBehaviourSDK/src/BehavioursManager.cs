@@ -356,10 +356,8 @@ namespace HuntercoinME.Behaviour.SDK
                 // The hunter's own actions are followed by generic actions whose AllowedContexts
                 // include MyHunter. The query is lazy and reflects the collections at enumeration
                 // time.
-                var huntersBehaviours = hunter.Behaviours.SelectMany(b => b.Actions)
+                return hunter.Behaviours.SelectMany(b => b.Actions)
                     .Concat(CreatedGenericBehaviours.SelectMany(gb => gb.Actions.Where(a => a.AllowedContexts.HasFlag(BehaviourActionContext.MyHunter))));
-
-                return huntersBehaviours;
             }
 
             return null;
@@ -368,8 +366,7 @@ namespace HuntercoinME.Behaviour.SDK
         public IEnumerable<BehaviourAction> GetGenericBehavioursActions(BehaviourActionContext context)
         {
             // HasFlag requires every bit of the given context to be set in AllowedContexts.
-            var genericBehaviours =  CreatedGenericBehaviours.SelectMany(gb => gb.Actions.Where(a => a.AllowedContexts.HasFlag(context)));
-            return genericBehaviours;
+            return CreatedGenericBehaviours.SelectMany(gb => gb.Actions.Where(a => a.AllowedContexts.HasFlag(context)));
         }
 
         #endregion
@@ -987,10 +984,8 @@ namespace HuntercoinME.Behaviour.SDK
         public BaseBehaviour GetBehaviourInstance(Guid behaviourInstanceId)
         {
             // Generic instances are searched before hunter instances.
-            var baseBehaviour = CreatedGenericBehaviours.FirstOrDefault(b => b.InstanceId == behaviourInstanceId)??
+            return CreatedGenericBehaviours.FirstOrDefault(b => b.InstanceId == behaviourInstanceId)??
                 (BaseBehaviour)CreatedHunterBehaviours.FirstOrDefault(b => b.InstanceId == behaviourInstanceId);
-
-            return baseBehaviour;
         }
 
         public bool UpdateConfiguration(BehaviourConfiguration updatedConfiguration)
@@ -1132,7 +1127,7 @@ namespace HuntercoinME.Behaviour.SDK
         ///</summary>
         public string GetJSONBehavioursConfigurations()
         {
-            var json = JsonConvert.SerializeObject(new
+            return JsonConvert.SerializeObject(new
             {
                 behaviours = from behaviourDefinition in GetAssignableBehavioursDefinitions(true)
                              select new
@@ -1160,8 +1155,6 @@ namespace HuntercoinME.Behaviour.SDK
                                                   }
                              }
             });
-
-            return json;
         }
 
         /// <summary>
@@ -1178,7 +1171,7 @@ namespace HuntercoinME.Behaviour.SDK
                                   where definition.IsGeneric == false
                                   select definition.Name).ToArray();
 
-            string json = JsonConvert.SerializeObject(
+            return JsonConvert.SerializeObject(
                            from behaviourName in behaviourNames
                            select new
                                {
@@ -1191,7 +1184,6 @@ namespace HuntercoinME.Behaviour.SDK
                                                         name = configuration.ConfigurationName
                                                     }
                                });
-            return json;
         }
 
         /// <summary>
@@ -1214,14 +1206,11 @@ namespace HuntercoinME.Behaviour.SDK
                                                                                name = myHunter.Name
                                                                            });
 
-            var json = JsonConvert.SerializeObject(new
+            return JsonConvert.SerializeObject(new
             {
                 myHunters = myHunters,
                 targetHunters = targetHunters
             });
-
-
-            return json;
         }
 
         /// <summary>
@@ -1248,7 +1237,7 @@ namespace HuntercoinME.Behaviour.SDK
                                               generatedByAction = behaviour.ConfigurationEdited
                                           };
 
-            var json = JsonConvert.SerializeObject(new
+            return JsonConvert.SerializeObject(new
             {
                 hunter = hunterName,
                 behaviours = (from behaviourDefinition in assignableBehaviours
@@ -1298,8 +1287,6 @@ namespace HuntercoinME.Behaviour.SDK
                                  }
                              })
             });
-
-            return json;
         }
 
         /// <summary>
@@ -1327,7 +1314,7 @@ namespace HuntercoinME.Behaviour.SDK
                     break;
             }
             
-            var json = JsonConvert.SerializeObject(
+            return JsonConvert.SerializeObject(
                            from action in (from action in behaviourAction
                                            select new
                                            {
@@ -1359,7 +1346,6 @@ namespace HuntercoinME.Behaviour.SDK
                                                  extra = param.Extra
                                              }
                            });
-            return json;
         }
 
         #endregion
