@@ -105,7 +105,7 @@ namespace HuntercoinME.Behaviour.SDK
                         // Failures in the other conversions propagate to the caller.
                         try
                         {
-                            var value = (Enum)Enum.Parse(propInfo.PropertyType, kvp.Value);
+                            var value = Enum.Parse(propInfo.PropertyType, kvp.Value);
                             propInfo.SetValue(actionInstance, value, null);
                         }
                         catch (Exception exc)

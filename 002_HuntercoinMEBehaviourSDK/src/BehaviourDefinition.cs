@@ -211,7 +211,7 @@ namespace HuntercoinME.Behaviour.SDK
                 {
                     // Enum.Parse matches names by case and also accepts numeric text. When parsing
                     // fails, the error is logged and 0 is returned instead of an exception.
-                    return (Enum)Enum.Parse(convertedType, value);
+                    return Enum.Parse(convertedType, value);
                 }
                 catch (Exception ex)
                 {
@@ -223,7 +223,7 @@ namespace HuntercoinME.Behaviour.SDK
             {
                 // A null value gives an empty collection, not null.
                 var s = new System.Collections.Specialized.StringCollection();
-                if (value != null) s.AddRange(value.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).ToArray());
+                if (value != null) s.AddRange(value.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
                 return s;
             }
 

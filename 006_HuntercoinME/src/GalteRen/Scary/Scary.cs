@@ -74,10 +74,10 @@ $enemy$ i hate you!!!
             WarningMessages = new StringCollection();
             // Splitting on Environment.NewLine with empty entries removed drops the blank first
             // and last lines of the literal.
-            WarningMessages.AddRange(DEFAULT_WarningMessages.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).ToArray());
+            WarningMessages.AddRange(DEFAULT_WarningMessages.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
             PanicDistance = short.Parse(DEFAULT_PanicDistance);
             PanicMessages = new StringCollection();
-            PanicMessages.AddRange(DEFAULT_PanicMessages.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).ToArray());
+            PanicMessages.AddRange(DEFAULT_PanicMessages.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
         }
 
         public override string GetInstanceDetails() {
