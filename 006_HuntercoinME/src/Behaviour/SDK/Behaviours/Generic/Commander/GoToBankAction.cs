@@ -23,10 +23,10 @@ namespace HuntercoinME.Behaviour.SDK.Behaviours.Generic.Commander
         /// <summary>
         /// Each coordinate is limited to 0 to 501.
         /// </summary>
-        [BehaviourParameter("Home Location", "X and Y coordinate of the home location, used to go back after having visited a bank, if hunter has not to be recycled", 0, 0x1F5, Hint = "insert coordinates", Extra="$current-cell$") ]
+        [BehaviourParameter("Home Location", "X and Y coordinate of the home location, used to go back after having visited a bank, if hunter has not to be recycled", 0, 501, Hint = "insert coordinates", Extra="$current-cell$") ]
         public Coordinate Home { get; set; }
 
-        [BehaviourParameter("Max Bank Distance", "The maximum distance to search a bank when Max Loot has been reached. Wider the range, slower the computation will be", 1, 0x64, Hint = "insert max bank distance", DefaultValue="70")]
+        [BehaviourParameter("Max Bank Distance", "The maximum distance to search a bank when Max Loot has been reached. Wider the range, slower the computation will be", 1, 100, Hint = "insert max bank distance", DefaultValue="70")]
         public short MaxBankDistance { get; set; }
 
         [BehaviourParameter("When Arrived At Bank", "Chose what to do when the hunter is arrived to the bank", DefaultValue = "Recycle")]

@@ -15,7 +15,7 @@ namespace HuntercoinME.Behaviour.SDK.Behaviours.Generic.Commander
         /// </summary>
         public const string  NAME = "Go To Coordinate";
         #region Go To Coordinate Behaviour Parameters
-        [BehaviourParameter("Destination", "X and Y coordinate of the destination", 0, 0x1F5, Hint = "insert coordinates") ]
+        [BehaviourParameter("Destination", "X and Y coordinate of the destination", 0, 501, Hint = "insert coordinates") ]
         public Coordinate Destination { get; set; }
 
         #endregion
