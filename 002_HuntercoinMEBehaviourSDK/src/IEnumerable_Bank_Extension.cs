@@ -16,15 +16,15 @@ namespace HuntercoinME.Behaviour.SDK
         {
             return
                 from bank in source
-                let tC = new
+                let candidate = new
                 {
                     bank = bank,
                     pathLength = gameService.ComputePath(new List<Coordinate> { referencePosition, bank.Coordinate }).Length + (toRecycle ? 3 : 0)
                 }
-                where tC.bank.Life >= tC.pathLength
-                where !(tC.pathLength > blockTime - (toRecycle ? 3 : 0))
-                orderby tC.pathLength
-                select tC.bank;
+                where candidate.bank.Life >= candidate.pathLength
+                where !(candidate.pathLength > blockTime - (toRecycle ? 3 : 0))
+                orderby candidate.pathLength
+                select candidate.bank;
         }
 
         public static Bank Nearest(this IEnumerable<Bank> source, IGameBehaviourService gameService, Coordinate referencePosition, bool toRecycle, int blockTime = int.MaxValue)
