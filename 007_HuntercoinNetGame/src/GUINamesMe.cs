@@ -1,7 +1,7 @@
 namespace HuntercoinMithrilEdition
 {
     /// <summary>
-    /// Control names; not in the first commit, so each value is its own member name.
+    /// Control names; each value is its own member name.
     /// </summary>
     public static class GUINamesMe
     {

@@ -1,6 +1,6 @@
 /// <summary>
-/// File names of the behaviour configurations in the Behaviours folder. Their texts are not in the
-/// first commit, so each value is its member name.
+/// File names of the behaviour configurations in the Behaviours folder; each value is its member
+/// name.
 /// </summary>
 public static class GlobalSettings
 {

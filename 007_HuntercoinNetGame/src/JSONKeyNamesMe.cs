@@ -1,7 +1,7 @@
 namespace HuntercoinMithrilEdition
 {
     /// <summary>
-    /// JSON property names; not in the first commit, so the id is its own member name. A move's path
+    /// JSON property names; the id is its own member name. A move's path
     /// and destruct keys are the ones PendingNameUpdate.Create reads back from the pending list.
     /// </summary>
     public static class JSONKeyNamesMe

@@ -1,7 +1,7 @@
 namespace HuntercoinMithrilEdition
 {
     /// <summary>
-    /// Texture names; not in the first commit, so each value is its own member name.
+    /// Texture names; each value is its own member name.
     /// </summary>
     public static class ResourceNamesME
     {

@@ -1,8 +1,7 @@
 namespace HuntercoinMithrilEdition.Properties
 {
     /// <summary>
-    /// Texts of the crown side window. They are not in the first commit, so each value is its own
-    /// member name.
+    /// Texts of the crown side window; each value is its own member name.
     /// </summary>
     public static class Resources
     {

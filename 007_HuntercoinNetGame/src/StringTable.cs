@@ -1,8 +1,8 @@
 using System.Globalization;
 
 /// <summary>
-/// Stand-in for the program's hidden-string store, whose data is not in the first commit. Nothing
-/// is decoded: each lookup returns its id as invariant text, so distinct ids stay distinct.
+/// Stand-in for the program's hidden-string store. Nothing is decoded: each lookup returns its id
+/// as invariant text, so distinct ids stay distinct.
 /// </summary>
 public static class StringTable
 {

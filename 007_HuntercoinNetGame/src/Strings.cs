@@ -1,6 +1,5 @@
 /// <summary>
-/// Names and messages of the game's own code. Their texts are not in the first commit, so each
-/// value is its member name.
+/// Names and messages of the game's own code; each value is its member name.
 /// </summary>
 public static class Strings
 {

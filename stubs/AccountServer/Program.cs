@@ -2,7 +2,7 @@
 // style request; the reply's "data", or "Error" with message and code) over HTTP. It signs in the one
 // account it is started with, lists subscription plans and news from its data file, answers billing
 // as unpaid (a payment request is only recorded) and appends error reports to its log. Method names
-// are the id texts of the client's hidden strings (PLAN.md, Hidden strings).
+// are the id texts of the client's hidden strings, as its StringTable returns them.
 using System;
 using System.IO;
 using System.Net;

@@ -17,7 +17,7 @@ namespace DaemonServer
 {
     public static class Program
     {
-        /// <summary>The state key that carries the round number, i.e. the block height (PLAN.md, Hidden strings).</summary>
+        /// <summary>The state key that carries the round number, i.e. the block height; the key is a hidden string's id text.</summary>
         private const string RoundKey = "-1916531091";
 
         private static readonly object Sync = new object();
