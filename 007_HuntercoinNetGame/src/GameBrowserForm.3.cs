@@ -274,16 +274,16 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            // rn is called for its side effect before ra() supplies the news list below, and its
+            // RefreshNews is called for its side effect before GetNews() supplies the news list below, and its
             // out value is discarded.
-            GameHost.ErrorReporter.rn(out _);
+            GameHost.ErrorReporter.RefreshNews(out _);
 
             auo(StringTable.xd(-1916519238), StringTable.xd(-1916532323), new string[] { JsonConvert.SerializeObject(new AccountReport<string, string, bool, string, IEnumerable<NewsItem<string, string, string, string, string, string>>>(
                 GameHost.GameSettings.UserName,
                 GameHost.GameSettings.RememberPassword ? AesStringCipher.Decrypt(GameHost.GameSettings.Password, GameHost.GameSettings.UserName.ToUpperInvariant(), StringTable.xd(-1916531773)) : string.Empty,
                 GameHost.GameSettings.RememberPassword,
                 c,
-                GameHost.ErrorReporter.ra().Select(n => BuildNewsItem(n)))) });
+                GameHost.ErrorReporter.GetNews().Select(n => BuildNewsItem(n)))) });
         }
         catch (Exception x)
         {

@@ -652,7 +652,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		// visible only once they finish, on either branch.
 		var startup = Task.Factory.StartNew(() =>
 		{
-			if (!GameHost.ErrorReporter.rg())
+			if (!GameHost.ErrorReporter.IsSignedIn())
 			{
 				LoadLoginPage(null);
 			}

@@ -78,7 +78,7 @@ public sealed class PlayerSession : GameComponent
         this.signedIn = this.connected = true;
         this.GetSubscriptionPlans();
         this.subscription = this.LoadSubscription();
-        this.rn(out _);
+        this.RefreshNews(out _);
         error = null;
         this.publishers.Publish(new ConnectSuccess(this));
     }
@@ -86,7 +86,7 @@ public sealed class PlayerSession : GameComponent
     /// <summary>
     /// True while signed in.
     /// </summary>
-    public bool rg()
+    public bool IsSignedIn()
     {
         return this.signedIn;
     }
@@ -170,9 +170,9 @@ public sealed class PlayerSession : GameComponent
     }
 
     /// <summary>
-    /// Loads the news for ra().
+    /// Loads the news for GetNews().
     /// </summary>
-    public bool rn(out string error)
+    public bool RefreshNews(out string error)
     {
         try
         {
@@ -186,7 +186,7 @@ public sealed class PlayerSession : GameComponent
         return error == null;
     }
 
-    public IEnumerable<News> ra()
+    public IEnumerable<News> GetNews()
     {
         return this.news;
     }

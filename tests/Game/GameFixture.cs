@@ -195,7 +195,7 @@ namespace Tests.Game
         /// </summary>
         public void SignIn()
         {
-            if (!this.OnUi(() => this.Game.ErrorReporter.rg()))
+            if (!this.OnUi(() => this.Game.ErrorReporter.IsSignedIn()))
             {
                 JSValue result = this.Call(OnLogin, Account, Password, false);
                 Assert.True(result.IsNull, "sign-in refused: " + result);
