@@ -183,7 +183,7 @@ using System.Text.RegularExpressions;
 
 
 
-            states.bzc();
+            states.RestartDaemon();
 
 
 
@@ -206,7 +206,7 @@ using System.Text.RegularExpressions;
 
 
 
-            states.bzm(enabled);
+            states.SetPolling(enabled);
 
 
 
@@ -223,7 +223,7 @@ using System.Text.RegularExpressions;
 
 
 
-            states.bzn();
+            states.ReloadGameState();
 
 
 
@@ -240,7 +240,7 @@ using System.Text.RegularExpressions;
 
 
 
-            states.byp();
+            states.SignalMove();
 
 
 
@@ -257,7 +257,7 @@ using System.Text.RegularExpressions;
 
 
 
-            return string.Format(StringTable.xd(-1916514551), states.byh());
+            return string.Format(StringTable.xd(-1916514551), states.GetBlockCount());
         }
 
 
@@ -270,7 +270,7 @@ using System.Text.RegularExpressions;
 
 
 
-            return string.Format(StringTable.xd(-1916514537), states.byi());
+            return string.Format(StringTable.xd(-1916514537), states.GetConnectionsCount());
         }
 
 
@@ -283,7 +283,7 @@ using System.Text.RegularExpressions;
 
 
 
-            return string.Format(StringTable.xd(-1916514498), states.byk());
+            return string.Format(StringTable.xd(-1916514498), states.GetBalance());
         }
 
 
@@ -300,7 +300,7 @@ using System.Text.RegularExpressions;
 
 
 
-            return string.Format(StringTable.xd(-1916514366), states.byn(number, false) ? StringTable.xd(-1916514306) : StringTable.xd(-1916514327));
+            return string.Format(StringTable.xd(-1916514366), states.LoadGameState(number, false) ? StringTable.xd(-1916514306) : StringTable.xd(-1916514327));
         }
 
 
@@ -322,7 +322,7 @@ using System.Text.RegularExpressions;
 
 
 
-            return string.Format(StringTable.xd(-1916514313), states.byl(text, number) ? StringTable.xd(-1916514306) : StringTable.xd(-1916514327));
+            return string.Format(StringTable.xd(-1916514313), states.SaveGameState(text, number) ? StringTable.xd(-1916514306) : StringTable.xd(-1916514327));
         }
 
 
@@ -358,7 +358,7 @@ using System.Text.RegularExpressions;
 
             // A missing limit is passed as null. The reply shows the limit only when it is
             // positive, and otherwise shows alternative text.
-            states.byq(true, limit);
+            states.SetGenerate(true, limit);
 
 
 
@@ -375,7 +375,7 @@ using System.Text.RegularExpressions;
 
 
 
-            states.byq(false, 0);
+            states.SetGenerate(false, 0);
 
 
 
@@ -415,7 +415,7 @@ using System.Text.RegularExpressions;
 
 
 
-            states.bzg();
+            states.Ping();
 
 
 
@@ -585,8 +585,8 @@ using System.Text.RegularExpressions;
 
 
             List<HuntercoinNetGame.Entity.PendingName> pendingNames;
-            // The pending-name list is used unguarded below, so cah must not return null here.
-            pendingNames = states.cah(null);
+            // The pending-name list is used unguarded below, so GetPendingNames must not return null here.
+            pendingNames = states.GetPendingNames(null);
 
 
 
@@ -668,7 +668,7 @@ using System.Text.RegularExpressions;
 
 
 
-            return string.Format(StringTable.xd(-1916514912), states.bzj(count, out error) ? StringTable.xd(-1916514306) : error);
+            return string.Format(StringTable.xd(-1916514912), states.GenerateBlocks(count, out error) ? StringTable.xd(-1916514306) : error);
         }
 
 
@@ -691,7 +691,7 @@ using System.Text.RegularExpressions;
 
 
 
-            return string.Format(StringTable.xd(-1916515256), states.bzk(count, out error) ? StringTable.xd(-1916514306) : error);
+            return string.Format(StringTable.xd(-1916515256), states.ReloadTransactions(count, out error) ? StringTable.xd(-1916514306) : error);
         }
 
 

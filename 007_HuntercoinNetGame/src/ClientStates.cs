@@ -287,7 +287,7 @@ public sealed class ClientStates : GameComponent
     /// Loads the game state at a block height (the current one when null) at once; with names, the
     /// own and pending names are refreshed too. False when the daemon call fails.
     /// </summary>
-    public bool byn(int? height, bool names)
+    public bool LoadGameState(int? height, bool names)
     {
         string error;
         return Try(() => this.Fetch(height, names)(), out error);
@@ -296,7 +296,7 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// True while the daemon answers and a game state is loaded.
     /// </summary>
-    public bool bzy()
+    public bool IsReady()
     {
         return this.state == LoadState.Ready;
     }
@@ -304,7 +304,7 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// The pending name operations, of one name or (null) of all.
     /// </summary>
-    public List<PendingName> cah(string name)
+    public List<PendingName> GetPendingNames(string name)
     {
         return this.Call("name_pending").Select(p => PendingName.Parse(p, this.lastHeight)).Where(p => name == null || p.name == name).ToList();
     }
@@ -374,7 +374,7 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Sets the player's reward address; null clears it.
     /// </summary>
-    public bool byt(Player player, string address, out string error)
+    public bool SetRewardAddress(Player player, string address, out string error)
     {
         return Try(() => this.Call("name_update", player.Name, new JObject { ["address"] = address ?? string.Empty }.ToString(Formatting.None)), out error);
     }
@@ -382,7 +382,7 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Transfers the player to another address with an update that moves nothing.
     /// </summary>
-    public bool byu(Player player, string address, out string error)
+    public bool TransferPlayer(Player player, string address, out string error)
     {
         return Try(() => this.Call("name_update", player.Name, new MapItemCollection(player.Name).ToJson(null).ToString(Formatting.None), address), out error);
     }
@@ -419,14 +419,14 @@ public sealed class ClientStates : GameComponent
         return Try(() => this.rpc.GetValue(account), out error);
     }
 
-    public List<Address> byx(out string error)
+    public List<Address> ListAddresses(out string error)
     {
         List<Address> addresses = new List<Address>();
         Try(() => addresses = this.Call("listreceivedbyaddress", 0, true).Select(Address.Parse).ToList(), out error);
         return addresses;
     }
 
-    public List<Transaction> byy(out string error, int count)
+    public List<Transaction> ListTransactions(out string error, int count)
     {
         List<Transaction> transactions = new List<Transaction>();
         Try(() => transactions = this.Call("listtransactions", "*", count).Select(Transaction.Parse).ToList(), out error);
@@ -436,7 +436,7 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Sends coins to an address: from the wallet, or from the account when one is named.
     /// </summary>
-    public bool bzb(string address, float amount, string comment, string commentTo, string fromAccount, out string error)
+    public bool SendCoins(string address, float amount, string comment, string commentTo, string fromAccount, out string error)
     {
         if (string.IsNullOrEmpty(fromAccount))
         {
@@ -462,7 +462,7 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Restarts the daemon.
     /// </summary>
-    public void bzc()
+    public void RestartDaemon()
     {
         this.Start(true);
     }
@@ -470,7 +470,7 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Turns polling on or off; without a flag it toggles.
     /// </summary>
-    public void bzm(bool? enabled)
+    public void SetPolling(bool? enabled)
     {
         this.Enabled = enabled ?? !this.Enabled;
     }
@@ -478,27 +478,27 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Reloads the current game state at the next poll.
     /// </summary>
-    public void bzn()
+    public void ReloadGameState()
     {
         this.lastHeight = -1;
     }
 
-    public void byp()
+    public void SignalMove()
     {
         this.rpc.ResetAll();
     }
 
-    public int byh()
+    public int GetBlockCount()
     {
         return this.rpc.GetCount();
     }
 
-    public int byi()
+    public int GetConnectionsCount()
     {
         return this.status.ConnectionsCount;
     }
 
-    public float byk()
+    public float GetBalance()
     {
         return this.rpc.GetScaledValue();
     }
@@ -507,7 +507,7 @@ public sealed class ClientStates : GameComponent
     /// Saves the game state at a block height (the current one when null) to a file in the data
     /// folder.
     /// </summary>
-    public bool byl(string file, int? height)
+    public bool SaveGameState(string file, int? height)
     {
         string error;
         return Try(() => File.WriteAllText(Path.Combine(AppFolders.GetFolderPath(AppFolders.Folders.Data), file), this.GetGameState(height).ToString()), out error);
@@ -516,7 +516,7 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Turns the daemon's block generation on or off; without a limit it uses every processor.
     /// </summary>
-    public void byq(bool generate, int? limit)
+    public void SetGenerate(bool generate, int? limit)
     {
         this.rpc.SetFlagLevel(generate, limit ?? -1);
     }
@@ -524,7 +524,7 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Pings the daemon with the command's own method name.
     /// </summary>
-    public void bzg()
+    public void Ping()
     {
         this.Call(StringTable.GetString(-1916514151));
     }
@@ -532,7 +532,7 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Generates the given number of blocks.
     /// </summary>
-    public bool bzj(int count, out string error)
+    public bool GenerateBlocks(int count, out string error)
     {
         return Try(() => this.rpc.ClearEntry(count.ToString(CultureInfo.InvariantCulture)), out error);
     }
@@ -540,9 +540,9 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Reloads the wallet's last transactions, up to the given number.
     /// </summary>
-    public bool bzk(int count, out string error)
+    public bool ReloadTransactions(int count, out string error)
     {
-        List<Transaction> transactions = this.byy(out error, count);
+        List<Transaction> transactions = this.ListTransactions(out error, count);
         if (error == null)
         {
             this.game.Wallet.MyTransactions = transactions;

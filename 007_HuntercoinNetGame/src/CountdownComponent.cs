@@ -319,7 +319,7 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
 
                 // A false result ends the run, because no status event would then come to move the
                 // countdown on.
-                if (mainGame.DaemonHost.byn(GetCurrentCount(), false) == false)
+                if (mainGame.DaemonHost.LoadGameState(GetCurrentCount(), false) == false)
                 {
                     Abort();
                 }

@@ -199,7 +199,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				var count = float.Parse((string)e.Arguments[1], System.Globalization.CultureInfo.InvariantCulture);
 				var surname = e.Arguments[2].ToString();
 				string errString;
-				GameHost.DaemonHost.bzb(nick, count, null, null, surname, out errString);
+				GameHost.DaemonHost.SendCoins(nick, count, null, null, surname, out errString);
 				e.Result = errString;
 			}
 			catch (Exception ex)
@@ -499,7 +499,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			{
 				var id = e.Arguments[0].ToString();
 				var position = e.Arguments[1].ToString();
-				// Blank or whitespace input is normalised to null before it is passed to byt.
+				// Blank or whitespace input is normalised to null before it is passed to SetRewardAddress.
 				if (string.IsNullOrWhiteSpace(position))
 				{
 					position = null;
@@ -511,7 +511,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				if (player != null && player.IsOwnPlayer)
 				{
 					string errorString = null;
-					if (GameHost.DaemonHost.byt(player, position, out errorString))
+					if (GameHost.DaemonHost.SetRewardAddress(player, position, out errorString))
 					{
 						// UpdateTroops(false) runs only when the transaction call reports success. The
 						// error string is returned to the page either way, so it is null on
@@ -542,7 +542,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				if (p != null && p.IsOwnPlayer)
 				{
 					string errorString = null;
-					if (GameHost.DaemonHost.byu(p, position, out errorString))
+					if (GameHost.DaemonHost.TransferPlayer(p, position, out errorString))
 					{
 						UpdateTroops(false);
 					}

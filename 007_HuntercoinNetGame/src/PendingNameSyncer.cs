@@ -101,11 +101,11 @@ public sealed class PendingNameSyncer
 			{
 				// The cache stays untouched while there is no valid game state, so entries are not
 				// dropped during that gap.
-				if (_client_game_status.HasValidGameState && _client_states.bzy())
+				if (_client_game_status.HasValidGameState && _client_states.IsReady())
 				{
 					lock (_lock)
 					{
-						List<PendingName> list3 = _client_states.cah(null);
+						List<PendingName> list3 = _client_states.GetPendingNames(null);
 						// Cached entries whose txid no longer appears in the node list count as
 						// finished.
 						list = EnumerableExtensions.ExceptByPredicate<PendingName>(GetPending().Values, list3, (pending_transaction_cache, pending_name_in_cache) => pending_transaction_cache.txid == pending_name_in_cache.txid).ToList();

@@ -117,7 +117,7 @@ namespace Tests.Game
             {
                 string error;
                 Assert.True(this.f.Game.DaemonHost.DoUpdateSingleAsync(moves, null, out error), error);
-                updates = this.f.Game.DaemonHost.cah("Amber").FirstOrDefault(p => p.op == "name_update")?.PendingNameUpdates;
+                updates = this.f.Game.DaemonHost.GetPendingNames("Amber").FirstOrDefault(p => p.op == "name_update")?.PendingNameUpdates;
             }
 
             Assert.Equal(new[] { 4, 4, 5, 5 }, updates.Single(u => u.GetName() == "1").GetPathPoints());

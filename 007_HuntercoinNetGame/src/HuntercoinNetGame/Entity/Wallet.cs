@@ -26,7 +26,7 @@ namespace HuntercoinNetGame.Entity
         public void LoadMyAddresses()
         {
             string error;
-            this.MyAddresses = this._screenManager.DaemonHost.byx(out error);
+            this.MyAddresses = this._screenManager.DaemonHost.ListAddresses(out error);
             if (error != null)
             {
                 this.OnWalletError(error);
@@ -37,7 +37,7 @@ namespace HuntercoinNetGame.Entity
         {
             string error;
             // 0x7d0 is 2000.
-            this.MyTransactions = this._screenManager.DaemonHost.byy(out error, 0x7d0);
+            this.MyTransactions = this._screenManager.DaemonHost.ListTransactions(out error, 0x7d0);
             if (error != null)
             {
                 this.OnWalletError(error);
