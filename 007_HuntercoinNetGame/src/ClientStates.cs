@@ -312,17 +312,17 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Sends the player's queued moves, with the content as the update's id, in one name_update.
     /// </summary>
-    public bool DoUpdateSingleAsync(MapItemCollection updates, string content, out string error)
+    public bool SendUpdate(MapItemCollection updates, string content, out string error)
     {
         return Try(() => this.Call("name_update", updates.GetName(), updates.ToJson(content).ToString(Formatting.None)), out error);
     }
 
-    public bool DoEmptyUpdateSingleAsync(Player player, string content, out string error)
+    public bool SendEmptyUpdate(Player player, string content, out string error)
     {
-        return this.DoUpdateSingleAsync(new MapItemCollection(player.Name), content, out error);
+        return this.SendUpdate(new MapItemCollection(player.Name), content, out error);
     }
 
-    public bool GetPlayerNameFromPrivateKey(string address, out string error)
+    public bool ValidateAddress(string address, out string error)
     {
         bool valid = false;
         if (Try(() => valid = (bool)this.Call("validateaddress", address)["isvalid"], out error) && !valid)
@@ -336,7 +336,7 @@ public sealed class ClientStates : GameComponent
     /// Creates a player of the colour: with name_register, or with name_firstupdate of a
     /// reservation. The value, when given, is a JSON object that the colour is added to.
     /// </summary>
-    public bool DoChangeDataSingleAsync(string name, string address, string value, TeamColor2 color, ReservedPlayer reservation, out string txid, out string error)
+    public bool RegisterPlayer(string name, string address, string value, TeamColor2 color, ReservedPlayer reservation, out string txid, out string error)
     {
         string id = null;
         bool sent = Try(() =>
@@ -358,7 +358,7 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Reserves a name with name_new; returns its txid and gives the random value.
     /// </summary>
-    public string GetExistingTransaction(string name, out string rand, out string error)
+    public string ReserveName(string name, out string rand, out string error)
     {
         JToken reply = null;
         Try(() => reply = this.Call("name_new", name), out error);
@@ -366,9 +366,9 @@ public sealed class ClientStates : GameComponent
         return (string)reply?[0];
     }
 
-    public bool DoUpdateNameSingleAsync(string rand, string name, string address, string txid, string value, TeamColor2 color, out string firstUpdateTxid, out string error)
+    public bool RegisterReservedPlayer(string rand, string name, string address, string txid, string value, TeamColor2 color, out string firstUpdateTxid, out string error)
     {
-        return this.DoChangeDataSingleAsync(name, address, value, color, new ReservedPlayer(name, rand, txid), out firstUpdateTxid, out error);
+        return this.RegisterPlayer(name, address, value, color, new ReservedPlayer(name, rand, txid), out firstUpdateTxid, out error);
     }
 
     /// <summary>
@@ -390,7 +390,7 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Sets the player's message.
     /// </summary>
-    public bool TestPathVisibility(Player player, string message, out string error)
+    public bool SetPlayerMessage(Player player, string message, out string error)
     {
         return Try(() => this.Call("name_update", player.Name, new JObject { ["msg"] = message }.ToString(Formatting.None)), out error);
     }
@@ -398,7 +398,7 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Sends the queued moves of every own player that has some.
     /// </summary>
-    public void AssignTroopsToMyBot()
+    public void SendQueuedMoves()
     {
         HunterCoordinator troops = this.status.MyTroopsManager;
         foreach (UserPlayer player in troops.GetUserPlayers().Where(p => p.QueuedUpdates.GetAllItems().Any(i => i.state == MapItemCollection.ItemState.Queued)).ToList())
@@ -414,7 +414,7 @@ public sealed class ClientStates : GameComponent
     /// <summary>
     /// Opens the wallet account, giving it a receiving address when it has none.
     /// </summary>
-    public bool AcceptTrajectory(string account, out string error)
+    public bool OpenWalletAccount(string account, out string error)
     {
         return Try(() => this.rpc.GetValue(account), out error);
     }

@@ -215,7 +215,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			var factory = Task.Factory;
 			Action action = delegate
 			{
-				GameHost.DaemonHost.AssignTroopsToMyBot();
+				GameHost.DaemonHost.SendQueuedMoves();
 				UpdateTroops(false);
 			};
 			// ObserveFaults is attached so that failures in the background task are observed. The
@@ -313,7 +313,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			string text;
 			var text2 = e.Arguments[0].ToString();
-			GameHost.DaemonHost.AcceptTrajectory(text2, out text);
+			GameHost.DaemonHost.OpenWalletAccount(text2, out text);
 			if (text != null)
 			{
 				// The trajectory counts as accepted only when no error text comes back; only then
@@ -353,7 +353,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				else
 				{
 					string text2;
-					GameHost.DaemonHost.TestPathVisibility(player, visibility, out text2);
+					GameHost.DaemonHost.SetPlayerMessage(player, visibility, out text2);
 					if (text2 == null)
 					{
 						e.Result = true;

@@ -696,7 +696,7 @@ public sealed class HunterCoordinator
             if (queuedExists)
             {
                 string errorResult;
-                if (_clientOfGame.DoUpdateSingleAsync(updates, updateContent, out errorResult))
+                if (_clientOfGame.SendUpdate(updates, updateContent, out errorResult))
                 {
                     // The player is marked pending at once, which blocks further moves through
                     // CanHunterMove until a later sync reports the transaction is gone.
@@ -732,7 +732,7 @@ public sealed class HunterCoordinator
             if (!string.IsNullOrEmpty(updateContent))
             {
                 string errorResult;
-                if (_clientOfGame.DoEmptyUpdateSingleAsync(player.Player, updateContent, out errorResult))
+                if (_clientOfGame.SendEmptyUpdate(player.Player, updateContent, out errorResult))
                 {
                     player.Player.HasPendingTransaction = true;
                 }
@@ -752,12 +752,12 @@ public sealed class HunterCoordinator
         // Null is normalised to empty before the call to the client.
         nameNewTransaction = nameNewTransaction ?? string.Empty;
 
-        if (algoHash != null && !_clientOfGame.GetPlayerNameFromPrivateKey(algoHash, out errorResult))
+        if (algoHash != null && !_clientOfGame.ValidateAddress(algoHash, out errorResult))
         {
             return false;
         }
 
-        return _clientOfGame.DoChangeDataSingleAsync(privateKey, algoHash, nameNewTransaction, (TeamColor2)consequence, null, out nameFirstUpdateTransaction, out errorResult);
+        return _clientOfGame.RegisterPlayer(privateKey, algoHash, nameNewTransaction, (TeamColor2)consequence, null, out nameFirstUpdateTransaction, out errorResult);
     }
 
     /// <summary>
@@ -773,7 +773,7 @@ public sealed class HunterCoordinator
             return false;
         }
 
-        nameNewTransaction = _clientOfGame.GetExistingTransaction(name, out privateKey, out errorResult);
+        nameNewTransaction = _clientOfGame.ReserveName(name, out privateKey, out errorResult);
 
         if (errorResult == null)
         {
@@ -792,7 +792,7 @@ public sealed class HunterCoordinator
     {
         errorResult = null;
 
-        if (algoHash != null && ! _clientOfGame.GetPlayerNameFromPrivateKey(algoHash, out errorResult))
+        if (algoHash != null && ! _clientOfGame.ValidateAddress(algoHash, out errorResult))
         {
             return null;
         }
@@ -814,7 +814,7 @@ public sealed class HunterCoordinator
         if (reservedPlayer != null)
         {
             string outId;
-            _clientOfGame.DoUpdateNameSingleAsync(reservedPlayer.Rand, reservedPlayer.Name, algoHash,
+            _clientOfGame.RegisterReservedPlayer(reservedPlayer.Rand, reservedPlayer.Name, algoHash,
                 reservedPlayer.NameNewTxId, nameNewTransaction, (TeamColor2)consequence, out outId, out errorResult);
 
             if (errorResult == null)

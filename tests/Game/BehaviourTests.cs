@@ -116,7 +116,7 @@ namespace Tests.Game
             for (int i = 0; i < 3 && updates == null; i++)
             {
                 string error;
-                Assert.True(this.f.Game.DaemonHost.DoUpdateSingleAsync(moves, null, out error), error);
+                Assert.True(this.f.Game.DaemonHost.SendUpdate(moves, null, out error), error);
                 updates = this.f.Game.DaemonHost.GetPendingNames("Amber").FirstOrDefault(p => p.op == "name_update")?.PendingNameUpdates;
             }
 
