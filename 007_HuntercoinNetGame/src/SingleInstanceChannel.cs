@@ -31,7 +31,7 @@ public sealed class SingleInstanceChannel<T>
     /// <summary>
     /// Sends one message to the first instance; throws when no instance listens.
     /// </summary>
-    public static void bds(MessageKind kind, T message)
+    public static void Send(MessageKind kind, T message)
     {
         using (TcpClient client = new TcpClient())
         {
@@ -46,7 +46,7 @@ public sealed class SingleInstanceChannel<T>
     /// <summary>
     /// Adds a handler for the messages received.
     /// </summary>
-    public void bdq(Action<T> handler)
+    public void AddHandler(Action<T> handler)
     {
         handlers += handler;
     }
@@ -55,7 +55,7 @@ public sealed class SingleInstanceChannel<T>
     /// Starts listening; a failure to take the port is thrown here. Connections are then accepted
     /// on a background thread for the rest of the run.
     /// </summary>
-    public void bdu()
+    public void StartListening()
     {
         listener = new TcpListener(IPAddress.Loopback, GetPort(kind));
         listener.Start();

@@ -32,7 +32,7 @@ public sealed class UriCommandHandler
             SingleInstanceChannel<string> channel = new SingleInstanceChannel<string>(default(SingleInstanceChannel<string>.MessageKind));
             // Each message is parsed as a URI inside its own try block. A malformed link throws
             // here and is only logged, so it never reaches the outer catch.
-            channel.bdq(delegate(string message)
+            channel.AddHandler(delegate(string message)
             {
                 try
                 {
@@ -86,7 +86,7 @@ public sealed class UriCommandHandler
                     game.LogException(ex);
                 }
             });
-            channel.bdu();
+            channel.StartListening();
         }
         catch (Exception ex)
         {

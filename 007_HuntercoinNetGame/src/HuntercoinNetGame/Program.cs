@@ -36,7 +36,7 @@ namespace HuntercoinNetGame
                         try
                         {
                             uri = new Uri(args[0]);
-                            SingleInstanceChannel<string>.bds(SingleInstanceChannel<string>.MessageKind.OpenUri, uri.ToString());
+                            SingleInstanceChannel<string>.Send(SingleInstanceChannel<string>.MessageKind.OpenUri, uri.ToString());
                             Environment.Exit(0);
                             return;
                         }
