@@ -78,7 +78,7 @@ public sealed class ClientStates : GameComponent
         }
         HuntercoinSettings settings = this.game.GameSettings;
         string unused;
-        if (!Try(() => this.rpc.GetCount(), out unused) && File.Exists(settings.DaemonPath))
+        if (!Try(() => this.rpc.GetBlockCount(), out unused) && File.Exists(settings.DaemonPath))
         {
             string arguments = settings.OtherCommandLineArgs + (settings.UseTestnet ? " -testnet" : string.Empty);
             this.daemon = Process.Start(new ProcessStartInfo(settings.DaemonPath, arguments) { UseShellExecute = false, CreateNoWindow = true });
@@ -416,7 +416,7 @@ public sealed class ClientStates : GameComponent
     /// </summary>
     public bool OpenWalletAccount(string account, out string error)
     {
-        return Try(() => this.rpc.GetValue(account), out error);
+        return Try(() => this.rpc.GetAccountAddress(account), out error);
     }
 
     public List<Address> ListAddresses(out string error)
@@ -440,9 +440,9 @@ public sealed class ClientStates : GameComponent
     {
         if (string.IsNullOrEmpty(fromAccount))
         {
-            return Try(() => this.rpc.BuildLabel(address, amount, comment, commentTo), out error);
+            return Try(() => this.rpc.SendToAddress(address, amount, comment, commentTo), out error);
         }
-        return Try(() => this.rpc.FormatMessage(fromAccount, address, amount, 1, comment ?? string.Empty, commentTo ?? string.Empty), out error);
+        return Try(() => this.rpc.SendFrom(fromAccount, address, amount, 1, comment ?? string.Empty, commentTo ?? string.Empty), out error);
     }
 
     #endregion
@@ -485,12 +485,12 @@ public sealed class ClientStates : GameComponent
 
     public void SignalMove()
     {
-        this.rpc.ResetAll();
+        this.rpc.SignalMove();
     }
 
     public int GetBlockCount()
     {
-        return this.rpc.GetCount();
+        return this.rpc.GetBlockCount();
     }
 
     public int GetConnectionsCount()
@@ -500,7 +500,7 @@ public sealed class ClientStates : GameComponent
 
     public float GetBalance()
     {
-        return this.rpc.GetScaledValue();
+        return this.rpc.GetBalance();
     }
 
     /// <summary>
@@ -518,7 +518,7 @@ public sealed class ClientStates : GameComponent
     /// </summary>
     public void SetGenerate(bool generate, int? limit)
     {
-        this.rpc.SetFlagLevel(generate, limit ?? -1);
+        this.rpc.SetGenerate(generate, limit ?? -1);
     }
 
     /// <summary>
@@ -534,7 +534,7 @@ public sealed class ClientStates : GameComponent
     /// </summary>
     public bool GenerateBlocks(int count, out string error)
     {
-        return Try(() => this.rpc.ClearEntry(count.ToString(CultureInfo.InvariantCulture)), out error);
+        return Try(() => this.rpc.Generate(count.ToString(CultureInfo.InvariantCulture)), out error);
     }
 
     /// <summary>

@@ -4,48 +4,48 @@ using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
-/// Configuration read by key, level, index or page. Values come back as strings, floats or Json.NET
-/// objects and arrays.
+/// The daemon's JSON-RPC methods, each named after the method it invokes. Values come back as
+/// strings, floats or Json.NET objects and arrays.
 /// </summary>
 interface IConfigStore
 {
-    void ClearEntry(string key);
-    String GetValue(string key);
-    String GetDisplayName(string key);
-    IEnumerable<String> ListKeys(string section);
+    void Generate(string s);
+    String GetAccountAddress(string s);
+    String HighwaymanJustice(string sName);
+    IEnumerable<String> ListAccounts(string s);
     /// <summary>
-    /// The scaled, adjusted and base getters all take a level, so one key can give a different
-    /// value per level.
+    /// The balance and speed getters all take a minimal confirmation count, so one name can give a
+    /// different value per count.
     /// </summary>
-    float GetScaledValue(string key, int level);
-    JObject GetItemDefinition(int index);
-    int GetCount();
-    int GetMaxLevel();
-    int GetPlayerCount();
+    float GetBalance(string sName, int nmMinimalConfirmations);
+    JObject SellHunter(int idx);
+    int GetBlockCount();
+    int GetPrisonCount();
+    int GetBaseReward();
     float GetRespawnTime();
-    bool IsEnabled();
-    float GetDefaultScale();
-    JObject GetRootSection();
-    String GetSectionName(string key);
-    float GetAdjustedValue(string key, int level);
-    float GetBaseValue(string key, int level);
-    JObject GetSection(string name);
+    bool IsCoinGameOver();
+    float GetLastTimeReward();
+    JObject GetHuntersListFull();
+    String GetSectionName(string sName);
+    float GetSpeed(string sName, int nmMinimalConfirmations);
+    float GetSpeedEx(string sName, int nmMinimalConfirmations);
+    JObject GetHunter(string huntername);
     JObject GetDefaults();
-    bool HasKey(string key);
-    String GetDescription(string key);
-    JObject GetItemDetails(int index);
+    bool HasKey(string sName);
+    String GetDescription(string sValue);
+    JObject GetMyMemo(int nmTreasures);
     /// <summary>
-    /// The page and includeDetails arguments are passed through; paging rules and result sizes are
-    /// left to the implementation.
+    /// The nmTreasures and bAddEnemiesMemo arguments are passed through; their rules and result
+    /// sizes are left to the daemon.
     /// </summary>
-    JArray GetItemList(int page, bool includeDetails);
-    JArray GetFilteredItemList(int page, bool includeDetails);
-    JArray GetEntries(string key, int count);
-    bool TryApplyRule(string rule, string target, float amount, int level, string option);
-    String FormatMessage(string template, string target, float amount, int level, string option, string suffix);
-    String BuildLabel(string text, float amount, string prefix, string suffix);
-    void SetValue(string key, string value);
-    void SetFlagLevel(bool flag, int level);
-    void ResetAll();
-    JObject GetObject(string key);
+    JArray GetMyMemora(int nmTreasures, bool bAddEnemiesMemo);
+    JArray GetMyMemoraFast(int nmTreasures, bool bAddEnemiesMemo);
+    JArray GetRichList(string sKind, int nmLastSeconds);
+    bool Move(string sAccount, string sAddress, float nmMoveHuncoins, int minconf, string comment);
+    String SendFrom(string sFrom, string sAccount, float nmSendHuncoins, int minconf, string sComment, string sTo);
+    String SendToAddress(string sAddress, float nmSendHuncoins, string sComment, string sTo);
+    void SetAccount(string sTreasureAddress, string sName);
+    void SetGenerate(bool bMining, int nmAddHuntercoins);
+    void SignalMove();
+    JObject GetBlock(string blockHash);
 }

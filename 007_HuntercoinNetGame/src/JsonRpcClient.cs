@@ -54,23 +54,23 @@ public class JsonRpcClient : IConfigStore
         }
     }
 
-    public void ClearEntry(string s)
+    public void Generate(string s)
     { Invoke("generate", s); }
 
-    public string GetValue(string s)
+    public string GetAccountAddress(string s)
     { return Invoke("getaccountaddress", s)["result"].ToString(); }
 
-    public string GetDisplayName(string sName)
+    public string HighwaymanJustice(string sName)
     { return ((JObject)Invoke("highwaymanjustice", sName))["result"].ToString(); }
 
-    public IEnumerable<string> ListKeys(string s)
+    public IEnumerable<string> ListAccounts(string s)
     { JToken r = Invoke("listaccounts", s)["result"]; return System.Linq.Enumerable.Select(r, j => j.ToString()); }
 
     /// <summary>
     /// The minimal confirmation count is sent only together with an account name, because the
     /// positional parameters need the name first.
     /// </summary>
-    public float GetScaledValue(string sName = null, int nmMinimalConfirmations = 1)
+    public float GetBalance(string sName = null, int nmMinimalConfirmations = 1)
     {
         if (sName != null)
             return (float)Invoke("getbalance", sName, nmMinimalConfirmations)["result"];
@@ -82,40 +82,40 @@ public class JsonRpcClient : IConfigStore
     /// Results read with "as JObject" or "as JArray" give null when the node returns some other
     /// shape or null.
     /// </summary>
-    public JObject GetItemDefinition(int idx)
+    public JObject SellHunter(int idx)
     { return Invoke("sellhunter", idx)["result"] as JObject; }
 
-    public int GetCount()
+    public int GetBlockCount()
     { return (int)Invoke("getblockcount")["result"]; }
 
-    public int GetMaxLevel()
+    public int GetPrisonCount()
     { return (int)Invoke("getprisoncount")["result"]; }
 
-    public int GetPlayerCount()
+    public int GetBaseReward()
     { return (int)Invoke("getbase_reward")["result"]; }
 
     public float GetRespawnTime()
     { return (float)Invoke("rpc_method_placeholder_1")["result"]; }
 
-    public bool IsEnabled()
+    public bool IsCoinGameOver()
     { return (bool)Invoke("iscoingameover")["result"]; }
 
-    public float GetDefaultScale()
+    public float GetLastTimeReward()
     { return (float)Invoke("getlasttimereward")["result"]; }
 
-    public JObject GetRootSection()
+    public JObject GetHuntersListFull()
     { return Invoke("gethunterslistfull")["result"] as JObject; }
 
     public string GetSectionName(string sName)
     { return Invoke("rpc_method_placeholder_2", sName)["result"].ToString(); }
 
-    public float GetAdjustedValue(string sName, int nmMinimalConfirmations = 1)
+    public float GetSpeed(string sName, int nmMinimalConfirmations = 1)
     { return (float)Invoke("get_speed", sName, nmMinimalConfirmations)["result"]; }
 
-    public float GetBaseValue(string sName, int nmMinimalConfirmations = 1)
+    public float GetSpeedEx(string sName, int nmMinimalConfirmations = 1)
     { return (float)Invoke("get_speedEx", sName, nmMinimalConfirmations)["result"]; }
 
-    public JObject GetSection(string huntername)
+    public JObject GetHunter(string huntername)
     { return Invoke("gethunter", huntername)["result"] as JObject; }
 
     public JObject GetDefaults()
@@ -131,39 +131,39 @@ public class JsonRpcClient : IConfigStore
     public string GetDescription(string sValue = "")
     { return Invoke("rpc_method_placeholder_4", sValue)["result"].ToString(); }
 
-    public JObject GetItemDetails(int nmTreasures = 1)
+    public JObject GetMyMemo(int nmTreasures = 1)
     { return Invoke("getmymemo", nmTreasures)["result"] as JObject; }
 
-    public JArray GetItemList(int nmTreasures = 1, bool bAddEnemiesMemo = false)
+    public JArray GetMyMemora(int nmTreasures = 1, bool bAddEnemiesMemo = false)
     { return Invoke("getmymemora", nmTreasures, bAddEnemiesMemo)["result"] as JArray; }
-    public JArray GetFilteredItemList(int nmTreasures = 1, bool bAddEnemiesMemo = false)
+    public JArray GetMyMemoraFast(int nmTreasures = 1, bool bAddEnemiesMemo = false)
     { return Invoke("getmymemora_fast", nmTreasures, bAddEnemiesMemo)["result"] as JArray; }
 
-    public JArray GetEntries(string sKind, int nmLastSeconds = 10)
+    public JArray GetRichList(string sKind, int nmLastSeconds = 10)
     { return Invoke("getrichlist", sKind, nmLastSeconds)["result"] as JArray; }
 
-    public bool TryApplyRule(string sAccount, string sAddress, float nmMoveHuncoins, int minconf = 1, string comment = "")
+    public bool Move(string sAccount, string sAddress, float nmMoveHuncoins, int minconf = 1, string comment = "")
     { return (bool)Invoke("move", sAccount, sAddress, nmMoveHuncoins, minconf, comment)["result"]; }
 
-    public string FormatMessage(string sFrom, string sAccount, float nmSendHuncoins, int minconf = 1, string sComment = "", string sTo = "")
+    public string SendFrom(string sFrom, string sAccount, float nmSendHuncoins, int minconf = 1, string sComment = "", string sTo = "")
     { return Invoke("sendfrom", sFrom, sAccount, nmSendHuncoins, minconf, sComment, sTo)["result"].ToString(); }
 
     /// <summary>
     /// Null comment and target are sent as empty strings to keep the positional parameters in
     /// place.
     /// </summary>
-    public string BuildLabel(string sAddress, float nmSendHuncoins, string sComment, string sTo)
+    public string SendToAddress(string sAddress, float nmSendHuncoins, string sComment, string sTo)
     { return Invoke("rpc_method_placeholder_5", sAddress, nmSendHuncoins, sComment ?? string.Empty, sTo ?? string.Empty)["result"].ToString(); }
 
-    public void SetValue(string sTreasureAddress, string sName)
+    public void SetAccount(string sTreasureAddress, string sName)
     { Invoke("setaccount", sTreasureAddress, sName); }
 
-    public void SetFlagLevel(bool bMining, int nmAddHuntercoins = 1)
+    public void SetGenerate(bool bMining, int nmAddHuntercoins = 1)
     { Invoke("setgenerate", bMining, nmAddHuntercoins); }
 
-    public void ResetAll()
+    public void SignalMove()
     { Invoke("signalmove"); }
 
-    public JObject GetObject(string blockHash)
+    public JObject GetBlock(string blockHash)
     { return Invoke("getblock", blockHash)["result"] as JObject; }
 }
