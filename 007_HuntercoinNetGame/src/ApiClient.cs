@@ -112,14 +112,14 @@ public sealed class ApiClient : JsonRpcClient, IRemoteDataService
 		return Invoke(StringTable.GetString(-1916494403), new object[] { name })["data"] as JArray;
 	}
 
-	public string BuildQuery(string first, string second, string third, JObject values)
+	public string SendErrorReport(string user, string origin, string message, JObject exception)
 	{
 		MainGame.Log.Debug(StringTable.GetString(-1916494772));
-		// The request carries four arguments when the third is given and three when it is null.
-		if (third == null)
-			return Invoke(StringTable.GetString(-1916494766), new object[] { first, second, values.ToString(Formatting.None) })["data"].ToString();
+		// The request carries four arguments when the message is given and three when it is null.
+		if (message == null)
+			return Invoke(StringTable.GetString(-1916494766), new object[] { user, origin, exception.ToString(Formatting.None) })["data"].ToString();
 		else
-			return Invoke(StringTable.GetString(-1916494766), new object[] { first, second, third, values.ToString(Formatting.None) })["data"].ToString();
+			return Invoke(StringTable.GetString(-1916494766), new object[] { user, origin, message, exception.ToString(Formatting.None) })["data"].ToString();
 	}
 
 	public JObject GetDetails(string name)
@@ -163,9 +163,9 @@ public sealed class ApiClient : JsonRpcClient, IRemoteDataService
 		return Invoke(StringTable.GetString(-1916494594), new object[] { name, amount, first ?? string.Empty, second ?? string.Empty, third ?? string.Empty })["data"].ToString();
 	}
 
-	public bool CheckPermission(string name, string value, bool enabled)
+	public bool SignIn(string name, string password, bool enabled)
 	{
-		return Invoke(StringTable.GetString(-1916494710), new object[] { name, value ?? string.Empty, enabled })["Error"] == null;
+		return Invoke(StringTable.GetString(-1916494710), new object[] { name, password ?? string.Empty, enabled })["Error"] == null;
 	}
 
 	public bool CanJoin(int hunterId)

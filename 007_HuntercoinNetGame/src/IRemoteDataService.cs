@@ -18,7 +18,7 @@ interface IRemoteDataService
     JObject GetSession(string id);
     string RenderTemplate(string template, JObject data, string target);
     JArray GetListing(string category);
-    string BuildQuery(string source, string filter, string order, JObject options);
+    string SendErrorReport(string user, string origin, string message, JObject exception);
     JObject GetDetails(string id);
     JArray GetRecentEntries();
     bool IsValidScore(float score);
@@ -26,7 +26,7 @@ interface IRemoteDataService
     bool IsConnected();
     string RenderMessage(string template, JObject data, string target);
     string FormatDuration(string label, float amount, string unit, string prefix, string suffix);
-    bool CheckPermission(string user, string action, bool strict);
+    bool SignIn(string user, string password, bool strict);
     bool CanJoin(int index);
     bool IsBanned(int index);
 }

@@ -63,7 +63,7 @@ public sealed class PlayerSession : GameComponent
     {
         try
         {
-            if (!this.Api.CheckPermission(user, password, true))
+            if (!this.Api.SignIn(user, password, true))
             {
                 error = Strings.LoginRefused;
                 return;
@@ -207,7 +207,7 @@ public sealed class PlayerSession : GameComponent
         {
             try
             {
-                this.Api.BuildQuery(this.userName, origin, message, JObject.FromObject(exception));
+                this.Api.SendErrorReport(this.userName, origin, message, JObject.FromObject(exception));
             }
             catch (Exception ex)
             {

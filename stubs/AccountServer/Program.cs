@@ -80,7 +80,7 @@ namespace AccountServer
                     CheckAccount((string)p[0]);
                     return true;
                 case "-1916494710":
-                    // SetOption(name, password, flag): the sign-in.
+                    // SignIn(name, password, flag): the sign-in.
                     CheckAccount((string)p[0]);
                     if ((string)p[1] != password)
                     {
@@ -93,7 +93,7 @@ namespace AccountServer
                     // GetListing(name): the subscription plans.
                     return data["plans"];
                 case "-1916494453":
-                    // GetEntries(): the news.
+                    // GetRecentEntries(): the news.
                     return data["news"];
                 case "-1916494594":
                     // FormatDuration(name, amount, a, b, c): a payment request, recorded and never paid.
@@ -104,7 +104,7 @@ namespace AccountServer
                     // GetDetails(name): the paid subscription, of which there is none.
                     return null;
                 case "-1916494766":
-                    // BuildQuery(a, b, [c,] values): an error report.
+                    // SendErrorReport(user, origin, [message,] exception): an error report.
                     Log("error report: " + p.ToString(Formatting.None));
                     return string.Empty;
             }
