@@ -8,5 +8,5 @@ internal static class IndexTables
     /// <summary>
     /// File extension to MIME slot, for BrowserDataSource.
     /// </summary>
-    public static Dictionary<string, int> KeyIndexMapA;
+    public static Dictionary<string, int> MimeIndexByExtension;
 }

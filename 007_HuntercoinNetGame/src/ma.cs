@@ -389,7 +389,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
                     // The table is built once on first request and kept in a static field shared
                     // by all data source instances. Its seven extensions map to indexes, and pairs
                     // 0/1 and 5/6 share a MIME type.
-                    if (IndexTables.KeyIndexMapA == null)
+                    if (IndexTables.MimeIndexByExtension == null)
                     {
                         Dictionary<string, int> dictionary = new Dictionary<string, int>(7);
                         dictionary.Add(StringTable.GetString(-1916531441), 0);
@@ -399,10 +399,10 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
                         dictionary.Add(StringTable.GetString(-1916531421), 4);
                         dictionary.Add(StringTable.GetString(-1916531402), 5);
                         dictionary.Add(StringTable.GetString(-1916531254), 6);
-                        IndexTables.KeyIndexMapA = dictionary;
+                        IndexTables.MimeIndexByExtension = dictionary;
                     }
                     int num2;
-                    if (IndexTables.KeyIndexMapA.TryGetValue(text2, out num2))
+                    if (IndexTables.MimeIndexByExtension.TryGetValue(text2, out num2))
                     {
                         switch (num2)
                         {
