@@ -14,10 +14,10 @@ internal sealed class Pair<T0, T1>
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private readonly T1 second;
     [DebuggerHidden]
-    public Pair(T0 p, T1 hunter)
+    public Pair(T0 first, T1 second)
     {
-        this.first = p;
-        this.second = hunter;
+        this.first = first;
+        this.second = second;
     }
 
     public T0 First
@@ -28,7 +28,7 @@ internal sealed class Pair<T0, T1>
         }
     }
 
-    public T1 hunter
+    public T1 Second
     {
         get
         {
