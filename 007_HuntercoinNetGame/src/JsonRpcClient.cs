@@ -49,8 +49,7 @@ public class JsonRpcClient : IConfigStore
         {
             // A reply with a JSON-RPC "error" member is returned as it is, and then the ["result"]
             // casts in the wrappers below fail or give null.
-            JObject jresp = Newtonsoft.Json.JsonConvert.DeserializeObject<JObject>(r.ReadToEnd());
-            return jresp;
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<JObject>(r.ReadToEnd());
         }
     }
 
@@ -61,7 +60,7 @@ public class JsonRpcClient : IConfigStore
     { return Invoke("getaccountaddress", s)["result"].ToString(); }
 
     public string HighwaymanJustice(string sName)
-    { return ((JObject)Invoke("highwaymanjustice", sName))["result"].ToString(); }
+    { return Invoke("highwaymanjustice", sName)["result"].ToString(); }
 
     public IEnumerable<string> ListAccounts(string s)
     { JToken r = Invoke("listaccounts", s)["result"]; return System.Linq.Enumerable.Select(r, j => j.ToString()); }

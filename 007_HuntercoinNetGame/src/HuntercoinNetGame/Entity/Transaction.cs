@@ -21,7 +21,7 @@ namespace HuntercoinNetGame.Entity
         public override string ToString()
         {
             // time is in Unix seconds and is shown in local time; null tags print as empty.
-            return string.Format(StringTable.xd(-1916506928), new object[] { this.confirmations, TimeSpanExtensions.ToDateTime(TimeSpan.FromSeconds((double) this.time)).ToLocalTime(), this.address, this.category, this.txid, string.Join(", ", this.tags ?? new string[0]) });
+            return string.Format(StringTable.xd(-1916506928), new object[] { this.confirmations, TimeSpanExtensions.ToDateTime(TimeSpan.FromSeconds(this.time)).ToLocalTime(), this.address, this.category, this.txid, string.Join(", ", this.tags ?? new string[0]) });
         }
 
         public string account { get; set; }
