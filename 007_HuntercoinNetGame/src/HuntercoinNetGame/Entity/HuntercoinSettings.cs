@@ -109,8 +109,8 @@ namespace HuntercoinNetGame.Entity
             // Save needs this reference, so it is set on both loaded and default settings.
             settings._screenManager = screenManager;
             // Clamps hand-edited or out-of-range fees, so 0 becomes 0.01 and 9 becomes 5.
-            settings.NormalFee = MathHelper.Clamp(settings.NormalFee, 0.01f, 5f);
-            settings.PriorityFee = MathHelper.Clamp(settings.PriorityFee, 0.02f, 5f);
+            settings.NormalFee = MathHelper.Clamp(settings.NormalFee, MIN_FEE, MAX_FEE);
+            settings.PriorityFee = MathHelper.Clamp(settings.PriorityFee, MIN_PRIORITY_FEE, MAX_FEE);
             return settings;
         }
 
@@ -169,7 +169,7 @@ namespace HuntercoinNetGame.Entity
         public float PriorityFee { get; set; }
 
         /// <summary>
-        /// These limits repeat the literals in Load; change both places together.
+        /// The limits that Load clamps the fees to.
         /// </summary>
         public const float MIN_FEE = 0.01f;
 
