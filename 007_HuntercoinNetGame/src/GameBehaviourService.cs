@@ -940,7 +940,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 
 			if (realWaypoints != null) {
 				var corners = new List<int>();
-				var path2 = pathfinder.BuildPath(realWaypoints[0], realWaypoints.ToList(), Path2.PathMode.Normal);
+				var path2 = pathfinder.BuildPath(realWaypoints[0], realWaypoints.ToList(), StepPath.PathMode.Normal);
 				return new Path(realWaypoints.Select(x => new Coordinate((short) (x.X), (short) (x.Y))).ToList(),
 					path2.Points.Select(
 							x => new Coordinate((short) (x.coordinate.X), (short) (x.coordinate.Y)))
@@ -1146,7 +1146,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 				realWaypoints[1 + (next/2)] = new Vector2(hunter.Waypoints[next], hunter.Waypoints[next + 1]);
 			}
 
-			var realWaypoints2 = pathfinder.BuildPath(new Vector2(hunter.fromX, hunter.fromY), realWaypoints.ToList(), Path2.PathMode.Normal);
+			var realWaypoints2 = pathfinder.BuildPath(new Vector2(hunter.fromX, hunter.fromY), realWaypoints.ToList(), StepPath.PathMode.Normal);
 			var wpointIndexes = new List<int>();
 			// Indexes of the built path's points that are actual waypoints, so a caller can tell
 			// corners apart from interpolated steps.

@@ -399,7 +399,7 @@ public sealed class HunterCoordinator
             var path = _pathFinder.BuildPath(
                 view.lastMovement,
                 view.points.ToList(),
-                Path2.PathMode.Road);
+                StepPath.PathMode.Road);
 
             _pathOverlay.AddPath(new PathVisualizer(
                 GetPathKeyForQueuedUpdate(view),

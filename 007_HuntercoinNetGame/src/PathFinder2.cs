@@ -114,9 +114,9 @@ public sealed class PathFinder2
         return lst;
     }
 
-    public Path2 BuildPath(Vector2 source, List<Vector2> pEnd, Path2.PathMode pLine)
+    public StepPath BuildPath(Vector2 source, List<Vector2> pEnd, StepPath.PathMode pLine)
     {
-        Path2 bp = new Path2(pLine);
+        StepPath bp = new StepPath(pLine);
         if (pEnd.Count > 0)
         {
             // AdvanceAlongPath takes targets from the end of the list, so the list is reversed to
@@ -140,7 +140,7 @@ public sealed class PathFinder2
                 AdvanceAlongPath(ref edi, ref source, pEnd);
             } while (pEnd.Count > 0);
             // This makes sure the route ends exactly on the last coordinate that was reached.
-            if (bp.Points.Count == 0 || bp.Points[bp.Points.Count - 1].coordinate != (pLine == Path2.PathMode.Screen ? source : this.grid.ScaleToPosition(source, true)))
+            if (bp.Points.Count == 0 || bp.Points[bp.Points.Count - 1].coordinate != (pLine == StepPath.PathMode.Screen ? source : this.grid.ScaleToPosition(source, true)))
                 bp.AddPoint(this.grid, source, true);
         }
         return bp;

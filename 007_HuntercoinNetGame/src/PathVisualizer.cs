@@ -31,7 +31,7 @@ public sealed partial class PathVisualizer
     }
 
     public string Label;
-    public Path2 Path;
+    public StepPath Path;
     public Color Tint;
     public float Thickness;
     public bool ShowWaypointNumbers;
@@ -39,7 +39,7 @@ public sealed partial class PathVisualizer
     PulseTimer waiting;
     int whichWayPoint;
 
-    public PathVisualizer(string pLabel, Path2 pPath, Color pTint, float pThickness, bool pShowWaypointNumbers, PathViewMode pMode)
+    public PathVisualizer(string pLabel, StepPath pPath, Color pTint, float pThickness, bool pShowWaypointNumbers, PathViewMode pMode)
     {
         this.Label = pLabel;
         this.Path = pPath;
@@ -83,8 +83,8 @@ public sealed partial class PathVisualizer
         {
             // When numbers are hidden, the marker shows as a segment of double thickness instead.
             bool isHit = i == this.whichWayPoint;
-            Path2.PathPoint black = this.Path.Points[i];
-            Path2.PathPoint next = i + 1 == countOfPoints ? null : this.Path.Points[i + 1];
+            StepPath.PathPoint black = this.Path.Points[i];
+            StepPath.PathPoint next = i + 1 == countOfPoints ? null : this.Path.Points[i + 1];
             if (next != null)
                 pSB.DrawLine(black.coordinate, next.coordinate, this.Tint, isHit && !isBigZoom ? lineThick * 2 : lineThick);
             // Point 0 is the start tile and never gets a number or a square.
@@ -106,7 +106,7 @@ public sealed partial class PathVisualizer
         }
         if (isBigZoom)
         {
-            Path2.PathPoint pp = this.Path.Points[this.whichWayPoint];
+            StepPath.PathPoint pp = this.Path.Points[this.whichWayPoint];
             SpriteBatchTextExtensions.DrawCenteredString(pSB, pFS, this.whichWayPoint.ToString(), pp.TileRectangle, TextAlignment.Center, eColor, 2f);
         }
     }

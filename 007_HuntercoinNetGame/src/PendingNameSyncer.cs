@@ -186,7 +186,7 @@ public sealed class PendingNameSyncer
 			{
 				list.Add(new Vector2((float)pending_update.GetPathPoints()[i], (float)pending_update.GetPathPoints()[i + 1]));
 			}
-			Path2 path = path_finder.BuildPath(position2, list.ToList(), Path2.PathMode.NormalFilledCell);
+			StepPath path = path_finder.BuildPath(position2, list.ToList(), StepPath.PathMode.NormalFilledCell);
 			return new PathVisualizer(BuildLabel(hunter.FullName), path, Color.Black, 4f, true, PathVisualizer.PathViewMode.NewPlayer);
 		}
 		catch (Exception ex)

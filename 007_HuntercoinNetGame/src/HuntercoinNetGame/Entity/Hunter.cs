@@ -124,13 +124,13 @@ namespace HuntercoinNetGame.Entity
                     source[1 + (i / 2)] = new Vector2(Waypoints[i], Waypoints[i + 1]);
                 }
                 // The path starts from fromX/fromY while the point list starts at x/y.
-                Path2 postProcessedPath = postPathProcessor.BuildPath(new Vector2(fromX, fromY), source.ToList(), Path2.PathMode.StartInStandardVersion);
+                StepPath postProcessedPath = postPathProcessor.BuildPath(new Vector2(fromX, fromY), source.ToList(), StepPath.PathMode.StartInStandardVersion);
                 return this.CreatePath((pathPrefix != null) ? (pathPrefix + this.FullName) : this.FullName, postProcessedPath);
             }
             return null;
         }
 
-        private PathVisualizer CreatePath(string pathPrefix, Path2 path)
+        private PathVisualizer CreatePath(string pathPrefix, StepPath path)
         {
             Color color;
             PathVisualizer.PathViewMode designation;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-public sealed partial class Path2 {
+public sealed partial class StepPath {
   /// <summary>
   /// A route point with a 48 by 48 tile rectangle centred on its coordinate.
   /// </summary>
@@ -65,11 +65,11 @@ public sealed partial class Path2 {
     StartInStandardVersion = Road
   }
 
-  private System.Collections.Generic.List<Path2.PathPoint> points;
+  private System.Collections.Generic.List<StepPath.PathPoint> points;
 
-  private Path2.PathMode type;
+  private StepPath.PathMode type;
 
-  public System.Collections.Generic.List<Path2.PathPoint> Points {
+  public System.Collections.Generic.List<StepPath.PathPoint> Points {
     get {
       return points;
     }
@@ -88,7 +88,7 @@ public sealed partial class Path2 {
     }
   }
 
-  public Path2.PathMode Type {
+  public StepPath.PathMode Type {
     get {
       return type;
     }
@@ -98,8 +98,8 @@ public sealed partial class Path2 {
     }
   }
 
-  public Path2(Path2.PathMode c) {
-    Points = new System.Collections.Generic.List<Path2.PathPoint>();
+  public StepPath(StepPath.PathMode c) {
+    Points = new System.Collections.Generic.List<StepPath.PathPoint>();
     Type = c;
   }
 
@@ -108,10 +108,10 @@ public sealed partial class Path2 {
   /// ScaleToPosition first.
   /// </summary>
   public void AddPoint(HuntGrid c, Vector2 h, bool p) {
-    if (Type == Path2.PathMode.Screen) {
-      Points.Add(new Path2.PathPoint(h, p));
+    if (Type == StepPath.PathMode.Screen) {
+      Points.Add(new StepPath.PathPoint(h, p));
       return;
     }
-    Points.Add(new Path2.PathPoint(c.ScaleToPosition(h, true), p));
+    Points.Add(new StepPath.PathPoint(c.ScaleToPosition(h, true), p));
   }
 }
