@@ -43,7 +43,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 	private Logger logger;
 	private IScsServiceApplication remoteDebuggerServer;
 	private RemoteDebuggerService remoteDebuggerService;
-	private PathFinder2 pathfinder;
+	private LinePathBuilder pathfinder;
 	private PathFinder collisionHelper;
 	private bool isFirstTime = true;
 	private bool isDisposed;
@@ -84,7 +84,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 	public void InitializeBehaviours() {
 		mapModel = hubForm.MapController.GetMap();
 		collisionHelper = new PathFinder(mapModel);
-		pathfinder = new PathFinder2(mapModel);
+		pathfinder = new LinePathBuilder(mapModel);
 
 		SetupLogger(hubForm.GameSettings.DebugEnabled);
 

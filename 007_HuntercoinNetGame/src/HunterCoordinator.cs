@@ -12,7 +12,7 @@ public sealed class HunterCoordinator
     private HuntGrid _world;
     private PathOverlayComponent _pathOverlay;
     private PathFinder _gridPathFinder;
-    private PathFinder2 _pathFinder;
+    private LinePathBuilder _pathFinder;
     private ClientStates _clientOfGame;
     private AlarmSoundPlayer _alarmPlayer;
     private GameStateManager.GameSnapshot _gameContext;
@@ -26,7 +26,7 @@ public sealed class HunterCoordinator
     {
         _world = world;
         _pathOverlay = pathOverlay;
-        _pathFinder = new PathFinder2(world);
+        _pathFinder = new LinePathBuilder(world);
         _gridPathFinder = new PathFinder(world);
         _clientOfGame = clientOfGame;
         _alarmPlayer = alarmPlayer;

@@ -156,7 +156,7 @@ public sealed class PendingNameSyncer
 	/// pending move is shown, then follows the pending coordinates in pairs; returns null on any
 	/// exception.
 	/// </summary>
-	public PathVisualizer CreateRoute(int current_block_height, PathFinder2 path_finder, Hunter hunter, PendingNameUpdate pending_update, bool display_pending_move)
+	public PathVisualizer CreateRoute(int current_block_height, LinePathBuilder path_finder, Hunter hunter, PendingNameUpdate pending_update, bool display_pending_move)
 	{
 		try
 		{

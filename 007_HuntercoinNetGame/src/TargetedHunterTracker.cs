@@ -14,14 +14,14 @@ public sealed class TargetedHunterTracker
     private IPublishers publishers = EventAggregator.Default;
     private HuntGrid grid;
     private PathOverlayComponent pathOverlay;
-    private PathFinder2 pathFinder;
+    private LinePathBuilder pathFinder;
     private List<TargetedHunter> targets = new List<TargetedHunter>();
 
     public TargetedHunterTracker(HuntGrid grid, PathOverlayComponent pathOverlay, PendingNameSyncer pendingNames)
     {
         this.grid = grid;
         this.pathOverlay = pathOverlay;
-        this.pathFinder = new PathFinder2(grid);
+        this.pathFinder = new LinePathBuilder(grid);
     }
 
     public IEnumerable<TargetedHunter> GetTargets()

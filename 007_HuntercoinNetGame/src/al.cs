@@ -15,7 +15,7 @@ public sealed class HunterManager {
 		this.gameStatus = gameStatus;
 		this.grid = grid;
 		this.pathOverlay = pathOverlay;
-		pathFinder2 = new PathFinder2(grid);
+		pathFinder2 = new LinePathBuilder(grid);
 		pathFinder = new PathFinder(grid);
 		this.clientStates = clientStates;
 		this.alarmPlayer = alarmPlayer;
@@ -26,7 +26,7 @@ public sealed class HunterManager {
 	private HuntGrid grid;
 	private PathOverlayComponent pathOverlay;
 	private PathFinder pathFinder;
-	private PathFinder2 pathFinder2;
+	private LinePathBuilder pathFinder2;
 	private ClientStates clientStates;
 	private AlarmSoundPlayer alarmPlayer;
 	private UserHunter selectedHunter;

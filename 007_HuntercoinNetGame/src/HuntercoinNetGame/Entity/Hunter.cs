@@ -110,7 +110,7 @@ namespace HuntercoinNetGame.Entity
             return (this.Name + "." + this.Player.Name).GetHashCode();
         }
 
-        public PathVisualizer GetPath(HuntGrid map, PathFinder2 postPathProcessor, string pathPrefix)
+        public PathVisualizer GetPath(HuntGrid map, LinePathBuilder postPathProcessor, string pathPrefix)
         {
             // Point 0 is the current position, then one point per waypoint pair. For example,
             // Waypoints {5,6,7,8} gives 3 points: (x,y), (5,6), (7,8). With an odd length the last

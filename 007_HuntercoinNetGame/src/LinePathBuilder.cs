@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 
-public sealed class PathFinder2
+public sealed class LinePathBuilder
 {
     HuntGrid grid;
-    public PathFinder2(HuntGrid pGrid) { grid = pGrid; }
+    public LinePathBuilder(HuntGrid pGrid) { grid = pGrid; }
 
     /// <summary>
     /// Walks tile by tile from source toward target and reports whether the walk reached target
