@@ -6,7 +6,7 @@ public delegate void StateChangeHandler(PulseTimer timer);
 /// The values follow declaration order, from 0 for Yellow to 3 for Blue, so reordering changes any
 /// stored or sent integer.
 /// </summary>
-public enum TeamColor2 : int
+public enum PlayerColor : int
 {
     Yellow,
     Red,

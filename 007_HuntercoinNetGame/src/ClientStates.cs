@@ -336,7 +336,7 @@ public sealed class ClientStates : GameComponent
     /// Creates a player of the colour: with name_register, or with name_firstupdate of a
     /// reservation. The value, when given, is a JSON object that the colour is added to.
     /// </summary>
-    public bool RegisterPlayer(string name, string address, string value, TeamColor2 color, ReservedPlayer reservation, out string txid, out string error)
+    public bool RegisterPlayer(string name, string address, string value, PlayerColor color, ReservedPlayer reservation, out string txid, out string error)
     {
         string id = null;
         bool sent = Try(() =>
@@ -366,7 +366,7 @@ public sealed class ClientStates : GameComponent
         return (string)reply?[0];
     }
 
-    public bool RegisterReservedPlayer(string rand, string name, string address, string txid, string value, TeamColor2 color, out string firstUpdateTxid, out string error)
+    public bool RegisterReservedPlayer(string rand, string name, string address, string txid, string value, PlayerColor color, out string firstUpdateTxid, out string error)
     {
         return this.RegisterPlayer(name, address, value, color, new ReservedPlayer(name, rand, txid), out firstUpdateTxid, out error);
     }

@@ -21,7 +21,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     const int minScrollMove = 5;
     private IPublishers eventPublisher = EventAggregator.Default;
     /// <summary>
-    /// One toggle button per team, indexed by the integer value of TeamColor2. AddTeamButton fills
+    /// One toggle button per team, indexed by the integer value of PlayerColor. AddTeamButton fills
     /// each slot, and SetTeamVisible expects all four to be set.
     /// </summary>
     UiElement[] buttonsTroopsSelector = new UiElement[4];
@@ -433,7 +433,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                     instance.Position = selectedTileInstance.Position;
                     instance.StateName = StringTable.Get(-1916508259);
                     instance.Scale = 0.6f;
-                    Color teamColor = TeamColourExtensions.ToXnaColor((TeamColor2)match.Player.color);
+                    Color teamColor = TeamColourExtensions.ToXnaColor((PlayerColor)match.Player.color);
                     // Team colour with alpha 80, so the tile stays visible under the highlight.
                     instance.Tint = new Color((int)teamColor.R, (int)teamColor.G, (int)teamColor.B, 80);
                     instance.Group = StringTable.Get(-1916508176);
@@ -532,10 +532,10 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
 
         // Frame pairs are the untoggled and toggled sheet indices. The enum value picks the slot
         // in buttonsTroopsSelector.
-        AddTeamButton(TeamColor2.Yellow, 6, 7);
-        AddTeamButton(TeamColor2.Red, 8, 9);
-        AddTeamButton(TeamColor2.Green, 10, 11);
-        AddTeamButton(TeamColor2.Blue, 12, 13);
+        AddTeamButton(PlayerColor.Yellow, 6, 7);
+        AddTeamButton(PlayerColor.Red, 8, 9);
+        AddTeamButton(PlayerColor.Green, 10, 11);
+        AddTeamButton(PlayerColor.Blue, 12, 13);
 
         UiElement details = new UiElement(StringTable.Get(-1916508637), buttonSheet, 20, 21, new PayloadHandler(button =>
         {
@@ -612,13 +612,13 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         for (int i = 0; i < buttonsTroopsSelector.Length; i++)
         {
             buttonsTroopsSelector[i].SetLabel(buttonsTroopsSelector[i].IsToggled()
-                ? string.Format(StringTable.Get(-1916508486), ((TeamColor2)i).ToString())
-                : string.Format(StringTable.Get(-1916508525), ((TeamColor2)i).ToString()));
+                ? string.Format(StringTable.Get(-1916508486), ((PlayerColor)i).ToString())
+                : string.Format(StringTable.Get(-1916508525), ((PlayerColor)i).ToString()));
         }
         RefreshTileStates();
     }
 
-    private void AddTeamButton(TeamColor2 team, int frame, int toggledFrame)
+    private void AddTeamButton(PlayerColor team, int frame, int toggledFrame)
     {
         UiElement button = new UiElement(string.Format(StringTable.Get(-1916508486), team.ToString()), buttonSheet, frame, toggledFrame, new PayloadHandler(element =>
         {
@@ -1079,7 +1079,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     }
 
     /// <summary>
-    /// Index 0 to 3, the same as TeamColor2. Each call refreshes every tile.
+    /// Index 0 to 3, the same as PlayerColor. Each call refreshes every tile.
     /// </summary>
     public void SetTeamFlag(int team, bool visible)
     {

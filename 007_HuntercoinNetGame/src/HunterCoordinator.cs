@@ -757,7 +757,7 @@ public sealed class HunterCoordinator
             return false;
         }
 
-        return _clientOfGame.RegisterPlayer(privateKey, algoHash, nameNewTransaction, (TeamColor2)consequence, null, out nameFirstUpdateTransaction, out errorResult);
+        return _clientOfGame.RegisterPlayer(privateKey, algoHash, nameNewTransaction, (PlayerColor)consequence, null, out nameFirstUpdateTransaction, out errorResult);
     }
 
     /// <summary>
@@ -815,7 +815,7 @@ public sealed class HunterCoordinator
         {
             string outId;
             _clientOfGame.RegisterReservedPlayer(reservedPlayer.Rand, reservedPlayer.Name, algoHash,
-                reservedPlayer.NameNewTxId, nameNewTransaction, (TeamColor2)consequence, out outId, out errorResult);
+                reservedPlayer.NameNewTxId, nameNewTransaction, (PlayerColor)consequence, out outId, out errorResult);
 
             if (errorResult == null)
             {

@@ -5,17 +5,17 @@ public static class TeamColourExtensions
     /// <summary>
     /// Any colour not listed here, including new enum values, is shown as white.
     /// </summary>
-    public static Color ToXnaColor(this TeamColor2 teamColor)
+    public static Color ToXnaColor(this PlayerColor teamColor)
     {
         switch (teamColor)
         {
-            case TeamColor2.Yellow:
+            case PlayerColor.Yellow:
                 return Color.Yellow;
-            case TeamColor2.Red:
+            case PlayerColor.Red:
                 return Color.Red;
-            case TeamColor2.Green:
+            case PlayerColor.Green:
                 return Color.Green;
-            case TeamColor2.Blue:
+            case PlayerColor.Blue:
                 return Color.Blue;
             default:
                 return Color.White;

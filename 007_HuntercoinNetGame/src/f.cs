@@ -249,18 +249,18 @@ public sealed class HunterRadar : GameScene	{
 
 					Texture2D texture = null;
 
-					switch ((TeamColor2)h.Player.color)
+					switch ((PlayerColor)h.Player.color)
 					{
-						case TeamColor2.Yellow:
+						case PlayerColor.Yellow:
 							texture = textureYellow;
 							break;
-						case TeamColor2.Red:
+						case PlayerColor.Red:
 							texture = textureRed;
 							break;
-						case TeamColor2.Green:
+						case PlayerColor.Green:
 							texture = textureGreen;
 							break;
-						case TeamColor2.Blue:
+						case PlayerColor.Blue:
 							texture = textureBlue;
 							break;
 					}

@@ -39,7 +39,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
                 // Label data goes to the page as JSON, with colour, map and route lowercased so
                 // the script receives stable spellings. The page paints the label into the view's
                 // surface; the script's result (two numbers) is not used, so it is not read.
-                this.Owner.GetWebView().ExecuteJavascriptWithResult(string.Format(StringTable.GetString(-1916531122), JsonConvert.SerializeObject(new HunterLabel<string, string, string, string, string>(this.Hunter.FullName, this.Label, ((TeamColor2)this.Hunter.Player.color).ToString().ToLower(), this.Map.ToString().ToLower(), this.Route.ToString().ToLower()))));
+                this.Owner.GetWebView().ExecuteJavascriptWithResult(string.Format(StringTable.GetString(-1916531122), JsonConvert.SerializeObject(new HunterLabel<string, string, string, string, string>(this.Hunter.FullName, this.Label, ((PlayerColor)this.Hunter.Player.color).ToString().ToLower(), this.Map.ToString().ToLower(), this.Route.ToString().ToLower()))));
                 this.Owner.GetWebView().GetLastError();
                 // The buffer holds 4 bytes per pixel, so a 256x64 surface needs 65,536 bytes.
                 this.ImageBytes = new byte[this.Owner.GetSurface().Width * this.Owner.GetSurface().Height * 4];
