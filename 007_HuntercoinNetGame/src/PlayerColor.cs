@@ -1,7 +1,3 @@
-public delegate void PayloadHandler(UiElement element);
-
-public delegate void StateChangeHandler(PulseTimer timer);
-
 /// <summary>
 /// The values follow declaration order, from 0 for Yellow to 3 for Blue, so reordering changes any
 /// stored or sent integer.

@@ -1,0 +1,1 @@
+public delegate void StateChangeHandler(PulseTimer timer);
