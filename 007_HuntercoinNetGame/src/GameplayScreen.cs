@@ -514,10 +514,10 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         toolbar = new UiElement();
         toolbar.SetTexture(game.GetTexture(StringTable.Get(-1916508240)));
         buttonSheet = new SpriteSheet(game.GetTexture(StringTable.Get(-1916508605)), 64, 64);
-        teamPanel = new UiElement(StringTable.Get(-1916508567), buttonSheet, 3, (PayloadHandler)null);
+        teamPanel = new UiElement(StringTable.Get(-1916508567), buttonSheet, 3, (UiElementAction)null);
         teamPanel.SetTexture(game.GetTexture(StringTable.Get(-1916508554)));
 
-        UiElement allButton = new UiElement(StringTable.Get(-1916508652), buttonSheet, 5, new PayloadHandler(button =>
+        UiElement allButton = new UiElement(StringTable.Get(-1916508652), buttonSheet, 5, new UiElementAction(button =>
         {
             // The handler runs after the toggle has flipped, so the label and frame show the new
             // state. -1 applies it to all teams.
@@ -537,7 +537,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         AddTeamButton(PlayerColor.Green, 10, 11);
         AddTeamButton(PlayerColor.Blue, 12, 13);
 
-        UiElement details = new UiElement(StringTable.Get(-1916508637), buttonSheet, 20, 21, new PayloadHandler(button =>
+        UiElement details = new UiElement(StringTable.Get(-1916508637), buttonSheet, 20, 21, new UiElementAction(button =>
         {
             detailsButton.SetLabel(detailsButton.IsToggled() ? StringTable.Get(-1916508637) : StringTable.Get(-1916509367));
             RefreshTileStates();
@@ -546,7 +546,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         details.SetToggleable(true);
         detailsButton = teamPanel.AddChild(details);
 
-        UiElement names = new UiElement(StringTable.Get(-1916508466), buttonSheet, 16, 17, new PayloadHandler(button =>
+        UiElement names = new UiElement(StringTable.Get(-1916508466), buttonSheet, 16, 17, new UiElementAction(button =>
         {
             namesButton.SetLabel(namesButton.IsToggled() ? StringTable.Get(-1916508466) : StringTable.Get(-1916509356));
             RefreshTileStates();
@@ -555,7 +555,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         names.SetToggleable(true);
         namesButton = teamPanel.AddChild(names);
 
-        UiElement highlight = new UiElement(StringTable.Get(-1916508449), buttonSheet, 14, 15, new PayloadHandler(button =>
+        UiElement highlight = new UiElement(StringTable.Get(-1916508449), buttonSheet, 14, 15, new UiElementAction(button =>
         {
             highlightButton.SetLabel(highlightButton.IsToggled() ? StringTable.Get(-1916508449) : StringTable.Get(-1916509339));
             RefreshTileStates();
@@ -564,19 +564,19 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         highlight.SetToggleable(true);
         highlightButton = teamPanel.AddChild(highlight);
 
-        toolbar.AddChild(new UiElement(StringTable.Get(-1916508440), buttonSheet, 0, new PayloadHandler(button =>
+        toolbar.AddChild(new UiElement(StringTable.Get(-1916508440), buttonSheet, 0, new UiElementAction(button =>
         {
             // Point.Zero tells MoveSelectedHunter to use the current mouse tile.
             MoveSelectedHunter(button, Point.Zero, false);
         })));
-        toolbar.AddChild(new UiElement(StringTable.Get(-1916508421), buttonSheet, 1, new PayloadHandler(button =>
+        toolbar.AddChild(new UiElement(StringTable.Get(-1916508421), buttonSheet, 1, new UiElementAction(button =>
         {
             if (GetGameStatus().MyTroopsManager.GetSelectedHunter() == null)
                 return;
             Hunter followed = GetGameStatus().MyTroopsManager.GetSelectedHunter().Hunter;
             SelectTile(followed.x, followed.y, followed, true);
         })));
-        toolbar.AddChild(new UiElement(StringTable.Get(-1916508516), buttonSheet, 2, new PayloadHandler(button =>
+        toolbar.AddChild(new UiElement(StringTable.Get(-1916508516), buttonSheet, 2, new UiElementAction(button =>
         {
             game.ShowStatusMessage(true, null);
         })));
@@ -620,7 +620,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
 
     private void AddTeamButton(PlayerColor team, int frame, int toggledFrame)
     {
-        UiElement button = new UiElement(string.Format(StringTable.Get(-1916508486), team.ToString()), buttonSheet, frame, toggledFrame, new PayloadHandler(element =>
+        UiElement button = new UiElement(string.Format(StringTable.Get(-1916508486), team.ToString()), buttonSheet, frame, toggledFrame, new UiElementAction(element =>
         {
             SetTeamVisible((int)team, element.IsToggled());
         }));

@@ -12,9 +12,9 @@ public sealed class UiElement
     /// <summary>
     /// Uses one frame for both the normal and toggled states, so toggling never changes the image.
     /// </summary>
-    public UiElement(string label, SpriteSheet spriteSheet, int index, PayloadHandler action) : this(label, spriteSheet, index, index, action)
+    public UiElement(string label, SpriteSheet spriteSheet, int index, UiElementAction action) : this(label, spriteSheet, index, index, action)
     { }
-    public UiElement(string label, SpriteSheet spriteSheet, int idx, int toggled, PayloadHandler action)
+    public UiElement(string label, SpriteSheet spriteSheet, int idx, int toggled, UiElementAction action)
     {
         SetLabel(label);
         SetSpriteSheet(spriteSheet);
@@ -143,12 +143,12 @@ public sealed class UiElement
     }
 
     /// <summary>Action to trigger if user clicks on current element.</summary>
-    private PayloadHandler _Action;
-    public PayloadHandler GetAction()
+    private UiElementAction _Action;
+    public UiElementAction GetAction()
     {
         return _Action;
     }
-    public void SetAction(PayloadHandler value)
+    public void SetAction(UiElementAction value)
     {
         _Action = value;
     }
