@@ -181,7 +181,7 @@ public sealed class ClientStates : GameComponent
                 this.status.PendingTransactionsManager.Clear();
                 foreach (JToken name in pending.Where(p => (bool?)p["ismine"] == true))
                 {
-                    this.status.PendingTransactionsManager.Add(new TaggedList.Tag2((string)name["txid"], (string)name["name"], TaggedList.TagPayload.Blocked));
+                    this.status.PendingTransactionsManager.Add(new TaggedList.Tag((string)name["txid"], (string)name["name"], TaggedList.TagPayload.Blocked));
                 }
             }
             this.status.LoadGameStatus(gameState);

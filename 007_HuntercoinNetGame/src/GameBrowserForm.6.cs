@@ -93,12 +93,12 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 	/// <summary>
 	/// Blocked and Ignored both count as blocking. Any other payload does not.
 	/// </summary>
-	private static bool IsBlockingState(TaggedList.Tag2 tag)
+	private static bool IsBlockingState(TaggedList.Tag tag)
 	{
 		return tag.payload == TaggedList.TagPayload.Blocked || tag.payload == TaggedList.TagPayload.Ignored;
 	}
 
-	private static ColorNameHunter<int, string, string> CreateDefaultEntry(TaggedList.Tag2 tag)
+	private static ColorNameHunter<int, string, string> CreateDefaultEntry(TaggedList.Tag tag)
 	{
 		// -1 stands for "no colour index" and the hunter is left null for entries built only from
 		// a tag.

@@ -3,16 +3,16 @@ using System.Linq;
 
 public sealed partial class TaggedList
 {
-	private List<TaggedList.Tag2> _tags;
+	private List<TaggedList.Tag> _tags;
 	public TaggedList()
 	{
-		_tags = new List<TaggedList.Tag2>();
+		_tags = new List<TaggedList.Tag>();
 	}
-	public void Add(TaggedList.Tag2 tag)
+	public void Add(TaggedList.Tag tag)
 	{
 		_tags.Add(tag);
 	}
-	public bool Remove(TaggedList.Tag2 tag)
+	public bool Remove(TaggedList.Tag tag)
 	{
 		return _tags.Remove(tag);
 	}
@@ -24,14 +24,14 @@ public sealed partial class TaggedList
 	{
 		return _tags.Remove(_tags.Where(tag => tag.name == name).FirstOrDefault());
 	}
-	public List<TaggedList.Tag2> FindByValue(string value)
+	public List<TaggedList.Tag> FindByValue(string value)
 	{
 		return _tags.Where(tag => tag.value == value).ToList();
 	}
 	/// <summary>
 	/// Returns the live list, so changes by the caller alter this collection.
 	/// </summary>
-	public List<TaggedList.Tag2> GetAll()
+	public List<TaggedList.Tag> GetAll()
 	{
 		return _tags;
 	}
@@ -39,12 +39,12 @@ public sealed partial class TaggedList
 	{
 		_tags.Clear();
 	}
-	public sealed class Tag2
+	public sealed class Tag
 	{
 		public string name;
 		public string value;
 		public TaggedList.TagPayload payload;
-		public Tag2(string name, string value, TaggedList.TagPayload payload)
+		public Tag(string name, string value, TaggedList.TagPayload payload)
 		{
 			this.name = name;
 			this.payload = payload;
