@@ -38,7 +38,7 @@ public sealed class CrownSideWindow : GUIWindow
         Height = Manager.ScreenHeight / 2;
     }
 
-    public MiniMap GetBehaviourPanel() => miniMap;
+    public MiniMap GetMiniMap() => miniMap;
     public bool GetFollowCrown() => followCrown;
     public void SetFollowCrown(bool follow) => followCrown = follow;
 
