@@ -284,7 +284,7 @@ public sealed class MapItemCollection
         return newMarker;
     }
 
-    public void Clear2()
+    public void Clear()
     {
         GetItemList().Clear();
     }
