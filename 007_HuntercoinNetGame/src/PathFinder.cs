@@ -51,9 +51,9 @@ public sealed class PathFinder
 
                 // Only cells whose flag is set get a node, and all other grid entries stay null,
                 // so they can never be part of a path.
-                node.Visited = huntGrid.GetCell(x, y).IsWalkable;
+                node.IsWalkable = huntGrid.GetCell(x, y).IsWalkable;
 
-                if (node.Visited)
+                if (node.IsWalkable)
                 {
                     node.Neighbours = new PathNode[8];
 
@@ -68,7 +68,7 @@ public sealed class PathFinder
             for (var y = 0; y < mapHeight; y++)
             {
                 var node = listGraph[x, y];
-                if (node == null || !node.Visited) continue;
+                if (node == null || !node.IsWalkable) continue;
 
                 // The order sets the Neighbours slots: up, down, left, right, then the four
                 // diagonals.
@@ -92,7 +92,7 @@ public sealed class PathFinder
                         || currLocation.Y < 0 || currLocation.Y > mapHeight - 1) continue;
 
                     var currNode = listGraph[currLocation.X, currLocation.Y];
-                    if (currNode != null && currNode.Visited)
+                    if (currNode != null && currNode.IsWalkable)
                     {
                         node.Neighbours[c] = currNode;
                     }
@@ -119,8 +119,8 @@ public sealed class PathFinder
                     n.IsClosed = false;
                     // Reset to MaxValue before each search so no cost is carried over from a
                     // previous search.
-                    n.HCost = float.MaxValue;
-                    n.GCost = float.MaxValue;
+                    n.TravelledCost = float.MaxValue;
+                    n.TotalCost = float.MaxValue;
                 }
             }
         }
@@ -149,8 +149,8 @@ public sealed class PathFinder
 
     private PathNode ComputeLowestCost()
     {
-        // Picks the open node with the lowest GCost, which here is the total estimate; on a tie,
-        // the earliest one in the list wins.
+        // Picks the open node with the lowest TotalCost, the total estimate; on a tie, the earliest
+        // one in the list wins.
         var best = openList[0];
         var min = float.MaxValue;
 
@@ -158,10 +158,10 @@ public sealed class PathFinder
         {
             // go through all nodes in the openList to find the one
             // that has the lowest total cost
-            if (openList[i].GCost < min)
+            if (openList[i].TotalCost < min)
             {
                 best = openList[i];
-                min = best.GCost;
+                min = best.TotalCost;
             }
         }
         return best;
@@ -177,10 +177,10 @@ public sealed class PathFinder
         PathNode endNode = listGraph[end.X, end.Y];
         
         startNode.IsOpen = true;
-        // In this class GCost holds the total estimate and HCost holds the distance travelled, so
-        // the start gets distance so far 0 and total estimate equal to its distance to the end.
-        startNode.GCost = GetDistance(start, end);
-        startNode.HCost = 0;
+        // TotalCost holds the total estimate and TravelledCost holds the distance travelled, so the
+        // start gets distance so far 0 and total estimate equal to its distance to the end.
+        startNode.TotalCost = GetDistance(start, end);
+        startNode.TravelledCost = 0;
 
         openList.Add(startNode);
         
@@ -200,10 +200,10 @@ public sealed class PathFinder
             {
                 var neighbor = node.Neighbours[i];
 
-                if (neighbor == null || !neighbor.Visited) continue;
+                if (neighbor == null || !neighbor.IsWalkable) continue;
 
                 // Every neighbour is one step away, including diagonal ones.
-                var distanceTraveled = node.HCost + 1;
+                var distanceTraveled = node.TravelledCost + 1;
 
                 var distanceToTarget = GetDistance(neighbor.Position, end);
 
@@ -211,10 +211,10 @@ public sealed class PathFinder
                 {
                     // never checked this node before
                     // give it a score, it's now reachable
-                    neighbor.HCost = distanceTraveled;
+                    neighbor.TravelledCost = distanceTraveled;
 
                     //Total distance
-                    neighbor.GCost = distanceTraveled + distanceToTarget;
+                    neighbor.TotalCost = distanceTraveled + distanceToTarget;
 
                     //vous venez d'où ... 
                     neighbor.Parent = node;
@@ -227,10 +227,10 @@ public sealed class PathFinder
                 else if (neighbor.IsOpen || neighbor.IsClosed)
                 {
                     // already checked, so just update score
-                    if (neighbor.HCost > distanceTraveled)
+                    if (neighbor.TravelledCost > distanceTraveled)
                     {
-                        neighbor.HCost = distanceTraveled;
-                        neighbor.GCost = distanceTraveled + distanceToTarget;
+                        neighbor.TravelledCost = distanceTraveled;
+                        neighbor.TotalCost = distanceTraveled + distanceToTarget;
                         neighbor.Parent = node;
                     }
                 }

@@ -1,14 +1,14 @@
 using Microsoft.Xna.Framework;
 
 /// <summary>
-/// Search node on the map grid; GCost is the cost so far and HCost the estimate to the goal, with
-/// open and closed flags for the search lists.
+/// Search node on the map grid; TravelledCost is the cost so far and TotalCost that cost plus the
+/// estimate to the goal, with open and closed flags for the search lists.
 /// </summary>
 public sealed class PathNode
 {
 	public Point Position;
 
-	public bool Visited;
+	public bool IsWalkable;
 
 	public PathNode[] Neighbours;
 
@@ -18,7 +18,7 @@ public sealed class PathNode
 
 	public bool IsClosed;
 
-	public float GCost;
+	public float TotalCost;
 
-	public float HCost;
+	public float TravelledCost;
 }
