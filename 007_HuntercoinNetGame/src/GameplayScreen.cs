@@ -382,9 +382,9 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                 lm.showDetails = detailsButton.IsToggled();
                 // Detail overlays disappear when zoomed out. Hunter counts, XP and names need zoom
                 // above 0.3, while the icons only need 0.25 or more.
-                lm.xp = cell.CoinValue > 0f && detailsButton.IsToggled() && anyMark && GetCamera().GetZoom() > 0.3f;
-                lm.immuneToFire = cell.IsSpawnArea && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
-                lm.cantMove = cell.HasGeneral && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
+                lm.showCoinValue = cell.CoinValue > 0f && detailsButton.IsToggled() && anyMark && GetCamera().GetZoom() > 0.3f;
+                lm.showSpawnAreaIcon = cell.IsSpawnArea && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
+                lm.showGeneralIcon = cell.HasGeneral && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
                 lm.showHunters = cell.Hunters.Count > 0 && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
                 lm.showHunterCounts = cell.Hunters.Count > 0 && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.3f;
                 lm.walkable = cell.IsWalkable;
@@ -1185,11 +1185,11 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                             }
                         }
                     }
-                    if (lm.cantMove)
+                    if (lm.showGeneralIcon)
                     {
                         spriteBatch.Draw(iconSheet.Texture, absolutePosition + downPosition, iconSheet.GetFrameRectangle(4), Color.White);
                     }
-                    if (lm.immuneToFire)
+                    if (lm.showSpawnAreaIcon)
                     {
                         spriteBatch.Draw(iconSheet.Texture, absolutePosition + rightPosition, iconSheet.GetFrameRectangle(5), Color.White);
                     }
@@ -1212,7 +1212,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             // Vertical stagger for names in this cell. It cycles 0, 3, 6, 0 and so on.
             int tempIndex = 0;
 
-            if (lm.xp)
+            if (lm.showCoinValue)
             {
                 float xpScale;
                 Color xpColor;

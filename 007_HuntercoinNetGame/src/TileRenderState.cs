@@ -14,11 +14,11 @@ public sealed class TileRenderState
 
     public bool showDetails;
 
-    public bool xp;
+    public bool showCoinValue;
 
-    public bool immuneToFire;
+    public bool showSpawnAreaIcon;
 
-    public bool cantMove;
+    public bool showGeneralIcon;
 
     public bool showHunters;
 
@@ -58,9 +58,9 @@ public sealed class TileRenderState
         showItems = false;
         showDeaths = false;
         showDetails = false;
-        xp = false;
-        immuneToFire = false;
-        cantMove = false;
+        showCoinValue = false;
+        showSpawnAreaIcon = false;
+        showGeneralIcon = false;
         showHunters = false;
         setLifeStatVisible(false);
         for (int i = 0; i < 4; i++)
