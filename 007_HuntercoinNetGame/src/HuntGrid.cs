@@ -20,7 +20,7 @@ public sealed class HuntGrid
 	private int cell_width;
 	private int cell_height;
 	private SpriteSheet tile_sheet;
-	private List<Cell> playerCells = new List<Cell>();
+	private List<Cell> selectedCells = new List<Cell>();
 	public int Width()
 	{
 		return _width;
@@ -113,7 +113,7 @@ public sealed class HuntGrid
 			{
 				if (streamReader != null)
 				{
-					((IDisposable)streamReader).Dispose();
+					streamReader.Dispose();
 				}
 			}
 		}
@@ -124,7 +124,7 @@ public sealed class HuntGrid
 			EntryHolder row = new EntryHolder();
 			for (short num4 = 0; num4 < Width(); num4 += 1)
 			{
-				Cell item = new Cell(this, !badCellsMap[(int)num3, (int)num4], num4, num3);
+				Cell item = new Cell(this, !badCellsMap[num3, num4], num4, num3);
 				row.Entries.Add(item);
 				if ((num4 == 0 && num3 >= 0 && num3 < num2) || (num3 == 0 && num4 >= 0 && num4 < num2))
 				{
@@ -169,8 +169,8 @@ public sealed class HuntGrid
 						// One integer per cell, row by row; a short or missing line leaves the
 						// remaining cells unchanged, and a bad number throws out of the
 						// constructor.
-						int bombRadius = int.Parse(array2[(int)num6]);
-						rows[(int)num5].Entries[(int)num6].AddVisibilityValue(bombRadius);
+						int frame = int.Parse(array2[num6]);
+						rows[num5].Entries[num6].AddVisibilityValue(frame);
 					}
 					num5 += 1;
 				}
@@ -179,7 +179,7 @@ public sealed class HuntGrid
 			{
 				if (streamReader2 != null)
 				{
-					((IDisposable)streamReader2).Dispose();
+					streamReader2.Dispose();
 				}
 			}
 			using (Stream stream3 = TitleContainer.OpenStream(contentPath + "languages\\rows_to_remove.txt"))
@@ -197,8 +197,8 @@ public sealed class HuntGrid
 						});
 						for (short num8 = 0; num8 < array3.Length; num8 += 1)
 						{
-							int bombRadius2 = int.Parse(array3[(int)num8]);
-							rows[(int)num7].Entries[(int)num8].AddVisibilityValue(bombRadius2);
+							int frame2 = int.Parse(array3[num8]);
+							rows[num7].Entries[num8].AddVisibilityValue(frame2);
 						}
 						num7 += 1;
 					}
@@ -207,7 +207,7 @@ public sealed class HuntGrid
 				{
 					if (streamReader3 != null)
 					{
-						((IDisposable)streamReader3).Dispose();
+						streamReader3.Dispose();
 					}
 				}
 				using (Stream stream4 = TitleContainer.OpenStream(contentPath + "languages\\cells_to_remove.txt"))
@@ -225,8 +225,8 @@ public sealed class HuntGrid
 							});
 							for (short num10 = 0; num10 < array4.Length; num10 += 1)
 							{
-								int bombRadius3 = int.Parse(array4[(int)num10]);
-								rows[(int)num9].Entries[(int)num10].AddVisibilityValue(bombRadius3);
+								int frame3 = int.Parse(array4[num10]);
+								rows[num9].Entries[num10].AddVisibilityValue(frame3);
 							}
 							num9 += 1;
 						}
@@ -235,7 +235,7 @@ public sealed class HuntGrid
 					{
 						if (streamReader4 != null)
 						{
-							((IDisposable)streamReader4).Dispose();
+							streamReader4.Dispose();
 						}
 					}
 					using (Stream stream5 = TitleContainer.OpenStream(contentPath + "languages\\all_cells_to_remove.txt"))
@@ -252,7 +252,7 @@ public sealed class HuntGrid
 								});
 								// Line format is "value|x,y,x,y,..."; the value is parsed with
 								// invariant culture so that "." is the decimal mark.
-								float ageCollapse = float.Parse(array5[0], CultureInfo.InvariantCulture);
+								float spawnCoinValue = float.Parse(array5[0], CultureInfo.InvariantCulture);
 								array5 = array5[1].Split(new char[]
 								{
 									','
@@ -261,7 +261,7 @@ public sealed class HuntGrid
 								{
 									Cell cellInfo = this.GetCell(short.Parse(array5[i]), short.Parse(array5[i + 1]));
 									cellInfo.HasSpawnCoin = true;
-									cellInfo.SpawnCoinValue = ageCollapse;
+									cellInfo.SpawnCoinValue = spawnCoinValue;
 								}
 							}
 						}
@@ -269,7 +269,7 @@ public sealed class HuntGrid
 						{
 							if (streamReader5 != null)
 							{
-								((IDisposable)streamReader5).Dispose();
+								streamReader5.Dispose();
 							}
 						}
 					}
@@ -289,27 +289,27 @@ public sealed class HuntGrid
 		}
 		Cell item = this.rows[y].Entries[x];
 		item.IsSelected = true;
-		this.playerCells.Add(this.rows[y].Entries[x]);
+		this.selectedCells.Add(this.rows[y].Entries[x]);
 	}
 	public void ClearSelection()
 	{
-		for (int i = 0; i < this.playerCells.Count; i++)
+		for (int i = 0; i < this.selectedCells.Count; i++)
 		{
-			this.playerCells[i].IsSelected = false;
+			this.selectedCells[i].IsSelected = false;
 		}
-		this.playerCells.Clear();
+		this.selectedCells.Clear();
 	}
 	public List<Cell> GetSelected()
 	{
 		// Copy, so callers cannot change the internal selection.
-		return new List<Cell>(this.playerCells);
+		return new List<Cell>(this.selectedCells);
 	}
 	/// <summary>
 	/// Clamps into the grid; e.g. a point at (100, -5) gives cell (2, 0).
 	/// </summary>
 	public void ToCell(Vector2 point, out int cellX, out int cellY)
 	{
-		cellY = (int)(point.Y / (float)this.CellHeight());
+		cellY = (int)(point.Y / this.CellHeight());
 		if (cellY < 0)
 		{
 			cellY = 0;
@@ -318,7 +318,7 @@ public sealed class HuntGrid
 		{
 			cellY = this.Height() - 1;
 		}
-		cellX = (int)(point.X / (float)this.CellWidth());
+		cellX = (int)(point.X / this.CellWidth());
 		if (cellX < 0)
 		{
 			cellX = 0;
@@ -334,23 +334,23 @@ public sealed class HuntGrid
 	/// </summary>
 	public Vector2 ClampToGrid(Vector2 point)
 	{
-		float num = point.Y / (float)this.CellHeight();
+		float num = point.Y / this.CellHeight();
 		if (num < 0f)
 		{
 			num = 0f;
 		}
-		else if (num >= (float)this.Height())
+		else if (num >= this.Height())
 		{
-			num = (float)(this.Height() - 1);
+			num = this.Height() - 1;
 		}
-		float num2 = point.X / (float)this.CellWidth();
+		float num2 = point.X / this.CellWidth();
 		if (num2 < 0f)
 		{
 			num2 = 0f;
 		}
-		else if (num2 >= (float)this.Width())
+		else if (num2 >= this.Width())
 		{
-			num2 = (float)(this.Width() - 1);
+			num2 = this.Width() - 1;
 		}
 		return new Vector2(num2, num);
 	}
@@ -358,24 +358,24 @@ public sealed class HuntGrid
 	{
 		if (centered)
 		{
-			return new Vector2((float)(x * this.CellWidth() + this.CellWidth() / 2), (float)(y * this.CellHeight() + this.CellHeight() / 2));
+			return new Vector2(x * this.CellWidth() + this.CellWidth() / 2, y * this.CellHeight() + this.CellHeight() / 2);
 		}
-		return new Vector2((float)(x * this.CellWidth()), (float)(y * this.CellHeight()));
+		return new Vector2(x * this.CellWidth(), y * this.CellHeight());
 	}
 	public Vector2 ScaleToPosition(Vector2 pos, bool centered)
 	{
 		if (centered)
 		{
-			return new Vector2(pos.X * (float)this.CellWidth() + (float)(this.CellWidth() / 2), pos.Y * (float)this.CellHeight() + (float)(this.CellHeight() / 2));
+			return new Vector2(pos.X * this.CellWidth() + this.CellWidth() / 2, pos.Y * this.CellHeight() + this.CellHeight() / 2);
 		}
-		return new Vector2(pos.X * (float)this.CellWidth(), pos.Y * (float)this.CellHeight());
+		return new Vector2(pos.X * this.CellWidth(), pos.Y * this.CellHeight());
 	}
 	/// <summary>
 	/// No bounds check; pass the coordinates through IsInBounds first.
 	/// </summary>
 	public Cell GetCell(short x, short y)
 	{
-		return this.rows[(int)y].Entries[(int)x];
+		return this.rows[y].Entries[x];
 	}
 	public bool IsInBounds(short x, short y)
 	{
@@ -400,9 +400,9 @@ public sealed class HuntGrid
 	{
 		Rectangle bounds = camera.GetViewport().Bounds;
 		Vector2 vector = camera.GetWorldPositionFromScreenPosition(new Vector2(0f, 0f));
-		Vector2 vector2 = camera.GetWorldPositionFromScreenPosition(new Vector2((float)bounds.Width, 0f));
-		Vector2 vector3 = camera.GetWorldPositionFromScreenPosition(new Vector2((float)bounds.Width, (float)bounds.Height));
-		Vector2 vector4 = camera.GetWorldPositionFromScreenPosition(new Vector2(0f, (float)bounds.Height));
+		Vector2 vector2 = camera.GetWorldPositionFromScreenPosition(new Vector2(bounds.Width, 0f));
+		Vector2 vector3 = camera.GetWorldPositionFromScreenPosition(new Vector2(bounds.Width, bounds.Height));
+		Vector2 vector4 = camera.GetWorldPositionFromScreenPosition(new Vector2(0f, bounds.Height));
 		float num = Math.Min(vector.X, vector2.X);
 		num = Math.Min(num, vector3.X);
 		num = Math.Min(num, vector4.X);
@@ -453,7 +453,6 @@ public sealed class HuntGrid
 	}
 	public List<Vector2> ComputePath(Vector2 start, Vector2 end)
 	{
-		List<Vector2> result = new List<Vector2>();
 		return null;
 	}
 }

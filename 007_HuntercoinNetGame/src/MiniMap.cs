@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using TomShane.Neoforce.Controls;
 
 public sealed class MiniMap : Container {
-    private HuntGrid _kingdomGame;
+    private HuntGrid _grid;
     private MainGame _gameCore;
 
     private Texture2D _yourCrownMarker;
@@ -25,7 +25,7 @@ public sealed class MiniMap : Container {
     public MiniMap(MainGame g, HuntGrid k) : base(MainGame.GuiManager) {
         _gameCore = g;
         BackColor = Color.Black;
-        _kingdomGame = k;
+        _grid = k;
 
         SetShowMarkers(true);
         SetShowRoutes(true);
@@ -89,7 +89,7 @@ public sealed class MiniMap : Container {
         int y = (int)Math.Round(_scaleY * e.Position.Y, 0);
 
         // Clamped so the readout never shows a position outside the grid.
-        Vector2 position = _kingdomGame.ClampToGrid(new Vector2(x, y));
+        Vector2 position = _grid.ClampToGrid(new Vector2(x, y));
         _gameCore.WorldScreen.CursorLabel.Text = string.Format("X:{0}, Y:{1}", (int)position.X, (int)position.Y);
         
     }
@@ -99,8 +99,8 @@ public sealed class MiniMap : Container {
     /// DrawControl can blit one texture instead of redrawing the grid each frame.
     /// </summary>
     private void CacheMap() {
-        int width = _kingdomGame.Width() * _baseMapCacheScale;
-        int height = _kingdomGame.Height() * _baseMapCacheScale;
+        int width = _grid.Width() * _baseMapCacheScale;
+        int height = _grid.Height() * _baseMapCacheScale;
 
         RenderTarget2D mapCache = new RenderTarget2D(_gameCore.GraphicsDevice, width, height);
         mapCache.GraphicsDevice.SetRenderTarget(mapCache);
@@ -109,12 +109,12 @@ public sealed class MiniMap : Container {
 
         // Pixels of world per cache pixel; set before the loop because it maps each cell's world
         // position into the cache. Update later replaces it with the control's own size.
-        _scaleX = _kingdomGame.PixelWidth() / (float)width;
-        _scaleY = _kingdomGame.PixelHeight() / (float)height;
+        _scaleX = _grid.PixelWidth() / (float)width;
+        _scaleY = _grid.PixelHeight() / (float)height;
 
-        for (short x = 0; x < _kingdomGame.Width(); x++) {
-            for (short y = 0; y < _kingdomGame.Height(); y++) {
-                Cell t = _kingdomGame.GetCell(x, y);
+        for (short x = 0; x < _grid.Width(); x++) {
+            for (short y = 0; y < _grid.Height(); y++) {
+                Cell t = _grid.GetCell(x, y);
                 Vector2 pos = t.GetPosition(false);
                 // Dividing by the scale maps world pixels to cache pixels; with 3 pixels per cell
                 // each cell lands on a 3x3 block.
@@ -124,12 +124,12 @@ public sealed class MiniMap : Container {
                 Rectangle destination = new Rectangle(xC, yC, _baseMapCacheScale, _baseMapCacheScale);
                 // Layer 0 is always drawn; layers 1 and 2 only when non-zero, so zero means an
                 // empty layer.
-                sB.Draw(_kingdomGame.GetTileSheet().Texture, destination, _kingdomGame.GetTileSheet().GetFrameRectangle(t.VisibilityValues[0]), Color.White);
+                sB.Draw(_grid.GetTileSheet().Texture, destination, _grid.GetTileSheet().GetFrameRectangle(t.VisibilityValues[0]), Color.White);
                 if(t.VisibilityValues[1] != 0) {
-                    sB.Draw(_kingdomGame.GetTileSheet().Texture, destination, _kingdomGame.GetTileSheet().GetFrameRectangle(t.VisibilityValues[1]), Color.White);
+                    sB.Draw(_grid.GetTileSheet().Texture, destination, _grid.GetTileSheet().GetFrameRectangle(t.VisibilityValues[1]), Color.White);
                 }
                 if (t.VisibilityValues[2] != 0) {
-                    sB.Draw(_kingdomGame.GetTileSheet().Texture, destination, _kingdomGame.GetTileSheet().GetFrameRectangle(t.VisibilityValues[2]), Color.White);
+                    sB.Draw(_grid.GetTileSheet().Texture, destination, _grid.GetTileSheet().GetFrameRectangle(t.VisibilityValues[2]), Color.White);
                 }
             }
         }
@@ -152,8 +152,8 @@ public sealed class MiniMap : Container {
         base.Update(gameTime);
         // Recomputed every frame from the control size, so mouse positions and markers follow
         // resizing.
-        _scaleX = _kingdomGame.PixelWidth() / (float)Width;
-        _scaleY = _kingdomGame.PixelHeight() / (float)Height;
+        _scaleX = _grid.PixelWidth() / (float)Width;
+        _scaleY = _grid.PixelHeight() / (float)Height;
     }
 
     protected override void DrawControl(Renderer renderer, Rectangle rect, GameTime gameTime) {
@@ -217,7 +217,7 @@ public sealed class MiniMap : Container {
         }
 
         if (_gameCore.GameStatus.CrownInfo != null) {
-            Vector2 yCPosition = Vector2.Subtract(_kingdomGame.GetCell(_gameCore.GameStatus.CrownInfo.X, _gameCore.GameStatus.CrownInfo.Y).GetPosition(true) / scale, yCOffset);
+            Vector2 yCPosition = Vector2.Subtract(_grid.GetCell(_gameCore.GameStatus.CrownInfo.X, _gameCore.GameStatus.CrownInfo.Y).GetPosition(true) / scale, yCOffset);
             renderer.SpriteBatch.Draw(_crownInfoMarker, new Rectangle((int)yCPosition.X, (int)yCPosition.Y, x, y), Color.White);
         }
 
@@ -233,9 +233,9 @@ public sealed class MiniMap : Container {
     public void RefreshVisibleTiles() {
         _eventTiles.Clear();
 
-        for (short x = 0; x < _kingdomGame.Width(); x++) {
-            for (short y = 0; y < _kingdomGame.Height(); y++) {
-                Cell tile = _kingdomGame.GetCell(x, y);
+        for (short x = 0; x < _grid.Width(); x++) {
+            for (short y = 0; y < _grid.Height(); y++) {
+                Cell tile = _grid.GetCell(x, y);
                 if (tile.Hunters.Count > 0 || tile.HasMovingHunters || (tile.CoinValue > 0)) {
                     _eventTiles.Add(tile);
                 }
