@@ -14,12 +14,12 @@ public sealed class LinePathBuilder
     /// </summary>
     public bool HasClearLine(Vector2 source, Vector2 target)
     {
-        List<Vector2> dgv = new List<Vector2>();
-        Vector2 esi = source, edi = source;
-        dgv.Add(target);
-        while (dgv.Count > 0)
-            AdvanceAlongPath(ref esi, ref edi, dgv);
-        return edi == target;
+        List<Vector2> targets = new List<Vector2>();
+        Vector2 start = source, reached = source;
+        targets.Add(target);
+        while (targets.Count > 0)
+            AdvanceAlongPath(ref start, ref reached, targets);
+        return reached == target;
     }
     /// <summary>
     /// Each call moves destination one grid step along the straight line from source to the last
@@ -41,27 +41,27 @@ public sealed class LinePathBuilder
                 return;
         }
         {
-            Vector2 m = new Vector2();
+            Vector2 next = new Vector2();
             {
                 {
-                    Vector2 a = pLst.LastOrDefault();
-                    int edx2 = (int)(a.X - source.X);
-                    int eax = (int)(a.Y - source.Y);
+                    Vector2 target = pLst.LastOrDefault();
+                    int dx = (int)(target.X - source.X);
+                    int dy = (int)(target.Y - source.Y);
                     // Steps go along the major axis one unit at a time, and the other coordinate
                     // is worked out from the slope, as in Bresenham line drawing.
-                    if (Math.Abs(edx2) > Math.Abs(eax))
+                    if (Math.Abs(dx) > Math.Abs(dy))
                     {
-                        m.X = LowIterator((int)destination.X, (int)a.X);
-                        m.Y = ZLog((int)m.X, (int)destination.Y, edx2, eax, (int)source.X, (int)source.Y);
+                        next.X = StepToward((int)destination.X, (int)target.X);
+                        next.Y = InterpolateLine((int)next.X, (int)destination.Y, dx, dy, (int)source.X, (int)source.Y);
                     }
                     else
                     {
                         {
-                            m.Y = LowIterator((int)destination.Y, (int)a.Y);
-                            m.X = ZLog((int)m.Y, (int)destination.X, eax, edx2, (int)source.Y, (int)source.X);
+                            next.Y = StepToward((int)destination.Y, (int)target.Y);
+                            next.X = InterpolateLine((int)next.Y, (int)destination.X, dy, dx, (int)source.Y, (int)source.X);
                         }
                     }
-                    if (!this.grid.GetCell((short)m.X, (short)m.Y).IsWalkable)
+                    if (!this.grid.GetCell((short)next.X, (short)next.Y).IsWalkable)
                     {
                         // The walk stops here, and destination stays on the last tile that could
                         // be walked.
@@ -71,8 +71,8 @@ public sealed class LinePathBuilder
                     }
                     else
                     {
-                        destination = m;
-                        if (destination == a)
+                        destination = next;
+                        if (destination == target)
                         {
                             source = destination;
                             while (pLst.Count > 0 && destination == pLst.LastOrDefault())
@@ -116,57 +116,58 @@ public sealed class LinePathBuilder
 
     public StepPath BuildPath(Vector2 source, List<Vector2> pEnd, StepPath.PathMode pLine)
     {
-        StepPath bp = new StepPath(pLine);
+        StepPath path = new StepPath(pLine);
         if (pEnd.Count > 0)
         {
             // AdvanceAlongPath takes targets from the end of the list, so the list is reversed to
             // walk it in order; the caller's list is changed and emptied.
             pEnd.Reverse();
-            Vector2 edi = source;
+            Vector2 segmentStart = source;
             source = pEnd.LastOrDefault();
-            int dbg_fi = pEnd.Count;
+            int targetsLeft = pEnd.Count;
             pEnd.RemoveAt(pEnd.Count - 1);
             do
             {
-                bool f = false;
+                bool isWayPoint = false;
                 // A point is flagged as a waypoint when the step before it used up a target in
                 // pEnd.
-                if (dbg_fi != pEnd.Count)
+                if (targetsLeft != pEnd.Count)
                 {
-                    f = true;
-                    dbg_fi = pEnd.Count;
+                    isWayPoint = true;
+                    targetsLeft = pEnd.Count;
                 }
-                bp.AddPoint(this.grid, source, f);
-                AdvanceAlongPath(ref edi, ref source, pEnd);
+                path.AddPoint(this.grid, source, isWayPoint);
+                AdvanceAlongPath(ref segmentStart, ref source, pEnd);
             } while (pEnd.Count > 0);
             // This makes sure the route ends exactly on the last coordinate that was reached.
-            if (bp.Points.Count == 0 || bp.Points[bp.Points.Count - 1].coordinate != (pLine == StepPath.PathMode.Screen ? source : this.grid.ScaleToPosition(source, true)))
-                bp.AddPoint(this.grid, source, true);
+            if (path.Points.Count == 0 || path.Points[path.Points.Count - 1].coordinate != (pLine == StepPath.PathMode.Screen ? source : this.grid.ScaleToPosition(source, true)))
+                path.AddPoint(this.grid, source, true);
         }
-        return bp;
+        return path;
     }
 
     /// <summary>
-    /// Moves pa one step toward pb; for example (3,7) gives 4, and (5,5) gives 5.
+    /// Moves value one step toward goal; for example (3,7) gives 4, and (5,5) gives 5.
     /// </summary>
-    static int LowIterator(int pa, int pb) { return pa < pb ? pa + 1 : pa > pb ? pa - 1 : pa; }
+    static int StepToward(int value, int goal) { return value < goal ? value + 1 : value > goal ? value - 1 : value; }
     /// <summary>
-    /// Integer line interpolation rounded to nearest: it gives ecx + (pa-edx)*ib/pia. For example
-    /// pa-edx=1, ib=1, pia=3 gives (1+1)/3 = 0, and pa-edx=2 gives (2+1)/3 = 1.
+    /// Integer line interpolation rounded to nearest: it gives
+    /// minorStart + (major-majorStart)*minorDelta/majorDelta. For example major-majorStart=1,
+    /// minorDelta=1, majorDelta=3 gives (1+1)/3 = 0, and major-majorStart=2 gives (2+1)/3 = 1.
     /// </summary>
-    static int ZLog(int pa, int pb, int pia, int ib, int edx, int ecx)
+    static int InterpolateLine(int major, int currentMinor, int majorDelta, int minorDelta, int majorStart, int minorStart)
     {
-        if (ib != 0)
+        if (minorDelta != 0)
         {
-            int a = ((pa - edx) * ib);
+            int offset = ((major - majorStart) * minorDelta);
             // Half the divisor is added to the absolute value before dividing, so the result
             // rounds to nearest with ties rounded away from zero.
-            int b = (Math.Abs(a) + Math.Abs(pia) / 2) / pia;
-            if (a < 0)
-                b = -b;
-            return b + ecx;
+            int minorOffset = (Math.Abs(offset) + Math.Abs(majorDelta) / 2) / majorDelta;
+            if (offset < 0)
+                minorOffset = -minorOffset;
+            return minorOffset + minorStart;
         }
         else
-            return pb;
+            return currentMinor;
     }
 }
