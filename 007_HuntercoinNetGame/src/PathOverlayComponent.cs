@@ -60,10 +60,10 @@ public sealed class PathOverlayComponent : DrawableGameComponent
         SpriteBatch spriteBatch = MainGame.MainSpriteBatch;
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, this.game.WorldScreen.GetCamera().GetTransform());
         // Each path gets the current zoom, so it can scale its drawing to it.
-        float tt = this.game.WorldScreen.GetCamera().GetZoom();
+        float zoom = this.game.WorldScreen.GetCamera().GetZoom();
         for (int i = 0; i < this.paths.Count; i++)
         {
-            this.paths[i].Draw(this, gameTime, spriteBatch, this.toolTipFont, tt);
+            this.paths[i].Draw(this, gameTime, spriteBatch, this.toolTipFont, zoom);
         }
         spriteBatch.End();
         this.game.GraphicsDevice.Viewport = viewPortOld;

@@ -83,24 +83,24 @@ public sealed partial class PathVisualizer
         {
             // When numbers are hidden, the marker shows as a segment of double thickness instead.
             bool isHit = i == this.whichWayPoint;
-            StepPath.PathPoint black = this.Path.Points[i];
+            StepPath.PathPoint point = this.Path.Points[i];
             StepPath.PathPoint next = i + 1 == countOfPoints ? null : this.Path.Points[i + 1];
             if (next != null)
-                pSB.DrawLine(black.coordinate, next.coordinate, this.Tint, isHit && !isBigZoom ? lineThick * 2 : lineThick);
+                pSB.DrawLine(point.coordinate, next.coordinate, this.Tint, isHit && !isBigZoom ? lineThick * 2 : lineThick);
             // Point 0 is the start tile and never gets a number or a square.
             if (isBigZoom && i > 0)
             {
-                if (black.isWayPoint)
-                    pSB.FillRectangle(new Vector2(black.coordinate.X - 16 / 2, black.coordinate.Y - 16 / 2), new Vector2(16, 16), this.Tint);
+                if (point.isWayPoint)
+                    pSB.FillRectangle(new Vector2(point.coordinate.X - 16 / 2, point.coordinate.Y - 16 / 2), new Vector2(16, 16), this.Tint);
 
                 // The marked point is skipped here and gets its larger number after the loop, so
                 // it is not drawn twice.
                 if (!isHit)
                 {
-                    if (black.isWayPoint)
-                        SpriteBatchTextExtensions.DrawCenteredString(pSB, pFS, i.ToString(), black.TileRectangle, TextAlignment.Center, eColor, 1.2f);
+                    if (point.isWayPoint)
+                        SpriteBatchTextExtensions.DrawCenteredString(pSB, pFS, i.ToString(), point.TileRectangle, TextAlignment.Center, eColor, 1.2f);
                     else
-                        SpriteBatchTextExtensions.DrawCenteredString(pSB, pFS, i.ToString(), black.TileRectangle, TextAlignment.Center, eColor);
+                        SpriteBatchTextExtensions.DrawCenteredString(pSB, pFS, i.ToString(), point.TileRectangle, TextAlignment.Center, eColor);
                 }
             }
         }

@@ -316,7 +316,7 @@ namespace HuntercoinNetGame.Entity
                 try
                 {
                     HuntGrid map = this._screenManager.MapController.GetMap();
-                    CrownSideWindow mapAcrossScreens = this._screenManager.WorldScreen.HelpWindow;
+                    CrownSideWindow sideWindow = this._screenManager.WorldScreen.HelpWindow;
                     // The new snapshot replaces the old one, so held Hunter objects are looked up
                     // again by full name. Selections that no longer exist become null.
                     this._currentGameStatus = this.GameStatus.TakePendingSnapshot();
@@ -398,14 +398,14 @@ namespace HuntercoinNetGame.Entity
                     this._screenManager.AudioManager.SyncOverlays(this);
                     this._eventAggregator.Publish(new ChatEventD(this));
                     // Follow-crown overrides any selection the user made in this update.
-                    if (mapAcrossScreens.GetFollowCrown() && (this.CrownHolder != null))
+                    if (sideWindow.GetFollowCrown() && (this.CrownHolder != null))
                     {
                         this.SelectedTarget = this.CrownHolder;
                     }
                     MainGame.Log.Debug(StringTable.xd(-1916505321));
                     this._screenManager.ConnectionManager.PruneFinishedPaths();
                     MainGame.Log.Debug(StringTable.xd(-1916505289));
-                    mapAcrossScreens.RefreshPanel();
+                    sideWindow.RefreshPanel();
                     MainGame.Log.Debug(StringTable.xd(-1916505133));
                     this.DisplayGameInfo();
                 }

@@ -30,8 +30,8 @@ namespace HuntercoinNetGame.Entity
             if ((op != null) && (op == "name_update"))
             {
                 // value must be a JSON object here, or JObject.Parse throws.
-                JObject obj2 = JObject.Parse(pendingName.value);
-                foreach (JProperty property in obj2.Properties())
+                JObject valueObject = JObject.Parse(pendingName.value);
+                foreach (JProperty property in valueObject.Properties())
                 {
                     try
                     {

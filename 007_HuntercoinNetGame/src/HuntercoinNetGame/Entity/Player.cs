@@ -26,7 +26,6 @@ namespace HuntercoinNetGame.Entity
             dictionary.Add("msg", 3);
             dictionary.Add("msg_block", 4);
             dictionary.Add("poison", 5);
-            Dictionary<string, int> dictionary2 = dictionary;
             JProperty property = data as JProperty;
             Player player = new Player();
             player.Name = property.Name;
@@ -35,7 +34,7 @@ namespace HuntercoinNetGame.Entity
             {
                 JProperty property2 = (JProperty) token;
                 int num;
-                if (dictionary2.TryGetValue(property2.Name, out num))
+                if (dictionary.TryGetValue(property2.Name, out num))
                 {
                     switch (num)
                     {
