@@ -73,18 +73,18 @@ namespace HuntercoinNetGame.Entity
                         // refreshed once after the loop.
                         if (this._ShowPendingTargetHuntersPaths)
                         {
-                            TargetedHunter hunter2 = this.TargetedHunterManager.FindByName(move.GetFullName());
-                            if (hunter2 != null)
+                            TargetedHunter targetedHunter = this.TargetedHunterManager.FindByName(move.GetFullName());
+                            if (targetedHunter != null)
                             {
                                 flag = true;
-                                hunter2.HasPending = true;
+                                targetedHunter.HasPending = true;
                                 if (move.HasList())
                                 {
                                     this._screenManager.ConnectionManager.AddPath(this.PendingTrackerManager.CreateRoute(this.GameStatus.RoundNumber, this._screenManager.WorldScreen.Fog, hunter, move, this._StartPendingPathFromNextHunterPosition));
                                 }
                                 if (move.HasValue())
                                 {
-                                    hunter2.PendingDestruct = true;
+                                    targetedHunter.PendingDestruct = true;
                                 }
                                 this._screenManager.MessagePanel.SendSessionInfo(move);
                                 // The destruct alarm plays once for each destruct update, after
@@ -455,7 +455,7 @@ namespace HuntercoinNetGame.Entity
                 List<Hunter> list = new List<Hunter>();
                 // Holds the smallest enemy distance over all own hunters; it stays int.MaxValue
                 // when no enemy is near.
-                int num2 = 0x7fffffff;
+                int minEnemyDistance = int.MaxValue;
                 foreach (UserPlayer player in this.MyTroopsManager.GetUserPlayers())
                 {
                     byte color = player.Player.color;
@@ -475,7 +475,7 @@ namespace HuntercoinNetGame.Entity
                             // Distance is Chebyshev, the larger axis gap. For example, an offset
                             // of (3,1) is distance 3.
                             minimum = enumerable.Min<Hunter>(c => Math.Max(Math.Abs(c.x - hunter.Hunter.x), Math.Abs(c.y - hunter.Hunter.y)));
-                            num2 = Math.Min(num2, minimum);
+                            minEnemyDistance = Math.Min(minEnemyDistance, minimum);
                             flag = true;
                             this._screenManager.MessagePanel.LogNotice(StringTable.xd(-1916505090), string.Format(StringTable.xd(-1916505186), hunter.Hunter.FullName, hunter.EnemiesNear, minimum), StringTable.xd(-1916532578));
                         }
@@ -490,7 +490,7 @@ namespace HuntercoinNetGame.Entity
                 }
                 // The tray shows the near flag, closeness when within 3 cells, the distinct enemy
                 // count and the minimum distance.
-                this._screenManager.UpdateTrayStatus(flag, num2 <= 3, StringTable.xd(-1916505587), new object[] { list.Count, num2 });
+                this._screenManager.UpdateTrayStatus(flag, minEnemyDistance <= 3, StringTable.xd(-1916505587), new object[] { list.Count, minEnemyDistance });
             }
             catch (Exception exception)
             {
@@ -511,13 +511,13 @@ namespace HuntercoinNetGame.Entity
                         byte color = player.Player.color;
                         foreach (UserHunter hunter in player.UserHunters)
                         {
-                            Hunter hunter2 = hunter.Hunter;
+                            Hunter gameHunter = hunter.Hunter;
                             // Warns only when one block remains to a set destination, so each
                             // arrival alerts once rather than on arrival.
-                            if ((hunter2.Waypoints != null) && (hunter.BlocksToDestination == 1))
+                            if ((gameHunter.Waypoints != null) && (hunter.BlocksToDestination == 1))
                             {
                                 flag = true;
-                                this._screenManager.MessagePanel.LogSuccess(StringTable.xd(-1916505407), string.Format(StringTable.xd(-1916505372), hunter2.FullName), StringTable.xd(-1916518472));
+                                this._screenManager.MessagePanel.LogSuccess(StringTable.xd(-1916505407), string.Format(StringTable.xd(-1916505372), gameHunter.FullName), StringTable.xd(-1916518472));
                             }
                         }
                     }
