@@ -278,31 +278,31 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		return true;
 	}
 
-	public WebView GetWebView()
+	public WebView GetLabelView()
 	{
-		return this.webView;
+		return this.labelView;
 	}
 
-	public void SetWebView(WebView view)
+	public void SetLabelView(WebView view)
 	{
-		this.webView = view;
+		this.labelView = view;
 	}
 
-	public BitmapSurface GetSurface()
+	public BitmapSurface GetLabelSurface()
 	{
-		return this.bitmapSurface;
+		return this.labelSurface;
 	}
 
-	public void SetSurface(BitmapSurface surface)
+	public void SetLabelSurface(BitmapSurface surface)
 	{
-		this.bitmapSurface = surface;
+		this.labelSurface = surface;
 	}
 
-	public void PostPointerPosition(int x, int y)
+	public void CreateLabelView(int width, int height)
 	{
-		PostPointerContext context = new PostPointerContext();
-		context.Width = x;
-		context.Height = y;
+		LabelViewContext context = new LabelViewContext();
+		context.Width = width;
+		context.Height = height;
 		context.Host = this;
 		this.UiContext.Post(context.SetupWebView, null);
 	}

@@ -30,7 +30,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         /// </summary>
         public unsafe void CaptureAndDeliver(object state)
         {
-            if (!this.Owner.GetWebView().IsLive || !this.Owner.GetWebView().IsDocumentReady)
+            if (!this.Owner.GetLabelView().IsLive || !this.Owner.GetLabelView().IsDocumentReady)
             {
                 return;
             }
@@ -39,24 +39,24 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
                 // Label data goes to the page as JSON, with colour, map and route lowercased so
                 // the script receives stable spellings. The page paints the label into the view's
                 // surface; the script's result (two numbers) is not used, so it is not read.
-                this.Owner.GetWebView().ExecuteJavascriptWithResult(string.Format(StringTable.GetString(-1916531122), JsonConvert.SerializeObject(new HunterLabel<string, string, string, string, string>(this.Hunter.FullName, this.Label, ((PlayerColor)this.Hunter.Player.color).ToString().ToLower(), this.Map.ToString().ToLower(), this.Route.ToString().ToLower()))));
-                this.Owner.GetWebView().GetLastError();
+                this.Owner.GetLabelView().ExecuteJavascriptWithResult(string.Format(StringTable.GetString(-1916531122), JsonConvert.SerializeObject(new HunterLabel<string, string, string, string, string>(this.Hunter.FullName, this.Label, ((PlayerColor)this.Hunter.Player.color).ToString().ToLower(), this.Map.ToString().ToLower(), this.Route.ToString().ToLower()))));
+                this.Owner.GetLabelView().GetLastError();
                 // The buffer holds 4 bytes per pixel, so a 256x64 surface needs 65,536 bytes.
-                this.ImageBytes = new byte[this.Owner.GetSurface().Width * this.Owner.GetSurface().Height * 4];
+                this.ImageBytes = new byte[this.Owner.GetLabelSurface().Width * this.Owner.GetLabelSurface().Height * 4];
                 // Pinning keeps the GC from moving the array while the surface writes through the
                 // raw pointer.
                 fixed (byte* ptr = this.ImageBytes)
                 {
                     // Row stride is width * 4 bytes, matching the 4-byte pixels the buffer was
                     // sized for.
-                    this.Owner.GetSurface().CopyTo(new IntPtr((void*)ptr), this.Owner.GetSurface().Width * 4, 4, true, false);
+                    this.Owner.GetLabelSurface().CopyTo(new IntPtr((void*)ptr), this.Owner.GetLabelSurface().Width * 4, 4, true, false);
                 }
                 if (this.ImageBytes != null)
                 {
                     MemoryStream memoryStream = new MemoryStream(this.ImageBytes);
                     try
                     {
-                        this.Owner.GameHost.AudioManager.AddOverlayTexture(this.Hunter, this.Owner.CropTexture(this.ImageBytes, this.Owner.GetSurface().Width, this.Owner.GetSurface().Height), this.Map, this.Route);
+                        this.Owner.GameHost.AudioManager.AddOverlayTexture(this.Hunter, this.Owner.CropTexture(this.ImageBytes, this.Owner.GetLabelSurface().Width, this.Owner.GetLabelSurface().Height), this.Map, this.Route);
                     }
                     finally
                     {
@@ -145,13 +145,13 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    private sealed class PostPointerContext
+    private sealed class LabelViewContext
     {
         public GameBrowserForm Host;
         public int Width;
         public int Height;
 
-        public PostPointerContext()
+        public LabelViewContext()
         {
         }
 
@@ -161,16 +161,16 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         /// </summary>
         public void SetupWebView(object state)
         {
-            if (this.Host.GetWebView() == null)
+            if (this.Host.GetLabelView() == null)
             {
-                this.Host.SetWebView(WebCore.CreateWebView(this.Width, this.Height, WebViewType.Offscreen));
+                this.Host.SetLabelView(WebCore.CreateWebView(this.Width, this.Height, WebViewType.Offscreen));
                 // The data source and the event handlers are attached before Source is set, so the
                 // first page load can already resolve packaged pages and raise both events.
-                this.Host.GetWebView().WebSession.AddDataSource(StringTable.GetString(-1916530716), new GameBrowserForm.BrowserDataSource());
-                this.Host.GetWebView().IsTransparent = true;
-                this.Host.GetWebView().CreateSurface += this.OnCreateSurface;
-                this.Host.GetWebView().DocumentReady += this.OnDocumentReady;
-                this.Host.GetWebView().Source = Utilities.ToUri(StringTable.GetString(-1916530697));
+                this.Host.GetLabelView().WebSession.AddDataSource(StringTable.GetString(-1916530716), new GameBrowserForm.BrowserDataSource());
+                this.Host.GetLabelView().IsTransparent = true;
+                this.Host.GetLabelView().CreateSurface += this.OnCreateSurface;
+                this.Host.GetLabelView().DocumentReady += this.OnDocumentReady;
+                this.Host.GetLabelView().Source = Utilities.ToUri(StringTable.GetString(-1916530697));
             }
         }
 
@@ -180,27 +180,27 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         /// </summary>
         private void OnCreateSurface(object sender, CreateSurfaceEventArgs e)
         {
-            if (this.Host.GetSurface() != null)
+            if (this.Host.GetLabelSurface() != null)
             {
                 try
                 {
-                    this.Host.GetSurface().Dispose();
+                    this.Host.GetLabelSurface().Dispose();
                 }
                 catch (Exception)
                 {
                 }
             }
-            this.Host.SetSurface(new BitmapSurface(e.Width, e.Height));
+            this.Host.SetLabelSurface(new BitmapSurface(e.Width, e.Height));
             // The view renders into this surface, and CaptureAndDeliver reads its pixels back
-            // through GetSurface.
-            e.Surface = this.Host.GetSurface();
+            // through GetLabelSurface.
+            e.Surface = this.Host.GetLabelSurface();
         }
 
         private void OnDocumentReady(object sender, UrlEventArgs e)
         {
             // This runs on every DocumentReady, so each reload of the page creates and binds the
             // global object again.
-            JSObject jSObject = (JSObject)this.Host.GetWebView().CreateGlobalJavascriptObject(StringTable.GetString(-1916530772));
+            JSObject jSObject = (JSObject)this.Host.GetLabelView().CreateGlobalJavascriptObject(StringTable.GetString(-1916530772));
             jSObject.Bind(StringTable.GetString(-1916530760), true, new JavascriptMethodEventHandler((object methodSender, JavascriptMethodEventArgs methodArgs) => { }));
             if (jSObject != null)
             {

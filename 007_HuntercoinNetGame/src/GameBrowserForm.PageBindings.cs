@@ -646,7 +646,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		auo(StringTable.xd(-1916530895), StringTable.xd(-1916525361), new string[] { JsonConvert.SerializeObject(GameHost.GameSettings.ChatOpacity) });
 		auo(StringTable.xd(-1916518565), StringTable.xd(-1916524424), new string[] { JsonConvert.SerializeObject(GameHost.GameSettings.SoundEnabled) });
 		SendClientStatus(GetGameStatus().PendingPathVisibilityMode);
-		PostPointerPosition(640, 480);
+		CreateLabelView(640, 480);
 
 		// Login checking, player refresh and chat replay run off the UI thread. The form is made
 		// visible only once they finish, on either branch.

@@ -31,8 +31,8 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     private DateTime lastUpdate;
     private TimeSpan updateInterval;
 
-    private WebView webView;
-    private BitmapSurface bitmapSurface;
+    private WebView labelView;
+    private BitmapSurface labelSurface;
 
     private ClientGameStatus gameStatus;
     private bool gameRunning;
