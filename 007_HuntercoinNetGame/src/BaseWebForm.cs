@@ -43,7 +43,7 @@ public abstract class BaseWebForm : DrawableGameComponent
     /// </summary>
     public SynchronizationContext UiContext { get; private set; }
 
-    public WebView aue()
+    public WebView GetView()
     {
         return this.view;
     }

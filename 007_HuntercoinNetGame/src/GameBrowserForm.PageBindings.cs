@@ -140,23 +140,23 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 
 	private void InitializeBrowser(object state)
 	{
-		aue().WebSession.AddDataSource(StringTable.xd(-1916523569), new BrowserDataSource());
-		aue().DocumentReady += OnBrowserDocumentReady;
+		GetView().WebSession.AddDataSource(StringTable.xd(-1916523569), new BrowserDataSource());
+		GetView().DocumentReady += OnBrowserDocumentReady;
 	}
 
 	private void OnBrowserDocumentReady(object sender, UrlEventArgs arg)
 	{
 		// The view can close before DocumentReady fires. Binding script methods or pushing
 		// settings into a dead view is skipped.
-		if (!aue().IsLive)
+		if (!GetView().IsLive)
 		{
 			return;
 		}
 
 		// Toggling IsTransparent off and back on forces the web view to redraw its surface.
 		// Setting only true is a no-op when it is already true.
-		aue().IsTransparent = false;	//workaround for IsTransparent bug in Awesomium - forces surface invalidate
-		aue().IsTransparent = true;
+		GetView().IsTransparent = false;	//workaround for IsTransparent bug in Awesomium - forces surface invalidate
+		GetView().IsTransparent = true;
 
 		auq(StringTable.xd(-1916523556), OnToggleWindowHidden);
 		auq(StringTable.xd(-1916523565), delegate(object o, JavascriptMethodEventArgs e)
