@@ -51,7 +51,7 @@ public abstract class BaseWebForm : DrawableGameComponent
     /// <summary>
     /// Binds a method the page can call by name; its handler sets the value the page receives.
     /// </summary>
-    public void auq(string name, JavascriptMethodEventHandler handler)
+    public void BindMethod(string name, JavascriptMethodEventHandler handler)
     {
         if (this.pageObject == null)
         {

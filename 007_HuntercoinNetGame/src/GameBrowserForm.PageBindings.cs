@@ -158,13 +158,13 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		GetView().IsTransparent = false;	//workaround for IsTransparent bug in Awesomium - forces surface invalidate
 		GetView().IsTransparent = true;
 
-		auq(StringTable.xd(-1916523556), OnToggleWindowHidden);
-		auq(StringTable.xd(-1916523565), delegate(object o, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916523556), OnToggleWindowHidden);
+		BindMethod(StringTable.xd(-1916523565), delegate(object o, JavascriptMethodEventArgs e)
 		{
 			var mes = (string)e.Arguments[0];
 			GameHost.LogMessageException(StringTable.xd(-1916532022), new Exception(mes));
 		});
-		auq(StringTable.xd(-1916523523), delegate(object o, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916523523), delegate(object o, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -175,14 +175,14 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916533236), ex);
 			}
 		});
-		auq(StringTable.xd(-1916523536), OnLogin);
-		auq(StringTable.xd(-1916523645), OnGetSubscriptionPlan);
-		auq(StringTable.xd(-1916523632), RunOnStaThread);
-		auq(StringTable.xd(-1916523586), GetMapSize);
-		auq(StringTable.xd(-1916523957), StartBackgroundRefresh);
-		auq(StringTable.xd(-1916523950), ValidateAccountName);
-		auq(StringTable.xd(-1916523935), OnGetEmptyResult);
-		auq(StringTable.xd(-1916524021), delegate(object o, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916523536), OnLogin);
+		BindMethod(StringTable.xd(-1916523645), OnGetSubscriptionPlan);
+		BindMethod(StringTable.xd(-1916523632), RunOnStaThread);
+		BindMethod(StringTable.xd(-1916523586), GetMapSize);
+		BindMethod(StringTable.xd(-1916523957), StartBackgroundRefresh);
+		BindMethod(StringTable.xd(-1916523950), ValidateAccountName);
+		BindMethod(StringTable.xd(-1916523935), OnGetEmptyResult);
+		BindMethod(StringTable.xd(-1916524021), delegate(object o, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -207,7 +207,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916532206), ex);
 			}
 		});
-		auq(StringTable.xd(-1916518532), delegate(object o, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916518532), delegate(object o, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -225,7 +225,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916532164), ex);
 			}
 		});
-		auq(StringTable.xd(-1916520067), delegate(object o, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916520067), delegate(object o, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -236,9 +236,9 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916532006), ex);
 			}
 		});
-		auq(StringTable.xd(-1916524005), ResetState);
-		auq(StringTable.xd(-1916523998), MarkReady);
-		auq(StringTable.xd(-1916523829), delegate(object sender2, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916524005), ResetState);
+		BindMethod(StringTable.xd(-1916523998), MarkReady);
+		BindMethod(StringTable.xd(-1916523829), delegate(object sender2, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -250,15 +250,15 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916534106), ex);
 			}
 		});
-		auq(StringTable.xd(-1916523822), delegate(object sender2, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916523822), delegate(object sender2, JavascriptMethodEventArgs e)
 		{
 			SetReadyFlag(false);
 		});
-		auq(StringTable.xd(-1916523781), CheckExecutableExists);
-		auq(StringTable.xd(-1916523900), CheckDisplayMode);
-		auq(StringTable.xd(-1916523857), ShowFolderPicker);
-		auq(StringTable.xd(-1916524216), SetStepLimit);
-		auq(StringTable.xd(-1916524204), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916523781), CheckExecutableExists);
+		BindMethod(StringTable.xd(-1916523900), CheckDisplayMode);
+		BindMethod(StringTable.xd(-1916523857), ShowFolderPicker);
+		BindMethod(StringTable.xd(-1916524216), SetStepLimit);
+		BindMethod(StringTable.xd(-1916524204), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -301,7 +301,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916532085), ex);
 			}
 		});
-		auq(StringTable.xd(-1916524163), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916524163), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -314,9 +314,9 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916532397), ex);
 			}
 		});
-		auq(StringTable.xd(-1916524281), OnDeliverLoot);
-		auq(StringTable.xd(-1916524272), OnMoveTo);
-		auq(StringTable.xd(-1916524255), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916524281), OnDeliverLoot);
+		BindMethod(StringTable.xd(-1916524272), OnMoveTo);
+		BindMethod(StringTable.xd(-1916524255), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -329,15 +329,15 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				e.Result = false;
 			}
 		});
-		auq(StringTable.xd(-1916524237), OnSelectTarget);
-		auq(StringTable.xd(-1916524076), OnSetShowPath);
-		auq(StringTable.xd(-1916524061), OnSetPathColor);
-		auq(StringTable.xd(-1916524156), OnRemoveTarget);
-		auq(StringTable.xd(-1916524137), SelectTroop);
-		auq(StringTable.xd(-1916524098), OnCaptureScreenshot);
-		auq(StringTable.xd(-1916524472), OnGetAlarmSettings);
-		auq(StringTable.xd(-1916524463), OnSetAlarmSettings);
-		auq(StringTable.xd(-1916524424), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916524237), OnSelectTarget);
+		BindMethod(StringTable.xd(-1916524076), OnSetShowPath);
+		BindMethod(StringTable.xd(-1916524061), OnSetPathColor);
+		BindMethod(StringTable.xd(-1916524156), OnRemoveTarget);
+		BindMethod(StringTable.xd(-1916524137), SelectTroop);
+		BindMethod(StringTable.xd(-1916524098), OnCaptureScreenshot);
+		BindMethod(StringTable.xd(-1916524472), OnGetAlarmSettings);
+		BindMethod(StringTable.xd(-1916524463), OnSetAlarmSettings);
+		BindMethod(StringTable.xd(-1916524424), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -356,7 +356,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916532644), ex);
 			}
 		});
-		auq(StringTable.xd(-1916524534), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916524534), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -371,9 +371,9 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916532632), ex);
 			}
 		});
-		auq(StringTable.xd(-1916524521), OnSetOption);
-		auq(StringTable.xd(-1916524482), OnGetPlayerScores);
-		auq(StringTable.xd(-1916519342), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916524521), OnSetOption);
+		BindMethod(StringTable.xd(-1916524482), OnGetPlayerScores);
+		BindMethod(StringTable.xd(-1916519342), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -384,10 +384,10 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916532712), ex);
 			}
 		});
-		auq(StringTable.xd(-1916524342), OnOpenUrl);
-		auq(StringTable.xd(-1916524328), OnStartTask);
-		auq(StringTable.xd(-1916524318), ValidateOwnedPlayer);
-		auq(StringTable.xd(-1916524408), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916524342), OnOpenUrl);
+		BindMethod(StringTable.xd(-1916524328), OnStartTask);
+		BindMethod(StringTable.xd(-1916524318), ValidateOwnedPlayer);
+		BindMethod(StringTable.xd(-1916524408), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			// The default result is false, so a rejected message or an exception reports "not
 			// sent" to the script. Only a successful send sets true.
@@ -416,8 +416,8 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916522370), ex);
 			}
 		});
-		auq(StringTable.xd(-1916524372), SetChatOpacity);
-		auq(StringTable.xd(-1916524358), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916524372), SetChatOpacity);
+		BindMethod(StringTable.xd(-1916524358), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			// Null means success to the caller. On failure the result becomes a formatted error
 			// message instead.
@@ -437,8 +437,8 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				e.Result = string.Format(StringTable.xd(-1916522453), ex.Message);
 			}
 		});
-		auq(StringTable.xd(-1916524729), HandleJoinChatRoom);
-		auq(StringTable.xd(-1916524718), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916524729), HandleJoinChatRoom);
+		BindMethod(StringTable.xd(-1916524718), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -450,12 +450,12 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916522302), ex);
 			}
 		});
-		auq(StringTable.xd(-1916524674), GetChatRoomData);
-		auq(StringTable.xd(-1916524789), ValidatePlayerAction);
-		auq(StringTable.xd(-1916524778), SearchHunters);
-		auq(StringTable.xd(-1916524765), GetHunterDetails);
-		auq(StringTable.xd(-1916524596), PublishPlayerHunters);
-		auq(StringTable.xd(-1916524571), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916524674), GetChatRoomData);
+		BindMethod(StringTable.xd(-1916524789), ValidatePlayerAction);
+		BindMethod(StringTable.xd(-1916524778), SearchHunters);
+		BindMethod(StringTable.xd(-1916524765), GetHunterDetails);
+		BindMethod(StringTable.xd(-1916524596), PublishPlayerHunters);
+		BindMethod(StringTable.xd(-1916524571), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -470,10 +470,10 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916533206), ex);
 			}
 		});
-		auq(StringTable.xd(-1916524660), UnlinkTroop);
-		auq(StringTable.xd(-1916524654), RemoveTroop);
-		auq(StringTable.xd(-1916524623), SetTroopPathColor);
-		auq(StringTable.xd(-1916524970), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916524660), UnlinkTroop);
+		BindMethod(StringTable.xd(-1916524654), RemoveTroop);
+		BindMethod(StringTable.xd(-1916524623), SetTroopPathColor);
+		BindMethod(StringTable.xd(-1916524970), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -491,9 +491,9 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916533103), ex);
 			}
 		});
-		auq(StringTable.xd(-1916524935), ApplyTroopSettings);
-		auq(StringTable.xd(-1916525055), StartBackgroundWork);
-		auq(StringTable.xd(-1916525009), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916524935), ApplyTroopSettings);
+		BindMethod(StringTable.xd(-1916525055), StartBackgroundWork);
+		BindMethod(StringTable.xd(-1916525009), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -531,7 +531,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				e.Result = ex.Message;
 			}
 		});
-		auq(StringTable.xd(-1916525007), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916525007), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -559,12 +559,12 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				e.Result = ex.Message;
 			}
 		});
-		auq(StringTable.xd(-1916524834), SetBotEnabled);
-		auq(StringTable.xd(-1916524829), SetBotPaused);
-		auq(StringTable.xd(-1916524928), SubmitTroopOrder);
-		auq(StringTable.xd(-1916524909), GetReservedPlayers);
-		auq(StringTable.xd(-1916524875), GetTroopDetails);
-		auq(StringTable.xd(-1916525220), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916524834), SetBotEnabled);
+		BindMethod(StringTable.xd(-1916524829), SetBotPaused);
+		BindMethod(StringTable.xd(-1916524928), SubmitTroopOrder);
+		BindMethod(StringTable.xd(-1916524909), GetReservedPlayers);
+		BindMethod(StringTable.xd(-1916524875), GetTroopDetails);
+		BindMethod(StringTable.xd(-1916525220), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -579,7 +579,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				e.Result = JSValue.Null;
 			}
 		});
-		auq(StringTable.xd(-1916525190), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916525190), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -591,9 +591,9 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				e.Result = JSValue.Null;
 			}
 		});
-		auq(StringTable.xd(-1916525305), GetBotStatus);
-		auq(StringTable.xd(-1916525279), CreateBehaviourInstance);
-		auq(StringTable.xd(-1916525118), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916525305), GetBotStatus);
+		BindMethod(StringTable.xd(-1916525279), CreateBehaviourInstance);
+		BindMethod(StringTable.xd(-1916525118), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -610,9 +610,9 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				e.Result = JsonConvert.SerializeObject(new ErrorResult<string>(ex.Message));
 			}
 		});
-		auq(StringTable.xd(-1916525059), GetBehaviourState);
-		auq(StringTable.xd(-1916525177), ExecuteBehaviourAction);
-		auq(StringTable.xd(-1916525142), delegate(object by, JavascriptMethodEventArgs e)
+		BindMethod(StringTable.xd(-1916525059), GetBehaviourState);
+		BindMethod(StringTable.xd(-1916525177), ExecuteBehaviourAction);
+		BindMethod(StringTable.xd(-1916525142), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try
 			{
@@ -635,10 +635,10 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				e.Result = JSValue.Null;
 			}
 		});
-		auq(StringTable.xd(-1916525493), RunBotBehaviour);
-		auq(StringTable.xd(-1916525467), ExecuteBehaviourRequest);
-		auq(StringTable.xd(-1916525558), ForwardExternalData);
-		auq(StringTable.xd(-1916525551), SetPathVisibilityMode);
+		BindMethod(StringTable.xd(-1916525493), RunBotBehaviour);
+		BindMethod(StringTable.xd(-1916525467), ExecuteBehaviourRequest);
+		BindMethod(StringTable.xd(-1916525558), ForwardExternalData);
+		BindMethod(StringTable.xd(-1916525551), SetPathVisibilityMode);
 
 		// Saved GUI layout, chat opacity and sound flag are pushed to the page as JSON or raw
 		// strings once the handlers exist.
