@@ -63,7 +63,7 @@ public abstract class BaseWebForm : DrawableGameComponent
     /// <summary>
     /// Calls the page function objectName.functionName with arguments that are already JSON text.
     /// </summary>
-    public void auo(string objectName, string functionName, params string[] arguments)
+    public void CallFunction(string objectName, string functionName, params string[] arguments)
     {
         this.InvokeFunction(objectName, functionName, arguments);
     }
@@ -136,7 +136,7 @@ public abstract class BaseWebForm : DrawableGameComponent
     public void ToggleSearch()
     {
         this.searchVisible = !this.searchVisible;
-        this.auo(PageObjectName, nameof(ToggleSearch), this.searchVisible ? "true" : "false");
+        this.CallFunction(PageObjectName, nameof(ToggleSearch), this.searchVisible ? "true" : "false");
     }
 
     public void SetSize(int width, int height)

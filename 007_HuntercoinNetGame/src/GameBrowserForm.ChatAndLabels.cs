@@ -20,7 +20,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 {
 	private void PushChatUsers(object sender, ChatClient.GetUserListEventArgs e)
 	{
-		auo(StringTable.Get(-1916530895), "addRoom", new string[] {
+		CallFunction(StringTable.Get(-1916530895), "addRoom", new string[] {
 			JsonConvert.SerializeObject(e.ChatRoom.Name),
 			JsonConvert.SerializeObject(e.Users.Select(p => new
 			{
@@ -244,7 +244,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 			// The room name is JSON-encoded, so it arrives at the script as a quoted string
 			// literal.
-			auo(StringTable.Get(-1916530895), "loadRoom", new string[]{JsonConvert.SerializeObject(text),chats,roomUsers});
+			CallFunction(StringTable.Get(-1916530895), "loadRoom", new string[]{JsonConvert.SerializeObject(text),chats,roomUsers});
 		}
 		catch (Exception ex)
 		{

@@ -16,7 +16,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			auo(StringTable.Get(-1916519077), StringTable.Get(-1916519761));
+			CallFunction(StringTable.Get(-1916519077), StringTable.Get(-1916519761));
 		}
 		catch (Exception e)
 		{
@@ -28,7 +28,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			auo(
+			CallFunction(
 				StringTable.Get(-1916518706),
 				StringTable.Get(-1916520101),
 				JsonConvert.SerializeObject(null),
@@ -44,7 +44,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			auo(StringTable.Get(-1916518431), StringTable.Get(-1916520067));
+			CallFunction(StringTable.Get(-1916518431), StringTable.Get(-1916520067));
 		}
 		catch (Exception e)
 		{
@@ -58,7 +58,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			DTOGameSettings config = new DTOGameSettings().LoadFromSettings(ref GameHost.GameSettings);
 			config.error = error;
-			auo(
+			CallFunction(
 				StringTable.Get(-1916520175),
 				StringTable.Get(-1916532323),
 				JsonConvert.SerializeObject(config));
@@ -73,7 +73,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			auo(
+			CallFunction(
 				StringTable.Get(-1916518431),
 				StringTable.Get(-1916519971),
 				JsonConvert.SerializeObject(new { key, value }));
@@ -88,7 +88,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			auo(
+			CallFunction(
 				StringTable.Get(-1916518431),
 				StringTable.Get(-1916519945),
 				JsonConvert.SerializeObject(new { key, value }));
@@ -103,7 +103,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			auo(StringTable.Get(-1916518431), StringTable.Get(-1916520027));
+			CallFunction(StringTable.Get(-1916518431), StringTable.Get(-1916520027));
 		}
 		catch (Exception e)
 		{
@@ -115,7 +115,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			auo(
+			CallFunction(
 				StringTable.Get(-1916518431),
 				StringTable.Get(-1916520353),
 				JsonConvert.SerializeObject(new
@@ -146,7 +146,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			auo(StringTable.Get(-1916518431), StringTable.Get(-1916520331), string.Format(StringTable.Get(-1916520420), status.ToString().ToLower()));
+			CallFunction(StringTable.Get(-1916518431), StringTable.Get(-1916520331), string.Format(StringTable.Get(-1916520420), status.ToString().ToLower()));
 			LogSuccess(StringTable.Get(-1916520432), StringTable.Get(-1916520393) + status.ToString(), null);
 		}
 		catch (Exception e)
@@ -219,7 +219,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 		GetChatClient().NewChatRoom += (sender, e) =>
 		{
-			auo(StringTable.Get(-1916530895), StringTable.Get(-1916521030), JsonConvert.SerializeObject(new { name = e.ChatRoom.Name, hasPassword = e.ChatRoom.HasPassword, userCount = e.ChatRoom.UsersCount }));
+			CallFunction(StringTable.Get(-1916530895), StringTable.Get(-1916521030), JsonConvert.SerializeObject(new { name = e.ChatRoom.Name, hasPassword = e.ChatRoom.HasPassword, userCount = e.ChatRoom.UsersCount }));
 		};
 
 		GetChatClient().JoinedChatRoom += OnJoinedChatRoom;
@@ -230,7 +230,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 		GetChatClient().UserLeftChatRoom += (sender, e) =>
 		{
-			auo(StringTable.Get(-1916530895), StringTable.Get(-1916521155), JsonConvert.SerializeObject(e.ChatRoom.Name), JsonConvert.SerializeObject(
+			CallFunction(StringTable.Get(-1916530895), StringTable.Get(-1916521155), JsonConvert.SerializeObject(e.ChatRoom.Name), JsonConvert.SerializeObject(
 				from user in e.ChatRoom.GetUsers()
 				let gamePlayer = GetGameStatus().GamePlayerManager.GetPlayer(user.Nick)
 				select new
@@ -249,7 +249,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			string target;
 			TryApplyTarget(e.Message.MessageText, out target);
 
-			auo(
+			CallFunction(
 				StringTable.Get(-1916530895),
 				StringTable.Get(-1916521382),
 				JsonConvert.SerializeObject(new
@@ -337,7 +337,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			auo(
+			CallFunction(
 				StringTable.Get(-1916530895),
 				StringTable.Get(-1916520775),
 				JsonConvert.SerializeObject(new
@@ -410,7 +410,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		GetGameStatus().GamePlayerManager.AddPlayer(e.User.Nick, e.User.Status.ToString());
 
-		auo(StringTable.Get(-1916530895), StringTable.Get(-1916521155), JsonConvert.SerializeObject(e.ChatRoom.Name), JsonConvert.SerializeObject(
+		CallFunction(StringTable.Get(-1916530895), StringTable.Get(-1916521155), JsonConvert.SerializeObject(e.ChatRoom.Name), JsonConvert.SerializeObject(
 			from user in e.ChatRoom.GetUsers()
 			let gamePlayer = GetGameStatus().GamePlayerManager.GetPlayer(user.Nick)
 			select new
@@ -429,7 +429,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		var room = GetChatClient().ChatRooms.FirstOrDefault(x => x.Name == e.ChatRoom.Name);
 		if (room != null)
 		{
-			auo(StringTable.Get(-1916530895), StringTable.Get(-1916520968), JsonConvert.SerializeObject(new { name = e.ChatRoom.Name, hasPassword = e.ChatRoom.HasPassword, userCount = e.ChatRoom.UsersCount }));
+			CallFunction(StringTable.Get(-1916530895), StringTable.Get(-1916520968), JsonConvert.SerializeObject(new { name = e.ChatRoom.Name, hasPassword = e.ChatRoom.HasPassword, userCount = e.ChatRoom.UsersCount }));
 		}
 	}
 
@@ -440,12 +440,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			GetGameStatus().GamePlayerManager.AddPlayer(user.Nick, user.Status.ToString());
 		}
 
-		auo(StringTable.Get(-1916530895), StringTable.Get(-1916521087), JsonConvert.SerializeObject(new { name = e.ChatRoom.Name, hasPassword = e.ChatRoom.HasPassword, userCount = e.ChatRoom.UsersCount }));
+		CallFunction(StringTable.Get(-1916530895), StringTable.Get(-1916521087), JsonConvert.SerializeObject(new { name = e.ChatRoom.Name, hasPassword = e.ChatRoom.HasPassword, userCount = e.ChatRoom.UsersCount }));
 	}
 
 	private void OnRoomListReceived(object sender, ChatClient.GetRoomListEventArgs e)
 	{
-		auo(StringTable.Get(-1916530895), StringTable.Get(-1916521041), JsonConvert.SerializeObject(e.ChatRooms.Select(p => new
+		CallFunction(StringTable.Get(-1916530895), StringTable.Get(-1916521041), JsonConvert.SerializeObject(e.ChatRooms.Select(p => new
 		{
 			name = p.Name,
 			hasPassword = p.HasPassword,

@@ -110,7 +110,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         {
             if (room.RemoveUser(this.DisconnectArgs.Nick))
             {
-                this.Host.auo(StringTable.GetString(-1916530895), StringTable.GetString(-1916530725), new string[]
+                this.Host.CallFunction(StringTable.GetString(-1916530895), StringTable.GetString(-1916530725), new string[]
                 {
                 JsonConvert.SerializeObject(new MessageHolder<string>(this.DisconnectArgs.Nick))
                 });

@@ -642,9 +642,9 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 
 		// Saved GUI layout, chat opacity and sound flag are pushed to the page as JSON or raw
 		// strings once the handlers exist.
-		auo(StringTable.xd(-1916518431), StringTable.xd(-1916525516), new string[] { GameHost.GameSettings.GUISettings });
-		auo(StringTable.xd(-1916530895), StringTable.xd(-1916525361), new string[] { JsonConvert.SerializeObject(GameHost.GameSettings.ChatOpacity) });
-		auo(StringTable.xd(-1916518565), StringTable.xd(-1916524424), new string[] { JsonConvert.SerializeObject(GameHost.GameSettings.SoundEnabled) });
+		CallFunction(StringTable.xd(-1916518431), StringTable.xd(-1916525516), new string[] { GameHost.GameSettings.GUISettings });
+		CallFunction(StringTable.xd(-1916530895), StringTable.xd(-1916525361), new string[] { JsonConvert.SerializeObject(GameHost.GameSettings.ChatOpacity) });
+		CallFunction(StringTable.xd(-1916518565), StringTable.xd(-1916524424), new string[] { JsonConvert.SerializeObject(GameHost.GameSettings.SoundEnabled) });
 		SendClientStatus(GetGameStatus().PendingPathVisibilityMode);
 		CreateLabelView(640, 480);
 

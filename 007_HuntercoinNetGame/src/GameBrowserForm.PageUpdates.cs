@@ -23,7 +23,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         {
             // The boolean is passed through to the page unchanged. The selected target name is
             // null when no target is selected. The path colour is sent as an RGB hex string.
-            auo(StringTable.xd(-1916518745), StringTable.xd(-1916518703), new string[] { JsonConvert.SerializeObject(new TargetSelection<bool, string, IEnumerable<HunterRow>>(c, GetGameStatus().SelectedTarget?.FullName, GetGameStatus().TargetedHunterManager.GetTargets().Select(p => new Pair<TargetedHunter, Hunter>(p, p.Hunter)).Select(t => new HunterRow(t.Second.IsGeneral, t.Second.Player.color, t.Second.FullName, t.Second.loot, t.Second.Player.value, t.Second.Waypoints != null, t.First.BlocksToDestination, t.Second.Player.IsOwnPlayer, t.Second.Player.IsFriendlyPlayer ? t.Second.Player.FriendlyPlayerDetail.User : null, t.First.ShowPath, ColorExtensions.ToRgbHex(t.First.PathColor, true), t.Second.Player.poison, t.First.HasPending, t.First.PendingDestruct)))).ToString() });
+            CallFunction(StringTable.xd(-1916518745), StringTable.xd(-1916518703), new string[] { JsonConvert.SerializeObject(new TargetSelection<bool, string, IEnumerable<HunterRow>>(c, GetGameStatus().SelectedTarget?.FullName, GetGameStatus().TargetedHunterManager.GetTargets().Select(p => new Pair<TargetedHunter, Hunter>(p, p.Hunter)).Select(t => new HunterRow(t.Second.IsGeneral, t.Second.Player.color, t.Second.FullName, t.Second.loot, t.Second.Player.value, t.Second.Waypoints != null, t.First.BlocksToDestination, t.Second.Player.IsOwnPlayer, t.Second.Player.IsFriendlyPlayer ? t.Second.Player.FriendlyPlayerDetail.User : null, t.First.ShowPath, ColorExtensions.ToRgbHex(t.First.PathColor, true), t.Second.Player.poison, t.First.HasPending, t.First.PendingDestruct)))).ToString() });
         }
         catch (Exception x)
         {
@@ -70,7 +70,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             var pending = GetGameStatus().PendingTransactionsManager.GetAll().Where(tag => IsBlockingState(tag));
             // The selection is deferred LINQ, so the pipeline above runs during serialization. Its
             // exceptions surface here and are logged by the catch.
-            auo(StringTable.xd(-1916519077), StringTable.xd(-1916518703), new string[] { JsonConvert.SerializeObject(new TroopReport(c, GetGameStatus().MyTroopsManager.GetSelectedHunter()?.Hunter.Player.Name, GetGameStatus().MyTroopsManager.GetSelectedHunter()?.Hunter.FullName, hunters, pending.Select(tag => CreateDefaultEntry(tag)))).ToString() });
+            CallFunction(StringTable.xd(-1916519077), StringTable.xd(-1916518703), new string[] { JsonConvert.SerializeObject(new TroopReport(c, GetGameStatus().MyTroopsManager.GetSelectedHunter()?.Hunter.Player.Name, GetGameStatus().MyTroopsManager.GetSelectedHunter()?.Hunter.FullName, hunters, pending.Select(tag => CreateDefaultEntry(tag)))).ToString() });
         }
         catch (Exception x)
         {
@@ -105,7 +105,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             // An empty or null list sends nothing, so the page keeps its previous messages. Every
             // message in one call shares the same timestamp h.
             if (c != null && c.Count > 0)
-                auo(StringTable.xd(-1916519159), StringTable.xd(-1916519146), new string[] { JsonConvert.SerializeObject(c.Select(p => new TimedChatMessage<DateTime, byte, string, string>(h, p.color, p.Name, p.msg))).ToString() });
+                CallFunction(StringTable.xd(-1916519159), StringTable.xd(-1916519146), new string[] { JsonConvert.SerializeObject(c.Select(p => new TimedChatMessage<DateTime, byte, string, string>(h, p.color, p.Name, p.msg))).ToString() });
         }
         catch (Exception x)
         {
@@ -117,7 +117,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            auo(StringTable.xd(-1916519110), StringTable.xd(-1916518974), new string[] { JsonConvert.SerializeObject(new LogEntry<DateTime, string, string, string>(c, h, p, t)).ToString() });
+            CallFunction(StringTable.xd(-1916519110), StringTable.xd(-1916518974), new string[] { JsonConvert.SerializeObject(new LogEntry<DateTime, string, string, string>(c, h, p, t)).ToString() });
         }
         catch (Exception x)
         {
@@ -172,7 +172,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             }
 
             // The version reported is the assembly version of the GameHost type's assembly.
-            auo(StringTable.xd(-1916518431), StringTable.xd(-1916519028), new string[] { JsonConvert.SerializeObject(new GameStatusReport<string, int, int, DateTime, DateTime, float, string, DateTime, int, int, int>(
+            CallFunction(StringTable.xd(-1916518431), StringTable.xd(-1916519028), new string[] { JsonConvert.SerializeObject(new GameStatusReport<string, int, int, DateTime, DateTime, float, string, DateTime, int, int, int>(
                 ((object)GameHost).GetType().Assembly.GetName().Version.ToString(),
                 GetGameStatus().ConnectionsCount,
                 currentBlockNumber,
@@ -195,7 +195,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            auo(StringTable.xd(-1916518431), StringTable.xd(-1916518994), new string[] { });
+            CallFunction(StringTable.xd(-1916518431), StringTable.xd(-1916518994), new string[] { });
         }
         catch (Exception x)
         {
@@ -207,7 +207,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            auo(StringTable.xd(-1916519350), StringTable.xd(-1916519342), new string[] { });
+            CallFunction(StringTable.xd(-1916519350), StringTable.xd(-1916519342), new string[] { });
         }
         catch (Exception x)
         {
@@ -221,7 +221,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         {
             // The page is notified before the sound starts looping, so a sound failure cannot
             // block the notice.
-            auo(StringTable.xd(-1916518431), StringTable.xd(-1916519310), new string[] { });
+            CallFunction(StringTable.xd(-1916518431), StringTable.xd(-1916519310), new string[] { });
             GameHost.PlaySound(StringTable.xd(-1916519394), true);
         }
         catch (Exception x)
@@ -236,7 +236,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         {
             // The stop call is the counterpart of the looping sound started in
             // NotifyConnectionLost.
-            auo(StringTable.xd(-1916518431), StringTable.xd(-1916519370), new string[] { });
+            CallFunction(StringTable.xd(-1916518431), StringTable.xd(-1916519370), new string[] { });
             GameHost.StopSound();
         }
         catch (Exception x)
@@ -249,7 +249,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            auo(StringTable.xd(-1916518431), StringTable.xd(-1916519188), new string[] { });
+            CallFunction(StringTable.xd(-1916518431), StringTable.xd(-1916519188), new string[] { });
         }
         catch (Exception x)
         {
@@ -262,7 +262,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         try
         {
             // A null hunter serializes as JSON null, which clears the selection on the page.
-            auo(StringTable.xd(-1916519077), StringTable.xd(-1916519296), new string[] { JsonConvert.SerializeObject(c?.FullName) });
+            CallFunction(StringTable.xd(-1916519077), StringTable.xd(-1916519296), new string[] { JsonConvert.SerializeObject(c?.FullName) });
         }
         catch (Exception x)
         {
@@ -278,7 +278,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             // out value is discarded.
             GameHost.ErrorReporter.RefreshNews(out _);
 
-            auo(StringTable.xd(-1916519238), StringTable.xd(-1916532323), new string[] { JsonConvert.SerializeObject(new AccountReport<string, string, bool, string, IEnumerable<NewsItem<string, string, string, string, string, string>>>(
+            CallFunction(StringTable.xd(-1916519238), StringTable.xd(-1916532323), new string[] { JsonConvert.SerializeObject(new AccountReport<string, string, bool, string, IEnumerable<NewsItem<string, string, string, string, string, string>>>(
                 GameHost.GameSettings.UserName,
                 GameHost.GameSettings.RememberPassword ? AesStringCipher.Decrypt(GameHost.GameSettings.Password, GameHost.GameSettings.UserName.ToUpperInvariant(), StringTable.xd(-1916531773)) : string.Empty,
                 GameHost.GameSettings.RememberPassword,
@@ -297,7 +297,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         {
             // qu().Plans is sent as is, so the page receives whatever list the reporter currently
             // holds.
-            auo(StringTable.xd(-1916519600), StringTable.xd(-1916532323), new string[] { JsonConvert.SerializeObject(new PlanStatus<bool, string, string, List<HuntercoinNetGame.Entity.SubscriptionPlans.SubscriptionPlan>>(c, h, p, GameHost.ErrorReporter.qu().Plans)) });
+            CallFunction(StringTable.xd(-1916519600), StringTable.xd(-1916532323), new string[] { JsonConvert.SerializeObject(new PlanStatus<bool, string, string, List<HuntercoinNetGame.Entity.SubscriptionPlans.SubscriptionPlan>>(c, h, p, GameHost.ErrorReporter.qu().Plans)) });
         }
         catch (Exception x)
         {
@@ -309,7 +309,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            auo(StringTable.xd(-1916519600), StringTable.xd(-1916519673), new string[] { });
+            CallFunction(StringTable.xd(-1916519600), StringTable.xd(-1916519673), new string[] { });
         }
         catch (Exception x)
         {
@@ -321,7 +321,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            auo(StringTable.xd(-1916530895), StringTable.xd(-1916519653), new string[] { });
+            CallFunction(StringTable.xd(-1916530895), StringTable.xd(-1916519653), new string[] { });
         }
         catch (Exception x)
         {
@@ -334,7 +334,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         try
         {
             // The tab openers share one command and differ only in the target they address.
-            auo(StringTable.xd(-1916519077), StringTable.xd(-1916519627), new string[] { });
+            CallFunction(StringTable.xd(-1916519077), StringTable.xd(-1916519627), new string[] { });
         }
         catch (Exception x)
         {
@@ -346,7 +346,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            auo(StringTable.xd(-1916518671), StringTable.xd(-1916519627), new string[] { });
+            CallFunction(StringTable.xd(-1916518671), StringTable.xd(-1916519627), new string[] { });
         }
         catch (Exception x)
         {
@@ -358,7 +358,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            auo(StringTable.xd(-1916518745), StringTable.xd(-1916519627), new string[] { });
+            CallFunction(StringTable.xd(-1916518745), StringTable.xd(-1916519627), new string[] { });
         }
         catch (Exception x)
         {
@@ -370,7 +370,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            auo(StringTable.xd(-1916519550), StringTable.xd(-1916519627), new string[] { });
+            CallFunction(StringTable.xd(-1916519550), StringTable.xd(-1916519627), new string[] { });
         }
         catch (Exception x)
         {
@@ -382,7 +382,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            auo(StringTable.xd(-1916518706), StringTable.xd(-1916519627), new string[] { });
+            CallFunction(StringTable.xd(-1916518706), StringTable.xd(-1916519627), new string[] { });
         }
         catch (Exception x)
         {
@@ -394,7 +394,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            auo(StringTable.xd(-1916519831), StringTable.xd(-1916519627), new string[] { });
+            CallFunction(StringTable.xd(-1916519831), StringTable.xd(-1916519627), new string[] { });
         }
         catch (Exception x)
         {
@@ -406,7 +406,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            auo(StringTable.xd(-1916519910), StringTable.xd(-1916519627), new string[] { });
+            CallFunction(StringTable.xd(-1916519910), StringTable.xd(-1916519627), new string[] { });
         }
         catch (Exception x)
         {
@@ -418,7 +418,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            auo(StringTable.xd(-1916519736), StringTable.xd(-1916519723), new string[] { });
+            CallFunction(StringTable.xd(-1916519736), StringTable.xd(-1916519723), new string[] { });
         }
         catch (Exception x)
         {
@@ -430,7 +430,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     {
         try
         {
-            auo(StringTable.xd(-1916518431), StringTable.xd(-1916519797), new string[] { });
+            CallFunction(StringTable.xd(-1916518431), StringTable.xd(-1916519797), new string[] { });
         }
         catch (Exception x)
         {

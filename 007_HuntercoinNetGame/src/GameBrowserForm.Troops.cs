@@ -100,7 +100,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 							isOwn = id.Player.IsOwnPlayer,
 							isTarget = id.IsTarget
 						};
-						auo("functions", "addHuntersSectionToHuntercoinMap", new[]
+						CallFunction("functions", "addHuntersSectionToHuntercoinMap", new[]
 						{
 							JsonConvert.SerializeObject(new
 							{
@@ -520,7 +520,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			auo("functions", "updateReservedPlayersList", new[]
+			CallFunction("functions", "updateReservedPlayersList", new[]
 			{
 				JsonConvert.SerializeObject(from t in GetGameStatus().MyTroopsManager.GetReservedPlayers()
 				select new
@@ -719,7 +719,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		try
 		{
-			auo("functions", "receiveSetupWalletModalData", new string[0]);
+			CallFunction("functions", "receiveSetupWalletModalData", new string[0]);
 		}
 		catch (Exception ex)
 		{
@@ -754,7 +754,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			// is added in both cases.
 			if (!IsGameRunning())
 			{
-				auo("functions", "addGeneralMessageToHuntercoinMap", new[]
+				CallFunction("functions", "addGeneralMessageToHuntercoinMap", new[]
 				{
 					JsonConvert.SerializeObject(
 					new
@@ -777,7 +777,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			if (!IsGameRunning())
 			{
-				auo("functions", "addGeneralMessageToHuntercoinMap", new[]
+				CallFunction("functions", "addGeneralMessageToHuntercoinMap", new[]
 				{
 					JsonConvert.SerializeObject(new
 					{
@@ -799,7 +799,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			if (!IsGameRunning())
 			{
-				auo("functions", "addGeneralMessageToHuntercoinMap", new[]
+				CallFunction("functions", "addGeneralMessageToHuntercoinMap", new[]
 				{
 					JsonConvert.SerializeObject(new
 					{
@@ -821,7 +821,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		{
 			if (!IsGameRunning())
 			{
-				auo("functions", "addGeneralMessageToHuntercoinMap", new[]
+				CallFunction("functions", "addGeneralMessageToHuntercoinMap", new[]
 				{
 					JsonConvert.SerializeObject(new
 					{
@@ -851,7 +851,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				var array = new string[2];
 				array[0] = JsonConvert.SerializeObject(GameHost.Wallet.MyTransactions).ToString();
 				array[1] = JsonConvert.SerializeObject(GameHost.Wallet.MyAddresses);
-				auo(panelName, functionName, array);
+				CallFunction(panelName, functionName, array);
 			}
 			catch (Exception ex)
 			{
@@ -886,7 +886,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			var s2 = cell.GetX();
 			var fullName = hunter != null ? hunter.FullName : null;
 			var hunters = cell.Hunters;
-			auo("functions", "addTooltipToHuntercoinMap", new[]
+			CallFunction("functions", "addTooltipToHuntercoinMap", new[]
 			{
 				JsonConvert.SerializeObject(new
 				{

@@ -338,7 +338,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         try
         {
             AlarmSettings settings = GameHost.GameSettings.AlarmsSettings;
-            auo(StringTable.Get(-1916532226), StringTable.Get(-1916532323), new string[] { settings.ToJSON() });
+            CallFunction(StringTable.Get(-1916532226), StringTable.Get(-1916532323), new string[] { settings.ToJSON() });
         }
         catch (Exception ex)
         {
