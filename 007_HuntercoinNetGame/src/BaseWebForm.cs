@@ -88,7 +88,7 @@ public abstract class BaseWebForm : DrawableGameComponent
         this.view.Source = address;
     }
 
-    public Uri aus()
+    public Uri GetUrl()
     {
         return this.view.Source;
     }

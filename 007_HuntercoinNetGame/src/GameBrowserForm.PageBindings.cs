@@ -683,7 +683,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 
 	private void RefreshUserInterface(object state)
 	{
-		LoadUrl(aus());
+		LoadUrl(GetUrl());
 	}
 
 	private void ReconnectChat()
