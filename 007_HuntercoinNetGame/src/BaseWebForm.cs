@@ -96,7 +96,7 @@ public abstract class BaseWebForm : DrawableGameComponent
     /// <summary>
     /// Releases the copied page pixels and their texture; the next Draw makes them again.
     /// </summary>
-    public void auw()
+    public void ReleaseTexture()
     {
         this.pixels = null;
         if (this.texture != null)
@@ -175,7 +175,7 @@ public abstract class BaseWebForm : DrawableGameComponent
         }
         if (this.pixels == null || this.pixels.Length != this.surface.Width * this.surface.Height * 4)
         {
-            this.auw();
+            this.ReleaseTexture();
             this.pixels = new byte[this.surface.Width * this.surface.Height * 4];
             this.texture = new Texture2D(this.GraphicsDevice, this.surface.Width, this.surface.Height, false, SurfaceFormat.Color);
         }

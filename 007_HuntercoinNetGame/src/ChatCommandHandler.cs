@@ -392,7 +392,7 @@ using System.Text.RegularExpressions;
 
 
 
-            game.MessagePanel.auw();
+            game.MessagePanel.ReleaseTexture();
 
 
 
