@@ -12,8 +12,8 @@ using Microsoft.Xna.Framework.Graphics;
 /// </summary>
 public abstract class BaseWebForm : DrawableGameComponent
 {
-    // The name of the page's global object that carries the bound methods is not in the first
-    // commit; like the other missing texts it is the member's own name.
+    // The name of the page's global object that carries the bound methods; its text is the
+    // member's own name.
     private const string PageObjectName = "PageObjectName";
 
     private readonly int uiThreadId;
