@@ -499,12 +499,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 	public bool IsAvailable()
 	{
-		return this.isWindowHidden && base.Enabled;
+		return this.isPointerOverPage && base.Enabled;
 	}
 
 	private void SetReady(bool ready)
 	{
-		this.isWindowHidden = ready;
+		this.isPointerOverPage = ready;
 	}
 
 	public ClientGameStatus GetGameStatus()

@@ -20,7 +20,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 {
     private Task chatTask;
     public Task LastTask;
-    private bool isWindowHidden;
+    private bool isPointerOverPage;
     private TaskScheduler uiScheduler;
 
     private KeyboardState keyboardState;
@@ -69,7 +69,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
         // The window counts as hidden when the point passed from script is not visible; fewer than
         // two arguments leave the previous state unchanged.
-        isWindowHidden = !IsPointVisible((int)e.Arguments[0], (int)e.Arguments[1]);
+        isPointerOverPage = !IsPointVisible((int)e.Arguments[0], (int)e.Arguments[1]);
     }
 
     private void OnLogin(object sender, JavascriptMethodEventArgs e)
