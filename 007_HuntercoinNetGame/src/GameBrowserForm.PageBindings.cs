@@ -158,7 +158,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		GetView().IsTransparent = false;	//workaround for IsTransparent bug in Awesomium - forces surface invalidate
 		GetView().IsTransparent = true;
 
-		BindMethod(StringTable.xd(-1916523556), OnToggleWindowHidden);
+		BindMethod(StringTable.xd(-1916523556), OnPointerMoved);
 		BindMethod(StringTable.xd(-1916523565), delegate(object o, JavascriptMethodEventArgs e)
 		{
 			var mes = (string)e.Arguments[0];

@@ -62,7 +62,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         InitializeChatClient();
     }
 
-    private void OnToggleWindowHidden(object sender, JavascriptMethodEventArgs e)
+    private void OnPointerMoved(object sender, JavascriptMethodEventArgs e)
     {
         if (e.Arguments.Length < 2)
             return;
