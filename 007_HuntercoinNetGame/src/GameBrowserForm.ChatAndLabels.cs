@@ -497,7 +497,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		this.LogError("Invalid Map Coordinates", "Coordinates are either not numbers or are not within the map dimensions.", null);
 	}
 
-	public bool IsAvailable()
+	public bool IsPointerOverPage()
 	{
 		return this.isPointerOverPage && base.Enabled;
 	}

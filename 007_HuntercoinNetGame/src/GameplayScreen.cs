@@ -898,7 +898,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                 if (c.Visible && c.AbsoluteRect.Contains(e.Position))
                     return false;
             }
-            return !game.MessagePanel.IsAvailable();
+            return !game.MessagePanel.IsPointerOverPage();
         };
 
         if (checkControlsAreNotVisible() && !game.PauseMenu.IsMenuOpen())
@@ -1021,7 +1021,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     {
         if (MainGame.GuiManager.FocusedControl == null || !MainGame.GuiManager.FocusedControl.Visible)
         {
-            if (!game.MessagePanel.IsAvailable())
+            if (!game.MessagePanel.IsPointerOverPage())
             {
                 return !game.PauseMenu.IsMenuOpen() || args.Button == MouseButton.Right;
             }
