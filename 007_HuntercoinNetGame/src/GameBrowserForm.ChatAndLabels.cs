@@ -502,7 +502,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		return this.isPointerOverPage && base.Enabled;
 	}
 
-	private void SetReady(bool ready)
+	private void SetPointerOverPage(bool ready)
 	{
 		this.isPointerOverPage = ready;
 	}
