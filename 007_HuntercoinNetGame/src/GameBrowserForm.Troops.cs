@@ -633,11 +633,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	}
 	public bool IsReadyFlag()
 	{
-		return isChatFocused;
+		return readyFlag;
 	}
 	public void SetReadyFlag(bool value)
 	{
-		isChatFocused = value;
+		readyFlag = value;
 	}
 	private void MarkReady(object sender, JavascriptMethodEventArgs e)
 	{

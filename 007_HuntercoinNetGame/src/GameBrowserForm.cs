@@ -24,7 +24,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     private TaskScheduler uiScheduler;
 
     private KeyboardState keyboardState;
-    private bool isChatFocused;
+    private bool readyFlag;
     private bool isRenderPending;
 
     private ChatClient chatClient;
