@@ -466,10 +466,10 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	{
 		LogSuccess(StringTable.Get(-1916521352), StringTable.Get(-1916521462), null);
 
-		if (isRunning)
+		if (isFirstLogin)
 		{
 			GetChatClient().JoinChatRoom(StringTable.Get(-1916521430), null);
-			isRunning = false;
+			isFirstLogin = false;
 			return;
 		}
 

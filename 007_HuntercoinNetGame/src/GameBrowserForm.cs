@@ -45,7 +45,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     private readonly Regex commandPattern = new Regex(StringTable.Get(-1916531566), RegexOptions.Compiled);
     private readonly Regex controlCharPattern = new Regex(StringTable.Get(-1916531893), RegexOptions.Compiled);
 
-    private bool isRunning = true;
+    private bool isFirstLogin = true;
     private object syncLock = new object();
 
     private IPublishers eventPublisher = Mithril.Core.EventAggregator.EventAggregator.Default;
