@@ -18,7 +18,7 @@ using Newtonsoft.Json;
 
 public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEventA>, IEventHandler<SelectionChangedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<ChatEventL>, IEventHandler
 {
-    private Task chatTask;
+    private Task commandTask;
     public Task LastTask;
     private bool isPointerOverPage;
     private TaskScheduler uiScheduler;
@@ -479,9 +479,9 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             // A new fetch starts only when no chat task exists, the previous one has completed, or
             // the source key is one of the two listed keys; those two keys always start a fresh
             // task even while another is still running, and the older task is then no longer
-            // tracked in chatTask.
-            if (chatTask == null || chatTask.IsCompleted || new string[] { StringTable.Get(-1916532507), StringTable.Get(-1916532485) }.Contains(context.SourceKey))
-                chatTask = TaskExtensions.ObserveFaults(Task.Factory.StartNew(context.FetchAndShowText));
+            // tracked in commandTask.
+            if (commandTask == null || commandTask.IsCompleted || new string[] { StringTable.Get(-1916532507), StringTable.Get(-1916532485) }.Contains(context.SourceKey))
+                commandTask = TaskExtensions.ObserveFaults(Task.Factory.StartNew(context.FetchAndShowText));
             else
                 AddChatMessage(DateTime.Now, StringTable.Get(-1916532578), StringTable.Get(-1916532564), null);
         }
