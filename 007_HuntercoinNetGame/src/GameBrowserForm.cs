@@ -468,7 +468,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         return score.color == 3;
     }
 
-    private void OnStartTask(object sender, JavascriptMethodEventArgs e)
+    private void OnExecuteCommand(object sender, JavascriptMethodEventArgs e)
     {
         try
         {
