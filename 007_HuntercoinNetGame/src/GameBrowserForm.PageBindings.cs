@@ -710,7 +710,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 
 	private sealed class ChatCommandContext
 	{
-		public string SourceKey;
+		public string Command;
 		public GameBrowserForm Owner;
 
 		public void FetchAndShowText()
@@ -718,7 +718,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			try
 			{
 				var handler = new ChatCommandHandler(Owner.GameHost);
-				string text = handler.Execute(SourceKey);
+				string text = handler.Execute(Command);
 				if (text != null)
 				{
 					// Null text skips the replacement but is still passed to AddChatMessage.

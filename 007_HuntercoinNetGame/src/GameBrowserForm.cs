@@ -474,13 +474,13 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         {
             ChatCommandContext context = new ChatCommandContext();
             context.Owner = this;
-            context.SourceKey = e.Arguments[0].ToString();
+            context.Command = e.Arguments[0].ToString();
 
             // A new fetch starts only when no chat task exists, the previous one has completed, or
             // the source key is one of the two listed keys; those two keys always start a fresh
             // task even while another is still running, and the older task is then no longer
             // tracked in commandTask.
-            if (commandTask == null || commandTask.IsCompleted || new string[] { StringTable.Get(-1916532507), StringTable.Get(-1916532485) }.Contains(context.SourceKey))
+            if (commandTask == null || commandTask.IsCompleted || new string[] { StringTable.Get(-1916532507), StringTable.Get(-1916532485) }.Contains(context.Command))
                 commandTask = TaskExtensions.ObserveFaults(Task.Factory.StartNew(context.FetchAndShowText));
             else
                 AddChatMessage(DateTime.Now, StringTable.Get(-1916532578), StringTable.Get(-1916532564), null);
