@@ -608,11 +608,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			// A new reconnect starts only when no earlier one is still running, and only once the
 			// client has finished loading. It runs on the thread pool so the game loop is not
 			// blocked, and ObserveFaults keeps its exceptions from going unobserved.
-			if (this.LastTask == null || this.LastTask.IsCompleted)
+			if (this.ReconnectTask == null || this.ReconnectTask.IsCompleted)
 			{
 				if (GameHost.DaemonHost.GetState() == ClientStates.LoadState.Ready)
 				{
-					this.LastTask = TaskExtensions.ObserveFaults(Task.Factory.StartNew(this.ReconnectChat, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default));
+					this.ReconnectTask = TaskExtensions.ObserveFaults(Task.Factory.StartNew(this.ReconnectChat, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default));
 				}
 			}
 		}

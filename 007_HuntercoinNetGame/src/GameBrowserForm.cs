@@ -19,7 +19,7 @@ using Newtonsoft.Json;
 public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEventA>, IEventHandler<SelectionChangedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<ChatEventL>, IEventHandler
 {
     private Task commandTask;
-    public Task LastTask;
+    public Task ReconnectTask;
     private bool isPointerOverPage;
     private TaskScheduler uiScheduler;
 
