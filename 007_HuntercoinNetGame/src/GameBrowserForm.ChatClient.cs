@@ -177,12 +177,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 	public DateTime GetLastUpdate()
 	{
-		return lastUpdate;
+		return lastMessageTime;
 	}
 
 	public void SetLastUpdate(DateTime value)
 	{
-		lastUpdate = value;
+		lastMessageTime = value;
 	}
 
 	public TimeSpan GetUpdateInterval()

@@ -28,7 +28,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     private bool isRenderPending;
 
     private ChatClient chatClient;
-    private DateTime lastUpdate;
+    private DateTime lastMessageTime;
     private TimeSpan updateInterval;
 
     private WebView labelView;
