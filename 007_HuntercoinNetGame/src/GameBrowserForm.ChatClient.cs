@@ -175,7 +175,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		chatClient = value;
 	}
 
-	public DateTime GetLastUpdate()
+	public DateTime GetLastMessageTime()
 	{
 		return lastMessageTime;
 	}
