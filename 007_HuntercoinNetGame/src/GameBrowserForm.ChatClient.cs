@@ -180,7 +180,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		return lastMessageTime;
 	}
 
-	public void SetLastUpdate(DateTime value)
+	public void SetLastMessageTime(DateTime value)
 	{
 		lastMessageTime = value;
 	}
@@ -197,7 +197,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 	private void InitializeChatClient()
 	{
-		SetLastUpdate(DateTime.Now);
+		SetLastMessageTime(DateTime.Now);
 		SetUpdateInterval(TimeSpan.FromSeconds(3));
 
 		SetChatClient(new ChatClient(GameHost.GameSettings.ChatServerAddress, GameHost.GameSettings.ChatServerPort, AppFolders.GetFolderPath(AppFolders.Folders.Chat), GameHost.GameSettings.DebugEnabled));

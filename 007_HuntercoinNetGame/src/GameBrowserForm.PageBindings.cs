@@ -401,7 +401,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				{
 					// The last-update time is stamped before sending, so the send counts as
 					// activity even if it later fails.
-					SetLastUpdate(DateTime.Now);
+					SetLastMessageTime(DateTime.Now);
 					GetChatClient().SendMessageToRoom(room, new ChatMessage(message));
 					e.Result = true;
 				}
@@ -425,7 +425,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 
 			try
 			{
-				SetLastUpdate(DateTime.Now);
+				SetLastMessageTime(DateTime.Now);
 				var toCreate = new ChatRoom();
 				toCreate.Name = e.Arguments[0].ToString();
 				var password = e.Arguments[1].ToString();

@@ -51,7 +51,7 @@ namespace Tests.Game
                 int mark = this.f.ScriptMark();
                 bob.Client.SendMessageToRoom("vault", new ChatMessage("meet at {3,4}"));
                 this.f.WaitForScript(mark, "\"sender\":\"bob\"", "meet at {3,4}", "\"room\":\"vault\"");
-                this.f.OnUi(() => this.f.Browser.SetLastUpdate(DateTime.MinValue));
+                this.f.OnUi(() => this.f.Browser.SetLastMessageTime(DateTime.MinValue));
                 Assert.True((bool)this.f.Call(Send, "vault", "on my way"));
                 Assert.Equal("on my way", ChatPeer.Next(bob.RoomMessages).MessageText);
 
@@ -140,7 +140,7 @@ namespace Tests.Game
         [Fact]
         public void MessageWithinTheRateLimitIsRefusedWithANotice()
         {
-            this.f.OnUi(() => this.f.Browser.SetLastUpdate(DateTime.Now));
+            this.f.OnUi(() => this.f.Browser.SetLastMessageTime(DateTime.Now));
             int mark = this.f.ScriptMark();
 
             Assert.False((bool)this.f.Call(Send, DefaultRoom, "too soon"));
