@@ -187,12 +187,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 	public TimeSpan GetUpdateInterval()
 	{
-		return updateInterval;
+		return messageInterval;
 	}
 
 	public void SetUpdateInterval(TimeSpan value)
 	{
-		updateInterval = value;
+		messageInterval = value;
 	}
 
 	private void InitializeChatClient()

@@ -29,7 +29,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
     private ChatClient chatClient;
     private DateTime lastMessageTime;
-    private TimeSpan updateInterval;
+    private TimeSpan messageInterval;
 
     private WebView labelView;
     private BitmapSurface labelSurface;
