@@ -43,9 +43,9 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		var basic = controlCharPattern.Replace(message, string.Empty);
 		// This is a rate limit. A message sent before the interval has passed since the last
 		// update is refused, before any other check runs.
-		if(DateTime.Now - this.GetLastMessageTime() < GetUpdateInterval())
+		if(DateTime.Now - this.GetLastMessageTime() < GetMessageInterval())
 		{
-			error = string.Format("You are limited to sending one message every {0} seconds.", GetUpdateInterval().TotalSeconds);
+			error = string.Format("You are limited to sending one message every {0} seconds.", GetMessageInterval().TotalSeconds);
 			return false;
 		}
 		Match match = colorPattern.Match(message);

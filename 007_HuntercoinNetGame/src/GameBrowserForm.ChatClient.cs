@@ -185,7 +185,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		lastMessageTime = value;
 	}
 
-	public TimeSpan GetUpdateInterval()
+	public TimeSpan GetMessageInterval()
 	{
 		return messageInterval;
 	}
