@@ -190,7 +190,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		return messageInterval;
 	}
 
-	public void SetUpdateInterval(TimeSpan value)
+	public void SetMessageInterval(TimeSpan value)
 	{
 		messageInterval = value;
 	}
@@ -198,7 +198,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	private void InitializeChatClient()
 	{
 		SetLastMessageTime(DateTime.Now);
-		SetUpdateInterval(TimeSpan.FromSeconds(3));
+		SetMessageInterval(TimeSpan.FromSeconds(3));
 
 		SetChatClient(new ChatClient(GameHost.GameSettings.ChatServerAddress, GameHost.GameSettings.ChatServerPort, AppFolders.GetFolderPath(AppFolders.Folders.Chat), GameHost.GameSettings.DebugEnabled));
 
