@@ -108,7 +108,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			string result = controlCharPattern.Replace(message.MessageText, string.Empty);
 			result = System.Net.WebUtility.HtmlEncode(result);
 			result = hunterPattern.Replace(result, FormatPlayerTag);
-			result = playerPattern.Replace(result, FormatHunterTag);
+			result = chatRoomPattern.Replace(result, FormatHunterTag);
 			result = coordinatePattern.Replace(result, (Match x) =>
 			{
 				string text = x.Groups[1].Value;
