@@ -109,7 +109,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			result = System.Net.WebUtility.HtmlEncode(result);
 			result = hunterPattern.Replace(result, FormatPlayerTag);
 			result = chatRoomPattern.Replace(result, FormatHunterTag);
-			result = coordinatePattern.Replace(result, (Match x) =>
+			result = helpTopicPattern.Replace(result, (Match x) =>
 			{
 				string text = x.Groups[1].Value;
 				return string.Format("<a href=\"/help/{0}\">{1}</a>", text.Substring(1), text);
