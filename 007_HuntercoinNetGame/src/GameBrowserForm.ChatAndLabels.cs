@@ -114,7 +114,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				string text = x.Groups[1].Value;
 				return string.Format("<a href=\"/help/{0}\">{1}</a>", text.Substring(1), text);
 			});
-			result = coordinatePattern2.Replace(result, FormatItemTag);
+			result = hunterInfoPattern.Replace(result, FormatItemTag);
 			result = colorPattern.Replace(result, (Match tag) =>
 			{
 				try

@@ -40,7 +40,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     private readonly Regex hunterPattern = new Regex(StringTable.Get(-1916531294), RegexOptions.Compiled);
     private readonly Regex chatRoomPattern = new Regex(StringTable.Get(-1916531638), RegexOptions.Compiled);
     private readonly Regex helpTopicPattern = new Regex(StringTable.Get(-1916531595), RegexOptions.Compiled);
-    private readonly Regex coordinatePattern2 = new Regex(StringTable.Get(-1916531671), RegexOptions.Compiled);
+    private readonly Regex hunterInfoPattern = new Regex(StringTable.Get(-1916531671), RegexOptions.Compiled);
     private readonly Regex colorPattern = new Regex(StringTable.Get(-1916531499), RegexOptions.Compiled);
     private readonly Regex commandPattern = new Regex(StringTable.Get(-1916531566), RegexOptions.Compiled);
     private readonly Regex controlCharPattern = new Regex(StringTable.Get(-1916531893), RegexOptions.Compiled);
