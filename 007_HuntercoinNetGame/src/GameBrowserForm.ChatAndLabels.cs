@@ -48,7 +48,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			error = string.Format("You are limited to sending one message every {0} seconds.", GetMessageInterval().TotalSeconds);
 			return false;
 		}
-		Match match = colorPattern.Match(message);
+		Match match = hunterOrderPattern.Match(message);
 		if(match.Success)
 		{
 			string text = match.Groups[StringTable.Get(-1916521289)].Value;
@@ -79,7 +79,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	private bool TryApplyTarget(string message, out string error)
 	{
 		error = null;
-		Match match = colorPattern.Match(message);
+		Match match = hunterOrderPattern.Match(message);
 		if(match.Success)
 		{
 			string text = match.Groups[StringTable.Get(-1916521289)].Value;
@@ -115,7 +115,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				return string.Format("<a href=\"/help/{0}\">{1}</a>", text.Substring(1), text);
 			});
 			result = hunterInfoPattern.Replace(result, FormatItemTag);
-			result = colorPattern.Replace(result, (Match tag) =>
+			result = hunterOrderPattern.Replace(result, (Match tag) =>
 			{
 				try
 				{

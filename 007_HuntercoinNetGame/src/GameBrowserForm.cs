@@ -41,7 +41,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
     private readonly Regex chatRoomPattern = new Regex(StringTable.Get(-1916531638), RegexOptions.Compiled);
     private readonly Regex helpTopicPattern = new Regex(StringTable.Get(-1916531595), RegexOptions.Compiled);
     private readonly Regex hunterInfoPattern = new Regex(StringTable.Get(-1916531671), RegexOptions.Compiled);
-    private readonly Regex colorPattern = new Regex(StringTable.Get(-1916531499), RegexOptions.Compiled);
+    private readonly Regex hunterOrderPattern = new Regex(StringTable.Get(-1916531499), RegexOptions.Compiled);
     private readonly Regex commandPattern = new Regex(StringTable.Get(-1916531566), RegexOptions.Compiled);
     private readonly Regex controlCharPattern = new Regex(StringTable.Get(-1916531893), RegexOptions.Compiled);
 
