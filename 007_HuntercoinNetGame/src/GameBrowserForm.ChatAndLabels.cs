@@ -107,7 +107,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			// typed is shown as text.
 			string result = controlCharPattern.Replace(message.MessageText, string.Empty);
 			result = System.Net.WebUtility.HtmlEncode(result);
-			result = hunterPattern.Replace(result, FormatPlayerTag);
+			result = hunterPattern.Replace(result, FormatHunterImageLink);
 			result = chatRoomPattern.Replace(result, FormatHunterTag);
 			result = helpTopicPattern.Replace(result, (Match x) =>
 			{
@@ -154,7 +154,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		return string.Format("<a href=\"/chatroom/{0}\">{1}</a>", value.Substring(1), value);
 	}
 
-	private string FormatPlayerTag(Match match)
+	private string FormatHunterImageLink(Match match)
 	{
 		string value = match.Groups[1].Value;
 		return string.Format("<a href=\"/hunterimg/{0}\">{1}</a>", value.Substring(1), value);
