@@ -108,7 +108,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			string result = controlCharPattern.Replace(message.MessageText, string.Empty);
 			result = System.Net.WebUtility.HtmlEncode(result);
 			result = hunterPattern.Replace(result, FormatHunterImageLink);
-			result = chatRoomPattern.Replace(result, FormatHunterTag);
+			result = chatRoomPattern.Replace(result, FormatChatRoomLink);
 			result = helpTopicPattern.Replace(result, (Match x) =>
 			{
 				string text = x.Groups[1].Value;
@@ -148,7 +148,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 	}
 
-	private string FormatHunterTag(Match match)
+	private string FormatChatRoomLink(Match match)
 	{
 		string value = match.Groups[1].Value;
 		return string.Format("<a href=\"/chatroom/{0}\">{1}</a>", value.Substring(1), value);
