@@ -114,7 +114,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				string text = x.Groups[1].Value;
 				return string.Format("<a href=\"/help/{0}\">{1}</a>", text.Substring(1), text);
 			});
-			result = hunterInfoPattern.Replace(result, FormatItemTag);
+			result = hunterInfoPattern.Replace(result, FormatHunterInfoLink);
 			result = hunterOrderPattern.Replace(result, (Match tag) =>
 			{
 				try
@@ -160,7 +160,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		return string.Format("<a href=\"/hunterimg/{0}\">{1}</a>", value.Substring(1), value);
 	}
 
-	private string FormatItemTag(Match match)
+	private string FormatHunterInfoLink(Match match)
 	{
 		string value = match.Groups[1].Value;
 		return string.Format("<a href=\"/hunterinfo/{0}\">{1}</a>", value.Substring(1), value);
