@@ -138,7 +138,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 					return string.Empty;
 				}
 			});
-			result = commandPattern.Replace(result, FormatTargetTag);
+			result = commandPattern.Replace(result, FormatCommandLink);
 			return result;
 		}
 		catch(Exception)
@@ -166,7 +166,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		return string.Format("<a href=\"/hunterinfo/{0}\">{1}</a>", value.Substring(1), value);
 	}
 
-	private string FormatTargetTag(Match match)
+	private string FormatCommandLink(Match match)
 	{
 		string value = match.Groups[1].Value;
 		string text;
