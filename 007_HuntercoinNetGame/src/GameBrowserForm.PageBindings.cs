@@ -314,7 +314,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916532397), ex);
 			}
 		});
-		BindMethod(StringTable.xd(-1916524281), OnDeliverLoot);
+		BindMethod(StringTable.xd(-1916524281), OnMoveSelectedHunter);
 		BindMethod(StringTable.xd(-1916524272), OnMoveTo);
 		BindMethod(StringTable.xd(-1916524255), delegate(object by, JavascriptMethodEventArgs e)
 		{

@@ -200,7 +200,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    private void OnDeliverLoot(object sender, JavascriptMethodEventArgs e)
+    private void OnMoveSelectedHunter(object sender, JavascriptMethodEventArgs e)
     {
         try
         {
