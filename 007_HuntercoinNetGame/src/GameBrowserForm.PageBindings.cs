@@ -371,7 +371,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916532632), ex);
 			}
 		});
-		BindMethod(StringTable.xd(-1916524521), OnSetOption);
+		BindMethod(StringTable.xd(-1916524521), OnPlayAlarm);
 		BindMethod(StringTable.xd(-1916524482), OnGetPlayerScores);
 		BindMethod(StringTable.xd(-1916519342), delegate(object by, JavascriptMethodEventArgs e)
 		{

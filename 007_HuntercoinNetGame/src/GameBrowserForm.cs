@@ -361,7 +361,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    private void OnSetOption(object sender, JavascriptMethodEventArgs e)
+    private void OnPlayAlarm(object sender, JavascriptMethodEventArgs e)
     {
         try
         {
