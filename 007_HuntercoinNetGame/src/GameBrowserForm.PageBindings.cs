@@ -58,7 +58,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		var queuedMove = entry.Hunter.queuedMove;
 
 		var title = string.Format(StringTable.xd(-1916523709), player.Name, player.Hunters.Count);
-		var totalLoot = player.Hunters.Sum(GetHunterLoot2);
+		var totalLoot = player.Hunters.Sum(GetHunterLoot);
 		var behaviours = entry.hunterBehaviourInfo.AssignedBehaviours;
 
 		var details = new PlayerDetails<bool, byte, string, int, bool, int, bool, bool, bool, int, bool, string, IEnumerable<IdNamePair<Guid, string>>, bool>(
@@ -105,7 +105,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		return new ColorNameHunter<int, string, string>(-1, tag.value, null);
 	}
 
-	private static float GetHunterLoot2(Hunter hunter)
+	private static float GetHunterLoot(Hunter hunter)
 	{
 		return hunter.loot;
 	}

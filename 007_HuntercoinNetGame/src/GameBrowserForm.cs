@@ -450,7 +450,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
     private static float SumHunterLoot(Player player)
     {
-        return player.Hunters.Sum(GetHunterLoot2);
+        return player.Hunters.Sum(GetHunterLoot);
     }
 
     private static float GetLootAmount(Loot loot)
