@@ -453,7 +453,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		BindMethod(StringTable.xd(-1916524674), GetChatRoomData);
 		BindMethod(StringTable.xd(-1916524789), ValidatePlayerAction);
 		BindMethod(StringTable.xd(-1916524778), SearchHunters);
-		BindMethod(StringTable.xd(-1916524765), GetHunterDetails);
+		BindMethod(StringTable.xd(-1916524765), OnSelectHunter);
 		BindMethod(StringTable.xd(-1916524596), PublishPlayerHunters);
 		BindMethod(StringTable.xd(-1916524571), delegate(object by, JavascriptMethodEventArgs e)
 		{

@@ -58,7 +58,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			GameHost.LogMessageException("GetPlayers_method", ex);
 		}
 	}
-	private void GetHunterDetails(object sender, JavascriptMethodEventArgs e)
+	private void OnSelectHunter(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
