@@ -471,7 +471,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			}
 		});
 		BindMethod(StringTable.xd(-1916524660), UnlinkTroop);
-		BindMethod(StringTable.xd(-1916524654), RemoveTroop);
+		BindMethod(StringTable.xd(-1916524654), OnClearPlayerQueuedUpdates);
 		BindMethod(StringTable.xd(-1916524623), SetTroopPathColor);
 		BindMethod(StringTable.xd(-1916524970), delegate(object by, JavascriptMethodEventArgs e)
 		{

@@ -145,7 +145,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			GameHost.LogMessageException("ToggleTroopsSelection_method", innerException);
 		}
 	}
-	private void RemoveTroop(object sender, JavascriptMethodEventArgs e)
+	private void OnClearPlayerQueuedUpdates(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
