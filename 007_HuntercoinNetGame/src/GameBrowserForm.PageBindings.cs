@@ -470,7 +470,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916533206), ex);
 			}
 		});
-		BindMethod(StringTable.xd(-1916524660), UnlinkTroop);
+		BindMethod(StringTable.xd(-1916524660), OnClearHunterQueuedUpdates);
 		BindMethod(StringTable.xd(-1916524654), OnClearPlayerQueuedUpdates);
 		BindMethod(StringTable.xd(-1916524623), SetTroopPathColor);
 		BindMethod(StringTable.xd(-1916524970), delegate(object by, JavascriptMethodEventArgs e)

@@ -161,7 +161,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			GameHost.LogMessageException("RerollTroop_method", innerException);
 		}
 	}
-	private void UnlinkTroop(object sender, JavascriptMethodEventArgs e)
+	private void OnClearHunterQueuedUpdates(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
