@@ -491,7 +491,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916533103), ex);
 			}
 		});
-		BindMethod(StringTable.xd(-1916524935), ApplyTroopSettings);
+		BindMethod(StringTable.xd(-1916524935), OnSubmitTroopTransaction);
 		BindMethod(StringTable.xd(-1916525055), StartBackgroundWork);
 		BindMethod(StringTable.xd(-1916525009), delegate(object by, JavascriptMethodEventArgs e)
 		{

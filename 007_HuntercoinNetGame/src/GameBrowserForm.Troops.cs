@@ -194,7 +194,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			GameHost.LogMessageException("SetTroopColor_method", innerException);
 		}
 	}
-	private void ApplyTroopSettings(object sender, JavascriptMethodEventArgs e)
+	private void OnSubmitTroopTransaction(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
