@@ -492,7 +492,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			}
 		});
 		BindMethod(StringTable.xd(-1916524935), OnSubmitTroopTransaction);
-		BindMethod(StringTable.xd(-1916525055), StartBackgroundWork);
+		BindMethod(StringTable.xd(-1916525055), OnSendAllQueuedMoves);
 		BindMethod(StringTable.xd(-1916525009), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try

@@ -208,7 +208,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			GameHost.LogMessageException("CheckActionPath_method", innerException);
 		}
 	}
-	private void StartBackgroundWork(object sender, JavascriptMethodEventArgs e)
+	private void OnSendAllQueuedMoves(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
