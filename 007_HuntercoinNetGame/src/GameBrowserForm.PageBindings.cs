@@ -559,7 +559,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				e.Result = ex.Message;
 			}
 		});
-		BindMethod(StringTable.xd(-1916524834), SetBotEnabled);
+		BindMethod(StringTable.xd(-1916524834), OnSetTeamBehavioursEnabled);
 		BindMethod(StringTable.xd(-1916524829), SetBotPaused);
 		BindMethod(StringTable.xd(-1916524928), SubmitTroopOrder);
 		BindMethod(StringTable.xd(-1916524909), GetReservedPlayers);

@@ -272,7 +272,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			e.Result = ex.Message;
 		}
 	}
-	private void SetBotEnabled(object sender, JavascriptMethodEventArgs e)
+	private void OnSetTeamBehavioursEnabled(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
