@@ -560,7 +560,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			}
 		});
 		BindMethod(StringTable.xd(-1916524834), OnSetTeamBehavioursEnabled);
-		BindMethod(StringTable.xd(-1916524829), SetBotPaused);
+		BindMethod(StringTable.xd(-1916524829), OnSetHunterBehavioursEnabled);
 		BindMethod(StringTable.xd(-1916524928), SubmitTroopOrder);
 		BindMethod(StringTable.xd(-1916524909), GetReservedPlayers);
 		BindMethod(StringTable.xd(-1916524875), GetTroopDetails);

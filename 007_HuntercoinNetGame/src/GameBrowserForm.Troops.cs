@@ -287,7 +287,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			e.Result = ex.Message;
 		}
 	}
-	private void SetBotPaused(object sender, JavascriptMethodEventArgs e)
+	private void OnSetHunterBehavioursEnabled(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
