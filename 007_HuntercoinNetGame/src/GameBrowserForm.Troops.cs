@@ -302,7 +302,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			e.Result = ex.Message;
 		}
 	}
-	private void StartBackgroundRefresh(object sender, JavascriptMethodEventArgs e)
+	private void OnRefreshWallet(object sender, JavascriptMethodEventArgs e)
 	{
 		var task = Task.Factory.StartNew(new Action(PushWalletData));
 		TaskExtensions.ObserveFaults(task);
