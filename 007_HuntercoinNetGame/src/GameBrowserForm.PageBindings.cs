@@ -180,7 +180,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		BindMethod(StringTable.xd(-1916523632), RunOnStaThread);
 		BindMethod(StringTable.xd(-1916523586), GetMapSize);
 		BindMethod(StringTable.xd(-1916523957), OnRefreshWallet);
-		BindMethod(StringTable.xd(-1916523950), ValidateAccountName);
+		BindMethod(StringTable.xd(-1916523950), OnAcceptTrajectory);
 		BindMethod(StringTable.xd(-1916523935), OnGetEmptyResult);
 		BindMethod(StringTable.xd(-1916524021), delegate(object o, JavascriptMethodEventArgs e)
 		{

@@ -307,7 +307,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		var task = Task.Factory.StartNew(new Action(PushWalletData));
 		TaskExtensions.ObserveFaults(task);
 	}
-	private void ValidateAccountName(object sender, JavascriptMethodEventArgs e)
+	private void OnAcceptTrajectory(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
