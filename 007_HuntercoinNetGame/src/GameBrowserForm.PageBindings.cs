@@ -386,7 +386,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		});
 		BindMethod(StringTable.xd(-1916524342), OnOpenUrl);
 		BindMethod(StringTable.xd(-1916524328), OnExecuteCommand);
-		BindMethod(StringTable.xd(-1916524318), ValidateOwnedPlayer);
+		BindMethod(StringTable.xd(-1916524318), OnSetPlayerMessage);
 		BindMethod(StringTable.xd(-1916524408), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			// The default result is false, so a rejected message or an exception reports "not

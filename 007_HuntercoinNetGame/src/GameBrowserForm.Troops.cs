@@ -331,7 +331,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			GameHost.LogMessageException("AcceptTrajectory_method", innerException);
 		}
 	}
-	private void ValidateOwnedPlayer(object sender, JavascriptMethodEventArgs e)
+	private void OnSetPlayerMessage(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
