@@ -591,7 +591,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				e.Result = JSValue.Null;
 			}
 		});
-		BindMethod(StringTable.xd(-1916525305), GetBotStatus);
+		BindMethod(StringTable.xd(-1916525305), OnGetBehavioursConfigurations);
 		BindMethod(StringTable.xd(-1916525279), CreateBehaviourInstance);
 		BindMethod(StringTable.xd(-1916525118), delegate(object by, JavascriptMethodEventArgs e)
 		{

@@ -371,7 +371,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			GameHost.LogMessageException("TestHunter_method", innerException);
 		}
 	}
-	private void GetBotStatus(object sender, JavascriptMethodEventArgs e)
+	private void OnGetBehavioursConfigurations(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
