@@ -635,7 +635,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				e.Result = JSValue.Null;
 			}
 		});
-		BindMethod(StringTable.xd(-1916525493), RunBotBehaviour);
+		BindMethod(StringTable.xd(-1916525493), OnGetPlayerBehaviourActions);
 		BindMethod(StringTable.xd(-1916525467), ExecuteBehaviourRequest);
 		BindMethod(StringTable.xd(-1916525558), ForwardExternalData);
 		BindMethod(StringTable.xd(-1916525551), SetPathVisibilityMode);

@@ -383,7 +383,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			e.Result = JSValue.Null;
 		}
 	}
-	private void RunBotBehaviour(object sender, JavascriptMethodEventArgs e)
+	private void OnGetPlayerBehaviourActions(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
