@@ -636,7 +636,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			}
 		});
 		BindMethod(StringTable.xd(-1916525493), OnGetPlayerBehaviourActions);
-		BindMethod(StringTable.xd(-1916525467), ExecuteBehaviourRequest);
+		BindMethod(StringTable.xd(-1916525467), OnPerformBehaviourAction);
 		BindMethod(StringTable.xd(-1916525558), ForwardExternalData);
 		BindMethod(StringTable.xd(-1916525551), SetPathVisibilityMode);
 

@@ -395,7 +395,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			e.Result = JSValue.Null;
 		}
 	}
-	private void ExecuteBehaviourRequest(object sender, JavascriptMethodEventArgs e)
+	private void OnPerformBehaviourAction(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
