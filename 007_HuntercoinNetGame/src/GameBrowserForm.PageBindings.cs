@@ -592,7 +592,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			}
 		});
 		BindMethod(StringTable.xd(-1916525305), OnGetBehavioursConfigurations);
-		BindMethod(StringTable.xd(-1916525279), CreateBehaviourInstance);
+		BindMethod(StringTable.xd(-1916525279), OnSaveBehaviourConfiguration);
 		BindMethod(StringTable.xd(-1916525118), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try

@@ -417,7 +417,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			e.Result = JSValue.Null;
 		}
 	}
-	private void CreateBehaviourInstance(object sender, JavascriptMethodEventArgs e)
+	private void OnSaveBehaviourConfiguration(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
