@@ -610,7 +610,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				e.Result = JsonConvert.SerializeObject(new ErrorResult<string>(ex.Message));
 			}
 		});
-		BindMethod(StringTable.xd(-1916525059), GetBehaviourState);
+		BindMethod(StringTable.xd(-1916525059), OnGetHunterBehaviours);
 		BindMethod(StringTable.xd(-1916525177), ExecuteBehaviourAction);
 		BindMethod(StringTable.xd(-1916525142), delegate(object by, JavascriptMethodEventArgs e)
 		{

@@ -440,7 +440,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			});
 		}
 	}
-	private void GetBehaviourState(object sender, JavascriptMethodEventArgs e)
+	private void OnGetHunterBehaviours(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
