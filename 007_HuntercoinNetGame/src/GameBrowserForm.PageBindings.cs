@@ -611,7 +611,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			}
 		});
 		BindMethod(StringTable.xd(-1916525059), OnGetHunterBehaviours);
-		BindMethod(StringTable.xd(-1916525177), ExecuteBehaviourAction);
+		BindMethod(StringTable.xd(-1916525177), OnUpdateHunterBehaviours);
 		BindMethod(StringTable.xd(-1916525142), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try

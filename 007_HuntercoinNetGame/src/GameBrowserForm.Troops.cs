@@ -453,7 +453,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			e.Result = JSValue.Null;
 		}
 	}
-	private void ExecuteBehaviourAction(object sender, JavascriptMethodEventArgs e)
+	private void OnUpdateHunterBehaviours(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
