@@ -563,7 +563,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		BindMethod(StringTable.xd(-1916524829), OnSetHunterBehavioursEnabled);
 		BindMethod(StringTable.xd(-1916524928), SubmitTroopOrder);
 		BindMethod(StringTable.xd(-1916524909), GetReservedPlayers);
-		BindMethod(StringTable.xd(-1916524875), GetTroopDetails);
+		BindMethod(StringTable.xd(-1916524875), OnReservePlayerName);
 		BindMethod(StringTable.xd(-1916525220), delegate(object by, JavascriptMethodEventArgs e)
 		{
 			try

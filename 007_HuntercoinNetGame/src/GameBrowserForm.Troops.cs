@@ -536,7 +536,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			GameHost.LogMessageException("GetTroopReservationList_method", innerException);
 		}
 	}
-	private void GetTroopDetails(object sender, JavascriptMethodEventArgs e)
+	private void OnReservePlayerName(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
