@@ -177,7 +177,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		});
 		BindMethod(StringTable.xd(-1916523536), OnLogin);
 		BindMethod(StringTable.xd(-1916523645), OnGetSubscriptionPlan);
-		BindMethod(StringTable.xd(-1916523632), RunOnStaThread);
+		BindMethod(StringTable.xd(-1916523632), OnCopyToClipboard);
 		BindMethod(StringTable.xd(-1916523586), GetMapSize);
 		BindMethod(StringTable.xd(-1916523957), OnRefreshWallet);
 		BindMethod(StringTable.xd(-1916523950), OnAcceptTrajectory);

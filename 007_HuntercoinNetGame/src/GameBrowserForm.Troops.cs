@@ -550,7 +550,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			GameHost.LogMessageException("OnWebReserveTroop", innerException);
 		}
 	}
-	private void RunOnStaThread(object sender, JavascriptMethodEventArgs e)
+	private void OnCopyToClipboard(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
