@@ -178,7 +178,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		BindMethod(StringTable.xd(-1916523536), OnLogin);
 		BindMethod(StringTable.xd(-1916523645), OnGetSubscriptionPlan);
 		BindMethod(StringTable.xd(-1916523632), OnCopyToClipboard);
-		BindMethod(StringTable.xd(-1916523586), GetMapSize);
+		BindMethod(StringTable.xd(-1916523586), OnGetSelectedCell);
 		BindMethod(StringTable.xd(-1916523957), OnRefreshWallet);
 		BindMethod(StringTable.xd(-1916523950), OnAcceptTrajectory);
 		BindMethod(StringTable.xd(-1916523935), OnGetEmptyResult);

@@ -568,7 +568,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			GameHost.LogMessageException("OnWebOpenBrowser", innerException);
 		}
 	}
-	private void GetMapSize(object sender, JavascriptMethodEventArgs e)
+	private void OnGetSelectedCell(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{
