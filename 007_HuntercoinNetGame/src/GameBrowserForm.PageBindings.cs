@@ -236,7 +236,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916532006), ex);
 			}
 		});
-		BindMethod(StringTable.xd(-1916524005), ResetState);
+		BindMethod(StringTable.xd(-1916524005), OnGetSettings);
 		BindMethod(StringTable.xd(-1916523998), MarkReady);
 		BindMethod(StringTable.xd(-1916523829), delegate(object sender2, JavascriptMethodEventArgs e)
 		{

@@ -627,7 +627,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			GameHost.LogMessageException("OnWebSetMinimumAcceptedConfirmations", innerException);
 		}
 	}
-	private void ResetState(object sender, JavascriptMethodEventArgs e)
+	private void OnGetSettings(object sender, JavascriptMethodEventArgs e)
 	{
 		SendSettingsError(null);
 	}
