@@ -256,7 +256,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		});
 		BindMethod(StringTable.xd(-1916523781), CheckExecutableExists);
 		BindMethod(StringTable.xd(-1916523900), CheckDisplayMode);
-		BindMethod(StringTable.xd(-1916523857), ShowFolderPicker);
+		BindMethod(StringTable.xd(-1916523857), ShowDaemonFilePicker);
 		BindMethod(StringTable.xd(-1916524216), SetStepLimit);
 		BindMethod(StringTable.xd(-1916524204), delegate(object by, JavascriptMethodEventArgs e)
 		{

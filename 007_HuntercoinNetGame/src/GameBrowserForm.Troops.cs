@@ -692,7 +692,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		e.Result = "Invalid resolution detected. Please read the instructions on this page.";
 		LogError("searchresolution", e.Result.ToString(), null);
 	}
-	private void ShowFolderPicker(object sender, JavascriptMethodEventArgs e)
+	private void ShowDaemonFilePicker(object sender, JavascriptMethodEventArgs e)
 	{
 		var context = new FolderPickerContext();
 		context.Args = e;
