@@ -118,12 +118,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    private sealed class FolderPickerContext
+    private sealed class FilePickerContext
     {
         public FileDialogHelper Dialog;
         public JavascriptMethodEventArgs Args;
 
-        public FolderPickerContext()
+        public FilePickerContext()
         {
         }
 

@@ -694,7 +694,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	}
 	private void ShowDaemonFilePicker(object sender, JavascriptMethodEventArgs e)
 	{
-		var context = new FolderPickerContext();
+		var context = new FilePickerContext();
 		context.Args = e;
 		context.Dialog = new FileDialogHelper(GameHost.GetForm());
 		context.Dialog.SetFilter("Search for Huntercoin QT or Daemon...");
