@@ -731,7 +731,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		LogInfo("readyforoutput".ToLower(), string.Format("textusage_{0}", GetGameStatus().GameStatus.RoundNumber), null);
 		// The tooltip is refreshed for the first selected cell; with no selection, a null cell
 		// only clears the drained paths.
-		PushMapState(ListHelpers.FirstOrDefault<Cell>(GameHost.MapController.GetMap().GetSelected()), null);
+		PushCellTooltip(ListHelpers.FirstOrDefault<Cell>(GameHost.MapController.GetMap().GetSelected()), null);
 		UpdateTargetedHunters(false);
 		UpdateTroops(false);
 		try
@@ -865,7 +865,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			RequestPlayerList();
 		}
 	}
-	public void PushMapState(Cell cell, Hunter hunter)
+	public void PushCellTooltip(Cell cell, Hunter hunter)
 	{
 		try
 		{

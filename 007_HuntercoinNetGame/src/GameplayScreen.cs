@@ -1034,7 +1034,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     #region Selection
 
     /// <summary>
-    /// The grid selection must be updated before PushMapState and ShowHunterSelection, which read
+    /// The grid selection must be updated before PushCellTooltip and ShowHunterSelection, which read
     /// the selected cells.
     /// </summary>
     public void SelectTile(short x, short y, Hunter selectedHunter, bool moveCameraToTarget)
@@ -1044,7 +1044,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         selectedTileInstance.Position = grid.GetCell(x, y).GetPosition(true);
         originInstance.Position = selectedTileInstance.Position - originOffsetPosition;
 
-        Planner.PushMapState(grid.GetCell(x, y), selectedHunter);
+        Planner.PushCellTooltip(grid.GetCell(x, y), selectedHunter);
         ShowHunterSelection(selectedHunter);
 
         if (moveCameraToTarget)
