@@ -211,7 +211,7 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
 
             // Reports the missing hunter before Handle aborts the run; a null name is shown as
             // empty.
-            game.MessagePanel.AddChatMessage(DateTime.Now, cTitle, string.Format("Hunter '{0}' not found.", (GetHunterName() ?? string.Empty)), null);
+            game.MessagePanel.AddLogMessage(DateTime.Now, cTitle, string.Format("Hunter '{0}' not found.", (GetHunterName() ?? string.Empty)), null);
             return false;
         }
 

@@ -721,10 +721,10 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				string text = handler.Execute(Command);
 				if (text != null)
 				{
-					// Null text skips the replacement but is still passed to AddChatMessage.
+					// Null text skips the replacement but is still passed to AddLogMessage.
 					text = text.Replace(StringTable.xd(-1916530925), StringTable.xd(-1916530901));
 				}
-				Owner.AddChatMessage(DateTime.Now, StringTable.xd(-1916530882), text, null);
+				Owner.AddLogMessage(DateTime.Now, StringTable.xd(-1916530882), text, null);
 			}
 			catch (Exception ex)
 			{

@@ -113,7 +113,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    public void AddChatMessage(DateTime c, string h, string p, string t)
+    public void AddLogMessage(DateTime c, string h, string p, string t)
     {
         try
         {

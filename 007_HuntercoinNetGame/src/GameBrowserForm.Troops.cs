@@ -764,7 +764,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 					}).ToString()
 				});
 			}
-			AddChatMessage(DateTime.Now, "debug", message, image);
+			AddLogMessage(DateTime.Now, "debug", message, image);
 		}
 		catch (Exception ex)
 		{
@@ -786,7 +786,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 					}).ToString()
 				});
 			}
-			AddChatMessage(DateTime.Now, "system", message, image);
+			AddLogMessage(DateTime.Now, "system", message, image);
 		}
 		catch (Exception ex)
 		{
@@ -808,7 +808,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 					}).ToString()
 				});
 			}
-			AddChatMessage(DateTime.Now, "message", message, image);
+			AddLogMessage(DateTime.Now, "message", message, image);
 		}
 		catch (Exception ex)
 		{
@@ -830,7 +830,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 					}).ToString()
 				});
 			}
-			AddChatMessage(DateTime.Now, "error", message, image);
+			AddLogMessage(DateTime.Now, "error", message, image);
 		}
 		catch (Exception ex)
 		{

@@ -483,7 +483,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             if (commandTask == null || commandTask.IsCompleted || new string[] { StringTable.Get(-1916532507), StringTable.Get(-1916532485) }.Contains(context.Command))
                 commandTask = TaskExtensions.ObserveFaults(Task.Factory.StartNew(context.FetchAndShowText));
             else
-                AddChatMessage(DateTime.Now, StringTable.Get(-1916532578), StringTable.Get(-1916532564), null);
+                AddLogMessage(DateTime.Now, StringTable.Get(-1916532578), StringTable.Get(-1916532564), null);
         }
         catch (Exception ex)
         {

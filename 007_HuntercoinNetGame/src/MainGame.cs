@@ -241,7 +241,7 @@ public sealed class MainGame : Game,
 		{
 			try
 			{
-				MessagePanel.AddChatMessage(DateTime.Now, StringTable.Get(-1916518906), logmsg, null);
+				MessagePanel.AddLogMessage(DateTime.Now, StringTable.Get(-1916518906), logmsg, null);
 				// While the daemon is not Ready, errors are also pushed to the status display, so
 				// a failed startup is visible to the player.
 				if (DaemonHost.GetState() != ClientStates.LoadState.Ready)
@@ -278,7 +278,7 @@ public sealed class MainGame : Game,
 		}
 		if (MessagePanel != null)
 		{
-			MessagePanel.AddChatMessage(DateTime.Now, StringTable.Get(-1916530882), message, null);
+			MessagePanel.AddLogMessage(DateTime.Now, StringTable.Get(-1916530882), message, null);
 			if (DaemonHost.GetState() != ClientStates.LoadState.Ready)
 			{
 				MessagePanel.SendKeyValueUpdate(StringTable.Get(-1916509403), message);
