@@ -687,7 +687,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 	public void Handle(GameStatusEvent e)
 	{
-		this.UpdateSettings();
+		this.SendGameStatus();
 	}
 
 	public void Handle(ChatEventD e)

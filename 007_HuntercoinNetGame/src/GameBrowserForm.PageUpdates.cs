@@ -128,7 +128,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    public void UpdateSettings()
+    public void SendGameStatus()
     {
         try
         {
