@@ -203,7 +203,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    public void ToggleSound()
+    public void ToggleMenu()
     {
         try
         {

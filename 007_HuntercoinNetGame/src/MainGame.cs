@@ -687,7 +687,7 @@ public sealed class MainGame : Game,
 		{
 			if (buttonPress(ks, Keys.F1))
 			{
-				MessagePanel.ToggleSound();
+				MessagePanel.ToggleMenu();
 			}
 			else if (buttonPress(ks, Keys.F5))
 			{
@@ -1075,7 +1075,7 @@ public sealed class MainGame : Game,
 	{
 		MessagePanel.NotifyConnectionRestored();
 		MessagePanel.RequestPlayerList();
-		MessagePanel.ToggleSound();
+		MessagePanel.ToggleMenu();
 	}
 
 	public void Handle(GameLoadFail e)
