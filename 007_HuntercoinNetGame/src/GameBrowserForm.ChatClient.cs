@@ -40,7 +40,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 	}
 
-	public void RequestStatus()
+	public void RequestGuiSettings()
 	{
 		try
 		{

@@ -506,7 +506,7 @@ public sealed class MainGame : Game,
 			exiting = true;
 			if (MessagePanel != null && MessagePanel.Visible)
 			{
-				MessagePanel.RequestStatus();
+				MessagePanel.RequestGuiSettings();
 				// The panel is expected to call ExitGame once logout completes. Otherwise the game
 				// stays open.
 				MessagePanel.Logout();
