@@ -52,7 +52,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 	}
 
-	public void SendSettingsError(string error)
+	public void SendSettings(string error)
 	{
 		try
 		{

@@ -629,7 +629,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 	}
 	private void OnGetSettings(object sender, JavascriptMethodEventArgs e)
 	{
-		SendSettingsError(null);
+		SendSettings(null);
 	}
 	public bool IsReadyFlag()
 	{

@@ -932,7 +932,7 @@ public sealed class MainGame : Game,
 		{
 			if (force || DaemonHost.GetState() != ClientStates.LoadState.Ready)
 			{
-				MessagePanel.SendSettingsError(message);
+				MessagePanel.SendSettings(message);
 			}
 		}
 	}
