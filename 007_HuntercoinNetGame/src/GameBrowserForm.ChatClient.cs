@@ -142,7 +142,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 	}
 
-	public void SendClientStatus(HuntercoinNetGame.Entity.ClientGameStatus.PathVisibilityMode status)
+	public void SendPathVisibilityMode(HuntercoinNetGame.Entity.ClientGameStatus.PathVisibilityMode status)
 	{
 		try
 		{

@@ -645,7 +645,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		CallFunction(StringTable.xd(-1916518431), StringTable.xd(-1916525516), new string[] { GameHost.GameSettings.GUISettings });
 		CallFunction(StringTable.xd(-1916530895), StringTable.xd(-1916525361), new string[] { JsonConvert.SerializeObject(GameHost.GameSettings.ChatOpacity) });
 		CallFunction(StringTable.xd(-1916518565), StringTable.xd(-1916524424), new string[] { JsonConvert.SerializeObject(GameHost.GameSettings.SoundEnabled) });
-		SendClientStatus(GetGameStatus().PendingPathVisibilityMode);
+		SendPathVisibilityMode(GetGameStatus().PendingPathVisibilityMode);
 		CreateLabelView(640, 480);
 
 		// Login checking, player refresh and chat replay run off the UI thread. The form is made
@@ -659,7 +659,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			else
 			{
 				RefreshPlayerList();
-				SendClientStatus(GetGameStatus().PendingPathVisibilityMode);
+				SendPathVisibilityMode(GetGameStatus().PendingPathVisibilityMode);
 				OnLoggedIn(GetChatClient(), EventArgs.Empty);
 				OnRoomListReceived(GetChatClient(), new HuntercoinME.ClientServer.Client.ChatClient.GetRoomListEventArgs(GetChatClient().ChatRooms));
 			}

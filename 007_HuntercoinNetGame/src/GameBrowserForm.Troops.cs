@@ -596,7 +596,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				pendingPathVisibilityMode = ClientGameStatus.PathVisibilityMode.Disabled;
 			}
 			GetGameStatus().PendingPathVisibilityMode = pendingPathVisibilityMode;
-			SendClientStatus(pendingPathVisibilityMode);
+			SendPathVisibilityMode(pendingPathVisibilityMode);
 		}
 		catch (Exception innerException)
 		{
