@@ -155,7 +155,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 	}
 
-	public void SendSessionInfo(PendingNameUpdate update)
+	public void LogPendingNameUpdate(PendingNameUpdate update)
 	{
 		LogNotice(
 			StringTable.Get(-1916520202),

@@ -86,7 +86,7 @@ namespace HuntercoinNetGame.Entity
                                 {
                                     targetedHunter.PendingDestruct = true;
                                 }
-                                this._screenManager.MessagePanel.SendSessionInfo(move);
+                                this._screenManager.MessagePanel.LogPendingNameUpdate(move);
                                 // The destruct alarm plays once for each destruct update, after
                                 // the message is posted.
                                 if (move.HasValue())
