@@ -76,7 +76,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		return error == null;
 	}
 
-	private bool TryApplyTarget(string message, out string error)
+	private bool TryShowHunterLabel(string message, out string error)
 	{
 		error = null;
 		Match match = hunterOrderPattern.Match(message);

@@ -247,7 +247,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		GetChatClient().ChatRoomMessageReceived += (sender, e) =>
 		{
 			string target;
-			TryApplyTarget(e.Message.MessageText, out target);
+			TryShowHunterLabel(e.Message.MessageText, out target);
 
 			CallFunction(
 				StringTable.Get(-1916530895),
