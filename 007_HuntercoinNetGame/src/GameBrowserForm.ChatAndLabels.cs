@@ -216,7 +216,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 	}
 
-	internal void GetChatRoomData(object sender, JavascriptMethodEventArgs e)
+	internal void OnOpenChatRoom(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{

@@ -450,7 +450,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 				GameHost.LogMessageException(StringTable.xd(-1916522302), ex);
 			}
 		});
-		BindMethod(StringTable.xd(-1916524674), GetChatRoomData);
+		BindMethod(StringTable.xd(-1916524674), OnOpenChatRoom);
 		BindMethod(StringTable.xd(-1916524789), ValidatePlayerAction);
 		BindMethod(StringTable.xd(-1916524778), SearchHunters);
 		BindMethod(StringTable.xd(-1916524765), OnSelectHunter);
