@@ -252,7 +252,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 	}
 
-	private void ValidatePlayerAction(object sender, JavascriptMethodEventArgs e)
+	private void OnSetUserColor(object sender, JavascriptMethodEventArgs e)
 	{
 		try
 		{

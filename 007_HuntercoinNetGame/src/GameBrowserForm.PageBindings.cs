@@ -451,7 +451,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			}
 		});
 		BindMethod(StringTable.xd(-1916524674), OnOpenChatRoom);
-		BindMethod(StringTable.xd(-1916524789), ValidatePlayerAction);
+		BindMethod(StringTable.xd(-1916524789), OnSetUserColor);
 		BindMethod(StringTable.xd(-1916524778), SearchHunters);
 		BindMethod(StringTable.xd(-1916524765), OnSelectHunter);
 		BindMethod(StringTable.xd(-1916524596), PublishPlayerHunters);
