@@ -92,7 +92,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			Hunter hunter = GetGameStatus().FindHunter(text);
 			if (hunter != null)
 			{
-				SendHunterOrder(hunter, order);
+				ShowHunterLabel(hunter, order);
 			}
 		}
 		return error == null;
@@ -307,7 +307,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		this.UiContext.Post(context.SetupWebView, null);
 	}
 
-	public void SendHunterOrder(Hunter hunter, string label)
+	public void ShowHunterLabel(Hunter hunter, string label)
 	{
 		HunterOrderContext context = new HunterOrderContext();
 		context.Hunter = hunter;

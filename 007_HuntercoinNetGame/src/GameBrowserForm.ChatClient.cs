@@ -287,7 +287,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				Hunter hunter = GetGameStatus().FindHunter(e.Message.HunterName);
 				if (hunter != null)
 				{
-					SendHunterOrder(hunter, e.Message.MessageText);
+					ShowHunterLabel(hunter, e.Message.MessageText);
 				}
 			}
 			catch (Exception exc)
