@@ -309,7 +309,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 	public void ShowHunterLabel(Hunter hunter, string label)
 	{
-		HunterOrderContext context = new HunterOrderContext();
+		HunterLabelContext context = new HunterLabelContext();
 		context.Hunter = hunter;
 		context.Label = label;
 		context.Owner = this;

@@ -22,7 +22,7 @@ using Path = System.IO.Path;
 
 public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEventA>, IEventHandler<SelectionChangedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<ChatEventL>
 {
-    private sealed partial class HunterOrderContext
+    private sealed partial class HunterLabelContext
     {
         /// <summary>
         /// Renders one label through the page script and copies the resulting pixels into a texture

@@ -735,7 +735,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		}
 	}
 
-	private sealed partial class HunterOrderContext
+	private sealed partial class HunterLabelContext
 	{
 		public byte[] ImageBytes;
 		public HunterOverlayManager.VerticalAnchor Route;
