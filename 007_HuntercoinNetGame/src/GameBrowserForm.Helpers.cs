@@ -221,7 +221,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         /// An item matches only if it has the hunter's name and is also a MarkerItem. Other items
         /// with the same name do not count.
         /// </summary>
-        public bool IsOwnHunter(MapItemCollection.MapItem item)
+        public bool IsHunterMarker(MapItemCollection.MapItem item)
         {
             return item.Name == this.Source.Hunter.dlh.GetKey().Value.Name && item is MapItemCollection.MarkerItem;
         }

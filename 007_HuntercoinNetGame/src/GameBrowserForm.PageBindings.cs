@@ -32,14 +32,14 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 {
 	/// <summary>
 	/// Builds a flag pairing the row with whether the owning user's queued player updates contain a
-	/// match, as tested by the context's predicate IsOwnHunter.
+	/// match, as tested by the context's predicate IsHunterMarker.
 	/// </summary>
 	private static HunterBehaviourFlag<HunterRow, bool> HasQueuedPlayerUpdate(HunterRow row)
 	{
 		var context = new HunterSnapshotContext();
 		context.Source = row;
 		var queuedUpdates = context.Source.Hunter.dlh.GetKey().Key().GetUser().GetKey().playerQueuedUpdates;
-		return new HunterBehaviourFlag<HunterRow, bool>(context.Source, queuedUpdates.Exists(context.IsOwnHunter));
+		return new HunterBehaviourFlag<HunterRow, bool>(context.Source, queuedUpdates.Exists(context.IsHunterMarker));
 	}
 
 	/// <summary>
