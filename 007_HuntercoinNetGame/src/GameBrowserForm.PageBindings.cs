@@ -98,7 +98,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		return tag.payload == TaggedList.TagPayload.Blocked || tag.payload == TaggedList.TagPayload.Ignored;
 	}
 
-	private static ColorNameHunter<int, string, string> CreateDefaultEntry(TaggedList.Tag tag)
+	private static ColorNameHunter<int, string, string> CreatePendingEntry(TaggedList.Tag tag)
 	{
 		// -1 stands for "no colour index" and the hunter is left null for entries built only from
 		// a tag.

@@ -70,7 +70,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             var pending = GetGameStatus().PendingTransactionsManager.GetAll().Where(tag => IsBlockingState(tag));
             // The selection is deferred LINQ, so the pipeline above runs during serialization. Its
             // exceptions surface here and are logged by the catch.
-            CallFunction(StringTable.xd(-1916519077), StringTable.xd(-1916518703), new string[] { JsonConvert.SerializeObject(new TroopReport(c, GetGameStatus().MyTroopsManager.GetSelectedHunter()?.Hunter.Player.Name, GetGameStatus().MyTroopsManager.GetSelectedHunter()?.Hunter.FullName, hunters, pending.Select(tag => CreateDefaultEntry(tag)))).ToString() });
+            CallFunction(StringTable.xd(-1916519077), StringTable.xd(-1916518703), new string[] { JsonConvert.SerializeObject(new TroopReport(c, GetGameStatus().MyTroopsManager.GetSelectedHunter()?.Hunter.Player.Name, GetGameStatus().MyTroopsManager.GetSelectedHunter()?.Hunter.FullName, hunters, pending.Select(tag => CreatePendingEntry(tag)))).ToString() });
         }
         catch (Exception x)
         {
