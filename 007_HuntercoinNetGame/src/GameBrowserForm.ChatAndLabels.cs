@@ -232,7 +232,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				ChatRoomContext roomContext = new ChatRoomContext();
 				roomContext.RoomName = text;
 				roomContext.Host = this;
-				chats = JsonConvert.SerializeObject(roomToOpen.Messages.GetAll().Select(roomContext.ToMessageTuple));
+				chats = JsonConvert.SerializeObject(roomToOpen.Messages.GetAll().Select(roomContext.ToMessage));
 
 				roomUsers = JsonConvert.SerializeObject(roomToOpen.GetUsers().Select(id => new ChatUserContext<UserInfo, LabelEntry>(id, GetGameStatus().GamePlayerManager.GetPlayer(id.Nick))).Select(BuildChatUserRow));
 			}

@@ -245,7 +245,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         /// The own-message flag is set when the sender equals the current user name exactly, case
         /// included.
         /// </summary>
-        public ChatMessageDto<string, DateTime, string, bool, string> ToMessageTuple(ClientChatMessage message)
+        public ChatMessageDto<string, DateTime, string, bool, string> ToMessage(ClientChatMessage message)
         {
             return new ChatMessageDto<string, DateTime, string, bool, string>(message.Message.Sender, message.Date, this.Host.FormatChatMessage(message.Message), message.Message.Sender == this.Host.GameHost.GameSettings.UserName, this.RoomName);
         }
