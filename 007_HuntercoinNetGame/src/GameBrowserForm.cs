@@ -422,8 +422,8 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             // are typed as object because the fallback and the real score are different types.
             object firstColor = scores.Where(score => score.color == 0).Cast<object>().DefaultIfEmpty(empty).First();
             object secondColor = scores.Where(score => score.color == 1).Cast<object>().DefaultIfEmpty(empty).First();
-            object thirdColor = scores.Where(score => IsSecondColor(score)).Cast<object>().DefaultIfEmpty(empty).First();
-            object fourthColor = scores.Where(score => IsThirdColor(score)).Cast<object>().DefaultIfEmpty(empty).First();
+            object thirdColor = scores.Where(score => IsThirdColor(score)).Cast<object>().DefaultIfEmpty(empty).First();
+            object fourthColor = scores.Where(score => IsFourthColor(score)).Cast<object>().DefaultIfEmpty(empty).First();
 
             DisasterState<object, object, object, object, float, float, float, string, string, int, int, string> state =
                 new DisasterState<object, object, object, object, float, float, float, string, string, int, int, string>(
@@ -458,12 +458,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         return loot.amount;
     }
 
-    private static bool IsSecondColor(ColorScore<byte, int, float> score)
+    private static bool IsThirdColor(ColorScore<byte, int, float> score)
     {
         return score.color == 2;
     }
 
-    private static bool IsThirdColor(ColorScore<byte, int, float> score)
+    private static bool IsFourthColor(ColorScore<byte, int, float> score)
     {
         return score.color == 3;
     }
