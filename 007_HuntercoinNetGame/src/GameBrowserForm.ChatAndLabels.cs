@@ -316,8 +316,8 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		context.ImageBytes = null;
 		// The overlay is anchored to the half of the map opposite the hunter. For example, a
 		// hunter below the vertical middle gets a Top anchor, so the overlay does not cover it.
-		context.Route = ((context.Hunter.y > GameHost.MapController.GetMap().Height() / 2) ? HunterOverlayManager.VerticalAnchor.Top : HunterOverlayManager.VerticalAnchor.Bottom);
-		context.Map = ((context.Hunter.x > GameHost.MapController.GetMap().Width() / 2) ? HunterOverlayManager.HorizontalAnchor.Left : HunterOverlayManager.HorizontalAnchor.Right);
+		context.Vertical = ((context.Hunter.y > GameHost.MapController.GetMap().Height() / 2) ? HunterOverlayManager.VerticalAnchor.Top : HunterOverlayManager.VerticalAnchor.Bottom);
+		context.Horizontal = ((context.Hunter.x > GameHost.MapController.GetMap().Width() / 2) ? HunterOverlayManager.HorizontalAnchor.Left : HunterOverlayManager.HorizontalAnchor.Right);
 		// Send blocks until the UI thread has shown the overlay. The lock keeps concurrent orders
 		// from interleaving.
 		lock (this.syncLock)

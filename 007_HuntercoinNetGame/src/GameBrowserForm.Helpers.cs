@@ -36,10 +36,10 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             }
             try
             {
-                // Label data goes to the page as JSON, with colour, map and route lowercased so
+                // Label data goes to the page as JSON, with colour and anchors lowercased so
                 // the script receives stable spellings. The page paints the label into the view's
                 // surface; the script's result (two numbers) is not used, so it is not read.
-                this.Owner.GetLabelView().ExecuteJavascriptWithResult(string.Format(StringTable.GetString(-1916531122), JsonConvert.SerializeObject(new HunterLabel<string, string, string, string, string>(this.Hunter.FullName, this.Label, ((PlayerColor)this.Hunter.Player.color).ToString().ToLower(), this.Map.ToString().ToLower(), this.Route.ToString().ToLower()))));
+                this.Owner.GetLabelView().ExecuteJavascriptWithResult(string.Format(StringTable.GetString(-1916531122), JsonConvert.SerializeObject(new HunterLabel<string, string, string, string, string>(this.Hunter.FullName, this.Label, ((PlayerColor)this.Hunter.Player.color).ToString().ToLower(), this.Horizontal.ToString().ToLower(), this.Vertical.ToString().ToLower()))));
                 this.Owner.GetLabelView().GetLastError();
                 // The buffer holds 4 bytes per pixel, so a 256x64 surface needs 65,536 bytes.
                 this.ImageBytes = new byte[this.Owner.GetLabelSurface().Width * this.Owner.GetLabelSurface().Height * 4];
@@ -56,7 +56,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
                     MemoryStream memoryStream = new MemoryStream(this.ImageBytes);
                     try
                     {
-                        this.Owner.GameHost.AudioManager.AddOverlayTexture(this.Hunter, this.Owner.CropTexture(this.ImageBytes, this.Owner.GetLabelSurface().Width, this.Owner.GetLabelSurface().Height), this.Map, this.Route);
+                        this.Owner.GameHost.AudioManager.AddOverlayTexture(this.Hunter, this.Owner.CropTexture(this.ImageBytes, this.Owner.GetLabelSurface().Width, this.Owner.GetLabelSurface().Height), this.Horizontal, this.Vertical);
                     }
                     finally
                     {

@@ -738,8 +738,8 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 	private sealed partial class HunterLabelContext
 	{
 		public byte[] ImageBytes;
-		public HunterOverlayManager.VerticalAnchor Route;
-		public HunterOverlayManager.HorizontalAnchor Map;
+		public HunterOverlayManager.VerticalAnchor Vertical;
+		public HunterOverlayManager.HorizontalAnchor Horizontal;
 		public GameBrowserForm Owner;
 		public Hunter Hunter;
 		public string Label;
