@@ -277,8 +277,8 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		try
 		{
 			var text = e.Arguments[0].ToString();
-			var isTarget = bool.Parse(e.Arguments[1].ToString());
-			GetGameStatus().BotManager.SetTeamBehavioursEnabled(text, isTarget);
+			var enabled = bool.Parse(e.Arguments[1].ToString());
+			GetGameStatus().BotManager.SetTeamBehavioursEnabled(text, enabled);
 			UpdateTroops(false);
 		}
 		catch (Exception ex)
@@ -292,8 +292,8 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		try
 		{
 			var text = e.Arguments[0].ToString();
-			var isPatrol = bool.Parse(e.Arguments[1].ToString());
-			GetGameStatus().BotManager.SetHunterBehavioursEnabled(text, isPatrol);
+			var enabled = bool.Parse(e.Arguments[1].ToString());
+			GetGameStatus().BotManager.SetHunterBehavioursEnabled(text, enabled);
 			UpdateTroops(false);
 		}
 		catch (Exception ex)
@@ -336,7 +336,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		try
 		{
 			var text = e.Arguments[0].ToString();
-			var visibility = e.Arguments[1].ToString();
+			var message = e.Arguments[1].ToString();
 			var player = GetGameStatus().FindPlayer(text);
 			if (player == null)
 			{
@@ -353,7 +353,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 				else
 				{
 					string text2;
-					GameHost.DaemonHost.SetPlayerMessage(player, visibility, out text2);
+					GameHost.DaemonHost.SetPlayerMessage(player, message, out text2);
 					if (text2 == null)
 					{
 						e.Result = true;
