@@ -17,13 +17,13 @@ using TroopReport = TeamReport<bool, string, string, System.Collections.Generic.
 
 public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEventA>, IEventHandler<SelectionChangedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<ChatEventL>, IEventHandler
 {
-    public void UpdateTargetedHunters(bool c)
+    public void UpdateTargetedHunters(bool flag)
     {
         try
         {
             // The boolean is passed through to the page unchanged. The selected target name is
             // null when no target is selected. The path colour is sent as an RGB hex string.
-            CallFunction(StringTable.xd(-1916518745), StringTable.xd(-1916518703), new string[] { JsonConvert.SerializeObject(new TargetSelection<bool, string, IEnumerable<HunterRow>>(c, GetGameStatus().SelectedTarget?.FullName, GetGameStatus().TargetedHunterManager.GetTargets().Select(p => new Pair<TargetedHunter, Hunter>(p, p.Hunter)).Select(t => new HunterRow(t.Second.IsGeneral, t.Second.Player.color, t.Second.FullName, t.Second.loot, t.Second.Player.value, t.Second.Waypoints != null, t.First.BlocksToDestination, t.Second.Player.IsOwnPlayer, t.Second.Player.IsFriendlyPlayer ? t.Second.Player.FriendlyPlayerDetail.User : null, t.First.ShowPath, ColorExtensions.ToRgbHex(t.First.PathColor, true), t.Second.Player.poison, t.First.HasPending, t.First.PendingDestruct)))).ToString() });
+            CallFunction(StringTable.xd(-1916518745), StringTable.xd(-1916518703), new string[] { JsonConvert.SerializeObject(new TargetSelection<bool, string, IEnumerable<HunterRow>>(flag, GetGameStatus().SelectedTarget?.FullName, GetGameStatus().TargetedHunterManager.GetTargets().Select(p => new Pair<TargetedHunter, Hunter>(p, p.Hunter)).Select(t => new HunterRow(t.Second.IsGeneral, t.Second.Player.color, t.Second.FullName, t.Second.loot, t.Second.Player.value, t.Second.Waypoints != null, t.First.BlocksToDestination, t.Second.Player.IsOwnPlayer, t.Second.Player.IsFriendlyPlayer ? t.Second.Player.FriendlyPlayerDetail.User : null, t.First.ShowPath, ColorExtensions.ToRgbHex(t.First.PathColor, true), t.Second.Player.poison, t.First.HasPending, t.First.PendingDestruct)))).ToString() });
         }
         catch (Exception x)
         {
@@ -39,12 +39,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         return isRenderPending;
     }
 
-    public void SetRenderPending(bool c)
+    public void SetRenderPending(bool value)
     {
-        isRenderPending = c;
+        isRenderPending = value;
     }
 
-    public void UpdateTroops(bool c)
+    public void UpdateTroops(bool flag)
     {
         // While a render is pending the troop report is skipped entirely, not queued. The page
         // keeps its last data until a later call after SetRenderPending(false).
@@ -70,7 +70,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             var pending = GetGameStatus().PendingTransactionsManager.GetAll().Where(tag => IsBlockingState(tag));
             // The selection is deferred LINQ, so the pipeline above runs during serialization. Its
             // exceptions surface here and are logged by the catch.
-            CallFunction(StringTable.xd(-1916519077), StringTable.xd(-1916518703), new string[] { JsonConvert.SerializeObject(new TroopReport(c, GetGameStatus().MyTroopsManager.GetSelectedHunter()?.Hunter.Player.Name, GetGameStatus().MyTroopsManager.GetSelectedHunter()?.Hunter.FullName, hunters, pending.Select(tag => CreatePendingEntry(tag)))).ToString() });
+            CallFunction(StringTable.xd(-1916519077), StringTable.xd(-1916518703), new string[] { JsonConvert.SerializeObject(new TroopReport(flag, GetGameStatus().MyTroopsManager.GetSelectedHunter()?.Hunter.Player.Name, GetGameStatus().MyTroopsManager.GetSelectedHunter()?.Hunter.FullName, hunters, pending.Select(tag => CreatePendingEntry(tag)))).ToString() });
         }
         catch (Exception x)
         {
@@ -98,14 +98,14 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         return new HunterUpdatesPair<KeyValueTuple<TroopHunterPair, Hunter>, IEnumerable<MapItemCollection.MapItem>>(binding, binding.Key().GetUser().GetKey().playerQueuedUpdates.Where(query.IsSameName));
     }
 
-    public void ShowPlayerMessages(IList<Player> c, DateTime h)
+    public void ShowPlayerMessages(IList<Player> players, DateTime time)
     {
         try
         {
             // An empty or null list sends nothing, so the page keeps its previous messages. Every
-            // message in one call shares the same timestamp h.
-            if (c != null && c.Count > 0)
-                CallFunction(StringTable.xd(-1916519159), StringTable.xd(-1916519146), new string[] { JsonConvert.SerializeObject(c.Select(p => new TimedChatMessage<DateTime, byte, string, string>(h, p.color, p.Name, p.msg))).ToString() });
+            // message in one call shares the same timestamp time.
+            if (players != null && players.Count > 0)
+                CallFunction(StringTable.xd(-1916519159), StringTable.xd(-1916519146), new string[] { JsonConvert.SerializeObject(players.Select(p => new TimedChatMessage<DateTime, byte, string, string>(time, p.color, p.Name, p.msg))).ToString() });
         }
         catch (Exception x)
         {
@@ -113,11 +113,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    public void AddLogMessage(DateTime c, string h, string p, string t)
+    public void AddLogMessage(DateTime time, string kind, string message, string image)
     {
         try
         {
-            CallFunction(StringTable.xd(-1916519110), StringTable.xd(-1916518974), new string[] { JsonConvert.SerializeObject(new LogEntry<DateTime, string, string, string>(c, h, p, t)).ToString() });
+            CallFunction(StringTable.xd(-1916519110), StringTable.xd(-1916518974), new string[] { JsonConvert.SerializeObject(new LogEntry<DateTime, string, string, string>(time, kind, message, image)).ToString() });
         }
         catch (Exception x)
         {
@@ -257,12 +257,12 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    public void UpdateSelectedTarget(Hunter c)
+    public void UpdateSelectedTarget(Hunter hunter)
     {
         try
         {
             // A null hunter serializes as JSON null, which clears the selection on the page.
-            CallFunction(StringTable.xd(-1916519077), StringTable.xd(-1916519296), new string[] { JsonConvert.SerializeObject(c?.FullName) });
+            CallFunction(StringTable.xd(-1916519077), StringTable.xd(-1916519296), new string[] { JsonConvert.SerializeObject(hunter?.FullName) });
         }
         catch (Exception x)
         {
@@ -270,7 +270,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         }
     }
 
-    public void LoadLoginPage(string c)
+    public void LoadLoginPage(string message)
     {
         try
         {
@@ -282,7 +282,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
                 GameHost.GameSettings.UserName,
                 GameHost.GameSettings.RememberPassword ? AesStringCipher.Decrypt(GameHost.GameSettings.Password, GameHost.GameSettings.UserName.ToUpperInvariant(), StringTable.xd(-1916531773)) : string.Empty,
                 GameHost.GameSettings.RememberPassword,
-                c,
+                message,
                 GameHost.ErrorReporter.GetNews().Select(n => BuildNewsItem(n)))) });
         }
         catch (Exception x)
