@@ -223,7 +223,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         /// </summary>
         public bool IsHunterMarker(MapItemCollection.MapItem item)
         {
-            return item.Name == this.Source.Hunter.dlh.GetKey().Value.Name && item is MapItemCollection.MarkerItem;
+            return item.Name == this.Source.pathSource.updates.GetKey().Value.Name && item is MapItemCollection.MarkerItem;
         }
     }
 

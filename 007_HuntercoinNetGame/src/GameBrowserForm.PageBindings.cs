@@ -38,7 +38,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 	{
 		var context = new HunterSnapshotContext();
 		context.Source = row;
-		var queuedUpdates = context.Source.Hunter.dlh.GetKey().Key().GetUser().GetKey().playerQueuedUpdates;
+		var queuedUpdates = context.Source.pathSource.updates.GetKey().Key().GetUser().GetKey().playerQueuedUpdates;
 		return new HunterBehaviourFlag<HunterRow, bool>(context.Source, queuedUpdates.Exists(context.IsHunterMarker));
 	}
 
@@ -49,13 +49,13 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 	/// </summary>
 	private static TenItemTuple<byte, string, float, float, bool, bool, bool, int, string, PlayerDetails<bool, byte, string, int, bool, int, bool, bool, bool, int, bool, string, IEnumerable<IdNamePair<Guid, string>>, bool>> BuildPlayerSummary(HunterBehaviourFlag<HunterRow, bool> summary)
 	{
-		var entry = summary.dli;
-		var pair = entry.Hunter.dlh.GetKey();
+		var entry = summary.entry;
+		var pair = entry.pathSource.updates.GetKey();
 		var user = pair.Key().GetUser();
-		var player = user.GetKey().p.Player;
+		var player = user.GetKey().player.Player;
 		var userHunter = pair.Key().userHunter;
 		var hunter = pair.Value;
-		var queuedMove = entry.Hunter.queuedMove;
+		var queuedMove = entry.pathSource.queuedMove;
 
 		var title = string.Format(StringTable.xd(-1916523709), player.Name, player.Hunters.Count);
 		var totalLoot = player.Hunters.Sum(GetHunterLoot);

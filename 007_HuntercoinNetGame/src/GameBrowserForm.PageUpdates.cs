@@ -59,11 +59,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             var hunters = GetGameStatus().MyTroopsManager.GetUserPlayers()
                 .Select(player => new TroopInfo(player, player.QueuedUpdates.GetAllItems()))
                 .Select(troop => CreateTeamAssignment(troop))
-                .Select(entry => new TroopHunterPair(entry, entry.GetKey().p.UserHunters.First()))
+                .Select(entry => new TroopHunterPair(entry, entry.GetKey().player.UserHunters.First()))
                 .Select(pair => CreateHunterBinding(pair))
                 .Select(binding => CreateQueuedUpdates(binding))
                 .Select(updates => new QueuedPathSource(updates, updates.hunterQueuedUpdates.OfType<MapItemCollection.PathItem>().FirstOrDefault()))
-                .Select(source => new QueuedHunterBehaviour(source, source.dlh.GetKey().Key().GetUser().playerBehavioursInfo[source.dlh.GetKey().Value.FullName]))
+                .Select(source => new QueuedHunterBehaviour(source, source.updates.GetKey().Key().GetUser().playerBehavioursInfo[source.updates.GetKey().Value.FullName]))
                 .Select(behaviour => HasQueuedPlayerUpdate(behaviour))
                 .Select(flag => BuildPlayerSummary(flag));
             // Only pending transactions in a blocking state are reported alongside the troops.
@@ -80,7 +80,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
     private BehaviourEntry<TroopInfo, TeamBehaviourInfo> CreateTeamAssignment(TroopInfo troop)
     {
-        return new BehaviourEntry<TroopInfo, TeamBehaviourInfo>(troop, GetGameStatus().BotManager.GetTeamBehaviourInfo(troop.p.Player.Name));
+        return new BehaviourEntry<TroopInfo, TeamBehaviourInfo>(troop, GetGameStatus().BotManager.GetTeamBehaviourInfo(troop.player.Player.Name));
     }
 
     private static KeyValueTuple<TroopHunterPair, Hunter> CreateHunterBinding(TroopHunterPair pair)

@@ -3,13 +3,13 @@
 /// </summary>
 internal sealed class HunterBehaviourFlag<T0, T1>
 {
-    public HunterBehaviourFlag(T0 dli, T1 queuedDestruct)
+    public HunterBehaviourFlag(T0 entry, T1 queuedDestruct)
     {
-        this.dli = dli;
+        this.entry = entry;
         this.queuedDestruct = queuedDestruct;
     }
 
-    public T0 dli { get; }
+    public T0 entry { get; }
 
     public T1 queuedDestruct { get; }
 }

@@ -3,13 +3,13 @@
 /// </summary>
 internal sealed class HunterBehaviourPair<T0, T1>
 {
-    public HunterBehaviourPair(T0 Hunter, T1 hunterBehaviourInfo)
+    public HunterBehaviourPair(T0 pathSource, T1 hunterBehaviourInfo)
     {
-        this.Hunter = Hunter;
+        this.pathSource = pathSource;
         this.hunterBehaviourInfo = hunterBehaviourInfo;
     }
 
-    public T0 Hunter { get; }
+    public T0 pathSource { get; }
 
     public T1 hunterBehaviourInfo { get; }
 }

@@ -3,13 +3,13 @@
 /// </summary>
 internal sealed class HunterPathSource<T0, T1>
 {
-    public HunterPathSource(T0 dlh, T1 queuedMove)
+    public HunterPathSource(T0 updates, T1 queuedMove)
     {
-        this.dlh = dlh;
+        this.updates = updates;
         this.queuedMove = queuedMove;
     }
 
-    public T0 dlh { get; }
+    public T0 updates { get; }
 
     public T1 queuedMove { get; }
 }

@@ -3,13 +3,13 @@
 /// </summary>
 internal sealed class PlayerTroopInfo<T0, T1>
 {
-    public PlayerTroopInfo(T0 p, T1 playerQueuedUpdates)
+    public PlayerTroopInfo(T0 player, T1 playerQueuedUpdates)
     {
-        this.p = p;
+        this.player = player;
         this.playerQueuedUpdates = playerQueuedUpdates;
     }
 
-    public T0 p { get; }
+    public T0 player { get; }
 
     public T1 playerQueuedUpdates { get; }
 }
