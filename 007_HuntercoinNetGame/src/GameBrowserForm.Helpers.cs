@@ -598,7 +598,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 /// An immutable record of fourteen values with value equality. Two instances are equal only when
 /// every field is equal under its type's default comparer.
 /// </summary>
-internal sealed class PlayerDetails<T0, T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13>
+internal sealed class HunterDetails<T0, T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13>
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private readonly T0 isGeneralValue;
@@ -643,7 +643,7 @@ internal sealed class PlayerDetails<T0, T1, T2, T3, T4, T5, T6, T7, T8, T9, T10,
     private readonly T13 behavioursDisabledValue;
 
     [DebuggerHidden]
-    public PlayerDetails(T0 isGeneral, T1 color, T2 name, T3 enemiesNear, T4 isMoving, T5 pathLen, T6 isReady, T7 queuedDestruct, T8 queuedMove, T9 queuedPathLen, T10 showPath, T11 pathColor, T12 behaviours, T13 behavioursDisabled)
+    public HunterDetails(T0 isGeneral, T1 color, T2 name, T3 enemiesNear, T4 isMoving, T5 pathLen, T6 isReady, T7 queuedDestruct, T8 queuedMove, T9 queuedPathLen, T10 showPath, T11 pathColor, T12 behaviours, T13 behavioursDisabled)
     {
         this.isGeneralValue = isGeneral;
         this.colorValue = color;
@@ -811,7 +811,7 @@ internal sealed class PlayerDetails<T0, T1, T2, T3, T4, T5, T6, T7, T8, T9, T10,
     [DebuggerHidden]
     public override bool Equals(object obj)
     {
-        PlayerDetails<T0, T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13> other = obj as PlayerDetails<T0, T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13>;
+        HunterDetails<T0, T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13> other = obj as HunterDetails<T0, T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13>;
         return other != null && EqualityComparer<T0>.Default.Equals(this.isGeneralValue, other.isGeneralValue) && EqualityComparer<T1>.Default.Equals(this.colorValue, other.colorValue) && EqualityComparer<T2>.Default.Equals(this.nameValue, other.nameValue) && EqualityComparer<T3>.Default.Equals(this.enemiesNearValue, other.enemiesNearValue) && EqualityComparer<T4>.Default.Equals(this.isMovingValue, other.isMovingValue) && EqualityComparer<T5>.Default.Equals(this.pathLenValue, other.pathLenValue) && EqualityComparer<T6>.Default.Equals(this.isReadyValue, other.isReadyValue) && EqualityComparer<T7>.Default.Equals(this.queuedDestructValue, other.queuedDestructValue) && EqualityComparer<T8>.Default.Equals(this.queuedMoveValue, other.queuedMoveValue) && EqualityComparer<T9>.Default.Equals(this.queuedPathLenValue, other.queuedPathLenValue) && EqualityComparer<T10>.Default.Equals(this.showPathValue, other.showPathValue) && EqualityComparer<T11>.Default.Equals(this.pathColorValue, other.pathColorValue) && EqualityComparer<T12>.Default.Equals(this.behavioursValue, other.behavioursValue) && EqualityComparer<T13>.Default.Equals(this.behavioursDisabledValue, other.behavioursDisabledValue);
     }
 

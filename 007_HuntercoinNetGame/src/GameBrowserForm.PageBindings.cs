@@ -47,7 +47,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 	/// fields and the inner one holds hunter-level fields. Selectors are cached in static fields on
 	/// first use.
 	/// </summary>
-	private static TenItemTuple<byte, string, float, float, bool, bool, bool, int, string, PlayerDetails<bool, byte, string, int, bool, int, bool, bool, bool, int, bool, string, IEnumerable<IdNamePair<Guid, string>>, bool>> BuildPlayerSummary(HunterBehaviourFlag<HunterRow, bool> summary)
+	private static TenItemTuple<byte, string, float, float, bool, bool, bool, int, string, HunterDetails<bool, byte, string, int, bool, int, bool, bool, bool, int, bool, string, IEnumerable<IdNamePair<Guid, string>>, bool>> BuildPlayerSummary(HunterBehaviourFlag<HunterRow, bool> summary)
 	{
 		var entry = summary.entry;
 		var pair = entry.pathSource.updates.GetKey();
@@ -61,7 +61,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		var totalLoot = player.Hunters.Sum(GetHunterLoot);
 		var behaviours = entry.hunterBehaviourInfo.AssignedBehaviours;
 
-		var details = new PlayerDetails<bool, byte, string, int, bool, int, bool, bool, bool, int, bool, string, IEnumerable<IdNamePair<Guid, string>>, bool>(
+		var details = new HunterDetails<bool, byte, string, int, bool, int, bool, bool, bool, int, bool, string, IEnumerable<IdNamePair<Guid, string>>, bool>(
 			hunter.IsGeneral,
 			player.color,
 			hunter.FullName,
@@ -77,7 +77,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 			behaviours.Select(ToIdNamePair),
 			!entry.hunterBehaviourInfo.BehavioursEnabled);
 
-		return new TenItemTuple<byte, string, float, float, bool, bool, bool, int, string, PlayerDetails<bool, byte, string, int, bool, int, bool, bool, bool, int, bool, string, IEnumerable<IdNamePair<Guid, string>>, bool>>(
+		return new TenItemTuple<byte, string, float, float, bool, bool, bool, int, string, HunterDetails<bool, byte, string, int, bool, int, bool, bool, bool, int, bool, string, IEnumerable<IdNamePair<Guid, string>>, bool>>(
 			player.color,
 			title,
 			totalLoot,
