@@ -62,7 +62,7 @@ public sealed class FileDialogHelper {
   private DialogResult dialogResult;
 
   public FileDialogHelper()
-    : this((Form) null) { }
+    : this(null) { }
 
   public FileDialogHelper(Form form) {
     Owner = form;
@@ -148,7 +148,7 @@ public sealed class FileDialogHelper {
     // Common dialogs need a single-threaded apartment, so this must be set before the thread
     // starts.
     dialogThread.SetApartmentState(System.Threading.ApartmentState.STA);
-    dialogThread.Start((object) filter);
+    dialogThread.Start(filter);
     dialogThread.Join();
     return dialogResult;
   }
@@ -161,11 +161,11 @@ public sealed class FileDialogHelper {
       Owner.Invoke(new Action(() => ShowDialogCore(filter)));
       return;
     }
-    dialogResult = Dialog.ShowDialog((IWin32Window) Owner);
+    dialogResult = Dialog.ShowDialog(Owner);
     // Handlers are read from the field at raise time, so a handler removed concurrently may still
     // be skipped or called.
     if (fileSelected == null)
       return;
-    fileSelected((object) this, new FileDialogHelper.FileSelectedEventArgs(filter as string, dialogResult, Dialog.FileNames));
+    fileSelected(this, new FileDialogHelper.FileSelectedEventArgs(filter as string, dialogResult, Dialog.FileNames));
   }
 }

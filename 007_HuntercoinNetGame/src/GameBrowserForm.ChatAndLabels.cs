@@ -328,10 +328,10 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 	private Texture2D CropTexture(byte[] pixels, int width, int height)
 	{
-		int left = 2147483647;
-		int right = -2147483648;
-		int top = 2147483647;
-		int bottom = -2147483648;
+		int left = int.MaxValue;
+		int right = int.MinValue;
+		int top = int.MaxValue;
+		int bottom = int.MinValue;
 		bool found = false;
 		// The scan runs column by column from the left. The first column with any non-transparent
 		// pixel sets left.

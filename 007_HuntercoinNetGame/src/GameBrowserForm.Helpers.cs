@@ -62,7 +62,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
                     {
                         if (memoryStream != null)
                         {
-                            ((IDisposable)memoryStream).Dispose();
+                            memoryStream.Dispose();
                         }
                     }
                 }
@@ -204,7 +204,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             jSObject.Bind(StringTable.GetString(-1916530760), true, new JavascriptMethodEventHandler((object methodSender, JavascriptMethodEventArgs methodArgs) => { }));
             if (jSObject != null)
             {
-                ((IDisposable)jSObject).Dispose();
+                jSObject.Dispose();
             }
         }
     }
@@ -369,7 +369,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             {
                 if (manifestResourceStream != null)
                 {
-                    ((IDisposable)manifestResourceStream).Dispose();
+                    manifestResourceStream.Dispose();
                 }
             }
             IntPtr intPtr = IntPtr.Zero;

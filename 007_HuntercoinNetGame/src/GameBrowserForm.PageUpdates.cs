@@ -162,7 +162,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
                     // percentage. At distance 1440 it is 0. At 11440, 10000 blocks later, it is
                     // about 63. At 17280 it is about 79, and the branch below then jumps straight
                     // to 100.
-                    i = (int)Math.Round((1d - Math.Pow(0.9999, (double)(distance - 1440f))) * 100d);
+                    i = (int)Math.Round((1d - Math.Pow(0.9999, distance - 1440f)) * 100d);
                 }
                 else if (distance > 17280f && currentBlockNumber > 255000)
                 {
@@ -173,7 +173,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
             // The version reported is the assembly version of the GameHost type's assembly.
             CallFunction(StringTable.xd(-1916518431), StringTable.xd(-1916519028), new string[] { JsonConvert.SerializeObject(new GameStatusReport<string, int, int, DateTime, DateTime, float, string, DateTime, int, int, int>(
-                ((object)GameHost).GetType().Assembly.GetName().Version.ToString(),
+                GameHost.GetType().Assembly.GetName().Version.ToString(),
                 GetGameStatus().ConnectionsCount,
                 currentBlockNumber,
                 GetGameStatus().LastBlockDate,

@@ -49,7 +49,7 @@ public sealed class PendingNameUpdate
         return this.hasValue;
     }
 
-    protected void SetHasValue(bool value)
+    private void SetHasValue(bool value)
     {
         this.hasValue = value;
     }
@@ -59,7 +59,7 @@ public sealed class PendingNameUpdate
         return this.hasList;
     }
 
-    protected void SetHasList(bool value)
+    private void SetHasList(bool value)
     {
         this.hasList = value;
     }
