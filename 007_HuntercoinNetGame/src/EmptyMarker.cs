@@ -29,7 +29,6 @@ internal sealed class EmptyMarker
     [DebuggerHidden]
     public override int GetHashCode()
     {
-        int num = 0;
-        return num;
+        return 0;
     }
 };

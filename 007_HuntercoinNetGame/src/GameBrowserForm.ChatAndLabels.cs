@@ -472,15 +472,14 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 	public bool TargetHunter(string name)
 	{
-		string text = name;
-		Hunter hunter = this.GetGameStatus().FindHunter(text);
+		Hunter hunter = this.GetGameStatus().FindHunter(name);
 		if(hunter != null)
 		{
 			this.GetGameStatus().SetAsTarget(hunter);
 			this.UpdateTargetedHunters(true);
 			return true;
 		}
-		this.LogError("Watch player", string.Format("Hunter '{0}' does not exist.", text), null);
+		this.LogError("Watch player", string.Format("Hunter '{0}' does not exist.", name), null);
 		return false;
 	}
 

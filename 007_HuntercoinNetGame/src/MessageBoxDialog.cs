@@ -30,8 +30,7 @@ public sealed class MessageBoxDialog : Dialog
         iconImage = new TomShane.Neoforce.Controls.ImageBox(Manager);
         iconImage.Init();
         // Any other icon value leaves the image box empty.
-        DialogIcon t = icon;
-        switch (t)
+        switch (icon)
         {
             case DialogIcon.Information:
                 iconImage.Image = Manager.Skin.Images[StringTable.xd(-1916494060)].Resource;
