@@ -501,9 +501,9 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		return this.isPointerOverPage && base.Enabled;
 	}
 
-	private void SetPointerOverPage(bool ready)
+	private void SetPointerOverPage(bool value)
 	{
-		this.isPointerOverPage = ready;
+		this.isPointerOverPage = value;
 	}
 
 	public ClientGameStatus GetGameStatus()

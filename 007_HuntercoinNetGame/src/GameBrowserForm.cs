@@ -67,8 +67,8 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
         if (e.Arguments.Length < 2)
             return;
 
-        // The window counts as hidden when the point passed from script is not visible; fewer than
-        // two arguments leave the previous state unchanged.
+        // The pointer counts as over the page when the point passed from script is not visible;
+        // fewer than two arguments leave the previous state unchanged.
         isPointerOverPage = !IsPointVisible((int)e.Arguments[0], (int)e.Arguments[1]);
     }
 
