@@ -211,13 +211,13 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 		{
 			try
 			{
-				int w = (int)e.Arguments[0];
-				int h = (int)e.Arguments[1];
+				int x = (int)e.Arguments[0];
+				int width = (int)e.Arguments[1];
 				if (GameHost.WorldScreen != null)
 				{
-					// Only X and Height-like fields come from the page. Y and Height are kept from
+					// Only X and Width come from the page. Y and Height are kept from
 					// the current viewport, so the page resizes just one axis.
-					GameHost.WorldScreen.SetViewport(new Viewport(w, GameHost.WorldScreen.GetViewport().Y, h, GameHost.WorldScreen.GetViewport().Height));
+					GameHost.WorldScreen.SetViewport(new Viewport(x, GameHost.WorldScreen.GetViewport().Y, width, GameHost.WorldScreen.GetViewport().Height));
 				}
 			}
 			catch (Exception ex)
