@@ -3,13 +3,13 @@
 /// </summary>
 internal sealed class PositionMove<T1, T2>
 {
-    public PositionMove(T1 p, T2 move)
+    public PositionMove(T1 pendingName, T2 move)
     {
-        this.P = p;
+        this.PendingName = pendingName;
         this.Move = move;
     }
 
-    public T1 P { get; }
+    public T1 PendingName { get; }
 
     public T2 Move { get; }
 }
