@@ -5,11 +5,6 @@ using Mithril.Core.EventAggregator;
 using HuntercoinNetGame.Entity;
 using Microsoft.Xna.Framework;
 
-public sealed class GameStatusEvent : EventBase<ClientGameStatus> {
-	public GameStatusEvent(ClientGameStatus status) : base(status) {
-	}
-}
-
 public sealed class HunterManager {
 	public HunterManager(ClientGameStatus gameStatus, HuntGrid grid, PathOverlayComponent pathOverlay, ClientStates clientStates, AlarmSoundPlayer alarmPlayer) {
 		this.gameStatus = gameStatus;
@@ -216,16 +211,5 @@ public sealed class HunterManager {
 		if (GetSelectedHunter() != null) {
 			SetSelectedHunter(FindHunterByName(GetSelectedHunter().Hunter.FullName));
 		}
-	}
-}
-
-public static class TimeSpanExtensions {
-	private static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-	/// <summary>
-	/// Treats the span as seconds after 1970-01-01. For example, 86400 seconds gives 1970-01-02.
-	/// The DateTime kind is Unspecified.
-	/// </summary>
-	public static DateTime ToDateTime(this TimeSpan span) {
-		return UnixEpoch.AddSeconds(span.TotalSeconds);
 	}
 }

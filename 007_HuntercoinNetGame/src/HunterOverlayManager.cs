@@ -9,56 +9,6 @@ using System.IO;
 using System.Linq;
 
 /// <summary>
-/// Built from a server response that must contain "message" and "code"; a missing key or
-/// non-numeric code makes the constructor throw.
-/// </summary>
-public sealed class ServerException : Exception {
-    private int _errorCode;
-
-    public ServerException(JObject response) : base(response["message"].ToString()) {
-        SetErrorCode((int)response["code"]);
-    }
-
-    public int GetErrorCode() {
-        return _errorCode;
-    }
-
-    protected void SetErrorCode(int code) {
-        _errorCode = code;
-    }
-
-    public string GetMessageText() {
-        return Message;
-    }
-}
-
-public static class EnumerableExtensions {
-    /// <summary>
-    /// Elements are removed when the predicate says they match an element of second.
-    /// Enumerable.Except also drops duplicates within first.
-    /// </summary>
-    public static IEnumerable<TSource> ExceptByPredicate<TSource>(this IEnumerable<TSource> first, IEnumerable<TSource> second, Func<TSource, TSource, bool> comparer) {
-        return System.Linq.Enumerable.Except(first, second, new DelegateEqualityComparer<TSource>(comparer));
-    }
-}
-
-public sealed class PlayerEvent : EventBase<HunterCoordinator> {
-    private UserPlayer _player;
-
-    public PlayerEvent(HunterCoordinator sender, UserPlayer player) : base(sender) {
-        SetPlayer(player);
-    }
-
-    public UserPlayer GetPlayer() {
-        return _player;
-    }
-
-    private void SetPlayer(UserPlayer p) {
-        _player = p;
-    }
-}
-
-/// <summary>
 /// Holds one HunterOverlay per hunter name and ages their images about once a second. The lists are
 /// guarded by SyncLock, so overlays may be added from other threads.
 /// </summary>
