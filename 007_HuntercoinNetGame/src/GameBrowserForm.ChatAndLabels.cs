@@ -16,7 +16,7 @@ using Mithril.Core.EventAggregator;
 using Newtonsoft.Json;
 using Color = Microsoft.Xna.Framework.Color;
 
-public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEventA>, IEventHandler<SelectionChangedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<ChatEventL>, IEventHandler
+public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEventA>, IEventHandler<SelectionChangedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
 {
 	private void PushChatUsers(object sender, ChatClient.GetUserListEventArgs e)
 	{
@@ -628,7 +628,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		this.eventPublisher.FromAny().Where<ChatEventI>().Notify(this);
 		this.eventPublisher.FromAny().Where<NamedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<FirstTextEvent>().Notify(this);
-		this.eventPublisher.FromAny().Where<ChatEventL>().Notify(this);
+		this.eventPublisher.FromAny().Where<SelectedHunterChangedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<ChatEventA>().Notify(this);
 		this.eventPublisher.FromAny().Where<SelectionChangedEvent>().Notify(this);
 	}
@@ -680,7 +680,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 	}
 
-	public void Handle(ChatEventL e)
+	public void Handle(SelectedHunterChangedEvent e)
 	{
 	}
 

@@ -27,7 +27,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 	Mithril.Core.EventAggregator.IEventHandler<ChatEventI>,
 	Mithril.Core.EventAggregator.IEventHandler<NamedEvent>,
 	Mithril.Core.EventAggregator.IEventHandler<FirstTextEvent>,
-	Mithril.Core.EventAggregator.IEventHandler<ChatEventL>,
+	Mithril.Core.EventAggregator.IEventHandler<SelectedHunterChangedEvent>,
 	Mithril.Core.EventAggregator.IEventHandler
 {
 	/// <summary>

@@ -32,11 +32,11 @@ public sealed class HunterManager {
 		return selectedHunter;
 	}
 	private void SetSelectedHunter(UserHunter hunter) {
-		// A ChatEventL is published on every call. The changed flag tells listeners whether the
+		// A SelectedHunterChangedEvent is published on every call. The changed flag tells listeners whether the
 		// reference actually differs.
 		bool changed = !object.ReferenceEquals(selectedHunter, hunter);
 		selectedHunter = hunter;
-		publishers.Publish<ChatEventL>(new ChatEventL(this, selectedHunter, changed));
+		publishers.Publish<SelectedHunterChangedEvent>(new SelectedHunterChangedEvent(this, selectedHunter, changed));
 	}
 	public List<UserPlayer> GetUserPlayers() {
 		return userPlayers;

@@ -4,12 +4,12 @@ using Mithril.Core.EventAggregator;
 /// <summary>
 /// Event payload that cannot be changed after it is constructed.
 /// </summary>
-public sealed class ChatEventL : EventBase<HunterManager> {
+public sealed class SelectedHunterChangedEvent : EventBase<HunterManager> {
 	private UserHunter hunter;
-	private bool active;
-	public ChatEventL(HunterManager value, UserHunter hunter, bool active) : base(value) {
+	private bool changed;
+	public SelectedHunterChangedEvent(HunterManager value, UserHunter hunter, bool changed) : base(value) {
 		SetUserHunter(hunter);
-		SetActive(active);
+		SetChanged(changed);
 	}
 
 	public UserHunter GetUserHunter()
@@ -22,13 +22,13 @@ public sealed class ChatEventL : EventBase<HunterManager> {
 		hunter = value;
 	}
 
-	public bool IsActive()
+	public bool IsChanged()
 	{
-		return active;
+		return changed;
 	}
 
-	private void SetActive(bool value)
+	private void SetChanged(bool value)
 	{
-		active = value;
+		changed = value;
 	}
 }
