@@ -335,7 +335,7 @@ using System.Text.RegularExpressions;
 
 
 
-            ServerControl.OpenCurrentDirectory();
+            FileHelpers.OpenCurrentDirectory();
 
 
 

@@ -1,5 +1,5 @@
 /// <summary>
-/// Settings that ServerControl.LoadFromFile reads back; an interface, so that it can stand beside
+/// Settings that FileHelpers.LoadFromFile reads back; an interface, so that it can stand beside
 /// the class constraint there.
 /// </summary>
 public interface SettingsBase

@@ -96,7 +96,7 @@ namespace HuntercoinNetGame.Entity
             HuntercoinSettings settings = null;
             try
             {
-                settings = ServerControl.LoadFromFile<HuntercoinSettings>(screenManager, FILE_NAME);
+                settings = FileHelpers.LoadFromFile<HuntercoinSettings>(screenManager, FILE_NAME);
             }
             catch (Exception exception)
             {
@@ -116,7 +116,7 @@ namespace HuntercoinNetGame.Entity
 
         public void Save()
         {
-            ServerControl.SaveToFile<HuntercoinSettings>(this._screenManager, FILE_NAME, this);
+            FileHelpers.SaveToFile<HuntercoinSettings>(this._screenManager, FILE_NAME, this);
         }
 
         /// <summary>

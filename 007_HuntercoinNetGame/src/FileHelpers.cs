@@ -8,7 +8,7 @@ using System.Runtime.Serialization;
 /// <summary>
 /// Helpers for file system control
 /// </summary>
-public static class ServerControl
+public static class FileHelpers
 {
 	public static void SaveToFile<T>(MainGame game, string path, T value)
 	{
