@@ -482,7 +482,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 	}
 
 	public void Handle(HunterPendingEvent message) {
-		var pending = message.GetSession();
+		var pending = message.GetPendingUpdate();
 		behavioursManager.NewPendingMoveArrived(new HuntercoinME.Behaviour.SDK.Model.PendingNameUpdate(pending.GetSource().txid, pending.GetFullName(), pending.HasValue(), pending.ToCoordinates(message.GetHunter().x, message.GetHunter().y)));
 	}
 

@@ -6,31 +6,31 @@ using Mithril.Core.EventAggregator;
 /// Event payload whose setters are private, so its values are fixed once it is constructed.
 /// </summary>
 public sealed class HunterPendingEvent : EventBase<ClientGameStatus> {
-	private PendingNameUpdate session;
-	private Hunter currentPlayer;
-	public HunterPendingEvent(ClientGameStatus status, PendingNameUpdate session, Hunter currentPlayer) : base(status) {
-		SetSession(session);
-		SetHunter(currentPlayer);
+	private PendingNameUpdate pendingUpdate;
+	private Hunter hunter;
+	public HunterPendingEvent(ClientGameStatus status, PendingNameUpdate pendingUpdate, Hunter hunter) : base(status) {
+		SetPendingUpdate(pendingUpdate);
+		SetHunter(hunter);
 	}
 
-	public PendingNameUpdate GetSession()
+	public PendingNameUpdate GetPendingUpdate()
 	{
-		return session;
+		return pendingUpdate;
 	}
 
-	private void SetSession(PendingNameUpdate value)
+	private void SetPendingUpdate(PendingNameUpdate value)
 	{
-		session = value;
+		pendingUpdate = value;
 	}
 
 	public Hunter GetHunter()
 	{
-		return currentPlayer;
+		return hunter;
 	}
 
 	private void SetHunter(Hunter value)
 	{
-		currentPlayer = value;
+		hunter = value;
 	}
 }
 #endregion
