@@ -36,7 +36,7 @@ public class GameScene
     /// Update the state.
     /// </summary>
     /// <param name="gameTime">GameTime.</param>
-    public virtual void Update2(GameTime gameTime)
+    public virtual void Update(GameTime gameTime)
     {
     }
 

@@ -74,7 +74,7 @@ public sealed class GameScreen : GameScene
         RemoveCoin();
     }
 
-    public override void Update2(GameTime gameTime)
+    public override void Update(GameTime gameTime)
     {
         this.lightField.Update(gameTime);
 

@@ -1096,10 +1096,10 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         base.UnloadContent();
     }
 
-    public override void Update2(GameTime gameTime)
+    public override void Update(GameTime gameTime)
     {
         camera.Update(gameTime);
-        base.Update2(gameTime);
+        base.Update(gameTime);
     }
 
     public override void Draw(GameTime gameTime)

@@ -589,7 +589,7 @@ public sealed class MainGame : Game,
 				// scene still gets input after the scene below it.
 				for (int i = TOP; i < GameLayers.Count; i++)
 				{
-					GameLayers[i].Update2(gameTime);
+					GameLayers[i].Update(gameTime);
 				}
 			} catch (Exception ex) {
 				// Layer update failures are logged here and do not reach the outer handler, so GUI
