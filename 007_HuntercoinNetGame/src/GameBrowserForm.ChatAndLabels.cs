@@ -462,7 +462,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			{
 				path.Thickness = 4f;
 				path.Label = tag;
-				GameHost.ConnectionManager.AddPath(path);
+				GameHost.PathOverlay.AddPath(path);
 			}
 			return true;
 		}

@@ -283,17 +283,17 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 						// replaces this path instead of adding another.
 						path.Thickness = 4f;
 						path.Label = label;
-						GameHost.ConnectionManager.AddPath(path);
+						GameHost.PathOverlay.AddPath(path);
 					}
 					else
 					{
-						GameHost.ConnectionManager.RemovePathsNamed(label);
+						GameHost.PathOverlay.RemovePathsNamed(label);
 					}
 					GameHost.WorldScreen.ShowHunterSelection(hunter);
 				}
 				else
 				{
-					GameHost.ConnectionManager.RemovePathsNamed(label);
+					GameHost.PathOverlay.RemovePathsNamed(label);
 				}
 			}
 			catch (Exception ex)

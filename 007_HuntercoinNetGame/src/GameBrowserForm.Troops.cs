@@ -608,7 +608,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		try
 		{
 			var num = (int)e.Arguments[0];
-			var overlay = GameHost.ConnectionManager;
+			var overlay = GameHost.PathOverlay;
 			int? argument;
 			// The value 50 is passed to the overlay as null; every other value is passed through
 			// unchanged.
@@ -872,14 +872,14 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			// A null cell clears the "HuntersDrained" paths and sends no tooltip.
 			if (cell == null)
 			{
-				GameHost.ConnectionManager.RemovePathsNamed("HuntersDrained");
+				GameHost.PathOverlay.RemovePathsNamed("HuntersDrained");
 				return;
 			}
 			// An empty cell clears the paths as well but still sends a tooltip, with an empty
 			// hunter list.
 			if (cell.Hunters.Count == 0)
 			{
-				GameHost.ConnectionManager.RemovePathsNamed("HuntersDrained");
+				GameHost.PathOverlay.RemovePathsNamed("HuntersDrained");
 			}
 			var lootUsage = cell.LootValue;
 			var s = cell.GetY();

@@ -50,7 +50,7 @@ public sealed class MainGame : Game,
 	public ClientStates DaemonHost;
 	public PlayerSession ErrorReporter;
 	public MapComponent MapController;
-	public PathOverlayComponent ConnectionManager;
+	public PathOverlayComponent PathOverlay;
 	public FpsCounter ChatPanel;
 	public AnimationManager TimerService;
 	public ClientGameStatus GameStatus;
@@ -434,7 +434,7 @@ public sealed class MainGame : Game,
 		MapController = new MapComponent(this);
 		// The number 3 is passed through unchanged. Its meaning is set by AnimationManager.
 		TimerService = new AnimationManager(this, 3);
-		ConnectionManager = new PathOverlayComponent(this);
+		PathOverlay = new PathOverlayComponent(this);
 		AudioManager = new HunterOverlayManager(this);
 
 		PauseMenu = new CursorOverlay(this);
@@ -472,7 +472,7 @@ public sealed class MainGame : Game,
 		Components.Add(ErrorReporter);
 		Components.Add(MapController);
 		Components.Add(TimerService);
-		Components.Add(ConnectionManager);
+		Components.Add(PathOverlay);
 		Components.Add(AudioManager);
 		Components.Add(DebugWindow);
 		Components.Add(PauseMenu);

@@ -71,7 +71,7 @@ namespace Tests.Game
         private PathVisualizer CallAndFind(string label, string method, params JSValue[] arguments)
         {
             WebCore.InvokeBoundMethod(method, arguments);
-            return this.f.Game.ConnectionManager.FindPathNamed(label);
+            return this.f.Game.PathOverlay.FindPathNamed(label);
         }
     }
 }

@@ -36,14 +36,14 @@ namespace Tests.Game
             // The page names a target by the full name it was sent.
             string name = this.f.OnUi(() => this.f.Status.TargetedHunterManager.GetTargets().Single().Hunter.FullName);
             string label = TargetedHunter.PATH_PREFIX + name;
-            Assert.Equal(Color.Aqua, this.f.OnUi(() => this.f.Game.ConnectionManager.FindPathNamed(label)?.Tint));
+            Assert.Equal(Color.Aqua, this.f.OnUi(() => this.f.Game.PathOverlay.FindPathNamed(label)?.Tint));
 
             this.f.Call(SetPathColor, name, "#FF0000");
-            Assert.Equal(Color.Red, this.f.OnUi(() => this.f.Game.ConnectionManager.FindPathNamed(label)?.Tint));
+            Assert.Equal(Color.Red, this.f.OnUi(() => this.f.Game.PathOverlay.FindPathNamed(label)?.Tint));
             this.f.Call(SetShowPath, name, false);
-            Assert.Null(this.f.OnUi(() => this.f.Game.ConnectionManager.FindPathNamed(label)));
+            Assert.Null(this.f.OnUi(() => this.f.Game.PathOverlay.FindPathNamed(label)));
             this.f.Call(SetShowPath, name, true);
-            Assert.Equal(Color.Red, this.f.OnUi(() => this.f.Game.ConnectionManager.FindPathNamed(label)?.Tint));
+            Assert.Equal(Color.Red, this.f.OnUi(() => this.f.Game.PathOverlay.FindPathNamed(label)?.Tint));
             Assert.Equal("Ruby.1", this.f.OnUi(() =>
             {
                 Awesomium.Core.WebCore.InvokeBoundMethod(SelectTarget, "Ruby.1");
@@ -54,7 +54,7 @@ namespace Tests.Game
             this.f.Call(RemoveTarget, "Ruby.1");
             this.f.WaitForScript(mark, "-1916518745", "\"hunters\":[]");
             Assert.Empty(this.f.OnUi(() => this.f.Status.TargetedHunterManager.GetTargets().ToList()));
-            Assert.Null(this.f.OnUi(() => this.f.Game.ConnectionManager.FindPathNamed(label)));
+            Assert.Null(this.f.OnUi(() => this.f.Game.PathOverlay.FindPathNamed(label)));
         }
 
         /// <summary>Every hunter's full name is the same hidden-format text here, so targets are told apart by player and hunter name.</summary>

@@ -80,7 +80,7 @@ namespace HuntercoinNetGame.Entity
                                 targetedHunter.HasPending = true;
                                 if (move.HasList())
                                 {
-                                    this._screenManager.ConnectionManager.AddPath(this.PendingTrackerManager.CreateRoute(this.GameStatus.RoundNumber, this._screenManager.WorldScreen.Fog, hunter, move, this._StartPendingPathFromNextHunterPosition));
+                                    this._screenManager.PathOverlay.AddPath(this.PendingTrackerManager.CreateRoute(this.GameStatus.RoundNumber, this._screenManager.WorldScreen.Fog, hunter, move, this._StartPendingPathFromNextHunterPosition));
                                 }
                                 if (move.HasValue())
                                 {
@@ -124,7 +124,7 @@ namespace HuntercoinNetGame.Entity
                 {
                     if (update.HasList())
                     {
-                        this._screenManager.ConnectionManager.RemovePathsNamed(PendingNameSyncer.BuildLabel(update.GetFullName()));
+                        this._screenManager.PathOverlay.RemovePathsNamed(PendingNameSyncer.BuildLabel(update.GetFullName()));
                     }
                     TargetedHunter hunter = this.TargetedHunterManager.FindByName(update.GetFullName());
                     if (hunter != null)
@@ -212,7 +212,7 @@ namespace HuntercoinNetGame.Entity
                     this.DrawAllTargetPendingPaths();
                     return;
                 }
-                this._screenManager.ConnectionManager.RemovePathsOfKind(PathVisualizer.PathViewMode.Pending);
+                this._screenManager.PathOverlay.RemovePathsOfKind(PathVisualizer.PathViewMode.Pending);
             }
         }
 
@@ -229,9 +229,9 @@ namespace HuntercoinNetGame.Entity
         public override void Initialize()
         {
             this.PendingTrackerManager.Initialize(this, this._screenManager.DaemonHost);
-            this.TargetedHunterManager = new TargetedHunterTracker(this._screenManager.MapController.GetMap(), this._screenManager.ConnectionManager, this.PendingTrackerManager);
-            this.MyTroopsManager = new HunterCoordinator(this._screenManager.MapController.GetMap(), this._screenManager.ConnectionManager, this._screenManager.DaemonHost, this._screenManager.MenuScreen);
-            this.FriendlyTroopsManager = new HunterManager(this, this._screenManager.MapController.GetMap(), this._screenManager.ConnectionManager, this._screenManager.DaemonHost, this._screenManager.MenuScreen);
+            this.TargetedHunterManager = new TargetedHunterTracker(this._screenManager.MapController.GetMap(), this._screenManager.PathOverlay, this.PendingTrackerManager);
+            this.MyTroopsManager = new HunterCoordinator(this._screenManager.MapController.GetMap(), this._screenManager.PathOverlay, this._screenManager.DaemonHost, this._screenManager.MenuScreen);
+            this.FriendlyTroopsManager = new HunterManager(this, this._screenManager.MapController.GetMap(), this._screenManager.PathOverlay, this._screenManager.DaemonHost, this._screenManager.MenuScreen);
             this.BotManager = new GameBehaviourService(this._screenManager, this);
             this.BotManager.InitializeBehaviours();
             // Starts the pending tracker with 0x1388, which is 5000.
@@ -403,7 +403,7 @@ namespace HuntercoinNetGame.Entity
                         this.SelectedTarget = this.CrownHolder;
                     }
                     MainGame.Log.Debug(StringTable.xd(-1916505321));
-                    this._screenManager.ConnectionManager.PruneFinishedPaths();
+                    this._screenManager.PathOverlay.PruneFinishedPaths();
                     MainGame.Log.Debug(StringTable.xd(-1916505289));
                     sideWindow.RefreshPanel();
                     MainGame.Log.Debug(StringTable.xd(-1916505133));
@@ -440,7 +440,7 @@ namespace HuntercoinNetGame.Entity
         {
             this.SelectedTarget = null;
             // The target's drawn route is removed by label before the target is dropped.
-            this._screenManager.ConnectionManager.RemovePathsNamed(PendingNameSyncer.BuildLabel(target.FullName));
+            this._screenManager.PathOverlay.RemovePathsNamed(PendingNameSyncer.BuildLabel(target.FullName));
             this.TargetedHunterManager.RemoveTarget(target);
             this.RefreshTargetPendingPaths();
         }
@@ -551,7 +551,7 @@ namespace HuntercoinNetGame.Entity
                 {
                     if (move.HasList())
                     {
-                        this._screenManager.ConnectionManager.AddPath(this.PendingTrackerManager.CreateRoute(num, this._screenManager.WorldScreen.Fog, hunter.Hunter, move, this._StartPendingPathFromNextHunterPosition));
+                        this._screenManager.PathOverlay.AddPath(this.PendingTrackerManager.CreateRoute(num, this._screenManager.WorldScreen.Fog, hunter.Hunter, move, this._StartPendingPathFromNextHunterPosition));
                     }
                     hunter.PendingDestruct = move.HasValue();
                     hunter.HasPending = true;
