@@ -51,7 +51,7 @@ public sealed class MainGame : Game,
 	public PlayerSession ErrorReporter;
 	public MapComponent MapController;
 	public PathOverlayComponent PathOverlay;
-	public FpsCounter ChatPanel;
+	public FpsCounter FpsCounter;
 	public AnimationManager TimerService;
 	public ClientGameStatus GameStatus;
 	public AlarmSoundPlayer MenuScreen;
@@ -441,9 +441,9 @@ public sealed class MainGame : Game,
 		PauseMenu.Enabled = false;
 		PauseMenu.Visible = false;
 
-		ChatPanel = new FpsCounter(this);
-		ChatPanel.Enabled = false;
-		ChatPanel.Visible = false;
+		FpsCounter = new FpsCounter(this);
+		FpsCounter.Enabled = false;
+		FpsCounter.Visible = false;
 
 		DebugWindow = new ParallaxBackground(this);
 		DebugWindow.Enabled = false;
@@ -479,7 +479,7 @@ public sealed class MainGame : Game,
 		Components.Add(GameStatus);
 		Components.Add(MessagePanel);
 		Components.Add(new GuiComponent(this, GuiManager));
-		Components.Add(ChatPanel);
+		Components.Add(FpsCounter);
 		Components.Add(ScoreBoard);
 		// Gives this component a fixed position in the draw order relative to the other
 		// components.
@@ -640,8 +640,8 @@ public sealed class MainGame : Game,
 			}
 			else if (buttonPress(ks, Keys.F10)) 
 			{
-				ChatPanel.Enabled = !ChatPanel.Enabled;
-				ChatPanel.Visible = !ChatPanel.Visible;
+				FpsCounter.Enabled = !FpsCounter.Enabled;
+				FpsCounter.Visible = !FpsCounter.Visible;
 			}
 			else if (buttonPress(ks, Keys.N))
 			{
