@@ -208,7 +208,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     /// </summary>
     public void RebuildHunterSprites()
     {
-        AnimationManager manager = game.TimerService;
+        AnimationManager manager = game.Animations;
         // Half of the 25 unit lift used for the origin marker, with the same zoom clamp.
         Vector2 offset = new Vector2(0f, 12.5f / MathHelper.Clamp(GetCamera().GetZoom(), GetCamera().GetMinZoom(), 1f));
         ClearInstances(manager, ownHunterSprites);
@@ -448,7 +448,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     /// </summary>
     public void RebuildLifeSprites()
     {
-        AnimationManager manager = game.TimerService;
+        AnimationManager manager = game.Animations;
         // The lift of RepositionLifeSprites, so the markers stay put at the next zoom.
         Vector2 offset = new Vector2(0f, 25f * MathHelper.Clamp(GetCamera().GetZoom(), GetCamera().GetMinZoom(), 1f));
         ClearInstances(manager, lifeSprites);
@@ -708,7 +708,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
 
     /// <summary>
     /// Order matters: CreateCamera must run before the help window and before
-    /// TimerService.SetCamera, and grid must already be set for the path finders.
+    /// Animations.SetCamera, and grid must already be set for the path finders.
     /// </summary>
     public override void Initialize()
     {
@@ -746,37 +746,37 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         selectedTileInstance.Position = new Vector2(-100, -100);
         // The first argument of AddInstance is the layer: 0 for highlights, 1 for tiles and
         // targets, 2 for own and friendly markers.
-        game.TimerService.AddInstance(1, selectedTileInstance);
+        game.Animations.AddInstance(1, selectedTileInstance);
 
         hoverTileInstance = tileSelectionSprite.CreateInstance();
         hoverTileInstance.Tint = new Color(10, 10, 180, 180);
         hoverTileInstance.Position = new Vector2(-100, -100);
-        game.TimerService.AddInstance(1, hoverTileInstance);
+        game.Animations.AddInstance(1, hoverTileInstance);
 
         originOffsetPosition = new Vector2(0, 25f);
         originInstance = markerSprite.CreateInstance();
         originInstance.Tint = Color.White;
         originInstance.StateName = StringTable.Get(-1916508988);
         originInstance.Position = new Vector2(-100, -100);
-        game.TimerService.AddInstance(2, originInstance);
+        game.Animations.AddInstance(2, originInstance);
 
         destinationInstance = markerSprite.CreateInstance();
         destinationInstance.Tint = Color.White;
         destinationInstance.StateName = StringTable.Get(-1916508967);
         destinationInstance.Position = new Vector2(-100, -100);
-        game.TimerService.AddInstance(2, destinationInstance);
+        game.Animations.AddInstance(2, destinationInstance);
 
         heartSeekerInstance = heartSeekerSprite.CreateInstance();
         heartSeekerInstance.Tint = Color.White;
         heartSeekerInstance.Scale = 1.5f;
         heartSeekerInstance.StateName = StringTable.Get(-1916508948);
         heartSeekerInstance.Position = new Vector2(-100, -100);
-        game.TimerService.AddInstance(1, heartSeekerInstance);
+        game.Animations.AddInstance(1, heartSeekerInstance);
 
         CreateCamera();
         CreateHelpWindow();
         CreateCursorLabel();
-        game.TimerService.SetCamera(camera);
+        game.Animations.SetCamera(camera);
         MiniMap = new PathFinder(grid);
         Fog = new LinePathBuilder(grid);
         base.Initialize();

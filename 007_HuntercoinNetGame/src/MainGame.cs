@@ -52,7 +52,7 @@ public sealed class MainGame : Game,
 	public MapComponent MapController;
 	public PathOverlayComponent PathOverlay;
 	public FpsCounter FpsCounter;
-	public AnimationManager TimerService;
+	public AnimationManager Animations;
 	public ClientGameStatus GameStatus;
 	public AlarmSoundPlayer MenuScreen;
 	public ParallaxBackground DebugWindow;
@@ -433,7 +433,7 @@ public sealed class MainGame : Game,
 		MenuScreen = new AlarmSoundPlayer(this);
 		MapController = new MapComponent(this);
 		// The number 3 is passed through unchanged. Its meaning is set by AnimationManager.
-		TimerService = new AnimationManager(this, 3);
+		Animations = new AnimationManager(this, 3);
 		PathOverlay = new PathOverlayComponent(this);
 		AudioManager = new HunterOverlayManager(this);
 
@@ -471,7 +471,7 @@ public sealed class MainGame : Game,
 
 		Components.Add(ErrorReporter);
 		Components.Add(MapController);
-		Components.Add(TimerService);
+		Components.Add(Animations);
 		Components.Add(PathOverlay);
 		Components.Add(AudioManager);
 		Components.Add(DebugWindow);
@@ -907,7 +907,7 @@ public sealed class MainGame : Game,
 		// have a layer to index.
 		if (GameLayers.Count < 1)
 		{
-			WorldScreen = new GameplayScreen(this, MapController.GetMap(), MessagePanel, GameStatus, TimerService);
+			WorldScreen = new GameplayScreen(this, MapController.GetMap(), MessagePanel, GameStatus, Animations);
 			AddComponent(WorldScreen);
 		}
 	}

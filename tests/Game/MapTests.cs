@@ -62,7 +62,7 @@ namespace Tests.Game
             this.f.WaitForScript(mark, "addTooltipToHuntercoinMap", "\"y\":4,\"x\":5", "\"loot\":1.5");
             Assert.Equal(new[] { grid.GetCell(5, 4) }, this.f.OnUi(() => grid.GetSelected()));
             this.f.Call(SelectHunter, "Amber.1");
-            Assert.Single(this.f.OnUi(() => this.f.Game.TimerService.GetSprites(StringTable.Get(-1916508176)).ToList()));
+            Assert.Single(this.f.OnUi(() => this.f.Game.Animations.GetSprites(StringTable.Get(-1916508176)).ToList()));
 
             // Ctrl+N hides and shows the hunter names; Ctrl+M opens the minimap side window expanded, and closes it.
             Cell cell = grid.GetCell(5, 4);
