@@ -268,7 +268,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 			if (value.IsBoolean && !bool.Parse(value.ToString()))
 			{
-				GameHost.MenuScreen.PlayAlarm(AlarmSoundPlayer.AlarmType.ChatMessageReceived);
+				GameHost.AlarmPlayer.PlayAlarm(AlarmSoundPlayer.AlarmType.ChatMessageReceived);
 			}
 		};
 

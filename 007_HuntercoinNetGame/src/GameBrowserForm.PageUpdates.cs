@@ -148,7 +148,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
                 if (distance >= 0f && distance < 50f)
                 {
                     i = 100;
-                    GameHost.MenuScreen.PlayAlarm(AlarmSoundPlayer.AlarmType.Disaster);
+                    GameHost.AlarmPlayer.PlayAlarm(AlarmSoundPlayer.AlarmType.Disaster);
                 }
                 else if (distance >= 0f && distance < 1440f)
                 {
@@ -167,7 +167,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
                 else if (distance > 17280f && currentBlockNumber > 255000)
                 {
                     i = 100;
-                    GameHost.MenuScreen.PlayAlarm(AlarmSoundPlayer.AlarmType.Disaster);
+                    GameHost.AlarmPlayer.PlayAlarm(AlarmSoundPlayer.AlarmType.Disaster);
                 }
             }
 

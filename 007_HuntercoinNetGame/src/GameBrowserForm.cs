@@ -369,7 +369,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             // Unknown alarm names are ignored; a known name with a non-boolean second argument
             // throws and is only logged.
             if (Enum.TryParse<AlarmSoundPlayer.AlarmType>(e.Arguments[0].ToString(), out alarmType))
-                GameHost.MenuScreen.StartAlarm(alarmType, (bool)e.Arguments[1]);
+                GameHost.AlarmPlayer.StartAlarm(alarmType, (bool)e.Arguments[1]);
         }
         catch (Exception ex)
         {

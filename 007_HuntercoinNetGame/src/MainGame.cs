@@ -54,7 +54,7 @@ public sealed class MainGame : Game,
 	public FpsCounter FpsCounter;
 	public AnimationManager Animations;
 	public ClientGameStatus GameStatus;
-	public AlarmSoundPlayer MenuScreen;
+	public AlarmSoundPlayer AlarmPlayer;
 	public ParallaxBackground DebugWindow;
 	public HunterOverlayManager AudioManager;
 	public CountdownComponent ScoreBoard;
@@ -430,7 +430,7 @@ public sealed class MainGame : Game,
 
 		ContentLoader = Content;
 
-		MenuScreen = new AlarmSoundPlayer(this);
+		AlarmPlayer = new AlarmSoundPlayer(this);
 		MapController = new MapComponent(this);
 		// The number 3 is passed through unchanged. Its meaning is set by AnimationManager.
 		Animations = new AnimationManager(this, 3);

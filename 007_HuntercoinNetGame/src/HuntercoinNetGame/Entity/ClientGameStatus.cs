@@ -91,7 +91,7 @@ namespace HuntercoinNetGame.Entity
                                 // the message is posted.
                                 if (move.HasValue())
                                 {
-                                    this._screenManager.MenuScreen.PlayAlarm(AlarmSoundPlayer.AlarmType.PendingDestruct);
+                                    this._screenManager.AlarmPlayer.PlayAlarm(AlarmSoundPlayer.AlarmType.PendingDestruct);
                                 }
                             }
                         }
@@ -230,8 +230,8 @@ namespace HuntercoinNetGame.Entity
         {
             this.PendingTrackerManager.Initialize(this, this._screenManager.DaemonHost);
             this.TargetedHunterManager = new TargetedHunterTracker(this._screenManager.MapController.GetMap(), this._screenManager.PathOverlay, this.PendingTrackerManager);
-            this.MyTroopsManager = new HunterCoordinator(this._screenManager.MapController.GetMap(), this._screenManager.PathOverlay, this._screenManager.DaemonHost, this._screenManager.MenuScreen);
-            this.FriendlyTroopsManager = new HunterManager(this, this._screenManager.MapController.GetMap(), this._screenManager.PathOverlay, this._screenManager.DaemonHost, this._screenManager.MenuScreen);
+            this.MyTroopsManager = new HunterCoordinator(this._screenManager.MapController.GetMap(), this._screenManager.PathOverlay, this._screenManager.DaemonHost, this._screenManager.AlarmPlayer);
+            this.FriendlyTroopsManager = new HunterManager(this, this._screenManager.MapController.GetMap(), this._screenManager.PathOverlay, this._screenManager.DaemonHost, this._screenManager.AlarmPlayer);
             this.BotManager = new GameBehaviourService(this._screenManager, this);
             this.BotManager.InitializeBehaviours();
             // Starts the pending tracker with 0x1388, which is 5000.
@@ -486,7 +486,7 @@ namespace HuntercoinNetGame.Entity
                 list = (from x in list.GroupBy<Hunter, Hunter>(groupedHunter => groupedHunter) select x.First<Hunter>()).ToList<Hunter>();
                 if (flag && this._screenManager.GameSettings.AlarmsSettings.EnemyApproaching)
                 {
-                    this._screenManager.MenuScreen.PlayAlarm(AlarmSoundPlayer.AlarmType.EnemyApproaching);
+                    this._screenManager.AlarmPlayer.PlayAlarm(AlarmSoundPlayer.AlarmType.EnemyApproaching);
                 }
                 // The tray shows the near flag, closeness when within 3 cells, the distinct enemy
                 // count and the minimum distance.
@@ -523,7 +523,7 @@ namespace HuntercoinNetGame.Entity
                     }
                     if (flag)
                     {
-                        this._screenManager.MenuScreen.PlayAlarm(AlarmSoundPlayer.AlarmType.DestinationReached);
+                        this._screenManager.AlarmPlayer.PlayAlarm(AlarmSoundPlayer.AlarmType.DestinationReached);
                     }
                 }
             }
