@@ -55,7 +55,7 @@ public sealed class MainGame : Game,
 	public AnimationManager Animations;
 	public ClientGameStatus GameStatus;
 	public AlarmSoundPlayer AlarmPlayer;
-	public ParallaxBackground DebugWindow;
+	public ParallaxBackground Background;
 	public HunterOverlayManager AudioManager;
 	public CountdownComponent ScoreBoard;
 	public CursorOverlay PauseMenu;
@@ -445,9 +445,9 @@ public sealed class MainGame : Game,
 		FpsCounter.Enabled = false;
 		FpsCounter.Visible = false;
 
-		DebugWindow = new ParallaxBackground(this);
-		DebugWindow.Enabled = false;
-		DebugWindow.Visible = false;
+		Background = new ParallaxBackground(this);
+		Background.Enabled = false;
+		Background.Visible = false;
 
 		ScoreBoard = new CountdownComponent(this);
 		ScoreBoard.Enabled = false;
@@ -474,7 +474,7 @@ public sealed class MainGame : Game,
 		Components.Add(Animations);
 		Components.Add(PathOverlay);
 		Components.Add(AudioManager);
-		Components.Add(DebugWindow);
+		Components.Add(Background);
 		Components.Add(PauseMenu);
 		Components.Add(GameStatus);
 		Components.Add(MessagePanel);
@@ -635,8 +635,8 @@ public sealed class MainGame : Game,
 			}
 			else if (buttonPress(ks, Keys.F9))
 			{
-				DebugWindow.Enabled = !DebugWindow.Enabled;
-				DebugWindow.Visible = !DebugWindow.Visible;
+				Background.Enabled = !Background.Enabled;
+				Background.Visible = !Background.Visible;
 			}
 			else if (buttonPress(ks, Keys.F10)) 
 			{
