@@ -56,7 +56,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
                     MemoryStream memoryStream = new MemoryStream(this.ImageBytes);
                     try
                     {
-                        this.Owner.GameHost.AudioManager.AddOverlayTexture(this.Hunter, this.Owner.CropTexture(this.ImageBytes, this.Owner.GetLabelSurface().Width, this.Owner.GetLabelSurface().Height), this.Horizontal, this.Vertical);
+                        this.Owner.GameHost.HunterOverlays.AddOverlayTexture(this.Hunter, this.Owner.CropTexture(this.ImageBytes, this.Owner.GetLabelSurface().Width, this.Owner.GetLabelSurface().Height), this.Horizontal, this.Vertical);
                     }
                     finally
                     {

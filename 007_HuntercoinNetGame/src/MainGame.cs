@@ -56,7 +56,7 @@ public sealed class MainGame : Game,
 	public ClientGameStatus GameStatus;
 	public AlarmSoundPlayer AlarmPlayer;
 	public ParallaxBackground Background;
-	public HunterOverlayManager AudioManager;
+	public HunterOverlayManager HunterOverlays;
 	public CountdownComponent ScoreBoard;
 	public CursorOverlay PauseMenu;
 	public GameBrowserForm MessagePanel;
@@ -435,7 +435,7 @@ public sealed class MainGame : Game,
 		// The number 3 is passed through unchanged. Its meaning is set by AnimationManager.
 		Animations = new AnimationManager(this, 3);
 		PathOverlay = new PathOverlayComponent(this);
-		AudioManager = new HunterOverlayManager(this);
+		HunterOverlays = new HunterOverlayManager(this);
 
 		PauseMenu = new CursorOverlay(this);
 		PauseMenu.Enabled = false;
@@ -473,7 +473,7 @@ public sealed class MainGame : Game,
 		Components.Add(MapController);
 		Components.Add(Animations);
 		Components.Add(PathOverlay);
-		Components.Add(AudioManager);
+		Components.Add(HunterOverlays);
 		Components.Add(Background);
 		Components.Add(PauseMenu);
 		Components.Add(GameStatus);

@@ -395,7 +395,7 @@ namespace HuntercoinNetGame.Entity
                     this.CheckForHostileHunters();
                     this.CheckForReachedDestination();
                     this.BotManager.ProcessBlockUpdate(this.GameStatus);
-                    this._screenManager.AudioManager.SyncOverlays(this);
+                    this._screenManager.HunterOverlays.SyncOverlays(this);
                     this._eventAggregator.Publish(new ChatEventD(this));
                     // Follow-crown overrides any selection the user made in this update.
                     if (sideWindow.GetFollowCrown() && (this.CrownHolder != null))
