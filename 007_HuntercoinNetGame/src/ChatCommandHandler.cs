@@ -896,7 +896,7 @@ using System.Text.RegularExpressions;
 
 
 
-                game.ScoreBoard.Start(first, second, action, TimeSpan.FromSeconds(seconds), message != null, message);
+                game.Countdown.Start(first, second, action, TimeSpan.FromSeconds(seconds), message != null, message);
 
 
 
@@ -905,7 +905,7 @@ using System.Text.RegularExpressions;
 
 
 
-            game.ScoreBoard.Abort();
+            game.Countdown.Abort();
 
 
 

@@ -144,7 +144,7 @@ public sealed class ClientStates : GameComponent
         JObject info = (JObject)this.Call("getinfo");
         int height = (int)info["blocks"];
         DateTime found = DateTime.Now;
-        bool newBlock = (height != this.lastHeight || this.state != LoadState.Ready) && !this.game.ScoreBoard.Enabled;
+        bool newBlock = (height != this.lastHeight || this.state != LoadState.Ready) && !this.game.Countdown.Enabled;
         Action load = newBlock ? this.Fetch(null, true) : null;
         return () =>
         {

@@ -57,7 +57,7 @@ public sealed class MainGame : Game,
 	public AlarmSoundPlayer AlarmPlayer;
 	public ParallaxBackground Background;
 	public HunterOverlayManager HunterOverlays;
-	public CountdownComponent ScoreBoard;
+	public CountdownComponent Countdown;
 	public CursorOverlay PauseMenu;
 	public GameBrowserForm MessagePanel;
 	public UriCommandHandler MatchLauncher;
@@ -449,9 +449,9 @@ public sealed class MainGame : Game,
 		Background.Enabled = false;
 		Background.Visible = false;
 
-		ScoreBoard = new CountdownComponent(this);
-		ScoreBoard.Enabled = false;
-		ScoreBoard.Visible = false;
+		Countdown = new CountdownComponent(this);
+		Countdown.Enabled = false;
+		Countdown.Visible = false;
 
 		GameStatus = new ClientGameStatus(this);
 
@@ -480,10 +480,10 @@ public sealed class MainGame : Game,
 		Components.Add(MessagePanel);
 		Components.Add(new GuiComponent(this, GuiManager));
 		Components.Add(FpsCounter);
-		Components.Add(ScoreBoard);
+		Components.Add(Countdown);
 		// Gives this component a fixed position in the draw order relative to the other
 		// components.
-		ScoreBoard.DrawOrder = 12;
+		Countdown.DrawOrder = 12;
 		// Seeds the previous keyboard state so a key already held at startup does not count as a
 		// new press.
 		oldKeyboardState = Keyboard.GetState();

@@ -90,11 +90,11 @@ namespace Tests.Game
             string shot = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ScreenShots", StringTable.Get(-1916509551));
             File.Delete(shot);
             int end = this.f.OnUi(() => this.f.Status.GameStatus.RoundNumber);
-            this.f.OnUi(() => this.f.Game.ScoreBoard.Start(end - 1, end, new CountdownComponent.TileAction(this.f.Game, 5, 5), TimeSpan.Zero, true, "lapse"));
+            this.f.OnUi(() => this.f.Game.Countdown.Start(end - 1, end, new CountdownComponent.TileAction(this.f.Game, 5, 5), TimeSpan.Zero, true, "lapse"));
 
-            int shots = this.TakeShots(shot, () => !this.f.Game.ScoreBoard.Enabled);
+            int shots = this.TakeShots(shot, () => !this.f.Game.Countdown.Enabled);
             Assert.Equal(2, shots);
-            Assert.Equal(end + 1, this.f.OnUi(() => this.f.Game.ScoreBoard.GetCurrentCount()));
+            Assert.Equal(end + 1, this.f.OnUi(() => this.f.Game.Countdown.GetCurrentCount()));
         }
 
         [Fact]
@@ -104,19 +104,19 @@ namespace Tests.Game
             string shot = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ScreenShots", StringTable.Get(-1916509551));
             File.Delete(shot);
             int end = this.f.OnUi(() => this.f.Status.GameStatus.RoundNumber);
-            this.f.OnUi(() => this.f.Game.ScoreBoard.Start(end - 5, end, new CountdownComponent.TileAction(this.f.Game, 5, 5), TimeSpan.FromHours(1), true, "lapse"));
-            Assert.Equal(1, this.TakeShots(shot, () => this.f.Game.ScoreBoard.GetCurrentCount() > end - 5));
+            this.f.OnUi(() => this.f.Game.Countdown.Start(end - 5, end, new CountdownComponent.TileAction(this.f.Game, 5, 5), TimeSpan.FromHours(1), true, "lapse"));
+            Assert.Equal(1, this.TakeShots(shot, () => this.f.Game.Countdown.GetCurrentCount() > end - 5));
 
             this.f.Call(Console, StringTable.xd(-1916514023) + " false");
-            this.f.WaitFor(() => !this.f.Game.ScoreBoard.Enabled, "the aborted countdown");
-            Assert.Equal(end - 4, this.f.OnUi(() => this.f.Game.ScoreBoard.GetCurrentCount()));
+            this.f.WaitFor(() => !this.f.Game.Countdown.Enabled, "the aborted countdown");
+            Assert.Equal(end - 4, this.f.OnUi(() => this.f.Game.Countdown.GetCurrentCount()));
         }
 
         [Fact]
         public void CountdownRefusesAReversedRangeABadFileNameAndATileOffTheMap()
         {
             this.f.SignIn();
-            CountdownComponent countdown = this.f.Game.ScoreBoard;
+            CountdownComponent countdown = this.f.Game.Countdown;
             this.f.OnUi(() =>
             {
                 CountdownComponent.TileAction tile = new CountdownComponent.TileAction(this.f.Game, 5, 5);
