@@ -647,7 +647,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             if (destination == Point.Zero)
             {
                 int gridX, gridY;
-                grid.ToCell(camera.GetWorldPositionFromScreenPosition(game.PauseMenu.position), out gridX, out gridY);
+                grid.ToCell(camera.GetWorldPositionFromScreenPosition(game.CursorOverlay.position), out gridX, out gridY);
                 destination = new Point(gridX, gridY);
             }
             GetGameStatus().MyTroopsManager.TryMoveHunter(hunter, destination, queue);
@@ -901,7 +901,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             return !game.MessagePanel.IsPointerOverPage();
         };
 
-        if (checkControlsAreNotVisible() && !game.PauseMenu.IsMenuOpen())
+        if (checkControlsAreNotVisible() && !game.CursorOverlay.IsMenuOpen())
         {
             Viewport viewport = GetCamera().GetViewport();
             if (viewport.Bounds.Contains(e.Position))
@@ -947,7 +947,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             // axis, so a small jitter still counts as a click.
             if (xDifference > minScrollMove || yDifference > minScrollMove)
             {
-                if (CanHandleMouse(args) && !game.PauseMenu.IsMenuOpen())
+                if (CanHandleMouse(args) && !game.CursorOverlay.IsMenuOpen())
                     mouseDragging = true;
             }
         }
@@ -1023,7 +1023,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         {
             if (!game.MessagePanel.IsPointerOverPage())
             {
-                return !game.PauseMenu.IsMenuOpen() || args.Button == MouseButton.Right;
+                return !game.CursorOverlay.IsMenuOpen() || args.Button == MouseButton.Right;
             }
         }
         return false;

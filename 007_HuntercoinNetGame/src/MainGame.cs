@@ -58,7 +58,7 @@ public sealed class MainGame : Game,
 	public ParallaxBackground Background;
 	public HunterOverlayManager HunterOverlays;
 	public CountdownComponent Countdown;
-	public CursorOverlay PauseMenu;
+	public CursorOverlay CursorOverlay;
 	public GameBrowserForm MessagePanel;
 	public UriCommandHandler MatchLauncher;
 	public Wallet Wallet;
@@ -437,9 +437,9 @@ public sealed class MainGame : Game,
 		PathOverlay = new PathOverlayComponent(this);
 		HunterOverlays = new HunterOverlayManager(this);
 
-		PauseMenu = new CursorOverlay(this);
-		PauseMenu.Enabled = false;
-		PauseMenu.Visible = false;
+		CursorOverlay = new CursorOverlay(this);
+		CursorOverlay.Enabled = false;
+		CursorOverlay.Visible = false;
 
 		FpsCounter = new FpsCounter(this);
 		FpsCounter.Enabled = false;
@@ -475,7 +475,7 @@ public sealed class MainGame : Game,
 		Components.Add(PathOverlay);
 		Components.Add(HunterOverlays);
 		Components.Add(Background);
-		Components.Add(PauseMenu);
+		Components.Add(CursorOverlay);
 		Components.Add(GameStatus);
 		Components.Add(MessagePanel);
 		Components.Add(new GuiComponent(this, GuiManager));
@@ -520,9 +520,9 @@ public sealed class MainGame : Game,
 
 	private void OnKeyPress(Object sender, TomShane.Neoforce.Controls.KeyEventArgs e)
 	{
-		if ((e.Key == Keys.Escape) && (!e.Handled) && PauseMenu.IsMenuOpen())
+		if ((e.Key == Keys.Escape) && (!e.Handled) && CursorOverlay.IsMenuOpen())
 		{
-			PauseMenu.Hide();
+			CursorOverlay.Hide();
 		}
 	}
 
