@@ -60,7 +60,7 @@ public sealed class MainGame : Game,
 	public CountdownComponent Countdown;
 	public CursorOverlay CursorOverlay;
 	public GameBrowserForm MessagePanel;
-	public UriCommandHandler MatchLauncher;
+	public UriCommandHandler UriCommandHandler;
 	public Wallet Wallet;
 	public static Logger Log;
 	public List<GameScene> GameLayers;
@@ -459,7 +459,7 @@ public sealed class MainGame : Game,
 		MessagePanel.Enabled = true;
 		MessagePanel.Visible = true;
 
-		MatchLauncher = new UriCommandHandler(this, MessagePanel);
+		UriCommandHandler = new UriCommandHandler(this, MessagePanel);
 
 		DaemonHost = new ClientStates(this, GameStatus);
 		// The daemon component stays disabled until a connection event enables it.

@@ -93,7 +93,7 @@ namespace Tests.Game
                 parameters.Add(pairs[i], pairs[i + 1]);
             }
             MethodInfo method = typeof(UriCommandHandler).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance);
-            this.f.OnUi(() => method.Invoke(this.f.Game.MatchLauncher, new object[] { parameters }));
+            this.f.OnUi(() => method.Invoke(this.f.Game.UriCommandHandler, new object[] { parameters }));
         }
     }
 }
