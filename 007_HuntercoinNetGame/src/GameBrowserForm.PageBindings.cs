@@ -676,7 +676,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 	/// </summary>
 	private void OnStartupCompleted(Task task)
 	{
-		GameHost.RemoveComponent(GameHost.HudLayer);
+		GameHost.RemoveComponent(GameHost.LoadingScreen);
 		GameHost.WorldScreen.isEnabled = true;
 		SendStartup();
 	}

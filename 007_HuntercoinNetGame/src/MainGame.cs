@@ -40,7 +40,7 @@ public sealed class MainGame : Game,
 	public static ContentManager ContentLoader;
 
 	public GameplayScreen WorldScreen;
-	public GameScreen HudLayer;
+	public GameScreen LoadingScreen;
 	public Dictionary<string, Texture2D> Textures;
 	public Dictionary<string, Texture3D> Textures3D;
 	public Dictionary<string, SpriteFont> FontList;
@@ -532,10 +532,10 @@ public sealed class MainGame : Game,
 		// Preloads this sound into the cache so that PlaySound can look it up by name.
 		GetSound(StringTable.Get(-1916519394));
 
-		HudLayer = new GameScreen(this);
+		LoadingScreen = new GameScreen(this);
 		// The HUD becomes the first layer, so the layer stack is never empty once content has
 		// loaded.
-		AddComponent(HudLayer);
+		AddComponent(LoadingScreen);
 
 		if (MessagePanel != null)
 		{

@@ -31,7 +31,7 @@ namespace Tests.Game
         public void LoadingLayerMakesWayForTheMapScreen()
         {
             Assert.True(this.f.OnUi(() => this.f.Game.GameLayers.SequenceEqual(new GameScene[] { this.f.Game.WorldScreen })));
-            Assert.NotNull(this.f.Game.HudLayer);
+            Assert.NotNull(this.f.Game.LoadingScreen);
         }
 
         [Fact]
