@@ -29,8 +29,8 @@ public sealed class MainGame : Game,
 	IEventHandler<MessageEvent>, IEventHandler<GameLoadFail>, IEventHandler<GameStateEvent>, IEventHandler<GameEventMessage>,
 	IEventHandler<SecondaryEvent>, IEventHandler<NamedEvent2>
 {
-	private SoundEffectInstance EscapeSound;
-	private string carSoundPlaying;
+	private SoundEffectInstance currentSound;
+	private string currentSoundName;
 	private bool drawScreenshot;
 	private string screenshotFileName;
 	private IPublishers publishers;
@@ -992,32 +992,32 @@ public sealed class MainGame : Game,
 	{
 		// Asking for the sound that is already playing does nothing, so a looping sound is not
 		// restarted every frame.
-		if (carSoundPlaying != soundName)
+		if (currentSoundName != soundName)
 		{
 			StopSound();
 			// With sound turned off, the current sound is still stopped and no name is recorded,
 			// so a later call tries again.
 			if (GameSettings.SoundEnabled)
 			{
-				carSoundPlaying = soundName;
+				currentSoundName = soundName;
 				// The sound must already be cached, for example through GetSound. Otherwise the
 				// dictionary lookup throws.
-				EscapeSound = Sounds[carSoundPlaying].CreateInstance();
-				EscapeSound.Volume = 0.75f;
-				EscapeSound.IsLooped = loop;
-				EscapeSound.Play();
+				currentSound = Sounds[currentSoundName].CreateInstance();
+				currentSound.Volume = 0.75f;
+				currentSound.IsLooped = loop;
+				currentSound.Play();
 			}
 		}
 	}
 
 	public void StopSound()
 	{
-		if (EscapeSound != null)
+		if (currentSound != null)
 		{
-			EscapeSound.Stop();
-			EscapeSound.Dispose();
-			EscapeSound = null;
-			carSoundPlaying = null;
+			currentSound.Stop();
+			currentSound.Dispose();
+			currentSound = null;
+			currentSoundName = null;
 		}
 	}
 
