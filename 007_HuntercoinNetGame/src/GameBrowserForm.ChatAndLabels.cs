@@ -528,7 +528,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 
 	private void OnCoreShutdown(object sender, CoreShutdownEventArgs e)
 	{
-		if (GameHost.IsSaving())
+		if (GameHost.IsShuttingDown())
 		{
 			if (e.Exception != null)
 			{

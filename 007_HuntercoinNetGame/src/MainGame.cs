@@ -131,15 +131,15 @@ public sealed class MainGame : Game,
 				MessagePanel.SetSize(this.GraphicsDevice.Viewport.Width, this.GraphicsDevice.Viewport.Height);
 			}
 		};
-		SetSaving(false);
+		SetShuttingDown(false);
 		// The handler is always null at this point, so it is always created and attached exactly
 		// once.
 		if (onExitingHandler == null)
 		{
 			onExitingHandler = (sender, args) => {
-									// The saving flag is raised before the settings are written,
+									// The shutting-down flag is raised before the settings are written,
 									// so other code can tell that shutdown is under way.
-									SetSaving(true);
+									SetShuttingDown(true);
 									GameSettings.Save();
 	                         		if (GameSettings.KillDaemonOnExit)
 	                         		{
@@ -195,12 +195,12 @@ public sealed class MainGame : Game,
 		GameWindow = value;
 	}
 
-	public bool IsSaving()
+	public bool IsShuttingDown()
 	{
 		return isShuttingDown;
 	}
 
-	public void SetSaving(bool value)
+	public void SetShuttingDown(bool value)
 	{
 		this.isShuttingDown = value;
 	}
