@@ -77,7 +77,6 @@ public sealed class MainGame : Game,
 	public MainGame()
 	{
 		publishers = EventAggregator.Default;
-		EventHandler<EventArgs> onExitingHandler = null;
 		RegisterEvents();
 
 		SetForm((Form)Form.FromHandle(Window.Handle));
@@ -132,11 +131,7 @@ public sealed class MainGame : Game,
 			}
 		};
 		SetShuttingDown(false);
-		// The handler is always null at this point, so it is always created and attached exactly
-		// once.
-		if (onExitingHandler == null)
-		{
-			onExitingHandler = (sender, args) => {
+		Exiting += (sender, args) => {
 									// The shutting-down flag is raised before the settings are written,
 									// so other code can tell that shutdown is under way.
 									SetShuttingDown(true);
@@ -146,8 +141,6 @@ public sealed class MainGame : Game,
 	                         			DaemonHost.Kill();
 	                         		}
 								};
-		}
-		Exiting += onExitingHandler;
 		GraphicsManager.PreparingDeviceSettings += (o, c) =>
 		{
 			// Render target contents are discarded on every switch. Anything drawn to a target has
@@ -1049,16 +1042,16 @@ public sealed class MainGame : Game,
 
 	private void RegisterEvents()
 	{
-		publishers.FromAny().Where<GameLoadFail>().Notify((IEventHandler<GameLoadFail>)this);
-		publishers.FromAny().Where<GameStateEvent>().Notify((IEventHandler<GameStateEvent>)this);
-		publishers.FromAny().Where<GameEventMessage>().Notify((IEventHandler<GameEventMessage>)this);
-		publishers.FromAny().Where<SecondaryEvent>().Notify((IEventHandler<SecondaryEvent>)this);
-		publishers.FromAny().Where<ConnectSuccess>().Notify((IEventHandler<ConnectSuccess>)this);
-		publishers.FromAny().Where<ConnectionEvent>().Notify((IEventHandler<ConnectionEvent>)this);
-		publishers.FromAny().Where<PrimaryEvent>().Notify((IEventHandler<PrimaryEvent>)this);
-		publishers.FromAny().Where<NumberedMessageEvent>().Notify((IEventHandler<NumberedMessageEvent>)this);
-		publishers.FromAny().Where<MessageEvent>().Notify((IEventHandler<MessageEvent>)this);
-		publishers.FromAny().Where<NamedEvent2>().Notify((IEventHandler<NamedEvent2>)this);
+		publishers.FromAny().Where<GameLoadFail>().Notify(this);
+		publishers.FromAny().Where<GameStateEvent>().Notify(this);
+		publishers.FromAny().Where<GameEventMessage>().Notify(this);
+		publishers.FromAny().Where<SecondaryEvent>().Notify(this);
+		publishers.FromAny().Where<ConnectSuccess>().Notify(this);
+		publishers.FromAny().Where<ConnectionEvent>().Notify(this);
+		publishers.FromAny().Where<PrimaryEvent>().Notify(this);
+		publishers.FromAny().Where<NumberedMessageEvent>().Notify(this);
+		publishers.FromAny().Where<MessageEvent>().Notify(this);
+		publishers.FromAny().Where<NamedEvent2>().Notify(this);
 	}
 
 	private void UnregisterEvents()
