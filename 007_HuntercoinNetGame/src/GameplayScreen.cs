@@ -35,7 +35,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     private UiElement highlightButton;
 
     private HuntGrid grid;
-    public GameBrowserForm Planner;
+    public GameBrowserForm BrowserForm;
     private AnimationManager animations;
     /// <summary>
     /// Per-team visibility flags with the same indexing as buttonsTroopsSelector. RefreshTileStates
@@ -103,7 +103,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         Subscribe();
         this.grid = map;
         SetGameStatus(status);
-        this.Planner = planner;
+        this.BrowserForm = planner;
         this.animations = animationManager;
         backgroundColor = Color.Black;
         teamVisible = new bool[] { true, true, true, true };
@@ -1044,7 +1044,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         selectedTileInstance.Position = grid.GetCell(x, y).GetPosition(true);
         originInstance.Position = selectedTileInstance.Position - originOffsetPosition;
 
-        Planner.PushCellTooltip(grid.GetCell(x, y), selectedHunter);
+        BrowserForm.PushCellTooltip(grid.GetCell(x, y), selectedHunter);
         ShowHunterSelection(selectedHunter);
 
         if (moveCameraToTarget)
