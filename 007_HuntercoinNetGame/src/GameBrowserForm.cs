@@ -286,7 +286,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
             int width = (int)e.Arguments[0];
             int height = (int)e.Arguments[1];
 
-            Texture2D texture = GameHost.WorldScreen.HelpWindow.GetMiniMap().GetMapTexture();
+            Texture2D texture = GameHost.WorldScreen.MinimapWindow.GetMiniMap().GetMapTexture();
             using (MemoryStream stream = new MemoryStream())
             {
                 // The render target is saved as PNG at the size requested by the page, not at the

@@ -47,7 +47,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     List<GUIWindow> windows = new List<GUIWindow>();
     private Boolean visible = true;
 
-    public CrownSideWindow HelpWindow;
+    public CrownSideWindow MinimapWindow;
     /// <summary>
     /// Readout in the bar under the map, where the minimaps write the cell under the mouse.
     /// </summary>
@@ -687,10 +687,10 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         mapViewport = viewport;
         camera.SetViewport(mapViewport);
         camera.SetOrigin(new Vector2(mapViewport.Width / 2, mapViewport.Height / 2));
-        if (HelpWindow != null)
+        if (MinimapWindow != null)
         {
-            ((Control)HelpWindow).SetSize(mapViewport.Width, mapViewport.Height);
-            ((Control)HelpWindow).SetPosition(mapViewport.X, mapViewport.Y);
+            ((Control)MinimapWindow).SetSize(mapViewport.Width, mapViewport.Height);
+            ((Control)MinimapWindow).SetPosition(mapViewport.X, mapViewport.Y);
         }
     }
 
@@ -856,20 +856,20 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
 
     private void CreateHelpWindow()
     {
-        HelpWindow = new CrownSideWindow(game, grid);
-        ((Component)HelpWindow).Init();
-        ((Control)HelpWindow).Text = StringTable.Get(-1916509027);
-        HelpWindow.CloseButtonVisible = false;
-        ((Control)HelpWindow).DoubleClicks = false;
-        HelpWindow.CaptionVisible = false;
-        ((Control)HelpWindow).Alpha = 225;
-        ((Control)HelpWindow).Resizable = false;
-        ((Control)HelpWindow).Movable = false;
-        HelpWindow.SetCollapsedBounds(new Rectangle(100, 0, 100, ((Control)HelpWindow).Skin.Layers[StringTable.Get(-1916509012)].Height));
-        ((Control)HelpWindow).Visible = false;
-        HelpWindow.Collapse();
-        windows.Add(HelpWindow);
-        MainGame.GuiManager.Add(HelpWindow);
+        MinimapWindow = new CrownSideWindow(game, grid);
+        ((Component)MinimapWindow).Init();
+        ((Control)MinimapWindow).Text = StringTable.Get(-1916509027);
+        MinimapWindow.CloseButtonVisible = false;
+        ((Control)MinimapWindow).DoubleClicks = false;
+        MinimapWindow.CaptionVisible = false;
+        ((Control)MinimapWindow).Alpha = 225;
+        ((Control)MinimapWindow).Resizable = false;
+        ((Control)MinimapWindow).Movable = false;
+        MinimapWindow.SetCollapsedBounds(new Rectangle(100, 0, 100, ((Control)MinimapWindow).Skin.Layers[StringTable.Get(-1916509012)].Height));
+        ((Control)MinimapWindow).Visible = false;
+        MinimapWindow.Collapse();
+        windows.Add(MinimapWindow);
+        MainGame.GuiManager.Add(MinimapWindow);
     }
 
     private void CreateCursorLabel()

@@ -932,14 +932,14 @@ public sealed class MainGame : Game,
 
 	public void ToggleMenu() {
 		if (WorldScreen != null) {
-			if (!WorldScreen.HelpWindow.Visible) {
-				WorldScreen.HelpWindow.Visible = true;
-				WorldScreen.HelpWindow.CenterIn(WorldScreen.GetViewport().Bounds);
-				WorldScreen.HelpWindow.Expand();
+			if (!WorldScreen.MinimapWindow.Visible) {
+				WorldScreen.MinimapWindow.Visible = true;
+				WorldScreen.MinimapWindow.CenterIn(WorldScreen.GetViewport().Bounds);
+				WorldScreen.MinimapWindow.Expand();
 				return;
 			}
-			WorldScreen.HelpWindow.Visible = false;
-			WorldScreen.HelpWindow.Collapse();
+			WorldScreen.MinimapWindow.Visible = false;
+			WorldScreen.MinimapWindow.Collapse();
 		}
 	}
 

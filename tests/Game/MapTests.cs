@@ -71,9 +71,9 @@ namespace Tests.Game
             GameInput.Press(this.f, Keys.ControlKey, Keys.N);
             this.f.WaitFor(() => cell.RenderState.showHunterNames, "names shown");
             GameInput.Press(this.f, Keys.ControlKey, Keys.M);
-            this.f.WaitFor(() => map.HelpWindow.Visible && !map.HelpWindow.IsCollapsedState(), "the minimap window expanded");
+            this.f.WaitFor(() => map.MinimapWindow.Visible && !map.MinimapWindow.IsCollapsedState(), "the minimap window expanded");
             GameInput.Press(this.f, Keys.ControlKey, Keys.M);
-            this.f.WaitFor(() => !map.HelpWindow.Visible && map.HelpWindow.IsCollapsedState(), "the minimap window closed");
+            this.f.WaitFor(() => !map.MinimapWindow.Visible && map.MinimapWindow.IsCollapsedState(), "the minimap window closed");
         }
 
         [Fact]
@@ -96,7 +96,7 @@ namespace Tests.Game
             });
 
             // A window docked right at a smaller height takes the screen's height when it is resized.
-            HuntercoinNetGame.Windows.GUIWindow window = this.f.OnUi(() => this.f.Game.WorldScreen.HelpWindow);
+            HuntercoinNetGame.Windows.GUIWindow window = this.f.OnUi(() => this.f.Game.WorldScreen.MinimapWindow);
             MethodInfo resized = typeof(HuntercoinNetGame.Windows.GUIWindow).GetMethod("Graphics_DeviceReset", BindingFlags.NonPublic | BindingFlags.Instance);
             int[] heights = this.f.OnUi(() =>
             {

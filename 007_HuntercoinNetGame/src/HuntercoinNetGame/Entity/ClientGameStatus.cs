@@ -316,7 +316,7 @@ namespace HuntercoinNetGame.Entity
                 try
                 {
                     HuntGrid map = this._screenManager.MapController.GetMap();
-                    CrownSideWindow sideWindow = this._screenManager.WorldScreen.HelpWindow;
+                    CrownSideWindow sideWindow = this._screenManager.WorldScreen.MinimapWindow;
                     // The new snapshot replaces the old one, so held Hunter objects are looked up
                     // again by full name. Selections that no longer exist become null.
                     this._currentGameStatus = this.GameStatus.TakePendingSnapshot();
