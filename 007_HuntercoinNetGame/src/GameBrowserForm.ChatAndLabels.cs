@@ -457,7 +457,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 			// The path overlay is tagged with this label so it can be identified among the other
 			// path overlays.
 			string tag = "hunter_highlight";
-			PathVisualizer path = hunter.GetPath(GameHost.MapController.GetMap(), GameHost.WorldScreen.Fog, null);
+			PathVisualizer path = hunter.GetPath(GameHost.MapController.GetMap(), GameHost.WorldScreen.PathBuilder, null);
 			if(path != null)
 			{
 				path.Thickness = 4f;

@@ -276,7 +276,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 						GetGameStatus().MyTroopsManager.SelectHunter(hunter);
 						UpdateSelectedTarget(hunter);
 					}
-					PathVisualizer path = hunter.GetPath(GameHost.MapController.GetMap(), GameHost.WorldScreen.Fog, null);
+					PathVisualizer path = hunter.GetPath(GameHost.MapController.GetMap(), GameHost.WorldScreen.PathBuilder, null);
 					if (path != null)
 					{
 						// All selection paths share one label, so the next selection or clear

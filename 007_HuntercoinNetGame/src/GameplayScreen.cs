@@ -54,7 +54,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     public Label CursorLabel;
     private bool mouseDragging;
     public PathFinder MiniMap;
-    public LinePathBuilder Fog;
+    public LinePathBuilder PathBuilder;
 
     //Animations and animated meshes.
     private AnimatedSprite tileSelectionSprite, effectSprite, hunterHighlightSprite, auxiliarySprite, markerSprite, heartSeekerSprite;
@@ -778,7 +778,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         CreateCursorLabel();
         game.Animations.SetCamera(camera);
         MiniMap = new PathFinder(grid);
-        Fog = new LinePathBuilder(grid);
+        PathBuilder = new LinePathBuilder(grid);
         base.Initialize();
     }
 

@@ -93,7 +93,7 @@ public sealed class PathOverlayComponent : DrawableGameComponent
                     {
                         // Live hunters get their path rebuilt from current waypoints, replacing
                         // the stored visualizer in place.
-                        this.paths[i] = h.GetPath(this.game.MapController.GetMap(), this.game.WorldScreen.Fog, null);
+                        this.paths[i] = h.GetPath(this.game.MapController.GetMap(), this.game.WorldScreen.PathBuilder, null);
                     }
                     break;
                 case PathVisualizer.PathViewMode.MyQueued:

@@ -120,7 +120,7 @@ namespace Tests.Game
                 PathVisualizer route = this.f.OnUi(() =>
                 {
                     Hunter hunter = this.f.Status.FindHunter("Ruby.1");
-                    return syncer.CreateRoute(this.f.Status.GameStatus.RoundNumber, this.f.Game.WorldScreen.Fog, hunter, update, false);
+                    return syncer.CreateRoute(this.f.Status.GameStatus.RoundNumber, this.f.Game.WorldScreen.PathBuilder, hunter, update, false);
                 });
                 Assert.Equal(PendingNameSyncer.BuildLabel(this.f.OnUi(() => this.f.Status.FindHunter("Ruby.1").FullName)), route.Label);
                 HuntGrid grid = this.f.OnUi(() => this.f.Game.MapController.GetMap());

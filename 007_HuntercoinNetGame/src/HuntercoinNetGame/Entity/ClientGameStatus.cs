@@ -80,7 +80,7 @@ namespace HuntercoinNetGame.Entity
                                 targetedHunter.HasPending = true;
                                 if (move.HasList())
                                 {
-                                    this._screenManager.PathOverlay.AddPath(this.PendingTrackerManager.CreateRoute(this.GameStatus.RoundNumber, this._screenManager.WorldScreen.Fog, hunter, move, this._StartPendingPathFromNextHunterPosition));
+                                    this._screenManager.PathOverlay.AddPath(this.PendingTrackerManager.CreateRoute(this.GameStatus.RoundNumber, this._screenManager.WorldScreen.PathBuilder, hunter, move, this._StartPendingPathFromNextHunterPosition));
                                 }
                                 if (move.HasValue())
                                 {
@@ -551,7 +551,7 @@ namespace HuntercoinNetGame.Entity
                 {
                     if (move.HasList())
                     {
-                        this._screenManager.PathOverlay.AddPath(this.PendingTrackerManager.CreateRoute(num, this._screenManager.WorldScreen.Fog, hunter.Hunter, move, this._StartPendingPathFromNextHunterPosition));
+                        this._screenManager.PathOverlay.AddPath(this.PendingTrackerManager.CreateRoute(num, this._screenManager.WorldScreen.PathBuilder, hunter.Hunter, move, this._StartPendingPathFromNextHunterPosition));
                     }
                     hunter.PendingDestruct = move.HasValue();
                     hunter.HasPending = true;
