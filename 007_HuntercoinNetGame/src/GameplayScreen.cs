@@ -53,7 +53,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     /// </summary>
     public Label CursorLabel;
     private bool mouseDragging;
-    public PathFinder MiniMap;
+    public PathFinder PathFinder;
     public LinePathBuilder PathBuilder;
 
     //Animations and animated meshes.
@@ -75,9 +75,9 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     private SpriteSheet hunterSheet;
     private SpriteSheet iconSheet;
     private Texture2D crownTexture;
-    private Texture2D missedMesh;
-    private Texture2D killedMesh;
-    private Texture2D lifeMesh;
+    private Texture2D heartTexture;
+    private Texture2D killedTexture;
+    private Texture2D lifeTexture;
 
     //Font and text
     SpriteFont tileFont;
@@ -89,28 +89,28 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     /// Time of the last accepted single click in milliseconds. Zero means no click is pending, so
     /// the next release counts as a fresh single click.
     /// </summary>
-    private long DoubleClickTime = 0;
+    private long lastClickTime = 0;
     MouseButton clickButton = MouseButton.None;
 
     //Data
     ClientGameStatus gameStatus;
     #endregion Private Fields
 
-    public GameplayScreen(MainGame window, HuntGrid map, GameBrowserForm planner, ClientGameStatus status, AnimationManager animationManager)
-        : base(window)
+    public GameplayScreen(MainGame game, HuntGrid map, GameBrowserForm browserForm, ClientGameStatus status, AnimationManager animationManager)
+        : base(game)
     {
         //Initialization
         Subscribe();
         this.grid = map;
         SetGameStatus(status);
-        this.BrowserForm = planner;
+        this.BrowserForm = browserForm;
         this.animations = animationManager;
         backgroundColor = Color.Black;
         teamVisible = new bool[] { true, true, true, true };
 
         // On resize, the viewports are rebuilt first so the camera gets the new map size and a
         // recentred origin.
-        window.Window.ClientSizeChanged += (sender, e) =>
+        game.Window.ClientSizeChanged += (sender, e) =>
             {
                 RefreshViewports();
                 camera.SetViewport(mapViewport);
@@ -348,10 +348,10 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             for (int column = 0; column < grid.Width(); column++)
             {
                 Cell cell = grid.rows[row].Entries[column];
-                TileRenderState lm = cell.RenderState;
-                lm.Reset();
-                lm.showItems = cell.HasItems && detailsButton.IsToggled();
-                lm.showDeaths = cell.HasSpawnCoin && highlightButton.IsToggled();
+                TileRenderState renderState = cell.RenderState;
+                renderState.Reset();
+                renderState.showItems = cell.HasItems && detailsButton.IsToggled();
+                renderState.showDeaths = cell.HasSpawnCoin && highlightButton.IsToggled();
                 bool anyMark = false;
                 for (int team = 0; team < 4; team++)
                 {
@@ -360,7 +360,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                     // hunter count.
                     if (teamVisible[team] && cell.HunterCounts[team] > 0 || (cell.OwnTeams[team] || cell.FriendlyTeams[team] || cell.TargetTeams[team]))
                     {
-                        lm.teamMarks[team] = true;
+                        renderState.teamMarks[team] = true;
                         anyMark = true;
                     }
                 }
@@ -370,28 +370,28 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                     int color = hunter.Player.color;
                     // Only the first hunter of each colour sets the frame, while the slot still
                     // holds -1.
-                    if (lm.teamFrames[color] == -1)
+                    if (renderState.teamFrames[color] == -1)
                     {
                         // There are eight frames per colour. Direction 5 has no frame, so
                         // directions 1 to 4 map to 0 to 3 and directions 6 to 9 map to 4 to 7. For
                         // example, colour 2 with direction 3 gives 18, and with direction 7 gives
                         // 21.
-                        lm.teamFrames[color] = 8 * color + (hunter.dir < 5 ? hunter.dir - 1 : hunter.dir - 2);
+                        renderState.teamFrames[color] = 8 * color + (hunter.dir < 5 ? hunter.dir - 1 : hunter.dir - 2);
                     }
                 }
-                lm.showDetails = detailsButton.IsToggled();
+                renderState.showDetails = detailsButton.IsToggled();
                 // Detail overlays disappear when zoomed out. Hunter counts, XP and names need zoom
                 // above 0.3, while the icons only need 0.25 or more.
-                lm.showCoinValue = cell.CoinValue > 0f && detailsButton.IsToggled() && anyMark && GetCamera().GetZoom() > 0.3f;
-                lm.showSpawnAreaIcon = cell.IsSpawnArea && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
-                lm.showGeneralIcon = cell.HasGeneral && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
-                lm.showHunters = cell.Hunters.Count > 0 && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
-                lm.showHunterCounts = cell.Hunters.Count > 0 && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.3f;
-                lm.walkable = cell.IsWalkable;
-                lm.peaceful = cell.IsSpawnArea;
-                lm.hasMarks = anyMark;
-                lm.showHunterNames = anyMark && namesButton.IsToggled() && GetCamera().GetZoom() > 0.3f;
-                lm.setLifeStatVisible(cell.HasLife() && GetCamera().GetZoom() > 0.3f);
+                renderState.showCoinValue = cell.CoinValue > 0f && detailsButton.IsToggled() && anyMark && GetCamera().GetZoom() > 0.3f;
+                renderState.showSpawnAreaIcon = cell.IsSpawnArea && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
+                renderState.showGeneralIcon = cell.HasGeneral && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
+                renderState.showHunters = cell.Hunters.Count > 0 && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.25f;
+                renderState.showHunterCounts = cell.Hunters.Count > 0 && detailsButton.IsToggled() && GetCamera().GetZoom() >= 0.3f;
+                renderState.walkable = cell.IsWalkable;
+                renderState.peaceful = cell.IsSpawnArea;
+                renderState.hasMarks = anyMark;
+                renderState.showHunterNames = anyMark && namesButton.IsToggled() && GetCamera().GetZoom() > 0.3f;
+                renderState.setLifeStatVisible(cell.HasLife() && GetCamera().GetZoom() > 0.3f);
             }
         }
     }
@@ -435,7 +435,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                     instance.Scale = 0.6f;
                     Color teamColor = TeamColourExtensions.ToXnaColor((PlayerColor)match.Player.color);
                     // Team colour with alpha 80, so the tile stays visible under the highlight.
-                    instance.Tint = new Color((int)teamColor.R, (int)teamColor.G, (int)teamColor.B, 80);
+                    instance.Tint = new Color(teamColor.R, teamColor.G, teamColor.B, 80);
                     instance.Group = StringTable.Get(-1916508176);
                     animations.AddInstance(0, instance);
                 }
@@ -492,7 +492,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             alpha = 255;
         else
             alpha = 255 - (50 - cell.Bank.life) * 4;
-        instance.Tint = new Color((int)tint.R, (int)tint.G, (int)tint.B, alpha);
+        instance.Tint = new Color(tint.R, tint.G, tint.B, alpha);
         instance.StateName = StringTable.Get(-1916508271);
         instance.Position = cell.GetPosition(true) - offset;
         instance.Tag = cell;
@@ -679,7 +679,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     }
 
     /// <summary>
-    /// The camera origin is kept at the centre of the viewport. The help window, if it exists, is
+    /// The camera origin is kept at the centre of the viewport. The minimap window, if it exists, is
     /// made to cover the whole map area.
     /// </summary>
     public void SetViewport(Viewport viewport)
@@ -689,8 +689,8 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         camera.SetOrigin(new Vector2(mapViewport.Width / 2, mapViewport.Height / 2));
         if (MinimapWindow != null)
         {
-            ((Control)MinimapWindow).SetSize(mapViewport.Width, mapViewport.Height);
-            ((Control)MinimapWindow).SetPosition(mapViewport.X, mapViewport.Y);
+            MinimapWindow.SetSize(mapViewport.Width, mapViewport.Height);
+            MinimapWindow.SetPosition(mapViewport.X, mapViewport.Y);
         }
     }
 
@@ -707,17 +707,17 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     #region Initialization
 
     /// <summary>
-    /// Order matters: CreateCamera must run before the help window and before
+    /// Order matters: CreateCamera must run before the minimap window and before
     /// Animations.SetCamera, and grid must already be set for the path finders.
     /// </summary>
     public override void Initialize()
     {
         hunterSheet = new SpriteSheet(game.GetTexture(StringTable.Get(-1916508863)), 48, 48);
         iconSheet = new SpriteSheet(game.GetTexture(StringTable.Get(-1916508817)), 14, 14);
-        killedMesh = game.GetTexture(StringTable.Get(-1916508812));
-        lifeMesh = game.GetTexture(StringTable.Get(-1916508922));
+        killedTexture = game.GetTexture(StringTable.Get(-1916508812));
+        lifeTexture = game.GetTexture(StringTable.Get(-1916508922));
         crownTexture = game.GetTexture(StringTable.Get(-1916508887));
-        missedMesh = game.GetTexture(StringTable.Get(-1916508876));
+        heartTexture = game.GetTexture(StringTable.Get(-1916508876));
         tileFont = game.GetFont(StringTable.Get(-1916508729));
         fontBig = game.GetFont(StringTable.Get(-1916503137));
 
@@ -774,10 +774,10 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         game.Animations.AddInstance(1, heartSeekerInstance);
 
         CreateCamera();
-        CreateHelpWindow();
+        CreateMinimapWindow();
         CreateCursorLabel();
         game.Animations.SetCamera(camera);
-        MiniMap = new PathFinder(grid);
+        PathFinder = new PathFinder(grid);
         PathBuilder = new LinePathBuilder(grid);
         base.Initialize();
     }
@@ -800,15 +800,15 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
             // double click and resets the timer. A different button inside that window is a new
             // click.
             long now = (long)TimeSpan.FromTicks(DateTime.Now.Ticks).TotalMilliseconds;
-            if (DoubleClickTime == 0 || now - DoubleClickTime > MainGame.GuiManager.DoubleClickTime || e.Button != clickButton)
+            if (lastClickTime == 0 || now - lastClickTime > MainGame.GuiManager.DoubleClickTime || e.Button != clickButton)
             {
-                DoubleClickTime = (long)new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds;
+                lastClickTime = (long)new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds;
                 clickButton = e.Button;
                 HandleClickMap(e);
             }
-            else if (now - DoubleClickTime <= MainGame.GuiManager.DoubleClickTime && e.Button == clickButton && e.Button != MouseButton.None)
+            else if (now - lastClickTime <= MainGame.GuiManager.DoubleClickTime && e.Button == clickButton && e.Button != MouseButton.None)
             {
-                DoubleClickTime = 0;
+                lastClickTime = 0;
                 HandleDoubleClickMap(e);
             }
             else
@@ -854,19 +854,19 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         camera.SetZoom(1f);
     }
 
-    private void CreateHelpWindow()
+    private void CreateMinimapWindow()
     {
         MinimapWindow = new CrownSideWindow(game, grid);
-        ((Component)MinimapWindow).Init();
-        ((Control)MinimapWindow).Text = StringTable.Get(-1916509027);
+        MinimapWindow.Init();
+        MinimapWindow.Text = StringTable.Get(-1916509027);
         MinimapWindow.CloseButtonVisible = false;
-        ((Control)MinimapWindow).DoubleClicks = false;
+        MinimapWindow.DoubleClicks = false;
         MinimapWindow.CaptionVisible = false;
-        ((Control)MinimapWindow).Alpha = 225;
-        ((Control)MinimapWindow).Resizable = false;
-        ((Control)MinimapWindow).Movable = false;
-        MinimapWindow.SetCollapsedBounds(new Rectangle(100, 0, 100, ((Control)MinimapWindow).Skin.Layers[StringTable.Get(-1916509012)].Height));
-        ((Control)MinimapWindow).Visible = false;
+        MinimapWindow.Alpha = 225;
+        MinimapWindow.Resizable = false;
+        MinimapWindow.Movable = false;
+        MinimapWindow.SetCollapsedBounds(new Rectangle(100, 0, 100, MinimapWindow.Skin.Layers[StringTable.Get(-1916509012)].Height));
+        MinimapWindow.Visible = false;
         MinimapWindow.Collapse();
         windows.Add(MinimapWindow);
         MainGame.GuiManager.Add(MinimapWindow);
@@ -1067,7 +1067,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         visible = !visible;
         foreach (GUIWindow window in windows)
         {
-            ((Control)window).Visible = visible;
+            window.Visible = visible;
             window.KeepInsideRenderTarget();
         }
     }
@@ -1135,42 +1135,42 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         for (int i = 0; i < squares.Count; i++)
         {
             Cell sq = squares[i];
-            TileRenderState lm = sq.RenderState;
+            TileRenderState renderState = sq.RenderState;
             Vector2 absolutePosition = sq.GetPosition(false);
 
             // Draw terrain.
             spriteBatch.Draw(grid.GetTileSheet().Texture, absolutePosition, grid.GetTileSheet().GetFrameRectangle(sq.VisibilityValues[0]), Color.White);
 
-            if (lm.showDeaths)
+            if (renderState.showDeaths)
             {
-                spriteBatch.Draw(killedMesh, absolutePosition, Color.White);
+                spriteBatch.Draw(killedTexture, absolutePosition, Color.White);
                 SpriteBatchTextExtensions.DrawCenteredString(spriteBatch, fontBig, sq.SpawnCoinValue.ToString(StringTable.Get(-1916508935)), new Rectangle((int)absolutePosition.X, (int)absolutePosition.Y, grid.CellWidth(), grid.CellHeight()), TextAlignment.Center, Color.Black);
             }
             else if (sq.HasSpawnCoin)
-                spriteBatch.Draw(killedMesh, absolutePosition, new Color(80, 80, 80, 80));
+                spriteBatch.Draw(killedTexture, absolutePosition, new Color(80, 80, 80, 80));
             if (sq.HasHeart)
             {
-                spriteBatch.Draw(missedMesh, absolutePosition, Color.White);
+                spriteBatch.Draw(heartTexture, absolutePosition, Color.White);
             }
             if (sq.HasLife())
             {
-                spriteBatch.Draw(lifeMesh, absolutePosition, Color.White);
+                spriteBatch.Draw(lifeTexture, absolutePosition, Color.White);
             }
 
-            if (lm.hasMarks)
+            if (renderState.hasMarks)
             {
                 int markOffset = -1;
                 for (int k = 0; k < 4; k++)
                 {
-                    if (lm.teamMarks[k])
+                    if (renderState.teamMarks[k])
                     {
                         // Each visible mark is offset diagonally. Marks are drawn at (-1, -2), (0,
                         // 0), (1, 2) and (2, 4) in order.
-                        spriteBatch.Draw(hunterSheet.Texture, absolutePosition + new Vector2(markOffset, markOffset * 2), hunterSheet.GetFrameRectangle(lm.teamFrames[k]), Color.White);
+                        spriteBatch.Draw(hunterSheet.Texture, absolutePosition + new Vector2(markOffset, markOffset * 2), hunterSheet.GetFrameRectangle(renderState.teamFrames[k]), Color.White);
                         markOffset++;
                     }
                 }
-                if (lm.showDetails)
+                if (renderState.showDetails)
                 {
                     for (int k = 0; k < 4; k++)
                     {
@@ -1178,18 +1178,18 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                         {
                             Vector2 arrowPosition = absolutePosition + arrowPositions[k];
                             spriteBatch.Draw(iconSheet.Texture, arrowPosition, iconSheet.GetFrameRectangle(k), Color.White);
-                            if (lm.showHunterCounts)
+                            if (renderState.showHunterCounts)
                             {
                                 // The first two team icons get black text and the others white.
                                 SpriteBatchTextExtensions.DrawCenteredString(spriteBatch, tileFont, sq.HunterCounts[k].ToString(), new Rectangle((int)arrowPosition.X, (int)arrowPosition.Y, iconSheet.GetFrameWidth(), iconSheet.GetFrameHeight()), TextAlignment.Center, k < 2 ? Color.Black : Color.White);
                             }
                         }
                     }
-                    if (lm.showGeneralIcon)
+                    if (renderState.showGeneralIcon)
                     {
                         spriteBatch.Draw(iconSheet.Texture, absolutePosition + downPosition, iconSheet.GetFrameRectangle(4), Color.White);
                     }
-                    if (lm.showSpawnAreaIcon)
+                    if (renderState.showSpawnAreaIcon)
                     {
                         spriteBatch.Draw(iconSheet.Texture, absolutePosition + rightPosition, iconSheet.GetFrameRectangle(5), Color.White);
                     }
@@ -1207,12 +1207,12 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         for (int i = 0; i < squares.Count; i++)
         {
             Cell sq = squares[i];
-            TileRenderState lm = sq.RenderState;
+            TileRenderState renderState = sq.RenderState;
             Vector2 absolutePosition = sq.GetPosition(false);
             // Vertical stagger for names in this cell. It cycles 0, 3, 6, 0 and so on.
-            int tempIndex = 0;
+            int nameOffset = 0;
 
-            if (lm.showCoinValue)
+            if (renderState.showCoinValue)
             {
                 float xpScale;
                 Color xpColor;
@@ -1255,7 +1255,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                 }
                 SpriteBatchTextExtensions.DrawCenteredString(spriteBatch, fontBig, sq.CoinValue.ToString(StringTable.Get(-1916508935)), new Rectangle((int)absolutePosition.X, (int)absolutePosition.Y - (tileFont.LineSpacing >> 1), grid.CellWidth(), tileFont.LineSpacing), TextAlignment.Center, xpColor, xpScale);
             }
-            if (lm.isLifeStatVisible())
+            if (renderState.isLifeStatVisible())
             {
                 float lifeScale;
                 Color lifeColor;
@@ -1288,7 +1288,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                 }
                 SpriteBatchTextExtensions.DrawCenteredString(spriteBatch, fontBig, sq.Bank.life.ToString(), new Rectangle((int)absolutePosition.X, (int)absolutePosition.Y + grid.CellHeight() - (tileFont.LineSpacing >> 1), grid.CellWidth(), tileFont.LineSpacing), TextAlignment.TopCenter, lifeColor, lifeScale);
             }
-            if (lm.showHunterNames)
+            if (renderState.showHunterNames)
             {
                 for (int k = 0; k < sq.Hunters.Count; k++)
                 {
@@ -1299,10 +1299,10 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
                     if (teamVisible[color] || sq.RenderState.teamMarks[color] && (h.Player.IsOwnPlayer || h.IsTarget))
                     {
                         SpriteBatchTextExtensions.DrawCenteredString(spriteBatch, fontBig, h.ToString(),
-                            new Rectangle((int)absolutePosition.X, (int)absolutePosition.Y + (tileFont.LineSpacing >> 1) + tempIndex, grid.CellWidth(), grid.CellHeight()), TextAlignment.TopLeft, h.Player.IsOwnPlayer ? Color.LightBlue : Color.White);
+                            new Rectangle((int)absolutePosition.X, (int)absolutePosition.Y + (tileFont.LineSpacing >> 1) + nameOffset, grid.CellWidth(), grid.CellHeight()), TextAlignment.TopLeft, h.Player.IsOwnPlayer ? Color.LightBlue : Color.White);
 
-                        tempIndex += 3;
-                        tempIndex %= 9;
+                        nameOffset += 3;
+                        nameOffset %= 9;
                     }
                 }
             }
