@@ -10,7 +10,7 @@ public sealed class HunterManager {
 		this.gameStatus = gameStatus;
 		this.grid = grid;
 		this.pathOverlay = pathOverlay;
-		pathFinder2 = new LinePathBuilder(grid);
+		pathBuilder = new LinePathBuilder(grid);
 		pathFinder = new PathFinder(grid);
 		this.clientStates = clientStates;
 		this.alarmPlayer = alarmPlayer;
@@ -21,7 +21,7 @@ public sealed class HunterManager {
 	private HuntGrid grid;
 	private PathOverlayComponent pathOverlay;
 	private PathFinder pathFinder;
-	private LinePathBuilder pathFinder2;
+	private LinePathBuilder pathBuilder;
 	private ClientStates clientStates;
 	private AlarmSoundPlayer alarmPlayer;
 	private UserHunter selectedHunter;
@@ -61,7 +61,7 @@ public sealed class HunterManager {
 	/// GetExistingPath first to avoid drawing the same path twice.
 	/// </summary>
 	public PathVisualizer CalculatePath(UserHunter hunter) {
-		PathVisualizer path = hunter.Hunter.GetPath(grid, pathFinder2, StringTable.xd(-1916502747));
+		PathVisualizer path = hunter.Hunter.GetPath(grid, pathBuilder, StringTable.xd(-1916502747));
 		if (path != null) {
 			path.Mode = PathVisualizer.PathViewMode.All;
 			path.Tint = hunter.PathColor;
@@ -90,7 +90,7 @@ public sealed class HunterManager {
 		} else {
 			// The path is still computed while hidden, so BlocksToDestination stays current; it is
 			// just not drawn.
-			PathVisualizer path = hunter.Hunter.GetPath(grid, pathFinder2, StringTable.xd(-1916502747));
+			PathVisualizer path = hunter.Hunter.GetPath(grid, pathBuilder, StringTable.xd(-1916502747));
 			if (path != null) {
 				hunter.BlocksToDestination = path.Path.PathLength;
 			} else {
@@ -197,7 +197,7 @@ public sealed class HunterManager {
 				Cell cell = grid.GetCell(hunter.x, hunter.y);
 				// Marks the hunter's cell in the slot for its player's color. This also sets HasFriendly
 				// to true through the chained assignment.
-				cell.HasFriendly = cell.FriendlyTeams[(int)userPlayer.Player.color] = true;
+				cell.HasFriendly = cell.FriendlyTeams[userPlayer.Player.color] = true;
 			}
 			updatedPlayers.Add(userPlayer);
 		}
