@@ -17,9 +17,9 @@ public sealed class GameStateManager
     public string MapName;
     public List<Name> aliveNames;
     public HuntercoinNetGame.Entity.Info ServerInfo;
-    private GameSnapshot pope;
-    private GameSnapshot hope;
-    private object planyard = new object();
+    private GameSnapshot currentSnapshot;
+    private GameSnapshot pendingSnapshot;
+    private object namesLock = new object();
     private List<FriendlyPlayerDetail> _FriendlyPlayersDetails;
     public List<FriendlyPlayerDetail> FriendlyPlayersDetails
     {
@@ -36,14 +36,14 @@ public sealed class GameStateManager
     public GameStateManager(MainGame game)
     {
         client = game;
-        pope = new GameSnapshot();
+        currentSnapshot = new GameSnapshot();
         aliveNames = new List<Name>();
         FriendlyPlayersDetails = new List<FriendlyPlayerDetail>();
     }
 
     public void ResetSnapshot()
     {
-        pope = new GameSnapshot();
+        currentSnapshot = new GameSnapshot();
     }
 
     /// <summary>
@@ -53,7 +53,7 @@ public sealed class GameStateManager
     public void UpdateAliveNames(JArray names)
     {
         Name entry;
-        lock (planyard)
+        lock (namesLock)
         {
             aliveNames.Clear();
             MainGame.Log.Debug(StringTable.xd(-1916505752));
@@ -75,7 +75,7 @@ public sealed class GameStateManager
     /// </summary>
     public void UpdateFriendlyPlayers(string user, string[] players, bool active)
     {
-        lock (planyard)
+        lock (namesLock)
         {
             // Refresh state of friend if not active
             if (!active)
@@ -107,50 +107,50 @@ public sealed class GameStateManager
     /// </summary>
     public void LoadSnapshot(JObject state, TaggedList transactions)
     {
-        hope = new GameSnapshot();
+        pendingSnapshot = new GameSnapshot();
         MainGame.Log.Debug(StringTable.xd(-1916505737));
         int.TryParse(state[StringTable.xd(-1916531091)].ToString(), out RoundNumber);
         MapName = state[StringTable.xd(-1916505831)].ToString();
         int.TryParse(state[StringTable.xd(-1916505815)].ToString(), out SecondsRemaining);
         MainGame.Log.Debug(StringTable.xd(-1916505802));
-        hope.Crown = HuntercoinNetGame.Entity.Crown.Parse(state[StringTable.xd(-1916505662)]);
+        pendingSnapshot.Crown = HuntercoinNetGame.Entity.Crown.Parse(state[StringTable.xd(-1916505662)]);
         MainGame.Log.Debug(StringTable.xd(-1916505642));
-        JToken[] array = state[StringTable.xd(-1916505629)].ToArray();
-        for (int i = 0; i < array.Length; i++)
+        JToken[] heartTokens = state[StringTable.xd(-1916505629)].ToArray();
+        for (int i = 0; i < heartTokens.Length; i++)
         {
-            hope.Hearts.Add(HuntercoinNetGame.Entity.Heart.Parse(array[i]));
+            pendingSnapshot.Hearts.Add(HuntercoinNetGame.Entity.Heart.Parse(heartTokens[i]));
         }
 
         MainGame.Log.Debug(StringTable.xd(-1916505616));
-        JToken[] array2 = state[StringTable.xd(-1916505700)].ToArray();
-        for (int i = 0; i < array2.Length; i++)
+        JToken[] bankTokens = state[StringTable.xd(-1916505700)].ToArray();
+        for (int i = 0; i < bankTokens.Length; i++)
         {
-            hope.Banks.Add(HuntercoinNetGame.Entity.Bank.Parse(array2[i]));
+            pendingSnapshot.Banks.Add(HuntercoinNetGame.Entity.Bank.Parse(bankTokens[i]));
         }
 
         MainGame.Log.Debug(StringTable.xd(-1916505712));
-        JToken[] array3 = state[StringTable.xd(-1916505668)].ToArray();
-        for (int i = 0; i < array3.Length; i++)
+        JToken[] lootTokens = state[StringTable.xd(-1916505668)].ToArray();
+        for (int i = 0; i < lootTokens.Length; i++)
         {
-            hope.Loots.Add(HuntercoinNetGame.Entity.Loot.Parse(array3[i]));
+            pendingSnapshot.Loots.Add(HuntercoinNetGame.Entity.Loot.Parse(lootTokens[i]));
         }
 
         MainGame.Log.Debug(StringTable.xd(-1916505673));
-        JToken[] array4 = state[StringTable.xd(-1916521097)].ToArray();
-        for (int i = 0; i < array4.Length; i++)
+        JToken[] playerTokens = state[StringTable.xd(-1916521097)].ToArray();
+        for (int i = 0; i < playerTokens.Length; i++)
         {
-            hope.Players.Add(HuntercoinNetGame.Entity.Player.Parse(array4[i]));
+            pendingSnapshot.Players.Add(HuntercoinNetGame.Entity.Player.Parse(playerTokens[i]));
         }
 
         // The name lists are copied under the lock so a concurrent alive-name or friend update
         // cannot change them mid-loop.
-        lock (planyard)
+        lock (namesLock)
         {
             string[] ownAliveNames = aliveNames.Select(op => op.name).ToArray();
             string[] friendlyNames = FriendlyPlayersDetails.Select(GetPlayerNameFromModel).ToArray();
-            List<Player> alivePlayers = hope.AlivePlayers;
-            List<Player> friendlyPlayers = hope.FriendlyPlayers;
-            hope.Players.ForEach(player =>
+            List<Player> alivePlayers = pendingSnapshot.AlivePlayers;
+            List<Player> friendlyPlayers = pendingSnapshot.FriendlyPlayers;
+            pendingSnapshot.Players.ForEach(player =>
             {
                 // A player can land in both the alive and friendly lists when its name is in both
                 // sources.
@@ -181,11 +181,11 @@ public sealed class GameStateManager
     /// </summary>
     public GameSnapshot TakePendingSnapshot()
     {
-        if (hope != null)
+        if (pendingSnapshot != null)
         {
-            pope = hope;
-            hope = null;
-            return pope;
+            currentSnapshot = pendingSnapshot;
+            pendingSnapshot = null;
+            return currentSnapshot;
         }
 
         ResetSnapshot();
