@@ -93,9 +93,9 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
 
         public void ShowHighlight()
         {
-            float? ltwInMs = GetHighlightValue();
+            float? highlight = GetHighlightValue();
 
-            if (ltwInMs != null)
+            if (highlight != null)
             {
                 game.WorldScreen.ZoomAt(GetHighlightValue().Value, new Vector2(-1, -1));
             }

@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 public sealed class GameScreen : GameScene
 {
-    Camera lightField;
+    Camera camera;
     MainGame mainGame;
     AnimationManager animations;
     SpriteFont font;
@@ -21,25 +21,25 @@ public sealed class GameScreen : GameScene
         backgroundColor = Color.Black;
         this.mainGame = game;
         Viewport viewport = new Viewport(0, 0, this.game.Window.ClientBounds.Width, this.game.Window.ClientBounds.Height);
-        this.lightField = new Camera(viewport);
-        lightField.testLight = false;
-        lightField.Fade = 10f;
-        lightField.MinLightRadius = 0.1f;
-        lightField.LightRadius = 0.2f;
+        this.camera = new Camera(viewport);
+        camera.testLight = false;
+        camera.Fade = 10f;
+        camera.MinLightRadius = 0.1f;
+        camera.LightRadius = 0.2f;
         // The origin is the point the sprites and caption are placed around, and it follows the window
         // centre when the window is resized.
-        lightField.SetOrigin(new Vector2(viewport.Width / 2, viewport.Height / 2));
-        lightField.SetPosition(new Vector2(viewport.Width / 2, viewport.Height / 2));
-        lightField.ArrowRadius = 2f;
+        camera.SetOrigin(new Vector2(viewport.Width / 2, viewport.Height / 2));
+        camera.SetPosition(new Vector2(viewport.Width / 2, viewport.Height / 2));
+        camera.ArrowRadius = 2f;
         game.Window.ClientSizeChanged += (object s, EventArgs e) => {
             Viewport v = new Viewport(0, 0, this.game.Window.ClientBounds.Width, this.game.Window.ClientBounds.Height);
-            lightField.SetViewport(v);
-            lightField.SetOrigin(new Vector2(v.Width / 2, v.Height / 2));
+            camera.SetViewport(v);
+            camera.SetOrigin(new Vector2(v.Width / 2, v.Height / 2));
 
             // The sprites already shown are moved as well, because they keep the position they
             // were given when spawned.
             foreach (var spriteInstance in animations.GetSprites("main"))
-                spriteInstance.Position = lightField.GetOrigin();
+                spriteInstance.Position = camera.GetOrigin();
         };
 
         // The clock runs once every 1.5 s, and on each run ClockEvent switches its curve, so the
@@ -58,7 +58,7 @@ public sealed class GameScreen : GameScene
         // must not fire before Initialize runs.
         this.animations = new AnimationManager(this.mainGame, 1);
         this.animations.SetSpriteBatch(MainGame.MainSpriteBatch);
-        this.animations.SetCamera(this.lightField);
+        this.animations.SetCamera(this.camera);
 
         coinSprite = mainGame.Content.Load<AnimationLibrary.AnimatedSprite>(@"sprites\coin");
         coinSprite.SetTexture(mainGame.GetTexture(@"coin"));
@@ -76,7 +76,7 @@ public sealed class GameScreen : GameScene
 
     public override void Update(GameTime gameTime)
     {
-        this.lightField.Update(gameTime);
+        this.camera.Update(gameTime);
 
         this.animations.Update(gameTime);
 
@@ -96,7 +96,7 @@ public sealed class GameScreen : GameScene
 
         // The caption box is 200 px wide and centred on Pos horizontally, with its top edge at
         // Pos.
-        SpriteBatchTextExtensions.DrawCenteredString(s, this.font, "...presenter, looking for Huntercoins", new Rectangle((int)lightField.GetOrigin().X - 200/2, (int)lightField.GetOrigin().Y, 200, 50), TextAlignment.Bottom, Color.White);
+        SpriteBatchTextExtensions.DrawCenteredString(s, this.font, "...presenter, looking for Huntercoins", new Rectangle((int)camera.GetOrigin().X - 200/2, (int)camera.GetOrigin().Y, 200, 50), TextAlignment.Bottom, Color.White);
         s.End();
 
         base.Draw(gameTime);
@@ -108,7 +108,7 @@ public sealed class GameScreen : GameScene
             AnimationLibrary.AnimatedSpriteInstance spriteInstance = this.iconSprite.CreateInstance();
             spriteInstance.Group = "main";
             spriteInstance.Loop = true;
-            spriteInstance.Position = this.lightField.GetOrigin();
+            spriteInstance.Position = this.camera.GetOrigin();
             this.animations.AddInstance(0, spriteInstance);
             spriteInstance = null;
         }
@@ -116,7 +116,7 @@ public sealed class GameScreen : GameScene
         {
             AnimationLibrary.AnimatedSpriteInstance spriteInstance = this.coinSprite.CreateInstance();
             spriteInstance.Group = "main";
-            spriteInstance.Position = this.lightField.GetOrigin();
+            spriteInstance.Position = this.camera.GetOrigin();
             spriteInstance.Loop = true;
             this.animations.AddInstance(0, spriteInstance);
             spriteInstance = null;

@@ -8,13 +8,13 @@ public static class ScreenshotExtensions
     public static Texture2D CreateSolidTexture(this GraphicsDeviceManager gm, int width, int height, Color color)
     {
         Texture2D t = new Texture2D(gm.GraphicsDevice, width, height);
-        var targtex = new Color[width * height];
-        for (int i = 0; i < targtex.Length; i++)
+        var pixels = new Color[width * height];
+        for (int i = 0; i < pixels.Length; i++)
         {
             // Going through ToVector3 drops the alpha, so the texture is always fully opaque.
-            targtex[i] = new Color(color.ToVector3());
+            pixels[i] = new Color(color.ToVector3());
         }
-        t.SetData(targtex);
+        t.SetData(pixels);
         return t;
     }
 
