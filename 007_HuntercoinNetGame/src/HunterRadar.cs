@@ -29,83 +29,83 @@ public sealed class HunterRadar : GameScene	{
 
 	//Map
 	public float Scale;
-	private float percentageSquare;
+	private float rangeLimitSquared;
 
-	private int size;
+	private int radius;
 	private Rectangle rect;
-	private Vector2 position;
-	private Vector2 mazePosition;
+	private Vector2 center;
+	private Vector2 offset;
 	private Color color;
 
 	private List<Hunter> hunters;
 
-	private float viewSize = 100;
+	private float range = 100;
 
-	public HunterRadar(MainGame game, Vector2 position, Texture2D view, float range, int size, byte opacity) :base(game) {
+	public HunterRadar(MainGame game, Vector2 center, Texture2D view, float range, int radius, byte opacity) :base(game) {
         isPaused = true;
 
 		// SetRadius and SetCenter each rebuild rect, so rect is consistent once both calls have
 		// run.
-		SetRadius(size);
-		SetCenter(position);
+		SetRadius(radius);
+		SetCenter(center);
 		textureView = view;
 		SetRange(range);
 		
 		SetOffset(Vector2.Zero);
 		// The opacity becomes the alpha of the backdrop and of every dot.
-		color = new Color(255, 255, 255, (int)opacity);
+		color = new Color(255, 255, 255, opacity);
 	}
 
 	public float GetRange()
 	{
-		return viewSize;
+		return range;
 	}
 
 	public void SetRange(float value)
 	{
-		viewSize = value;
+		range = value;
 		// The limit is stored squared so Draw can compare LengthSquared without a square root. It
 		// sits 3 units inside the range. Example: range 100 gives 97² = 9409.
-		percentageSquare = (GetRange() - 3) * (GetRange() - 3);
+		rangeLimitSquared = (GetRange() - 3) * (GetRange() - 3);
 	}
 
 	public int GetRadius()
 	{
-		return size;
+		return radius;
 	}
 
 	public void SetRadius(int value)
 	{
-		size = value;
+		radius = value;
 		UpdateRect();
 	}
 
 	public Vector2 GetCenter()
 	{
-		return position;
+		return center;
 	}
 
 	public void SetCenter(Vector2 value)
 	{
-		position = value;
+		center = value;
 		UpdateRect();
 	}
 
 	public Vector2 GetOffset()
 	{
-		return mazePosition;
+		return offset;
 	}
 
 	public void SetOffset(Vector2 value)
 	{
-		mazePosition = value;
+		offset = value;
 	}
 
 	private void UpdateRect()
 	{
-		// This is a square of side 2 × radius centred on position. Example: centre (100,100) and
+		// This is a square of side 2 × radius centred on center. Example: centre (100,100) and
 		// radius 50 give (50,50,100,100).
-		rect = new Rectangle((int)position.X - GetRadius(), (int)position.Y - GetRadius(), GetRadius() * 2, GetRadius() * 2);
+		rect = new Rectangle((int)center.X - GetRadius(), (int)center.Y - GetRadius(), GetRadius() * 2, GetRadius() * 2);
 	}
 
 	#region Initialization
@@ -150,10 +150,10 @@ public sealed class HunterRadar : GameScene	{
 			{
 				Hunter h = hunters[i];
 
-				Vector2 pos = new Vector2(h.x - mazePosition.X, h.y - mazePosition.Y);
+				Vector2 pos = new Vector2(h.x - offset.X, h.y - offset.Y);
 				float squareDist = pos.LengthSquared();
 
-				if (squareDist < percentageSquare)
+				if (squareDist < rangeLimitSquared)
 				{
 					// This converts world units to pixels. Example: radius 50 and range 100 give a
 					// factor of 0.5, so an offset of 40 draws 20 px from the centre.
