@@ -22,57 +22,57 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
         Bottom
     }
     private MainGame _gameCore;
-    private List<HunterOverlay> _broadCastSpeeches;
+    private List<HunterOverlay> _overlays;
     private System.TimeSpan _lastCheckTime;
 
     private readonly object SyncLock = new object();
     public HunterOverlayManager(MainGame g) : base(g) {
         _gameCore = g;
         _lastCheckTime = new System.TimeSpan(0);
-        _broadCastSpeeches = new List<HunterOverlay>();
+        _overlays = new List<HunterOverlay>();
     }
 
     public override void Initialize() { }
 
-    public void AddOverlay(HuntercoinNetGame.Entity.Hunter h, string base64Image, HunterOverlayManager.HorizontalAnchor anchor, HunterOverlayManager.VerticalAnchor anchor2) {
+    public void AddOverlay(HuntercoinNetGame.Entity.Hunter h, string base64Image, HunterOverlayManager.HorizontalAnchor horizontalAnchor, HunterOverlayManager.VerticalAnchor verticalAnchor) {
         if (h == null)
             return;
 
         lock (SyncLock) {
             // Hunters are matched by FullName, so a second image for the same hunter joins the
             // existing overlay.
-            HunterOverlay broadCastSpeech = _broadCastSpeeches.FirstOrDefault(id => h.FullName == id.GetHunterName());
-            if (broadCastSpeech == null) {
-                broadCastSpeech = new HunterOverlay(h.FullName, _gameCore.MapController.GetMap().GetCell(h.x, h.y));
-                _broadCastSpeeches.Add(broadCastSpeech);
+            HunterOverlay overlay = _overlays.FirstOrDefault(existing => h.FullName == existing.GetHunterName());
+            if (overlay == null) {
+                overlay = new HunterOverlay(h.FullName, _gameCore.MapController.GetMap().GetCell(h.x, h.y));
+                _overlays.Add(overlay);
             }
 
-            broadCastSpeech.AddImageFromBase64(_gameCore.GraphicsDevice, base64Image, anchor, anchor2);
+            overlay.AddImageFromBase64(_gameCore.GraphicsDevice, base64Image, horizontalAnchor, verticalAnchor);
         }
     }
 
-    public void AddOverlayTexture(HuntercoinNetGame.Entity.Hunter h, Microsoft.Xna.Framework.Graphics.Texture2D v, HunterOverlayManager.HorizontalAnchor anchor, HunterOverlayManager.VerticalAnchor anchor2) {
+    public void AddOverlayTexture(HuntercoinNetGame.Entity.Hunter h, Microsoft.Xna.Framework.Graphics.Texture2D texture, HunterOverlayManager.HorizontalAnchor horizontalAnchor, HunterOverlayManager.VerticalAnchor verticalAnchor) {
         if (h == null)
             return;
 
         lock (SyncLock) {
-            HunterOverlay broadCastSpeech = _broadCastSpeeches.FirstOrDefault(id => h.FullName == id.GetHunterName());
-            if (broadCastSpeech == null) {
-                broadCastSpeech = new HunterOverlay(h.FullName, _gameCore.MapController.GetMap().GetCell(h.x, h.y));
-                _broadCastSpeeches.Add(broadCastSpeech);
+            HunterOverlay overlay = _overlays.FirstOrDefault(existing => h.FullName == existing.GetHunterName());
+            if (overlay == null) {
+                overlay = new HunterOverlay(h.FullName, _gameCore.MapController.GetMap().GetCell(h.x, h.y));
+                _overlays.Add(overlay);
             }
 
-            broadCastSpeech.AddImage(v, anchor, anchor2);
+            overlay.AddImage(texture, horizontalAnchor, verticalAnchor);
         }
     }
 
     protected override void Dispose(bool disposing) {
         lock (SyncLock) {
-            foreach (HunterOverlay k in _broadCastSpeeches) {
-                k.Dispose();
+            foreach (HunterOverlay overlay in _overlays) {
+                overlay.Dispose();
             }
 
-            _broadCastSpeeches.Clear();
+            _overlays.Clear();
         }
     }
 
@@ -84,14 +84,14 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
 
         lock (SyncLock) {
             // Iterates backwards so RemoveAt does not skip the next entry.
-            for (int i = _broadCastSpeeches.Count - 1; i >= 0; i--) {
-                HunterOverlay bubble = _broadCastSpeeches[i];
+            for (int i = _overlays.Count - 1; i >= 0; i--) {
+                HunterOverlay bubble = _overlays[i];
 
                 // An inactive overlay is disposed along with its textures before removal, so
                 // textures are not leaked.
                 if (!bubble.IsActive()) {
                     bubble.Dispose();
-                    _broadCastSpeeches.RemoveAt(i);
+                    _overlays.RemoveAt(i);
                     continue;
                 }
 
@@ -108,8 +108,8 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
     /// </summary>
     public void SyncOverlays(HuntercoinNetGame.Entity.ClientGameStatus game) {
         lock (SyncLock) {
-            for (int i = _broadCastSpeeches.Count - 1; i >= 0; i--) {
-                HunterOverlay bubble = _broadCastSpeeches[i];
+            for (int i = _overlays.Count - 1; i >= 0; i--) {
+                HunterOverlay bubble = _overlays[i];
                 Hunter hunter = game.FindHunter(bubble.GetHunterName());
                 if (hunter == null) {
                     // User not found in game because he has left the game, so set to inactive.
@@ -122,9 +122,9 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
         }
     }
     public sealed class HunterOverlay : IDisposable {
-        private List<OverlayImage> _broadCastInfo;
+        private List<OverlayImage> _images;
         private Cell _tile;
-        private string _userName;
+        private string _hunterName;
         private bool _isActive;
 
         private readonly object SyncLock = new object();
@@ -132,20 +132,20 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
         /// <summary>
         /// Registers itself with the cell's overlay list at construction, so the cell can draw it.
         /// </summary>
-        public HunterOverlay(string userName, Cell t) {
-            _broadCastInfo = new List<OverlayImage>();
-            SetUserName(userName);
-            _tile = t;
+        public HunterOverlay(string hunterName, Cell cell) {
+            _images = new List<OverlayImage>();
+            SetHunterName(hunterName);
+            _tile = cell;
             _tile.GetOverlays().Add(this);
             SetActive(true);
         }
 
         public string GetHunterName() {
-            return _userName;
+            return _hunterName;
         }
 
-        private void SetUserName(string userName) {
-            _userName = userName;
+        private void SetHunterName(string hunterName) {
+            _hunterName = hunterName;
         }
 
         public bool IsActive() {
@@ -160,9 +160,9 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
         /// Throws if the string is not valid base64 or the bytes are not an image the device can
         /// load. Unlike AddImage, earlier images stay active.
         /// </summary>
-        public void AddImageFromBase64(GraphicsDevice graphicsDevice, string base64Image, HorizontalAnchor anchor, VerticalAnchor anchor2) {
+        public void AddImageFromBase64(GraphicsDevice graphicsDevice, string base64Image, HorizontalAnchor horizontalAnchor, VerticalAnchor verticalAnchor) {
             using (MemoryStream textureStream = new MemoryStream(Convert.FromBase64String(base64Image))) {
-                _broadCastInfo.Add(new OverlayImage(GetHunterName(), Texture2D.FromStream(graphicsDevice, textureStream), anchor, anchor2));
+                _images.Add(new OverlayImage(GetHunterName(), Texture2D.FromStream(graphicsDevice, textureStream), horizontalAnchor, verticalAnchor));
             }
         }
 
@@ -170,18 +170,18 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
         /// Add new image for broadcast.
         /// </summary>
         /// <param name="img">Image</param>
-        /// <param name="anchor">Anchor of the image in relation to the users sprite.</param>
-        /// <param name="anchor2">Anchor of the image in relation to the users sprite.</param>
-        public void AddImage(Microsoft.Xna.Framework.Graphics.Texture2D img, HorizontalAnchor anchor, VerticalAnchor anchor2) {
+        /// <param name="horizontalAnchor">Anchor of the image in relation to the users sprite.</param>
+        /// <param name="verticalAnchor">Anchor of the image in relation to the users sprite.</param>
+        public void AddImage(Microsoft.Xna.Framework.Graphics.Texture2D img, HorizontalAnchor horizontalAnchor, VerticalAnchor verticalAnchor) {
             lock (SyncLock) {
                 // Only the newest image is shown; older ones are switched off and removed on the
                 // next UpdateImages.
-                if (_broadCastInfo.Count > 0) { // turn off the images added earlier.
-                    foreach (OverlayImage inf in _broadCastInfo) {
-                        inf.SetActive(false);
+                if (_images.Count > 0) { // turn off the images added earlier.
+                    foreach (OverlayImage image in _images) {
+                        image.SetActive(false);
                     }
                 }
-                _broadCastInfo.Add(new OverlayImage(GetHunterName(), img, anchor, anchor2));
+                _images.Add(new OverlayImage(GetHunterName(), img, horizontalAnchor, verticalAnchor));
             }
         }
 
@@ -192,12 +192,12 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
                 hunter = clientGameStatus.FindHunter(GetHunterName());
 
                 if (hunter != null) {
-                    for (int i = _broadCastInfo.Count - 1; i >= 0; i--) {
-                        OverlayImage broadcast = _broadCastInfo[i];
+                    for (int i = _images.Count - 1; i >= 0; i--) {
+                        OverlayImage image = _images[i];
                         // Images older than 30 seconds are switched off here; Fade already does so
                         // after 20, so this only catches images Fade has not yet reached.
-                        if (DateTime.Now > broadcast.GetCreatedAt().AddSeconds(30)) {
-                            broadcast.SetActive(false);
+                        if (DateTime.Now > image.GetCreatedAt().AddSeconds(30)) {
+                            image.SetActive(false);
                         }
                     }
                     // Moves this overlay to the cell at the hunter's current position so the
@@ -209,8 +209,8 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
                         _tile.GetOverlays().Add(this);
                     }
                 } else {
-                    foreach (OverlayImage inf in _broadCastInfo) {
-                        inf.SetActive(false);
+                    foreach (OverlayImage image in _images) {
+                        image.SetActive(false);
                     }
                 }
             }
@@ -221,17 +221,17 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
         /// marks itself inactive so the manager drops it.
         /// </summary>
         internal void UpdateImages() {
-            for (int i = _broadCastInfo.Count - 1; i >= 0; i--) {
-                OverlayImage inf = _broadCastInfo[i];
-                inf.Fade();
+            for (int i = _images.Count - 1; i >= 0; i--) {
+                OverlayImage image = _images[i];
+                image.Fade();
 
-                if (!inf.IsActive()) {
-                    inf.DisposeTexture();
-                    _broadCastInfo.RemoveAt(i);
+                if (!image.IsActive()) {
+                    image.DisposeTexture();
+                    _images.RemoveAt(i);
                 }
             }
 
-            if (_broadCastInfo.Count == 0) {
+            if (_images.Count == 0) {
                 SetActive(false);
             }
         }
@@ -239,25 +239,25 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
         public void DrawImages(GameTime gameTime, SpriteBatch spriteBatch, float scaleSize) {
             lock (SyncLock)
             try {
-                if (_broadCastInfo.Count > 0) {
+                if (_images.Count > 0) {
                     // Draws only the first active image in the list.
-                    OverlayImage bCastInfo = _broadCastInfo.FirstOrDefault(id => id.IsActive());
-                    if (bCastInfo == null)
+                    OverlayImage image = _images.FirstOrDefault(candidate => candidate.IsActive());
+                    if (image == null)
                         return;
 
                     Microsoft.Xna.Framework.Vector2 p = _tile.GetPosition(false);
                     // Left anchor moves 6 pixels left of the cell; right anchor aligns the image's
                     // right edge to 54 pixels from the cell's left edge, so a 20-pixel-wide image
                     // sits at X plus 34.
-                    if (bCastInfo.GetHorizontalAnchor() == HorizontalAnchor.Left) p.X -= 6f;
-                    else p.X = p.X + (54 - bCastInfo.GetTexture().Width);
+                    if (image.GetHorizontalAnchor() == HorizontalAnchor.Left) p.X -= 6f;
+                    else p.X = p.X + (54 - image.GetTexture().Width);
 
                     // Top anchor draws 48 pixels below the cell's top; bottom anchor places the
                     // image's bottom edge on the cell's top.
-                    if (bCastInfo.GetVerticalAnchor() == VerticalAnchor.Top) p.Y += 48f;
-                    else p.Y -= bCastInfo.GetTexture().Height;
+                    if (image.GetVerticalAnchor() == VerticalAnchor.Top) p.Y += 48f;
+                    else p.Y -= image.GetTexture().Height;
 
-                    spriteBatch.Draw(bCastInfo.GetTexture(), p, bCastInfo.GetTint());
+                    spriteBatch.Draw(image.GetTexture(), p, image.GetTint());
                 }
             } catch (Exception) {
 
@@ -266,38 +266,38 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
 
         public void Dispose() {
             lock (SyncLock) {
-                foreach (OverlayImage inf in _broadCastInfo) {
-                    inf.DisposeTexture();
+                foreach (OverlayImage image in _images) {
+                    image.DisposeTexture();
                 }
-                _broadCastInfo.Clear();
+                _images.Clear();
             }
         }
     }
     private sealed class OverlayImage {
-        private string _userName;
+        private string _hunterName;
         private DateTime _dateCreated;
         private Microsoft.Xna.Framework.Graphics.Texture2D _texture;
-        private HunterOverlayManager.HorizontalAnchor _anchor;
-        private HunterOverlayManager.VerticalAnchor _anchor2;
-        private Microsoft.Xna.Framework.Color _color;
+        private HunterOverlayManager.HorizontalAnchor _horizontalAnchor;
+        private HunterOverlayManager.VerticalAnchor _verticalAnchor;
+        private Microsoft.Xna.Framework.Color _tint;
         private bool _active;
 
-        public OverlayImage(string userName, Microsoft.Xna.Framework.Graphics.Texture2D texture, HunterOverlayManager.HorizontalAnchor anchor, HunterOverlayManager.VerticalAnchor anchor2) {
-            SetUserName(userName);
+        public OverlayImage(string hunterName, Microsoft.Xna.Framework.Graphics.Texture2D texture, HunterOverlayManager.HorizontalAnchor horizontalAnchor, HunterOverlayManager.VerticalAnchor verticalAnchor) {
+            SetHunterName(hunterName);
             SetDateCreated(DateTime.Now);
             SetTexture(texture);
-            SetAnchor(anchor);
-            SetAnchor2(anchor2);
+            SetHorizontalAnchor(horizontalAnchor);
+            SetVerticalAnchor(verticalAnchor);
             SetActive(true);
             SetTint(new Microsoft.Xna.Framework.Color(255, 255, 255));
         }
 
         public string GetHunterName() {
-            return _userName;
+            return _hunterName;
         }
 
-        private void SetUserName(string userName) {
-            _userName = userName;
+        private void SetHunterName(string hunterName) {
+            _hunterName = hunterName;
         }
 
         public DateTime GetCreatedAt() {
@@ -317,27 +317,27 @@ public sealed class HunterOverlayManager : Microsoft.Xna.Framework.GameComponent
         }
 
         public HunterOverlayManager.HorizontalAnchor GetHorizontalAnchor() {
-            return _anchor;
+            return _horizontalAnchor;
         }
 
-        private void SetAnchor(HunterOverlayManager.HorizontalAnchor anchor) {
-            _anchor = anchor;
+        private void SetHorizontalAnchor(HunterOverlayManager.HorizontalAnchor horizontalAnchor) {
+            _horizontalAnchor = horizontalAnchor;
         }
 
         public HunterOverlayManager.VerticalAnchor GetVerticalAnchor() {
-            return _anchor2;
+            return _verticalAnchor;
         }
 
-        private void SetAnchor2(HunterOverlayManager.VerticalAnchor anchor2) {
-            _anchor2 = anchor2;
+        private void SetVerticalAnchor(HunterOverlayManager.VerticalAnchor verticalAnchor) {
+            _verticalAnchor = verticalAnchor;
         }
 
         public Microsoft.Xna.Framework.Color GetTint() {
-            return _color;
+            return _tint;
         }
 
         public void SetTint(Microsoft.Xna.Framework.Color color) {
-            _color = color;
+            _tint = color;
         }
 
         public bool IsActive() {
