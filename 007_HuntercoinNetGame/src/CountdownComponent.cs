@@ -408,7 +408,7 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
         this.elapsed = this.GetInterval();
         this.announceDelay = TimeSpan.Zero;
 
-        this.publishers.Publish(new ChatEventA(this, this.GetStartCount(), this.GetTotalCount(), this.GetInterval(), this.GetAction(), this.IsAnnounce(), this.GetLabel()));
+        this.publishers.Publish(new CountdownStartedEvent(this, this.GetStartCount(), this.GetTotalCount(), this.GetInterval(), this.GetAction(), this.IsAnnounce(), this.GetLabel()));
 
         // Activate component
         this.SetState(CountdownState.Waiting);

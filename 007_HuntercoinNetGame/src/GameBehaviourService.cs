@@ -30,7 +30,7 @@ using Loot = HuntercoinME.Behaviour.SDK.Model.Loot;
 using Bank = HuntercoinME.Behaviour.SDK.Model.Bank;
 using Team = HuntercoinME.Behaviour.SDK.Model.Team;
 
-public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<ChatEventA>, IEventHandler<SelectionChangedEvent>,
+public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<CountdownStartedEvent>, IEventHandler<SelectionChangedEvent>,
 	IEventHandler<HunterPendingEvent>, IEventHandler<PendingNameEvent>, IExplicitLogger, IGameBehaviourService, IDisposable {
 	#region Fields
 	private BehavioursManager behavioursManager;
@@ -473,7 +473,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 	private void TurnEventsOn() {
 		eventPublisher.FromAny().Where<HunterPendingEvent>().Notify(this);
 		eventPublisher.FromAny().Where<PendingNameEvent>().Notify(this);
-		eventPublisher.FromAny().Where<ChatEventA>().Notify(this);
+		eventPublisher.FromAny().Where<CountdownStartedEvent>().Notify(this);
 		eventPublisher.FromAny().Where<SelectionChangedEvent>().Notify(this);
 	}
 
@@ -491,10 +491,10 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cha
 	}
 
 	/// <summary>
-	/// ChatEventA is handled as the start of a block being applied, and block processing is paused
+	/// CountdownStartedEvent is handled as the start of a block being applied, and block processing is paused
 	/// until the matching SelectionChangedEvent turns it back on.
 	/// </summary>
-	public void Handle(ChatEventA message) {
+	public void Handle(CountdownStartedEvent message) {
 		SetEnabled(false);
 		hubForm.LogDebug("BlockApplyStarted!");
 	}

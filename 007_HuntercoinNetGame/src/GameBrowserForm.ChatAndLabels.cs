@@ -16,7 +16,7 @@ using Mithril.Core.EventAggregator;
 using Newtonsoft.Json;
 using Color = Microsoft.Xna.Framework.Color;
 
-public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEventA>, IEventHandler<SelectionChangedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
+public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<SelectionChangedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
 {
 	private void PushChatUsers(object sender, ChatClient.GetUserListEventArgs e)
 	{
@@ -629,7 +629,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		this.eventPublisher.FromAny().Where<NamedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<FirstTextEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<SelectedHunterChangedEvent>().Notify(this);
-		this.eventPublisher.FromAny().Where<ChatEventA>().Notify(this);
+		this.eventPublisher.FromAny().Where<CountdownStartedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<SelectionChangedEvent>().Notify(this);
 	}
 
@@ -709,13 +709,13 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<ChatEve
 		}
 	}
 
-	public void Handle(ChatEventA e)
+	public void Handle(CountdownStartedEvent e)
 	{
-		this.LogInfo("You're Online", string.Format("You have joined {0} seconds ago. {1}{2} connected. Timeout in {3} seconds.", new object[]{e.GetElapsed(),
-			e.GetConnectionCount(),
-			e.HasPeak() ? " / Peak: " + e.GetPeak() : "",
-			e.GetTimeout().TotalSeconds,
-			e.GetUptime().ToString()}), null);
+		this.LogInfo("You're Online", string.Format("You have joined {0} seconds ago. {1}{2} connected. Timeout in {3} seconds.", new object[]{e.GetStart(),
+			e.GetEnd(),
+			e.IsAnnounce() ? " / Peak: " + e.GetLabel() : "",
+			e.GetInterval().TotalSeconds,
+			e.GetAction().ToString()}), null);
 		this.SetGameRunning(true);
 	}
 

@@ -16,7 +16,7 @@ using Hunter = HuntercoinNetGame.Entity.Hunter;
 using HunterRow = HunterBehaviourPair<HunterPathSource<HunterUpdatesPair<KeyValueTuple<UserHunterPair<BehaviourEntry<PlayerTroopInfo<HuntercoinNetGame.Entity.UserPlayer, System.Collections.Generic.List<MapItemCollection.MapItem>>, HuntercoinME.Behaviour.SDK.Model.TeamBehaviourInfo>, HuntercoinNetGame.Entity.UserHunter>, HuntercoinNetGame.Entity.Hunter>, System.Collections.Generic.IEnumerable<MapItemCollection.MapItem>>, MapItemCollection.PathItem>, HuntercoinME.Behaviour.SDK.Model.HunterBehaviourInfo>;
 
 public sealed partial class GameBrowserForm : BaseWebForm,
-	Mithril.Core.EventAggregator.IEventHandler<ChatEventA>,
+	Mithril.Core.EventAggregator.IEventHandler<CountdownStartedEvent>,
 	Mithril.Core.EventAggregator.IEventHandler<SelectionChangedEvent>,
 	Mithril.Core.EventAggregator.IEventHandler<GameStatusEvent>,
 	Mithril.Core.EventAggregator.IEventHandler<ChatEventD>,

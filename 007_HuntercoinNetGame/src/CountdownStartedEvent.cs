@@ -2,11 +2,10 @@ using System;
 using Mithril.Core.EventAggregator;
 
 /// <summary>
-/// Published when a countdown run starts. The getters keep the names its readers call them by:
-/// elapsed is the start position, connection count the end position, timeout the interval, uptime
-/// the scheduled action, peak flag the announce flag and peak the label.
+/// Published when a countdown run starts, with its start and end positions, interval, scheduled
+/// action, announce flag and label.
 /// </summary>
-public sealed class ChatEventA : EventBase<CountdownComponent>
+public sealed class CountdownStartedEvent : EventBase<CountdownComponent>
 {
     private readonly int start;
     private readonly int end;
@@ -15,7 +14,7 @@ public sealed class ChatEventA : EventBase<CountdownComponent>
     private readonly bool announce;
     private readonly string label;
 
-    public ChatEventA(CountdownComponent countdown, int start, int end, TimeSpan interval, CountdownComponent.ScheduledAction action, bool announce, string label)
+    public CountdownStartedEvent(CountdownComponent countdown, int start, int end, TimeSpan interval, CountdownComponent.ScheduledAction action, bool announce, string label)
         : base(countdown)
     {
         this.start = start;
@@ -26,32 +25,32 @@ public sealed class ChatEventA : EventBase<CountdownComponent>
         this.label = label;
     }
 
-    public int GetElapsed()
+    public int GetStart()
     {
         return this.start;
     }
 
-    public int GetConnectionCount()
+    public int GetEnd()
     {
         return this.end;
     }
 
-    public TimeSpan GetTimeout()
+    public TimeSpan GetInterval()
     {
         return this.interval;
     }
 
-    public CountdownComponent.ScheduledAction GetUptime()
+    public CountdownComponent.ScheduledAction GetAction()
     {
         return this.action;
     }
 
-    public bool HasPeak()
+    public bool IsAnnounce()
     {
         return this.announce;
     }
 
-    public string GetPeak()
+    public string GetLabel()
     {
         return this.label;
     }
