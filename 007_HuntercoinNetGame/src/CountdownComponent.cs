@@ -417,14 +417,14 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
 
     public void Abort()
     {
-        // Clears the message panel and stops the component, then publishes a selection change so
+        // Clears the message panel and stops the component, then publishes CountdownEndedEvent so
         // listeners can react to the end of the run.
         this.mainGame.MessagePanel.LogInfo(null, string.Empty, null);
 
         this.SetState(CountdownState.Idle);
         Enabled = false;
 
-        publishers.Publish(new SelectionChangedEvent(this));
+        publishers.Publish(new CountdownEndedEvent(this));
     }
 
     #region Nested: CountdownState

@@ -30,7 +30,7 @@ using Loot = HuntercoinME.Behaviour.SDK.Model.Loot;
 using Bank = HuntercoinME.Behaviour.SDK.Model.Bank;
 using Team = HuntercoinME.Behaviour.SDK.Model.Team;
 
-public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<CountdownStartedEvent>, IEventHandler<SelectionChangedEvent>,
+public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>,
 	IEventHandler<HunterPendingEvent>, IEventHandler<PendingNameEvent>, IExplicitLogger, IGameBehaviourService, IDisposable {
 	#region Fields
 	private BehavioursManager behavioursManager;
@@ -474,7 +474,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 		eventPublisher.FromAny().Where<HunterPendingEvent>().Notify(this);
 		eventPublisher.FromAny().Where<PendingNameEvent>().Notify(this);
 		eventPublisher.FromAny().Where<CountdownStartedEvent>().Notify(this);
-		eventPublisher.FromAny().Where<SelectionChangedEvent>().Notify(this);
+		eventPublisher.FromAny().Where<CountdownEndedEvent>().Notify(this);
 	}
 
 	private void TurnEventsOff() {
@@ -492,14 +492,14 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 
 	/// <summary>
 	/// CountdownStartedEvent is handled as the start of a block being applied, and block processing is paused
-	/// until the matching SelectionChangedEvent turns it back on.
+	/// until the matching CountdownEndedEvent turns it back on.
 	/// </summary>
 	public void Handle(CountdownStartedEvent message) {
 		SetEnabled(false);
 		hubForm.LogDebug("BlockApplyStarted!");
 	}
 
-	public void Handle(SelectionChangedEvent message) {
+	public void Handle(CountdownEndedEvent message) {
 		SetEnabled(true);
 		hubForm.LogDebug("BlockApplyEnded!");
 	}

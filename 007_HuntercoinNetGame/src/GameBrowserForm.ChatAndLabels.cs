@@ -16,7 +16,7 @@ using Mithril.Core.EventAggregator;
 using Newtonsoft.Json;
 using Color = Microsoft.Xna.Framework.Color;
 
-public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<SelectionChangedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
+public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
 {
 	private void PushChatUsers(object sender, ChatClient.GetUserListEventArgs e)
 	{
@@ -630,7 +630,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		this.eventPublisher.FromAny().Where<FirstTextEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<SelectedHunterChangedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<CountdownStartedEvent>().Notify(this);
-		this.eventPublisher.FromAny().Where<SelectionChangedEvent>().Notify(this);
+		this.eventPublisher.FromAny().Where<CountdownEndedEvent>().Notify(this);
 	}
 
 	private void UnregisterHandlers()
@@ -719,7 +719,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		this.SetGameRunning(true);
 	}
 
-	public void Handle(SelectionChangedEvent e)
+	public void Handle(CountdownEndedEvent e)
 	{
 		this.SetGameRunning(false);
 	}

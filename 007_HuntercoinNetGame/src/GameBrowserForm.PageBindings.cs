@@ -17,7 +17,7 @@ using HunterRow = HunterBehaviourPair<HunterPathSource<HunterUpdatesPair<KeyValu
 
 public sealed partial class GameBrowserForm : BaseWebForm,
 	Mithril.Core.EventAggregator.IEventHandler<CountdownStartedEvent>,
-	Mithril.Core.EventAggregator.IEventHandler<SelectionChangedEvent>,
+	Mithril.Core.EventAggregator.IEventHandler<CountdownEndedEvent>,
 	Mithril.Core.EventAggregator.IEventHandler<GameStatusEvent>,
 	Mithril.Core.EventAggregator.IEventHandler<ChatEventD>,
 	Mithril.Core.EventAggregator.IEventHandler<TextPairEvent>,
