@@ -347,7 +347,7 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
 
             if (IsAnnounce())
             {
-                this.publishers.Publish(new NamedEvent2(this, string.Format(CultureInfo.CurrentCulture, "{0}: {1}", GetLabel(), GetCurrentCount())));
+                this.publishers.Publish(new CountdownAnnouncementEvent(this, string.Format(CultureInfo.CurrentCulture, "{0}: {1}", GetLabel(), GetCurrentCount())));
             }
 
             #endregion

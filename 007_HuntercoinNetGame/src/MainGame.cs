@@ -27,7 +27,7 @@ using Size = System.Drawing.Size;
 public sealed class MainGame : Game,
 	IEventHandler<ConnectSuccess>, IEventHandler<ConnectionEvent>, IEventHandler<PrimaryEvent>, IEventHandler<NumberedMessageEvent>,
 	IEventHandler<MessageEvent>, IEventHandler<GameLoadFail>, IEventHandler<GameStateEvent>, IEventHandler<GameEventMessage>,
-	IEventHandler<SecondaryEvent>, IEventHandler<NamedEvent2>
+	IEventHandler<SecondaryEvent>, IEventHandler<CountdownAnnouncementEvent>
 {
 	private SoundEffectInstance currentSound;
 	private string currentSoundName;
@@ -1051,7 +1051,7 @@ public sealed class MainGame : Game,
 		publishers.FromAny().Where<PrimaryEvent>().Notify(this);
 		publishers.FromAny().Where<NumberedMessageEvent>().Notify(this);
 		publishers.FromAny().Where<MessageEvent>().Notify(this);
-		publishers.FromAny().Where<NamedEvent2>().Notify(this);
+		publishers.FromAny().Where<CountdownAnnouncementEvent>().Notify(this);
 	}
 
 	private void UnregisterEvents()
@@ -1099,7 +1099,7 @@ public sealed class MainGame : Game,
 		MessagePanel.ShowPlans(false, null, null);
 	}
 
-	public void Handle(NamedEvent2 e)
+	public void Handle(CountdownAnnouncementEvent e)
 	{
 		// Asks Draw to capture the next frame using the file type given by the event.
 		screenshotFileName = e.GetName();

@@ -3,7 +3,7 @@ using Mithril.Core.EventAggregator;
         /// <summary>
         ///     Event that carries a name.
         /// </summary>
-        public sealed class NamedEvent2 : EventBase<CountdownComponent>
+        public sealed class CountdownAnnouncementEvent : EventBase<CountdownComponent>
 {
 
 
@@ -21,11 +21,11 @@ using Mithril.Core.EventAggregator;
     #region Constructor(s)
 
     /// <summary>
-    ///     Initializes a new instance of the <see cref="NamedEvent2" /> class.
+    ///     Initializes a new instance of the <see cref="CountdownAnnouncementEvent" /> class.
     /// </summary>
     /// <param name="sender">The sender.</param>
     /// <param name="name">The name.</param>
-    public NamedEvent2(CountdownComponent sender, string name)
+    public CountdownAnnouncementEvent(CountdownComponent sender, string name)
         : base(sender)
     {
 
