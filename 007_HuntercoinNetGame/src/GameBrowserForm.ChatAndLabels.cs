@@ -16,7 +16,7 @@ using Mithril.Core.EventAggregator;
 using Newtonsoft.Json;
 using Color = Microsoft.Xna.Framework.Color;
 
-public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<ChatEventD>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
+public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<SnapshotAppliedEvent>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
 {
 	private void PushChatUsers(object sender, ChatClient.GetUserListEventArgs e)
 	{
@@ -620,7 +620,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 	private void RegisterHandlers()
 	{
 		this.eventPublisher.FromAny().Where<GameStatusEvent>().Notify(this);
-		this.eventPublisher.FromAny().Where<ChatEventD>().Notify(this);
+		this.eventPublisher.FromAny().Where<SnapshotAppliedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<TextPairEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<PlayerEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<UserHunterEvent>().Notify(this);
@@ -689,7 +689,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		this.SendGameStatus();
 	}
 
-	public void Handle(ChatEventD e)
+	public void Handle(SnapshotAppliedEvent e)
 	{
 		this.RefreshPlayerList();
 	}

@@ -396,7 +396,7 @@ namespace HuntercoinNetGame.Entity
                     this.CheckForReachedDestination();
                     this.BotManager.ProcessBlockUpdate(this.GameStatus);
                     this._screenManager.HunterOverlays.SyncOverlays(this);
-                    this._eventAggregator.Publish(new ChatEventD(this));
+                    this._eventAggregator.Publish(new SnapshotAppliedEvent(this));
                     // Follow-crown overrides any selection the user made in this update.
                     if (sideWindow.GetFollowCrown() && (this.CrownHolder != null))
                     {
