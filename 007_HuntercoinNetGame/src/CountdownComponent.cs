@@ -7,7 +7,7 @@ using HuntercoinNetGame.Entity;
 using Microsoft.Xna.Framework;
 using Mithril.Core.EventAggregator;
 
-public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<ClientGameStatusEvent2>
+public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<StatusUpdateFinishedEvent>
 {
     public CountdownComponent(MainGame aGame) : base(aGame)
     {
@@ -251,7 +251,7 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
 
     private void Subscribe()
     {
-        EventAggregator.Default.FromAny().Where<ClientGameStatusEvent2>().Notify(this);
+        EventAggregator.Default.FromAny().Where<StatusUpdateFinishedEvent>().Notify(this);
     }
 
     private void Unsubscribe()
@@ -259,13 +259,13 @@ public sealed class CountdownComponent : DrawableGameComponent, IEventHandler<Cl
         EventAggregator.Default.FromAny().UnregisterTarget(this);
     }
 
-    #region IEventHandler<ClientGameStatusEvent2> Members
+    #region IEventHandler<StatusUpdateFinishedEvent> Members
 
     /// <summary>
     /// Runs on every status event while enabled, including ones that arrive in Waiting, so the map
     /// can recentre more than once per turn. Only an event in Requested moves the countdown on.
     /// </summary>
-    public void Handle(ClientGameStatusEvent2 anEvent)
+    public void Handle(StatusUpdateFinishedEvent anEvent)
     {
         if (Enabled)
         {

@@ -424,7 +424,7 @@ namespace HuntercoinNetGame.Entity
                     this._screenManager.WorldScreen.PositionHeartSeeker();
                     this.UpdatingGameStatus = false;
                     this.ReadyToUpdate = false;
-                    this._eventAggregator.Publish(new ClientGameStatusEvent2(this));
+                    this._eventAggregator.Publish(new StatusUpdateFinishedEvent(this));
                 }
             }
         }

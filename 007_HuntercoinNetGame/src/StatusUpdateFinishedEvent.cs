@@ -4,9 +4,9 @@ using Mithril.Core.EventAggregator;
 /// <summary>
 /// Event whose payload is the client game status.
 /// </summary>
-public sealed class ClientGameStatusEvent2 : EventBase<ClientGameStatus>
+public sealed class StatusUpdateFinishedEvent : EventBase<ClientGameStatus>
 {
-    public ClientGameStatusEvent2(ClientGameStatus clientStatus)
+    public StatusUpdateFinishedEvent(ClientGameStatus clientStatus)
         : base(clientStatus)
     { }
 }
