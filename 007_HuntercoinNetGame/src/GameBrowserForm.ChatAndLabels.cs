@@ -16,7 +16,7 @@ using Mithril.Core.EventAggregator;
 using Newtonsoft.Json;
 using Color = Microsoft.Xna.Framework.Color;
 
-public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<SnapshotAppliedEvent>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<ChatEventI>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
+public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<SnapshotAppliedEvent>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<PlayerKilledEvent>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
 {
 	private void PushChatUsers(object sender, ChatClient.GetUserListEventArgs e)
 	{
@@ -625,7 +625,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		this.eventPublisher.FromAny().Where<PlayerEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<UserHunterEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<HunterEvent>().Notify(this);
-		this.eventPublisher.FromAny().Where<ChatEventI>().Notify(this);
+		this.eventPublisher.FromAny().Where<PlayerKilledEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<NamedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<FirstTextEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<SelectedHunterChangedEvent>().Notify(this);
@@ -645,7 +645,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		this.LogError("Hunter Died", string.Format("Hunter '{0}' @ [x: {1}, y: {2}] has been murdered!", hunter.FullName, hunter.x, hunter.y), "undie");
 	}
 
-	public void Handle(ChatEventI e)
+	public void Handle(PlayerKilledEvent e)
 	{
 		Player player = e.GetPlayer().Player;
 		// This expects the player to have at least one hunter.

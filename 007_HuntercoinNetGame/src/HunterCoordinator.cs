@@ -453,8 +453,8 @@ public sealed class HunterCoordinator
         var oldPlayersThatDie = GetUserPlayers().Where(v => !oldPlayersThatNotExistNow.Contains(v.Player.Name)).ToList();
         if (oldPlayersThatDie.Count > 0)
         {
-            // A single alarm is played however many players died. One chat event is then published
-            // per dead player.
+            // A single alarm is played however many players died. One PlayerKilledEvent is
+            // then published per dead player.
             _alarmPlayer.PlayAlarm(AlarmSoundPlayer.AlarmType.PlayerKilled);
 
             foreach (var player in oldPlayersThatDie)
@@ -465,7 +465,7 @@ public sealed class HunterCoordinator
                 foreach (var view in player.QueuedUpdates.GetAllItems())
                     _pathOverlay.RemovePathsNamed(GetPathKeyForQueuedUpdate(view));
 
-                Publisher.Publish<ChatEventI>(new ChatEventI(this, player));
+                Publisher.Publish<PlayerKilledEvent>(new PlayerKilledEvent(this, player));
             }
         }
         

@@ -4,11 +4,11 @@ using Mithril.Core.EventAggregator;
 /// <summary>
 /// Published for each of the user's players that is gone from the new snapshot.
 /// </summary>
-public sealed class ChatEventI : EventBase<HunterCoordinator>
+public sealed class PlayerKilledEvent : EventBase<HunterCoordinator>
 {
     private readonly UserPlayer player;
 
-    public ChatEventI(HunterCoordinator coordinator, UserPlayer player) : base(coordinator)
+    public PlayerKilledEvent(HunterCoordinator coordinator, UserPlayer player) : base(coordinator)
     {
         this.player = player;
     }
