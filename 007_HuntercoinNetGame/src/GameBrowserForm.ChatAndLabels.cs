@@ -16,7 +16,7 @@ using Mithril.Core.EventAggregator;
 using Newtonsoft.Json;
 using Color = Microsoft.Xna.Framework.Color;
 
-public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<SnapshotAppliedEvent>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterEvent>, IEventHandler<PlayerKilledEvent>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
+public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<SnapshotAppliedEvent>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterKilledEvent>, IEventHandler<PlayerKilledEvent>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
 {
 	private void PushChatUsers(object sender, ChatClient.GetUserListEventArgs e)
 	{
@@ -624,7 +624,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		this.eventPublisher.FromAny().Where<TextPairEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<PlayerEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<UserHunterEvent>().Notify(this);
-		this.eventPublisher.FromAny().Where<HunterEvent>().Notify(this);
+		this.eventPublisher.FromAny().Where<HunterKilledEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<PlayerKilledEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<NamedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<FirstTextEvent>().Notify(this);
@@ -639,7 +639,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		this.eventPublisher.FromAny().UnregisterTarget(this);
 	}
 
-	public void Handle(HunterEvent e)
+	public void Handle(HunterKilledEvent e)
 	{
 		Hunter hunter = e.GetHunter().Hunter;
 		this.LogError("Hunter Died", string.Format("Hunter '{0}' @ [x: {1}, y: {2}] has been murdered!", hunter.FullName, hunter.x, hunter.y), "undie");

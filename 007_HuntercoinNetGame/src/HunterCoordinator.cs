@@ -539,7 +539,7 @@ public sealed class HunterCoordinator
                     oldPlayer.UserHunters.RemoveAt(i);
                     oldPlayer.DeadUserHuntersNames.Add(userHunter.Hunter.FullName);
 
-                    Publisher.Publish<HunterEvent>(new HunterEvent(this, userHunter));
+                    Publisher.Publish<HunterKilledEvent>(new HunterKilledEvent(this, userHunter));
                 }
             }
             
