@@ -15,7 +15,7 @@ using HuntercoinNetGame.Windows;
 /// Full-screen map scene. It handles hunter target, removal and selection events, keeps marker
 /// sprites in step with the camera zoom, and draws the visible tiles in two passes.
 /// </summary>
-public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEvent>, IEventHandler<HunterRemovedEvent>, IEventHandler<HunterChangedEvent>, IEventHandler
+public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEvent>, IEventHandler<HunterRemovedEvent>, IEventHandler<HunterSelectedEvent>, IEventHandler
 {
     #region Private Fields
     const int minScrollMove = 5;
@@ -123,7 +123,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         // Each event type needs its own registration. Unsubscribe removes all three with one call.
         eventPublisher.FromAny().Where<TargetedHunterEvent>().Notify(this);
         eventPublisher.FromAny().Where<HunterRemovedEvent>().Notify(this);
-        eventPublisher.FromAny().Where<HunterChangedEvent>().Notify(this);
+        eventPublisher.FromAny().Where<HunterSelectedEvent>().Notify(this);
     }
 
     void Unsubscribe()
@@ -133,7 +133,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
 
     #region Event Handling
 
-    public void Handle(HunterChangedEvent e)
+    public void Handle(HunterSelectedEvent e)
     {
         // A selected hunter moves the hover and destination markers onto its tile. Without one,
         // both markers are parked off screen.

@@ -54,7 +54,7 @@ public sealed class HunterCoordinator
     {
         bool isChanged = _selectedHunter != value;
         _selectedHunter = value;
-        Publisher.Publish<HunterChangedEvent>(new HunterChangedEvent(this, _selectedHunter, isChanged));
+        Publisher.Publish<HunterSelectedEvent>(new HunterSelectedEvent(this, _selectedHunter, isChanged));
     }
 
     public List<UserPlayer> GetUserPlayers()
