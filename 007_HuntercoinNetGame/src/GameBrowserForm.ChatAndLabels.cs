@@ -16,7 +16,7 @@ using Mithril.Core.EventAggregator;
 using Newtonsoft.Json;
 using Color = Microsoft.Xna.Framework.Color;
 
-public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<SnapshotAppliedEvent>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<UserHunterEvent>, IEventHandler<HunterKilledEvent>, IEventHandler<PlayerKilledEvent>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
+public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<SnapshotAppliedEvent>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<HunterQueueChangedEvent>, IEventHandler<HunterKilledEvent>, IEventHandler<PlayerKilledEvent>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
 {
 	private void PushChatUsers(object sender, ChatClient.GetUserListEventArgs e)
 	{
@@ -623,7 +623,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		this.eventPublisher.FromAny().Where<SnapshotAppliedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<TextPairEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<PlayerEvent>().Notify(this);
-		this.eventPublisher.FromAny().Where<UserHunterEvent>().Notify(this);
+		this.eventPublisher.FromAny().Where<HunterQueueChangedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<HunterKilledEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<PlayerKilledEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<NamedEvent>().Notify(this);
@@ -652,7 +652,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		this.LogError("Hunter Spawned", string.Format("Hunter '{0}' spawned @ [x: {1}, y: {2}]", player.Name, player.Hunters[0].x, player.Hunters[0].y), "undie");
 	}
 
-	public void Handle(UserHunterEvent e)
+	public void Handle(HunterQueueChangedEvent e)
 	{
 		this.UpdateTroops(false);
 	}

@@ -896,7 +896,7 @@ public sealed class HunterCoordinator
 
     private void UpdateUserHunter(UserHunter hunter)
     {
-        Publisher.Publish<UserHunterEvent>(new UserHunterEvent(this, hunter));   
+        Publisher.Publish<HunterQueueChangedEvent>(new HunterQueueChangedEvent(this, hunter));   
     }
 
     private void RemovePathForUserHunter(UserHunter hunter)
