@@ -16,7 +16,7 @@ using Mithril.Core.EventAggregator;
 using Newtonsoft.Json;
 using Color = Microsoft.Xna.Framework.Color;
 
-public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<SnapshotAppliedEvent>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<HunterQueueChangedEvent>, IEventHandler<HunterKilledEvent>, IEventHandler<PlayerKilledEvent>, IEventHandler<NamedEvent>, IEventHandler<FirstTextEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
+public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<SnapshotAppliedEvent>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<HunterQueueChangedEvent>, IEventHandler<HunterKilledEvent>, IEventHandler<PlayerKilledEvent>, IEventHandler<NamedEvent>, IEventHandler<FriendlyPlayerKilledEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
 {
 	private void PushChatUsers(object sender, ChatClient.GetUserListEventArgs e)
 	{
@@ -627,7 +627,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		this.eventPublisher.FromAny().Where<HunterKilledEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<PlayerKilledEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<NamedEvent>().Notify(this);
-		this.eventPublisher.FromAny().Where<FirstTextEvent>().Notify(this);
+		this.eventPublisher.FromAny().Where<FriendlyPlayerKilledEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<SelectedHunterChangedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<CountdownStartedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<CountdownEndedEvent>().Notify(this);
@@ -668,11 +668,11 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		this.LogError("Reconnected", string.Format("Reconnected to {0} as {1}", e.GetMessage(), e.GetX(), e.GetY()), "undie");
 	}
 
-	public void Handle(FirstTextEvent e)
+	public void Handle(FriendlyPlayerKilledEvent e)
 	{
 		try
 		{
-			this.LogError("Killthemall", string.Format("Attacker: {0}. Victim: {1}", e.GetSecondText(), e.GetPriority(), e.GetLevel()), "undie");
+			this.LogError("Killthemall", string.Format("Attacker: {0}. Victim: {1}", e.GetPlayerName(), e.GetX(), e.GetY()), "undie");
 		}
 		catch(Exception ex)
 		{
@@ -700,7 +700,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		{
 			if(this.GetChatClient() != null && this.GetChatClient().IsConnected)
 			{
-				this.GetChatClient().SendHunterMessage(new HunterChatMessage(e.GetFirstText(), e.GetSecondText()));
+				this.GetChatClient().SendHunterMessage(new HunterChatMessage(e.GetFirstText(), e.GetPlayerName()));
 			}
 		}
 		catch(Exception ex)

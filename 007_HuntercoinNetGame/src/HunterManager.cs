@@ -148,7 +148,7 @@ public sealed class HunterManager {
 				GetKilledPlayerNames().Add(deadPlayer.Player.Name);
 				// The event is placed at the dead player's first hunter. This reads Hunters[0]
 				// from the stale Player object, which still holds the last known positions.
-				publishers.Publish<FirstTextEvent>(new FirstTextEvent(this, StringTable.xd(-1916502563), deadPlayer.Player.Name, deadPlayer.Player.Hunters[0].x, deadPlayer.Player.Hunters[0].y));
+				publishers.Publish<FriendlyPlayerKilledEvent>(new FriendlyPlayerKilledEvent(this, StringTable.xd(-1916502563), deadPlayer.Player.Name, deadPlayer.Player.Hunters[0].x, deadPlayer.Player.Hunters[0].y));
 			}
 		}
 		List<UserPlayer> remainingPlayers = GetUserPlayers().Where(knownPlayer => gamePlayerNames.Contains(knownPlayer.Player.Name)).ToList();
