@@ -16,7 +16,7 @@ using Mithril.Core.EventAggregator;
 using Newtonsoft.Json;
 using Color = Microsoft.Xna.Framework.Color;
 
-public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<SnapshotAppliedEvent>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<HunterQueueChangedEvent>, IEventHandler<HunterKilledEvent>, IEventHandler<PlayerKilledEvent>, IEventHandler<NamedEvent>, IEventHandler<FriendlyPlayerKilledEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
+public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<SnapshotAppliedEvent>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<HunterQueueChangedEvent>, IEventHandler<HunterKilledEvent>, IEventHandler<PlayerKilledEvent>, IEventHandler<FriendlyHunterKilledEvent>, IEventHandler<FriendlyPlayerKilledEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
 {
 	private void PushChatUsers(object sender, ChatClient.GetUserListEventArgs e)
 	{
@@ -626,7 +626,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		this.eventPublisher.FromAny().Where<HunterQueueChangedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<HunterKilledEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<PlayerKilledEvent>().Notify(this);
-		this.eventPublisher.FromAny().Where<NamedEvent>().Notify(this);
+		this.eventPublisher.FromAny().Where<FriendlyHunterKilledEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<FriendlyPlayerKilledEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<SelectedHunterChangedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<CountdownStartedEvent>().Notify(this);
@@ -663,9 +663,9 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		this.LogSuccess("Diconnect", string.Format(StringTable.Get(-1916522817), e.GetPlayer().Player.Hunters[0].FullName), "/ls");
 	}
 
-	public void Handle(NamedEvent e)
+	public void Handle(FriendlyHunterKilledEvent e)
 	{
-		this.LogError("Reconnected", string.Format("Reconnected to {0} as {1}", e.GetMessage(), e.GetX(), e.GetY()), "undie");
+		this.LogError("Reconnected", string.Format("Reconnected to {0} as {1}", e.GetHunterName(), e.GetX(), e.GetY()), "undie");
 	}
 
 	public void Handle(FriendlyPlayerKilledEvent e)

@@ -25,7 +25,7 @@ public sealed partial class GameBrowserForm : BaseWebForm,
 	Mithril.Core.EventAggregator.IEventHandler<HunterQueueChangedEvent>,
 	Mithril.Core.EventAggregator.IEventHandler<HunterKilledEvent>,
 	Mithril.Core.EventAggregator.IEventHandler<PlayerKilledEvent>,
-	Mithril.Core.EventAggregator.IEventHandler<NamedEvent>,
+	Mithril.Core.EventAggregator.IEventHandler<FriendlyHunterKilledEvent>,
 	Mithril.Core.EventAggregator.IEventHandler<FriendlyPlayerKilledEvent>,
 	Mithril.Core.EventAggregator.IEventHandler<SelectedHunterChangedEvent>,
 	Mithril.Core.EventAggregator.IEventHandler

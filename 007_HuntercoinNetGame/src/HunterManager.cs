@@ -178,7 +178,7 @@ public sealed class HunterManager {
 					hunterKilled = true;
 					userPlayer.UserHunters.RemoveAt(index);
 					userPlayer.DeadUserHuntersNames.Add(userHunter.Hunter.FullName);
-					publishers.Publish<NamedEvent>(new NamedEvent(this, StringTable.xd(-1916502563), userHunter.Hunter.FullName, userHunter.Hunter.x, userHunter.Hunter.y));
+					publishers.Publish<FriendlyHunterKilledEvent>(new FriendlyHunterKilledEvent(this, StringTable.xd(-1916502563), userHunter.Hunter.FullName, userHunter.Hunter.x, userHunter.Hunter.y));
 				}
 			}
 			foreach (Hunter hunter in userPlayer.Player.Hunters) {
