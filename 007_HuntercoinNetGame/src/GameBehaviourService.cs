@@ -1256,7 +1256,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 		try {
 			var hunter = troopsManager.FindUserHunter(hunterName);
 			if (hunter != null) {
-				eventPublisher.Publish(new TextPairEvent(this, hunterName, message));
+				eventPublisher.Publish(new HunterChatMessageEvent(this, hunterName, message));
 			}
 		} catch (Exception e) {
 			LogError("Exception calling SendHunterChatMessage", e);

@@ -16,7 +16,7 @@ using Mithril.Core.EventAggregator;
 using Newtonsoft.Json;
 using Color = Microsoft.Xna.Framework.Color;
 
-public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<SnapshotAppliedEvent>, IEventHandler<TextPairEvent>, IEventHandler<PlayerEvent>, IEventHandler<HunterQueueChangedEvent>, IEventHandler<HunterKilledEvent>, IEventHandler<PlayerKilledEvent>, IEventHandler<FriendlyHunterKilledEvent>, IEventHandler<FriendlyPlayerKilledEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
+public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>, IEventHandler<GameStatusEvent>, IEventHandler<SnapshotAppliedEvent>, IEventHandler<HunterChatMessageEvent>, IEventHandler<PlayerEvent>, IEventHandler<HunterQueueChangedEvent>, IEventHandler<HunterKilledEvent>, IEventHandler<PlayerKilledEvent>, IEventHandler<FriendlyHunterKilledEvent>, IEventHandler<FriendlyPlayerKilledEvent>, IEventHandler<SelectedHunterChangedEvent>, IEventHandler
 {
 	private void PushChatUsers(object sender, ChatClient.GetUserListEventArgs e)
 	{
@@ -621,7 +621,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 	{
 		this.eventPublisher.FromAny().Where<GameStatusEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<SnapshotAppliedEvent>().Notify(this);
-		this.eventPublisher.FromAny().Where<TextPairEvent>().Notify(this);
+		this.eventPublisher.FromAny().Where<HunterChatMessageEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<PlayerEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<HunterQueueChangedEvent>().Notify(this);
 		this.eventPublisher.FromAny().Where<HunterKilledEvent>().Notify(this);
@@ -694,13 +694,13 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		this.RefreshPlayerList();
 	}
 
-	public void Handle(TextPairEvent e)
+	public void Handle(HunterChatMessageEvent e)
 	{
 		try
 		{
 			if(this.GetChatClient() != null && this.GetChatClient().IsConnected)
 			{
-				this.GetChatClient().SendHunterMessage(new HunterChatMessage(e.GetFirstText(), e.GetPlayerName()));
+				this.GetChatClient().SendHunterMessage(new HunterChatMessage(e.GetHunterName(), e.GetPlayerName()));
 			}
 		}
 		catch(Exception ex)
