@@ -128,7 +128,7 @@ public sealed class PendingNameSyncer
 					// not run while the lock is held.
 					for (int k = 0; k < list2.Count; k++)
 					{
-						publishers.Publish<PendingAddedEvent>(new PendingAddedEvent(this, list2[k]));
+						publishers.Publish<PendingNameAddedEvent>(new PendingNameAddedEvent(this, list2[k]));
 					}
 					for (int l = 0; l < list.Count; l++)
 					{

@@ -9,7 +9,7 @@ namespace HuntercoinNetGame.Entity
     using System.Collections.Generic;
     using System.Linq;
 
-    public class ClientGameStatus : GameComponent, Mithril.Core.EventAggregator.IEventHandler<PendingNameEvent2>, Mithril.Core.EventAggregator.IEventHandler<PendingAddedEvent>, Mithril.Core.EventAggregator.IEventHandler
+    public class ClientGameStatus : GameComponent, Mithril.Core.EventAggregator.IEventHandler<PendingNameEvent2>, Mithril.Core.EventAggregator.IEventHandler<PendingNameAddedEvent>, Mithril.Core.EventAggregator.IEventHandler
     {
         private IPublishers _eventAggregator = Mithril.Core.EventAggregator.EventAggregator.Default;
         private MainGame _screenManager;
@@ -45,7 +45,7 @@ namespace HuntercoinNetGame.Entity
 
         private void SubscribeToEvents()
         {
-            this._eventAggregator.FromAny().Where<PendingAddedEvent>().Notify(this);
+            this._eventAggregator.FromAny().Where<PendingNameAddedEvent>().Notify(this);
             this._eventAggregator.FromAny().Where<PendingNameEvent2>().Notify(this);
         }
 
@@ -54,12 +54,12 @@ namespace HuntercoinNetGame.Entity
             this._eventAggregator.FromAny().UnregisterTarget(this);
         }
 
-        public void Handle(PendingAddedEvent @event)
+        public void Handle(PendingNameAddedEvent @event)
         {
             bool flag = false;
             // Each update is shown only if its hunter is on the current map and ctx() is true.
             // Path drawing and alarms also need path display on and the hunter to be targeted.
-            List<PendingNameUpdate> pendingNameUpdates = @event.bde().PendingNameUpdates;
+            List<PendingNameUpdate> pendingNameUpdates = @event.GetPendingName().PendingNameUpdates;
             for (int i = 0; i < pendingNameUpdates.Count; i++)
             {
                 PendingNameUpdate move = pendingNameUpdates[i];
@@ -107,7 +107,7 @@ namespace HuntercoinNetGame.Entity
         }
 
         /// <summary>
-        /// Clears the pending state that PendingAddedEvent set. The drawn route is removed by its
+        /// Clears the pending state that PendingNameAddedEvent set. The drawn route is removed by its
         /// label even when the hunter is no longer targeted.
         /// </summary>
         void Mithril.Core.EventAggregator.IEventHandler<PendingNameEvent2>.Handle(PendingNameEvent2 @event)

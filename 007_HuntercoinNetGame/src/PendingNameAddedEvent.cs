@@ -4,16 +4,16 @@ using Mithril.Core.EventAggregator;
 /// <summary>
 /// Published by the pending-name syncer for each pending name it sees for the first time.
 /// </summary>
-public sealed class PendingAddedEvent : EventBase<PendingNameSyncer>
+public sealed class PendingNameAddedEvent : EventBase<PendingNameSyncer>
 {
     private readonly PendingName pendingName;
 
-    public PendingAddedEvent(PendingNameSyncer syncer, PendingName pendingName) : base(syncer)
+    public PendingNameAddedEvent(PendingNameSyncer syncer, PendingName pendingName) : base(syncer)
     {
         this.pendingName = pendingName;
     }
 
-    public PendingName bde()
+    public PendingName GetPendingName()
     {
         return this.pendingName;
     }
