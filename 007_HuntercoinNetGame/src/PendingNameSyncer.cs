@@ -132,7 +132,7 @@ public sealed class PendingNameSyncer
 					}
 					for (int l = 0; l < list.Count; l++)
 					{
-						publishers.Publish<PendingNameEvent2>(new PendingNameEvent2(this, list[l]));
+						publishers.Publish<PendingNameRemovedEvent>(new PendingNameRemovedEvent(this, list[l]));
 					}
 				}
 			}

@@ -9,7 +9,7 @@ namespace HuntercoinNetGame.Entity
     using System.Collections.Generic;
     using System.Linq;
 
-    public class ClientGameStatus : GameComponent, Mithril.Core.EventAggregator.IEventHandler<PendingNameEvent2>, Mithril.Core.EventAggregator.IEventHandler<PendingNameAddedEvent>, Mithril.Core.EventAggregator.IEventHandler
+    public class ClientGameStatus : GameComponent, Mithril.Core.EventAggregator.IEventHandler<PendingNameRemovedEvent>, Mithril.Core.EventAggregator.IEventHandler<PendingNameAddedEvent>, Mithril.Core.EventAggregator.IEventHandler
     {
         private IPublishers _eventAggregator = Mithril.Core.EventAggregator.EventAggregator.Default;
         private MainGame _screenManager;
@@ -46,7 +46,7 @@ namespace HuntercoinNetGame.Entity
         private void SubscribeToEvents()
         {
             this._eventAggregator.FromAny().Where<PendingNameAddedEvent>().Notify(this);
-            this._eventAggregator.FromAny().Where<PendingNameEvent2>().Notify(this);
+            this._eventAggregator.FromAny().Where<PendingNameRemovedEvent>().Notify(this);
         }
 
         private void UnsubscribeToEvents()
@@ -110,7 +110,7 @@ namespace HuntercoinNetGame.Entity
         /// Clears the pending state that PendingNameAddedEvent set. The drawn route is removed by its
         /// label even when the hunter is no longer targeted.
         /// </summary>
-        void Mithril.Core.EventAggregator.IEventHandler<PendingNameEvent2>.Handle(PendingNameEvent2 @event)
+        void Mithril.Core.EventAggregator.IEventHandler<PendingNameRemovedEvent>.Handle(PendingNameRemovedEvent @event)
         {
             bool flag = false;
             // Forwarded before processing, so subscribers see the event before the target flags

@@ -1,14 +1,14 @@
 using HuntercoinNetGame.Entity;
 using Mithril.Core.EventAggregator;
 
-public sealed class PendingNameEvent2 : EventBase<PendingNameSyncer>
+public sealed class PendingNameRemovedEvent : EventBase<PendingNameSyncer>
 {
     private PendingName _PendingName;
 
     /// <summary>
     /// The syncer is the payload. The pending name is carried as extra data.
     /// </summary>
-    public PendingNameEvent2(PendingNameSyncer syncer, PendingName pending)
+    public PendingNameRemovedEvent(PendingNameSyncer syncer, PendingName pending)
         : base(syncer)
     {
         this._setPending(pending);
