@@ -31,7 +31,7 @@ using Bank = HuntercoinME.Behaviour.SDK.Model.Bank;
 using Team = HuntercoinME.Behaviour.SDK.Model.Team;
 
 public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<CountdownStartedEvent>, IEventHandler<CountdownEndedEvent>,
-	IEventHandler<HunterPendingEvent>, IEventHandler<PendingNameEvent>, IExplicitLogger, IGameBehaviourService, IDisposable {
+	IEventHandler<HunterPendingEvent>, IEventHandler<PendingNameClearedEvent>, IExplicitLogger, IGameBehaviourService, IDisposable {
 	#region Fields
 	private BehavioursManager behavioursManager;
 	private HtmlSanitizer htmlSanitizer = new HtmlSanitizer();
@@ -472,7 +472,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 
 	private void TurnEventsOn() {
 		eventPublisher.FromAny().Where<HunterPendingEvent>().Notify(this);
-		eventPublisher.FromAny().Where<PendingNameEvent>().Notify(this);
+		eventPublisher.FromAny().Where<PendingNameClearedEvent>().Notify(this);
 		eventPublisher.FromAny().Where<CountdownStartedEvent>().Notify(this);
 		eventPublisher.FromAny().Where<CountdownEndedEvent>().Notify(this);
 	}
@@ -486,7 +486,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 		behavioursManager.NewPendingMoveArrived(new HuntercoinME.Behaviour.SDK.Model.PendingNameUpdate(pending.GetSource().txid, pending.GetFullName(), pending.HasValue(), pending.ToCoordinates(message.GetHunter().x, message.GetHunter().y)));
 	}
 
-	public void Handle(PendingNameEvent message) {
+	public void Handle(PendingNameClearedEvent message) {
 		behavioursManager.PendingUpdateRemoved(message.GetPendingName().txid);
 	}
 

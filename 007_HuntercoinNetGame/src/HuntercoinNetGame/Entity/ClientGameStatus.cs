@@ -115,7 +115,7 @@ namespace HuntercoinNetGame.Entity
             bool flag = false;
             // Forwarded before processing, so subscribers see the event before the target flags
             // are cleared.
-            this._eventAggregator.Publish(new PendingNameEvent(this, @event.GetPendingName()));
+            this._eventAggregator.Publish(new PendingNameClearedEvent(this, @event.GetPendingName()));
             List<PendingNameUpdate> pendingNameUpdates = @event.GetPendingName().PendingNameUpdates;
             for (int i = 0; i < pendingNameUpdates.Count; i++)
             {

@@ -4,10 +4,10 @@ using HuntercoinNetGame.Entity;
 /// <summary>
 /// Event that carries a single pending name, raised with a ClientGameStatus as source.
 /// </summary>
-public sealed class PendingNameEvent : EventBase<ClientGameStatus>
+public sealed class PendingNameClearedEvent : EventBase<ClientGameStatus>
 {
 	private PendingName _pending_name;
-	public PendingNameEvent(ClientGameStatus source, PendingName pending_name) : base(source)
+	public PendingNameClearedEvent(ClientGameStatus source, PendingName pending_name) : base(source)
 	{
 		this.set_pending_name(pending_name);
 	}
