@@ -15,7 +15,7 @@ using HuntercoinNetGame.Windows;
 /// Full-screen map scene. It handles hunter target, removal and selection events, keeps marker
 /// sprites in step with the camera zoom, and draws the visible tiles in two passes.
 /// </summary>
-public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEvent>, IEventHandler<HunterRemovedEvent>, IEventHandler<HunterSelectedEvent>, IEventHandler
+public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterAddedEvent>, IEventHandler<HunterRemovedEvent>, IEventHandler<HunterSelectedEvent>, IEventHandler
 {
     #region Private Fields
     const int minScrollMove = 5;
@@ -121,7 +121,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
     void Subscribe()
     {
         // Each event type needs its own registration. Unsubscribe removes all three with one call.
-        eventPublisher.FromAny().Where<TargetedHunterEvent>().Notify(this);
+        eventPublisher.FromAny().Where<TargetedHunterAddedEvent>().Notify(this);
         eventPublisher.FromAny().Where<HunterRemovedEvent>().Notify(this);
         eventPublisher.FromAny().Where<HunterSelectedEvent>().Notify(this);
     }
@@ -145,7 +145,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterEven
         HideHoverMarker();
     }
 
-    public void Handle(TargetedHunterEvent e)
+    public void Handle(TargetedHunterAddedEvent e)
     {
         OnHunterTargeted(e.GetTargetedHunter().Hunter);
     }

@@ -7,7 +7,7 @@ using Mithril.Core.EventAggregator;
 /// <summary>
 /// The other players' hunters the user targets. A target marks its cell for its team, draws its
 /// route under TargetedHunter.PATH_PREFIX while ShowPath is set, and is announced with
-/// TargetedHunterEvent when added and HunterRemovedEvent when dropped.
+/// TargetedHunterAddedEvent when added and HunterRemovedEvent when dropped.
 /// </summary>
 public sealed class TargetedHunterTracker
 {
@@ -47,7 +47,7 @@ public sealed class TargetedHunterTracker
         targets.Add(target);
         MarkCell(target);
         UpdateShowPath(target);
-        publishers.Publish(new TargetedHunterEvent(this, target));
+        publishers.Publish(new TargetedHunterAddedEvent(this, target));
     }
 
     public void RemoveTarget(Hunter hunter)

@@ -1,14 +1,14 @@
 using HuntercoinNetGame.Entity;
 using Mithril.Core.EventAggregator;
 
-public sealed class TargetedHunterEvent : EventBase<TargetedHunterTracker>
+public sealed class TargetedHunterAddedEvent : EventBase<TargetedHunterTracker>
 {
     private TargetedHunter _TargetedHunter;
 
     /// <summary>
     /// The tracker is the event payload. The hunter details travel alongside it.
     /// </summary>
-    public TargetedHunterEvent(TargetedHunterTracker tracker, TargetedHunter HunterDetail)
+    public TargetedHunterAddedEvent(TargetedHunterTracker tracker, TargetedHunter HunterDetail)
         : base(tracker)
     {
         this._setTargetedHunter(HunterDetail);
