@@ -15,7 +15,7 @@ using HuntercoinNetGame.Windows;
 /// Full-screen map scene. It handles hunter target, removal and selection events, keeps marker
 /// sprites in step with the camera zoom, and draws the visible tiles in two passes.
 /// </summary>
-public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterAddedEvent>, IEventHandler<HunterRemovedEvent>, IEventHandler<HunterSelectedEvent>, IEventHandler
+public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterAddedEvent>, IEventHandler<TargetedHunterRemovedEvent>, IEventHandler<HunterSelectedEvent>, IEventHandler
 {
     #region Private Fields
     const int minScrollMove = 5;
@@ -122,7 +122,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterAdde
     {
         // Each event type needs its own registration. Unsubscribe removes all three with one call.
         eventPublisher.FromAny().Where<TargetedHunterAddedEvent>().Notify(this);
-        eventPublisher.FromAny().Where<HunterRemovedEvent>().Notify(this);
+        eventPublisher.FromAny().Where<TargetedHunterRemovedEvent>().Notify(this);
         eventPublisher.FromAny().Where<HunterSelectedEvent>().Notify(this);
     }
 
@@ -150,7 +150,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterAdde
         OnHunterTargeted(e.GetTargetedHunter().Hunter);
     }
 
-    public void Handle(HunterRemovedEvent e)
+    public void Handle(TargetedHunterRemovedEvent e)
     {
         OnHunterRemoved(e.GetRemovedHunter().Hunter);
     }

@@ -7,7 +7,7 @@ using Mithril.Core.EventAggregator;
 /// <summary>
 /// The other players' hunters the user targets. A target marks its cell for its team, draws its
 /// route under TargetedHunter.PATH_PREFIX while ShowPath is set, and is announced with
-/// TargetedHunterAddedEvent when added and HunterRemovedEvent when dropped.
+/// TargetedHunterAddedEvent when added and TargetedHunterRemovedEvent when dropped.
 /// </summary>
 public sealed class TargetedHunterTracker
 {
@@ -70,7 +70,7 @@ public sealed class TargetedHunterTracker
         {
             MarkCell(other);
         }
-        publishers.Publish(new HunterRemovedEvent(this, target));
+        publishers.Publish(new TargetedHunterRemovedEvent(this, target));
     }
 
     /// <summary>
@@ -98,7 +98,7 @@ public sealed class TargetedHunterTracker
         }
         foreach (TargetedHunter target in dropped)
         {
-            publishers.Publish(new HunterRemovedEvent(this, target));
+            publishers.Publish(new TargetedHunterRemovedEvent(this, target));
         }
     }
 

@@ -4,11 +4,11 @@ using Mithril.Core.EventAggregator;
 /// <summary>
 /// Published by TargetedHunterTracker when a hunter stops being a target.
 /// </summary>
-public sealed class HunterRemovedEvent : EventBase<TargetedHunterTracker>
+public sealed class TargetedHunterRemovedEvent : EventBase<TargetedHunterTracker>
 {
     private TargetedHunter removedHunter;
 
-    public HunterRemovedEvent(TargetedHunterTracker tracker, TargetedHunter removedHunter)
+    public TargetedHunterRemovedEvent(TargetedHunterTracker tracker, TargetedHunter removedHunter)
         : base(tracker)
     {
         this.removedHunter = removedHunter;
