@@ -231,7 +231,7 @@ public sealed class ClientStates : GameComponent
         if (this.state != value)
         {
             this.state = value;
-            this.publishers.Publish(new GameEventMessage(this));
+            this.publishers.Publish(new LoadStateChangedEvent(this));
             if (value == LoadState.Ready)
             {
                 this.publishers.Publish(new SecondaryEvent(this));

@@ -26,7 +26,7 @@ using Size = System.Drawing.Size;
 /// </summary>
 public sealed class MainGame : Game,
 	IEventHandler<ConnectSuccess>, IEventHandler<ConnectionEvent>, IEventHandler<PrimaryEvent>, IEventHandler<NumberedMessageEvent>,
-	IEventHandler<MessageEvent>, IEventHandler<GameLoadFail>, IEventHandler<GameStateEvent>, IEventHandler<GameEventMessage>,
+	IEventHandler<MessageEvent>, IEventHandler<GameLoadFail>, IEventHandler<GameStateEvent>, IEventHandler<LoadStateChangedEvent>,
 	IEventHandler<SecondaryEvent>, IEventHandler<CountdownAnnouncementEvent>
 {
 	private SoundEffectInstance currentSound;
@@ -1044,7 +1044,7 @@ public sealed class MainGame : Game,
 	{
 		publishers.FromAny().Where<GameLoadFail>().Notify(this);
 		publishers.FromAny().Where<GameStateEvent>().Notify(this);
-		publishers.FromAny().Where<GameEventMessage>().Notify(this);
+		publishers.FromAny().Where<LoadStateChangedEvent>().Notify(this);
 		publishers.FromAny().Where<SecondaryEvent>().Notify(this);
 		publishers.FromAny().Where<ConnectSuccess>().Notify(this);
 		publishers.FromAny().Where<ConnectionEvent>().Notify(this);
@@ -1059,7 +1059,7 @@ public sealed class MainGame : Game,
 		publishers.FromAny().UnregisterTarget(this);
 	}
 
-	public void Handle(GameEventMessage e)
+	public void Handle(LoadStateChangedEvent e)
 	{
 		MessagePanel.NotifyConnectionLost();
 	}

@@ -7,9 +7,9 @@ using Mithril.Core.EventAggregator;
 /// <summary>
 /// Event carrying a ClientStates value through the Mithril event aggregator.
 /// </summary>
-public sealed class GameEventMessage : EventBase<ClientStates>
+public sealed class LoadStateChangedEvent : EventBase<ClientStates>
 {
-    public GameEventMessage(ClientStates model)
+    public LoadStateChangedEvent(ClientStates model)
         : base(model)
     {
     }
