@@ -234,7 +234,7 @@ public sealed class ClientStates : GameComponent
             this.publishers.Publish(new LoadStateChangedEvent(this));
             if (value == LoadState.Ready)
             {
-                this.publishers.Publish(new SecondaryEvent(this));
+                this.publishers.Publish(new LoadStateReadyEvent(this));
             }
         }
     }

@@ -27,7 +27,7 @@ using Size = System.Drawing.Size;
 public sealed class MainGame : Game,
 	IEventHandler<ConnectSuccess>, IEventHandler<ConnectionEvent>, IEventHandler<PrimaryEvent>, IEventHandler<NumberedMessageEvent>,
 	IEventHandler<MessageEvent>, IEventHandler<GameLoadFail>, IEventHandler<GameStateEvent>, IEventHandler<LoadStateChangedEvent>,
-	IEventHandler<SecondaryEvent>, IEventHandler<CountdownAnnouncementEvent>
+	IEventHandler<LoadStateReadyEvent>, IEventHandler<CountdownAnnouncementEvent>
 {
 	private SoundEffectInstance currentSound;
 	private string currentSoundName;
@@ -1045,7 +1045,7 @@ public sealed class MainGame : Game,
 		publishers.FromAny().Where<GameLoadFail>().Notify(this);
 		publishers.FromAny().Where<GameStateEvent>().Notify(this);
 		publishers.FromAny().Where<LoadStateChangedEvent>().Notify(this);
-		publishers.FromAny().Where<SecondaryEvent>().Notify(this);
+		publishers.FromAny().Where<LoadStateReadyEvent>().Notify(this);
 		publishers.FromAny().Where<ConnectSuccess>().Notify(this);
 		publishers.FromAny().Where<ConnectionEvent>().Notify(this);
 		publishers.FromAny().Where<PrimaryEvent>().Notify(this);
@@ -1064,7 +1064,7 @@ public sealed class MainGame : Game,
 		MessagePanel.NotifyConnectionLost();
 	}
 
-	public void Handle(SecondaryEvent e)
+	public void Handle(LoadStateReadyEvent e)
 	{
 		MessagePanel.NotifyConnectionRestored();
 		MessagePanel.RequestPlayerList();

@@ -3,9 +3,9 @@ using Mithril.Core.EventAggregator;
 /// <summary>
 /// Event carrying a ClientStates payload through the Mithril event aggregator.
 /// </summary>
-public sealed class SecondaryEvent : EventBase<ClientStates>
+public sealed class LoadStateReadyEvent : EventBase<ClientStates>
 {
-    public SecondaryEvent(ClientStates payload)
+    public LoadStateReadyEvent(ClientStates payload)
         :base(payload)
     {
     }
