@@ -185,7 +185,7 @@ public sealed class ClientStates : GameComponent
                 }
             }
             this.status.LoadGameStatus(gameState);
-            this.publishers.Publish(new GameStateEvent(this));
+            this.publishers.Publish(new GameStateLoadedEvent(this));
         };
     }
 

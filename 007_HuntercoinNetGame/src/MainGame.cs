@@ -26,7 +26,7 @@ using Size = System.Drawing.Size;
 /// </summary>
 public sealed class MainGame : Game,
 	IEventHandler<ConnectSuccess>, IEventHandler<ConnectionEvent>, IEventHandler<PrimaryEvent>, IEventHandler<NumberedMessageEvent>,
-	IEventHandler<MessageEvent>, IEventHandler<GameLoadFail>, IEventHandler<GameStateEvent>, IEventHandler<LoadStateChangedEvent>,
+	IEventHandler<MessageEvent>, IEventHandler<GameLoadFail>, IEventHandler<GameStateLoadedEvent>, IEventHandler<LoadStateChangedEvent>,
 	IEventHandler<LoadStateReadyEvent>, IEventHandler<CountdownAnnouncementEvent>
 {
 	private SoundEffectInstance currentSound;
@@ -1043,7 +1043,7 @@ public sealed class MainGame : Game,
 	private void RegisterEvents()
 	{
 		publishers.FromAny().Where<GameLoadFail>().Notify(this);
-		publishers.FromAny().Where<GameStateEvent>().Notify(this);
+		publishers.FromAny().Where<GameStateLoadedEvent>().Notify(this);
 		publishers.FromAny().Where<LoadStateChangedEvent>().Notify(this);
 		publishers.FromAny().Where<LoadStateReadyEvent>().Notify(this);
 		publishers.FromAny().Where<ConnectSuccess>().Notify(this);
@@ -1076,7 +1076,7 @@ public sealed class MainGame : Game,
 		MessagePanel.SendKeyValue(StringTable.Get(-1916509880), StringTable.Get(-1916509867));
 	}
 
-	public void Handle(GameStateEvent e)
+	public void Handle(GameStateLoadedEvent e)
 	{
 		MessagePanel.RequestPlayerList();
 	}
