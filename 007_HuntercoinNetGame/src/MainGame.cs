@@ -25,7 +25,7 @@ using Size = System.Drawing.Size;
 /// This is the main type for your game.
 /// </summary>
 public sealed class MainGame : Game,
-	IEventHandler<ConnectSuccess>, IEventHandler<ConnectionEvent>, IEventHandler<PrimaryEvent>, IEventHandler<NumberedMessageEvent>,
+	IEventHandler<ConnectSuccess>, IEventHandler<AccountServerLostEvent>, IEventHandler<PrimaryEvent>, IEventHandler<NumberedMessageEvent>,
 	IEventHandler<MessageEvent>, IEventHandler<GameLoadFail>, IEventHandler<GameStateLoadedEvent>, IEventHandler<LoadStateChangedEvent>,
 	IEventHandler<LoadStateReadyEvent>, IEventHandler<CountdownAnnouncementEvent>
 {
@@ -1047,7 +1047,7 @@ public sealed class MainGame : Game,
 		publishers.FromAny().Where<LoadStateChangedEvent>().Notify(this);
 		publishers.FromAny().Where<LoadStateReadyEvent>().Notify(this);
 		publishers.FromAny().Where<ConnectSuccess>().Notify(this);
-		publishers.FromAny().Where<ConnectionEvent>().Notify(this);
+		publishers.FromAny().Where<AccountServerLostEvent>().Notify(this);
 		publishers.FromAny().Where<PrimaryEvent>().Notify(this);
 		publishers.FromAny().Where<NumberedMessageEvent>().Notify(this);
 		publishers.FromAny().Where<MessageEvent>().Notify(this);
@@ -1087,7 +1087,7 @@ public sealed class MainGame : Game,
 		MessagePanel.HidePlans();
 	}
 
-	public void Handle(ConnectionEvent e)
+	public void Handle(AccountServerLostEvent e)
 	{
 		DaemonHost.Enabled = false;
 		MessagePanel.ShowPlans(false, null, null);

@@ -241,7 +241,7 @@ public sealed class PlayerSession : GameComponent
 
     /// <summary>
     /// Asks whether the server answers, whether the session stands, and for the paid subscription
-    /// and the news. The returned action publishes ConnectionEvent when the server stops answering,
+    /// and the news. The returned action publishes AccountServerLostEvent when the server stops answering,
     /// NumberedMessageEvent (players online, user name) when it answers again, PrimaryEvent when the
     /// session has ended, and a MessageEvent with the title of each news entry not seen before.
     /// </summary>
@@ -263,7 +263,7 @@ public sealed class PlayerSession : GameComponent
                 if (this.connected)
                 {
                     this.connected = false;
-                    this.publishers.Publish(new ConnectionEvent(this));
+                    this.publishers.Publish(new AccountServerLostEvent(this));
                 }
             };
         }
