@@ -1,7 +1,7 @@
 using Mithril.Core.EventAggregator;
 
 /// <summary>
-/// An event whose session is a PlayerSession; it carries no data.
+/// Published by a PlayerSession when the account server stops answering; it carries no data.
 /// </summary>
 public sealed class AccountServerLostEvent : EventBase<PlayerSession>
 {
