@@ -25,7 +25,7 @@ using Size = System.Drawing.Size;
 /// This is the main type for your game.
 /// </summary>
 public sealed class MainGame : Game,
-	IEventHandler<ConnectSuccess>, IEventHandler<AccountServerLostEvent>, IEventHandler<PrimaryEvent>, IEventHandler<NumberedMessageEvent>,
+	IEventHandler<ConnectSuccess>, IEventHandler<AccountServerLostEvent>, IEventHandler<PrimaryEvent>, IEventHandler<AccountServerRestoredEvent>,
 	IEventHandler<MessageEvent>, IEventHandler<GameLoadFail>, IEventHandler<GameStateLoadedEvent>, IEventHandler<LoadStateChangedEvent>,
 	IEventHandler<LoadStateReadyEvent>, IEventHandler<CountdownAnnouncementEvent>
 {
@@ -1049,7 +1049,7 @@ public sealed class MainGame : Game,
 		publishers.FromAny().Where<ConnectSuccess>().Notify(this);
 		publishers.FromAny().Where<AccountServerLostEvent>().Notify(this);
 		publishers.FromAny().Where<PrimaryEvent>().Notify(this);
-		publishers.FromAny().Where<NumberedMessageEvent>().Notify(this);
+		publishers.FromAny().Where<AccountServerRestoredEvent>().Notify(this);
 		publishers.FromAny().Where<MessageEvent>().Notify(this);
 		publishers.FromAny().Where<CountdownAnnouncementEvent>().Notify(this);
 	}
@@ -1106,18 +1106,18 @@ public sealed class MainGame : Game,
 		drawScreenshot = true;
 	}
 
-	public void Handle(NumberedMessageEvent e)
+	public void Handle(AccountServerRestoredEvent e)
 	{
 		// Receiving a numbered status counts as connected, so daemon updates resume.
 		DaemonHost.Enabled = true;
 		string status;
-		if (!string.IsNullOrEmpty(e.GetText()))
+		if (!string.IsNullOrEmpty(e.GetUserName()))
 		{
-			status = string.Format(StringTable.Get(-1916509854), e.GetText(), e.GetNumber());
+			status = string.Format(StringTable.Get(-1916509854), e.GetUserName(), e.GetOnlinePlayers());
 		}
 		else
 		{
-			status = string.Format(StringTable.Get(-1916509920), e.GetNumber());
+			status = string.Format(StringTable.Get(-1916509920), e.GetOnlinePlayers());
 		}
 		MessagePanel.ShowPlans(true, null, status);
 	}

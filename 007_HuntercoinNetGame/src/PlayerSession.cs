@@ -242,7 +242,7 @@ public sealed class PlayerSession : GameComponent
     /// <summary>
     /// Asks whether the server answers, whether the session stands, and for the paid subscription
     /// and the news. The returned action publishes AccountServerLostEvent when the server stops answering,
-    /// NumberedMessageEvent (players online, user name) when it answers again, PrimaryEvent when the
+    /// AccountServerRestoredEvent (players online, user name) when it answers again, PrimaryEvent when the
     /// session has ended, and a MessageEvent with the title of each news entry not seen before.
     /// </summary>
     private Action Check()
@@ -282,7 +282,7 @@ public sealed class PlayerSession : GameComponent
             if (!this.connected)
             {
                 this.connected = true;
-                this.publishers.Publish(new NumberedMessageEvent(this, online, this.userName));
+                this.publishers.Publish(new AccountServerRestoredEvent(this, online, this.userName));
             }
             if (!session)
             {
