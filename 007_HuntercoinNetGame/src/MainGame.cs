@@ -25,7 +25,7 @@ using Size = System.Drawing.Size;
 /// This is the main type for your game.
 /// </summary>
 public sealed class MainGame : Game,
-	IEventHandler<ConnectSuccess>, IEventHandler<AccountServerLostEvent>, IEventHandler<PrimaryEvent>, IEventHandler<AccountServerRestoredEvent>,
+	IEventHandler<ConnectSuccess>, IEventHandler<AccountServerLostEvent>, IEventHandler<SessionEndedEvent>, IEventHandler<AccountServerRestoredEvent>,
 	IEventHandler<MessageEvent>, IEventHandler<GameLoadFail>, IEventHandler<GameStateLoadedEvent>, IEventHandler<LoadStateChangedEvent>,
 	IEventHandler<LoadStateReadyEvent>, IEventHandler<CountdownAnnouncementEvent>
 {
@@ -1048,7 +1048,7 @@ public sealed class MainGame : Game,
 		publishers.FromAny().Where<LoadStateReadyEvent>().Notify(this);
 		publishers.FromAny().Where<ConnectSuccess>().Notify(this);
 		publishers.FromAny().Where<AccountServerLostEvent>().Notify(this);
-		publishers.FromAny().Where<PrimaryEvent>().Notify(this);
+		publishers.FromAny().Where<SessionEndedEvent>().Notify(this);
 		publishers.FromAny().Where<AccountServerRestoredEvent>().Notify(this);
 		publishers.FromAny().Where<MessageEvent>().Notify(this);
 		publishers.FromAny().Where<CountdownAnnouncementEvent>().Notify(this);
@@ -1093,7 +1093,7 @@ public sealed class MainGame : Game,
 		MessagePanel.ShowPlans(false, null, null);
 	}
 
-	public void Handle(PrimaryEvent e)
+	public void Handle(SessionEndedEvent e)
 	{
 		DaemonHost.Enabled = false;
 		MessagePanel.ShowPlans(false, null, null);

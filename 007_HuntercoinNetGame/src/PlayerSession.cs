@@ -242,7 +242,7 @@ public sealed class PlayerSession : GameComponent
     /// <summary>
     /// Asks whether the server answers, whether the session stands, and for the paid subscription
     /// and the news. The returned action publishes AccountServerLostEvent when the server stops answering,
-    /// AccountServerRestoredEvent (players online, user name) when it answers again, PrimaryEvent when the
+    /// AccountServerRestoredEvent (players online, user name) when it answers again, SessionEndedEvent when the
     /// session has ended, and a MessageEvent with the title of each news entry not seen before.
     /// </summary>
     private Action Check()
@@ -287,7 +287,7 @@ public sealed class PlayerSession : GameComponent
             if (!session)
             {
                 this.signedIn = false;
-                this.publishers.Publish(new PrimaryEvent(this));
+                this.publishers.Publish(new SessionEndedEvent(this));
             }
         };
     }
