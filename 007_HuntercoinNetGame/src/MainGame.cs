@@ -26,7 +26,7 @@ using Size = System.Drawing.Size;
 /// </summary>
 public sealed class MainGame : Game,
 	IEventHandler<ConnectSuccess>, IEventHandler<AccountServerLostEvent>, IEventHandler<SessionEndedEvent>, IEventHandler<AccountServerRestoredEvent>,
-	IEventHandler<MessageEvent>, IEventHandler<GameLoadFail>, IEventHandler<GameStateLoadedEvent>, IEventHandler<LoadStateChangedEvent>,
+	IEventHandler<NewsEvent>, IEventHandler<GameLoadFail>, IEventHandler<GameStateLoadedEvent>, IEventHandler<LoadStateChangedEvent>,
 	IEventHandler<LoadStateReadyEvent>, IEventHandler<CountdownAnnouncementEvent>
 {
 	private SoundEffectInstance currentSound;
@@ -1050,7 +1050,7 @@ public sealed class MainGame : Game,
 		publishers.FromAny().Where<AccountServerLostEvent>().Notify(this);
 		publishers.FromAny().Where<SessionEndedEvent>().Notify(this);
 		publishers.FromAny().Where<AccountServerRestoredEvent>().Notify(this);
-		publishers.FromAny().Where<MessageEvent>().Notify(this);
+		publishers.FromAny().Where<NewsEvent>().Notify(this);
 		publishers.FromAny().Where<CountdownAnnouncementEvent>().Notify(this);
 	}
 
@@ -1122,9 +1122,9 @@ public sealed class MainGame : Game,
 		MessagePanel.ShowPlans(true, null, status);
 	}
 
-	public void Handle(MessageEvent e)
+	public void Handle(NewsEvent e)
 	{
-		MessagePanel.LoadLoginPage(string.Format(StringTable.Get(-1916509716), e.GetMessage()));
+		MessagePanel.LoadLoginPage(string.Format(StringTable.Get(-1916509716), e.GetTitle()));
 	}
 
 	#endregion

@@ -243,7 +243,7 @@ public sealed class PlayerSession : GameComponent
     /// Asks whether the server answers, whether the session stands, and for the paid subscription
     /// and the news. The returned action publishes AccountServerLostEvent when the server stops answering,
     /// AccountServerRestoredEvent (players online, user name) when it answers again, SessionEndedEvent when the
-    /// session has ended, and a MessageEvent with the title of each news entry not seen before.
+    /// session has ended, and a NewsEvent with the title of each news entry not seen before.
     /// </summary>
     private Action Check()
     {
@@ -276,7 +276,7 @@ public sealed class PlayerSession : GameComponent
             this.subscription = paid;
             foreach (News entry in fresh.Where(n => !this.news.Any(o => o.id == n.id)))
             {
-                this.publishers.Publish(new MessageEvent(this, entry.title));
+                this.publishers.Publish(new NewsEvent(this, entry.title));
             }
             this.news = fresh;
             if (!this.connected)
