@@ -27,8 +27,8 @@ public sealed class AlarmSoundPlayer {
 
   private SoundEffectInstance alarmInstance;
 
-  public AlarmSoundPlayer(MainGame c) {
-    game = c;
+  public AlarmSoundPlayer(MainGame mainGame) {
+    game = mainGame;
     // Loads the alarm sounds up front so the later lookups in game.Sounds find them.
     game.GetSound(StringTable.xd(-1916530670));
     game.GetSound(StringTable.xd(-1916530631));
@@ -41,14 +41,14 @@ public sealed class AlarmSoundPlayer {
     game.GetSound(StringTable.xd(-1916530824));
   }
 
-  public void PlayAlarm(AlarmType c) {
+  public void PlayAlarm(AlarmType alarm) {
     try {
       // Alarm types without a case below, such as NewFriendlyPlayer or ChatMessageReceived, ignore
       // both this flag and their own setting and only need SoundEnabled.
       bool enableSound = game.GameSettings.AlarmsSettings.EnableSound;
       if (!game.GameSettings.SoundEnabled)
         return;
-      switch (c) {
+      switch (alarm) {
         case AlarmType.NewPlayer:
           if (!game.GameSettings.AlarmsSettings.NewPlayer || !enableSound)
             return;
@@ -80,21 +80,21 @@ public sealed class AlarmSoundPlayer {
       }
       // The sound key is a fixed prefix plus the enum name, so renaming an AlarmType member
       // changes which sound is looked up.
-      game.Sounds[StringTable.xd(-1916530915) + c.ToString()].Play();
+      game.Sounds[StringTable.xd(-1916530915) + alarm.ToString()].Play();
     } catch (Exception) { }
   }
 
   /// <summary>
-  /// Any running instance is always stopped first; passing true for h only stops it without
+  /// Any running instance is always stopped first; passing true for stopOnly only stops it without
   /// starting a new one.
   /// </summary>
-  public void StartAlarm(AlarmType c, bool h) {
+  public void StartAlarm(AlarmType alarm, bool stopOnly) {
     try {
       if (!object.ReferenceEquals(alarmInstance, null))
         alarmInstance.Stop();
-      if (h)
+      if (stopOnly)
         return;
-      alarmInstance = game.Sounds[StringTable.xd(-1916530915) + c.ToString()].CreateInstance();
+      alarmInstance = game.Sounds[StringTable.xd(-1916530915) + alarm.ToString()].CreateInstance();
       alarmInstance.Play();
     } catch (Exception) { }
   }
