@@ -815,10 +815,9 @@ using System.Text.RegularExpressions;
                     string upperTarget;
                     upperTarget = target.Substring(1).ToUpper();
 
-                    string actionName = upperTarget;
-                    if (actionName != null)
+                    if (upperTarget != null)
                     {
-                        if (actionName == StringTable.xd(-1916515356))
+                        if (upperTarget == StringTable.xd(-1916515356))
                         {
                             action = new CountdownComponent.CrownAction(game);
                         } else { return StringTable.xd(-1916515336); }
