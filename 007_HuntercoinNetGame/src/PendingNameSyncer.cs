@@ -77,9 +77,9 @@ public sealed class PendingNameSyncer
 	{
 		SetRunning(true);
 		SetPollInterval(sleep_time);
-		workaround_if_start_check_pendings();
+		start_polling_task();
 	}
-	private void workaround_if_start_check_pendings()
+	private void start_polling_task()
 	{
 		if (IsRunning())
 		{
@@ -93,8 +93,8 @@ public sealed class PendingNameSyncer
 	}
 	private void process_event_task()
 	{
-		List<PendingName> list;
-		List<PendingName> list2;
+		List<PendingName> finished;
+		List<PendingName> added;
 		while (IsRunning())
 		{
 			try
@@ -105,34 +105,34 @@ public sealed class PendingNameSyncer
 				{
 					lock (_lock)
 					{
-						List<PendingName> list3 = _client_states.GetPendingNames(null);
+						List<PendingName> current = _client_states.GetPendingNames(null);
 						// Cached entries whose txid no longer appears in the node list count as
 						// finished.
-						list = EnumerableExtensions.ExceptByPredicate<PendingName>(GetPending().Values, list3, (pending_transaction_cache, pending_name_in_cache) => pending_transaction_cache.txid == pending_name_in_cache.txid).ToList();
-						for (int i = 0; i < list.Count; i++)
+						finished = EnumerableExtensions.ExceptByPredicate<PendingName>(GetPending().Values, current, (pending_transaction_cache, pending_name_in_cache) => pending_transaction_cache.txid == pending_name_in_cache.txid).ToList();
+						for (int i = 0; i < finished.Count; i++)
 						{
-							GetPending().Remove(list[i].txid);
+							GetPending().Remove(finished[i].txid);
 						}
-						list2 = new List<PendingName>();
-						for (int j = 0; j < list3.Count; j++)
+						added = new List<PendingName>();
+						for (int j = 0; j < current.Count; j++)
 						{
-							PendingName pendingName = list3[j];
+							PendingName pendingName = current[j];
 							if (!GetPending().ContainsKey(pendingName.txid))
 							{
 								GetPending().Add(pendingName.txid, pendingName);
-								list2.Add(pendingName);
+								added.Add(pendingName);
 							}
 						}
 					}
 					// Events are published outside the lock, so handlers that touch the cache do
 					// not run while the lock is held.
-					for (int k = 0; k < list2.Count; k++)
+					for (int k = 0; k < added.Count; k++)
 					{
-						publishers.Publish<PendingNameAddedEvent>(new PendingNameAddedEvent(this, list2[k]));
+						publishers.Publish<PendingNameAddedEvent>(new PendingNameAddedEvent(this, added[k]));
 					}
-					for (int l = 0; l < list.Count; l++)
+					for (int l = 0; l < finished.Count; l++)
 					{
-						publishers.Publish<PendingNameRemovedEvent>(new PendingNameRemovedEvent(this, list[l]));
+						publishers.Publish<PendingNameRemovedEvent>(new PendingNameRemovedEvent(this, finished[l]));
 					}
 				}
 			}
@@ -165,28 +165,28 @@ public sealed class PendingNameSyncer
 			{
 				display_pending_move = false;
 			}
-			Vector2 position2 = new Vector2((float)hunter.x, (float)hunter.y);
+			Vector2 startPosition = new Vector2(hunter.x, hunter.y);
 			if (display_pending_move && hunter.Waypoints != null)
 			{
-				Vector2 p = new Vector2((float)hunter.fromX, (float)hunter.fromY);
-				Vector2 currentPosition = new Vector2((float)hunter.x, (float)hunter.y);
-				Vector2 p2 = new Vector2((float)hunter.Waypoints[0], (float)hunter.Waypoints[1]);
+				Vector2 p = new Vector2(hunter.fromX, hunter.fromY);
+				Vector2 currentPosition = new Vector2(hunter.x, hunter.y);
+				Vector2 p2 = new Vector2(hunter.Waypoints[0], hunter.Waypoints[1]);
 				path_finder.AdvanceAlongPath(ref p, ref currentPosition, new List<Vector2>
 				{
 					p2
 				});
-				position2.X = currentPosition.X;
-				position2.Y = currentPosition.Y;
+				startPosition.X = currentPosition.X;
+				startPosition.Y = currentPosition.Y;
 			}
-			List<Vector2> list = new List<Vector2>();
-			list.Add(position2);
+			List<Vector2> points = new List<Vector2>();
+			points.Add(startPosition);
 			// Coordinates are read as x,y pairs; an odd trailing value is ignored, e.g. length 5
 			// gives two points.
 			for (int i = 0; i < pending_update.GetPathPoints().Length - 1; i += 2)
 			{
-				list.Add(new Vector2((float)pending_update.GetPathPoints()[i], (float)pending_update.GetPathPoints()[i + 1]));
+				points.Add(new Vector2(pending_update.GetPathPoints()[i], pending_update.GetPathPoints()[i + 1]));
 			}
-			StepPath path = path_finder.BuildPath(position2, list.ToList(), StepPath.PathMode.NormalFilledCell);
+			StepPath path = path_finder.BuildPath(startPosition, points.ToList(), StepPath.PathMode.NormalFilledCell);
 			return new PathVisualizer(BuildLabel(hunter.FullName), path, Color.Black, 4f, true, PathVisualizer.PathViewMode.NewPlayer);
 		}
 		catch (Exception ex)
