@@ -36,7 +36,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 	private BehavioursManager behavioursManager;
 	private HtmlSanitizer htmlSanitizer = new HtmlSanitizer();
 	private IPublishers eventPublisher = Mithril.Core.EventAggregator.EventAggregator.Default;
-	private MainGame hubForm;
+	private MainGame game;
 	private ClientGameStatus gameStatus;
 	private HunterCoordinator troopsManager;
 	private HuntGrid mapModel;
@@ -51,14 +51,14 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 	private bool isEnabled;
 	#endregion
 	#region Constructors
-	public GameBehaviourService(MainGame f, ClientGameStatus h) {
+	public GameBehaviourService(MainGame mainGame, ClientGameStatus status) {
 		// Event subscription happens in the constructor, but behavioursManager is only created in
 		// InitializeBehaviours. Pending-move events that arrive earlier would reach a null
 		// manager.
 		SetEnabled(true);
 		TurnEventsOn();
-		hubForm = f;
-		gameStatus = h;
+		game = mainGame;
+		gameStatus = status;
 		troopsManager = gameStatus.MyTroopsManager;
 
 		htmlSanitizer = HtmlSanitizerFluentHelper.AllowCss(new HtmlSanitizer(), "color", "font-weight", "text-align", "font-style");
@@ -77,16 +77,16 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 		return isEnabled;
 	}
 
-	public void SetEnabled(bool c) {
-		isEnabled = c;
+	public void SetEnabled(bool enabled) {
+		isEnabled = enabled;
 	}
 
 	public void InitializeBehaviours() {
-		mapModel = hubForm.MapController.GetMap();
+		mapModel = game.MapController.GetMap();
 		collisionHelper = new PathFinder(mapModel);
 		pathfinder = new LinePathBuilder(mapModel);
 
-		SetupLogger(hubForm.GameSettings.DebugEnabled);
+		SetupLogger(game.GameSettings.DebugEnabled);
 
 		// Behaviours/plugins
 		behavioursManager = new BehavioursManager(this);
@@ -104,7 +104,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 
 		try {
 			var stopwatch = Stopwatch.StartNew();
-			var map = hubForm.MapController.GetMap();
+			var map = game.MapController.GetMap();
 
 			// The models and other objects are created here as to not slow down the game and only create
 			// them when needed.
@@ -126,7 +126,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 				Loots = gameStatus.Loots.Select(l => new Loot(l.x, l.y, l.amount)).ToList(),
 				Banks = gameStatus.Banks.Select(b => new Bank(b.x, b.y, b.life)).ToList(),
 
-				MapCells = map.rows.Select(dir => dir.Entries.Select(ToMapCell).ToArray()).ToArray()
+				MapCells = map.rows.Select(row => row.Entries.Select(ToMapCell).ToArray()).ToArray()
 			};
 
 			stopwatch.Stop();
@@ -156,7 +156,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 			SaveMyTeamsBehavioursToJson();
 		}
 
-		hubForm.MessagePanel.SetRenderPending(true);
+		game.MessagePanel.SetRenderPending(true);
 		try {
 			stopwatch.Restart();
 			behavioursManager.ProcessBehaviours();
@@ -164,8 +164,8 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 		finally {
 			stopwatch.Stop();
 			((IExplicitLogger) this).LogDebugExplicit(blockUpdate.RoundNumber, null, null, null, "BLOCK_{1}_PROCESSED! ({0})", new object[] {stopwatch.Elapsed, blockUpdate.RoundNumber});
-			hubForm.MessagePanel.SetRenderPending(false);
-			hubForm.MessagePanel.UpdateTroops(false);
+			game.MessagePanel.SetRenderPending(false);
+			game.MessagePanel.UpdateTroops(false);
 		}
 	}
 
@@ -223,13 +223,13 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 
 							MyHunter foundHunter = FindMyHunter(hname);
 
-							bool hbebabled;
+							bool behavioursEnabled;
 							// A missing or unparsable BehavioursEnabled value defaults to enabled.
-							if (!bool.TryParse((string) myhunter["BehavioursEnabled"], out hbebabled))
-								hbebabled = true;
+							if (!bool.TryParse((string) myhunter["BehavioursEnabled"], out behavioursEnabled))
+								behavioursEnabled = true;
 
 							if (foundHunter != null) {
-								foundHunter.BehavioursEnabled = hbebabled;
+								foundHunter.BehavioursEnabled = behavioursEnabled;
 								// Load the behaviours for the hunter
 								if (myhunter["Btas"] != null) {
 									var behaviours = myhunter["Btas"].Children();
@@ -237,20 +237,20 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 										// Guid.Parse throws on a bad id. This happens outside the
 										// inner try, so the outer catch ends loading of all the
 										// remaining hunters too.
-										Guid g2 = Guid.Parse((string) bt["BehaviourId"]);
-										string data1 = (string) bt["BehaviourName"];
+										Guid behaviourId = Guid.Parse((string) bt["BehaviourId"]);
+										string behaviourName = (string) bt["BehaviourName"];
 										try {
 											// An id that matches no known configuration is skipped
 											// with a debug message, not treated as an error.
-											var bc = behavioursManager.BehavioursConfigurations.FirstOrDefault(x => x.Id == g2);
-											if (bc != null) {
-												behavioursManager.AssignBehaviour(foundHunter.Name, bc);
+											var configuration = behavioursManager.BehavioursConfigurations.FirstOrDefault(x => x.Id == behaviourId);
+											if (configuration != null) {
+												behavioursManager.AssignBehaviour(foundHunter.Name, configuration);
 											} else {
-												LogDebug("Not Found!!! Skipping assigning behaviour {0} ({1})", g2, data1);
+												LogDebug("Not Found!!! Skipping assigning behaviour {0} ({1})", behaviourId, behaviourName);
 											}
 										} catch (Exception exception) {
 											if (hname != null) {
-												LogError("Problem while assigning the behaviour {0} to hunter {1}", exception, g2, hname);
+												LogError("Problem while assigning the behaviour {0} to hunter {1}", exception, behaviourId, hname);
 											} else {
 												LogError("Problem while loading json configuration for behaviours!", exception);
 											}
@@ -436,7 +436,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 						// configuration does not stop the others from being assigned.
 						error = (error ?? string.Empty) + message;
 						LogError(message, e);
-						hubForm.LogMessageException(message, e);
+						game.LogMessageException(message, e);
 					}
 				}
 
@@ -458,7 +458,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 		} catch (Exception e) {
 			error = e.Message;
 			LogError("Problem while updating hunter behaviours", e);
-			hubForm.LogMessageExceptionWithReport("Problem while updating hunter behaviours", e, true);
+			game.LogMessageExceptionWithReport("Problem while updating hunter behaviours", e, true);
 		}
 	}
 
@@ -496,12 +496,12 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 	/// </summary>
 	public void Handle(CountdownStartedEvent message) {
 		SetEnabled(false);
-		hubForm.LogDebug("BlockApplyStarted!");
+		game.LogDebug("BlockApplyStarted!");
 	}
 
 	public void Handle(CountdownEndedEvent message) {
 		SetEnabled(true);
-		hubForm.LogDebug("BlockApplyEnded!");
+		game.LogDebug("BlockApplyEnded!");
 	}
 
 	private static MapCell ToMapCell(Cell cell) {
@@ -551,13 +551,12 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 				Team = team
 			};
 
-			var myHunter = hunter;
-			myHunter.NextPosition = myHunter.CurrentWaypoints != null
-				? ComputeNextPosition(myHunter)
-				: myHunter.CurrentPosition;
+			hunter.NextPosition = hunter.CurrentWaypoints != null
+				? ComputeNextPosition(hunter)
+				: hunter.CurrentPosition;
 
 			var pendingQueuedMove = pendingPaths
-				.Select(pm => new {pm, hunterIndex = myHunter.Index.ToString()}) // Add the hunterIndex prop to the object
+				.Select(pm => new {pm, hunterIndex = hunter.Index.ToString()}) // Add the hunterIndex prop to the object
 				.Where(pm2 => pm2.pm.Name == pm2.hunterIndex)
 				.FirstOrDefault();
 
@@ -568,12 +567,12 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 				}
 				: null;
 
-			var cn = new MyHunter(myHunter, uh.IsNew, uh.Hunter.FullName, teamModel,
-				pendingMarkers.Exists(pm => pm.Name == myHunter.Index.ToString()),
+			var teamHunter = new MyHunter(hunter, uh.IsNew, uh.Hunter.FullName, teamModel,
+				pendingMarkers.Exists(pm => pm.Name == hunter.Index.ToString()),
 				pendingMove,
 				uh.EnemiesNear);
 
-			teamModel.Hunters.Add(cn);
+			teamModel.Hunters.Add(teamHunter);
 		}
 
 		return teamModel;
@@ -599,12 +598,11 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 				Team = team
 			};
 
-			var myHunter = hunter;
-			myHunter.NextPosition = myHunter.CurrentWaypoints != null
-				? ComputeNextPosition(myHunter)
-				: myHunter.CurrentPosition;
+			hunter.NextPosition = hunter.CurrentWaypoints != null
+				? ComputeNextPosition(hunter)
+				: hunter.CurrentPosition;
 
-			team.Hunters.Add(myHunter);
+			team.Hunters.Add(hunter);
 		}
 
 		return team;
@@ -720,24 +718,24 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 			remoteDebuggerServer.Start();
 
 			// The port is saved to settings only after Start succeeds.
-			hubForm.GameSettings.DebugPort = port;
+			game.GameSettings.DebugPort = port;
 
 			var message = string.Format("Started debugger service on port {0}", port);
 			LogDebug(message);
-			hubForm.LogDebug(message);
+			game.LogDebug(message);
 			return true;
 		} catch (System.Net.Sockets.SocketException e) {
 			// The service that did not start takes no more logs; they go to the file again.
 			remoteDebuggerService = null;
 			var message = "Remote debugger could not start";
 			LogError(message, e);
-			hubForm.LogMessageException(message, e);
+			game.LogMessageException(message, e);
 			return false;
 		} catch (Exception e) {
 			remoteDebuggerService = null;
 			var message = "Remote debugger could not start";
 			LogError(message, e);
-			hubForm.LogMessageException(message, e);
+			game.LogMessageException(message, e);
 			return false;
 		}
 	}
@@ -757,7 +755,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 			remoteDebuggerService = null;
 		}
 
-		hubForm.LogDebug("Remote debugger service stopped");
+		game.LogDebug("Remote debugger service stopped");
 	}
 
 	/// <summary>
@@ -862,12 +860,12 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 
 			// A transaction is submitted only when something is still in the Queued state, and
 			// never while the account is already sending an update.
-			if (theQueuedItems.Exists(vqqh => vqqh.state == MapItemCollection.ItemState.Queued)) {
+			if (theQueuedItems.Exists(item => item.state == MapItemCollection.ItemState.Queued)) {
 				if (accountBusy) {
 					LogDebug("SendTeamUpdates: Cant send team update. Account already sending an update.");
 					return;
 				}
-				LogDebug("SendTeamUpdates: Sending team update. {0} {1}", teamName, ((JToken) queuedTeamUpdate.ToJson(null)).ToString(Formatting.None));
+				LogDebug("SendTeamUpdates: Sending team update. {0} {1}", teamName, queuedTeamUpdate.ToJson(null).ToString(Formatting.None));
 				troopsManager.SubmitTransaction(teamName, null);
 			}
 		}
@@ -876,15 +874,15 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 	public Coordinate GetSpawnCoordinate(TeamColor color) {
 		switch (color) {
 			case TeamColor.Green:
-				return new Coordinate((short) 0, (short) 0);
+				return new Coordinate(0, 0);
 			case TeamColor.Red:
 				// Spawn corners use the last valid index, Width()-1 and Height()-1, for the far
 				// edges. An unknown colour returns Coordinate.Null.
-				return new Coordinate((short) (mapModel.Width() - 1), (short) 0);
+				return new Coordinate((short) (mapModel.Width() - 1), 0);
 			case TeamColor.Blue:
 				return new Coordinate((short) (mapModel.Width() - 1), (short) (mapModel.Height() - 1));
 			case TeamColor.Yellow:
-				return new Coordinate((short) 0, (short) (mapModel.Height() - 1));
+				return new Coordinate(0, (short) (mapModel.Height() - 1));
 			default:
 				return Coordinate.Null;
 		}
@@ -978,11 +976,11 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 	public string ActivateReservedTeam(string teamName, TeamColor color, string namePrefix, string nameKeyword, out string operationUUID, out string error) {
 		error = null;
 		operationUUID = null;
-		var rt = troopsManager.ClaimReservedPlayer((byte) color, teamName, namePrefix, nameKeyword,
+		var reservedPlayer = troopsManager.ClaimReservedPlayer((byte) color, teamName, namePrefix, nameKeyword,
 			out error);
-		if (rt != null) {
-			operationUUID = rt.NameFirstUpdateTxId;
-			return rt.Name;
+		if (reservedPlayer != null) {
+			operationUUID = reservedPlayer.NameFirstUpdateTxId;
+			return reservedPlayer.Name;
 		}
 
 		return null;
@@ -1000,11 +998,11 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 	}
 
 	public string GenerateTeamName(string prefix, string suffix, string onlyThisChars, int numberOfAttempts) {
-		string teamName = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
+		string characters = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
 		if (!string.IsNullOrEmpty(onlyThisChars)) {
 			// The character pool is intersected with onlyThisChars. If they share no character,
-			// the pool is empty and teamName[...] below throws.
-			teamName = new string(teamName.ToCharArray().Intersect(onlyThisChars.ToCharArray()).ToArray());
+			// the pool is empty and characters[...] below throws.
+			characters = new string(characters.ToCharArray().Intersect(onlyThisChars.ToCharArray()).ToArray());
 		}
 
 		prefix = prefix ?? string.Empty;
@@ -1014,13 +1012,13 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 		// characters, nothing random is added and every attempt produces the same name.
 		int remaining = 10 - prefix.Length - suffix.Length;
 
-		Random temp = new Random();
+		Random random = new Random();
 		for (int i = 0; i < numberOfAttempts; i++) {
 			StringBuilder nameBuilder = new StringBuilder(10);
 
 			nameBuilder.Append(prefix);
 			for (var nRemaining = 0; nRemaining < remaining; nRemaining++) {
-				nameBuilder.Append(teamName[temp.Next(teamName.Length)]);
+				nameBuilder.Append(characters[random.Next(characters.Length)]);
 			}
 
 			nameBuilder.Append(suffix);
@@ -1157,10 +1155,9 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 				}
 			}
 
-			var path = new Path(
+			return new Path(
 				realWaypoints.Select(x => new Coordinate((short)(x.X), (short)(x.Y))).ToList(),
 				realWaypoints2.Points.Select(x => new Coordinate((short)(x.coordinate.X), (short)(x.coordinate.Y))).ToList(), wpointIndexes);
-			return path;
 		}
 		return Path.Empty;
 	}
@@ -1227,16 +1224,16 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 
 			switch (type) {
 				case GUIMessageType.Bottom:
-					hubForm.MessagePanel.LogInfo("Behaviour", sanitized, @"images/icon_24_attention.png");
+					game.MessagePanel.LogInfo("Behaviour", sanitized, @"images/icon_24_attention.png");
 					break;
 				case GUIMessageType.Success:
-					hubForm.MessagePanel.LogSuccess("Behaviour", sanitized, @"images/icon_24_attention.png");
+					game.MessagePanel.LogSuccess("Behaviour", sanitized, @"images/icon_24_attention.png");
 					break;
 				case GUIMessageType.Warning:
-					hubForm.MessagePanel.LogNotice("Behaviour", sanitized, @"images/icon_24_attention.png");
+					game.MessagePanel.LogNotice("Behaviour", sanitized, @"images/icon_24_attention.png");
 					break;
 				case GUIMessageType.Error:
-					hubForm.MessagePanel.LogError("Behaviour", sanitized, @"images/icon_24_attention.png");
+					game.MessagePanel.LogError("Behaviour", sanitized, @"images/icon_24_attention.png");
 					break;
 			}
 		} catch (Exception e) {
@@ -1249,7 +1246,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 	}
 
 	public void ShowDataGrid(DataGridConfiguration configuration) {
-		hubForm.MessagePanel.SendDataGrid(configuration);
+		game.MessagePanel.SendDataGrid(configuration);
 	}
 
 	public void SendHunterChatMessage(string hunterName, string message) {
@@ -1263,8 +1260,8 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 		}
 	}
 
-	public void ShowMapCellAt(Coordinate diver) {
-		hubForm.WorldScreen.SelectTile(diver.X, diver.Y, null, true);
+	public void ShowMapCellAt(Coordinate coordinate) {
+		game.WorldScreen.SelectTile(coordinate.X, coordinate.Y, null, true);
 	}
 	#endregion
 
