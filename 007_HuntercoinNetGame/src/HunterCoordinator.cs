@@ -335,7 +335,7 @@ public sealed class HunterCoordinator
         }
         else
         {
-            lastPosition = new Point((int) hunter.x, (int) hunter.y);
+            lastPosition = new Point(hunter.x, hunter.y);
             // While the hunter is mid-move, the start is advanced one step along the current
             // waypoint, so the queued route begins where the hunter will be.
             if (hunter.Waypoints != null)
@@ -435,13 +435,13 @@ public sealed class HunterCoordinator
         _gameContext = context;
         bool needLost = false;
 
-        // Despite the name, this holds the names of the players present in the new round. A
-        // tracked player missing from it is treated as dead.
-        string[] oldPlayersThatNotExistNow = context.AlivePlayers.Select(v => v.Name).ToArray();
+        // The names of the players present in the new round. A tracked player missing from it is
+        // treated as dead.
+        string[] roundPlayerNames = context.AlivePlayers.Select(v => v.Name).ToArray();
         // Names tracked before this sync. Any round player not in it counts as newly joined.
-        string[] newPlayersInFlight = GetUserPlayers().Select(v => v.Player.Name).ToArray();
+        string[] trackedPlayerNames = GetUserPlayers().Select(v => v.Player.Name).ToArray();
 
-        var newPlayersConnect = context.AlivePlayers.Where(v => !newPlayersInFlight.Contains(v.Name)).ToList();
+        var newPlayersConnect = context.AlivePlayers.Where(v => !trackedPlayerNames.Contains(v.Name)).ToList();
         // The join alarm is muted when the connection was lost, so a reconnect that re-adds every
         // player does not sound it.
         if (newPlayersConnect.Count > 0 && !lostConnection)
@@ -450,7 +450,7 @@ public sealed class HunterCoordinator
         // The killed list only covers the latest sync. It is cleared each time, so an empty list
         // means nobody died since the previous snapshot.
         GetKilledPlayerNames().Clear();
-        var oldPlayersThatDie = GetUserPlayers().Where(v => !oldPlayersThatNotExistNow.Contains(v.Player.Name)).ToList();
+        var oldPlayersThatDie = GetUserPlayers().Where(v => !roundPlayerNames.Contains(v.Player.Name)).ToList();
         if (oldPlayersThatDie.Count > 0)
         {
             // A single alarm is played however many players died. One PlayerKilledEvent is
@@ -470,7 +470,7 @@ public sealed class HunterCoordinator
         }
         
         var oldPlayersThatWasHere = GetUserPlayers()
-            .Where(v => oldPlayersThatNotExistNow.Contains(v.Player.Name))
+            .Where(v => roundPlayerNames.Contains(v.Player.Name))
             .ToList();
 
         var newPlayers = new List<UserPlayer>();
@@ -545,7 +545,7 @@ public sealed class HunterCoordinator
             
             // This must run after dead hunters are removed. It looks up the hunter for each queued
             // path, so a missing hunter would give a null dereference.
-            UpdateQueuedUpdateCell(oldPlayer);
+            ReplanQueuedPaths(oldPlayer);
 
             foreach (var hunter in oldPlayer.Player.Hunters)
             {
@@ -572,7 +572,7 @@ public sealed class HunterCoordinator
 
                 // The hunter's cell is marked as occupied overall and also occupied for this
                 // player's color index, in one chained assignment.
-                cell.IsOwn = cell.OwnTeams[(int) oldPlayer.Player.color] = true;
+                cell.IsOwn = cell.OwnTeams[oldPlayer.Player.color] = true;
 
                 this.UpdatePathForHunter(oldHunter);
             }
@@ -597,7 +597,7 @@ public sealed class HunterCoordinator
     /// step, not from where the route was first drawn. Paths whose hunter has no waypoints are left
     /// unchanged.
     /// </summary>
-    private void UpdateQueuedUpdateCell(UserPlayer player)
+    private void ReplanQueuedPaths(UserPlayer player)
     {
         var list = player.QueuedUpdates
             .GetPaths().Where(v => v.state == MapItemCollection.ItemState.Queued).ToList();
@@ -670,9 +670,7 @@ public sealed class HunterCoordinator
                     }
                 }
 
-                var update = view;
-
-                update.SetStep(QueuedFormLength(update));
+                view.SetStep(QueuedFormLength(view));
             }
 
 
@@ -721,9 +719,7 @@ public sealed class HunterCoordinator
                             }
                         });
 
-                    string empty = null;
-
-                    return JsonConvert.SerializeObject(new ErrorResult<string>(empty));
+                    return JsonConvert.SerializeObject(new ErrorResult<string>(null));
                 }
 
                 return JsonConvert.SerializeObject(new ErrorResult<string>(errorResult));
@@ -746,18 +742,18 @@ public sealed class HunterCoordinator
         return JsonConvert.SerializeObject(new ErrorResult<string>(Strings.WriteEnterName));
     }
 
-    public bool SendTransaction(byte consequence, string privateKey, string algoHash, string nameNewTransaction, out string nameFirstUpdateTransaction, out string errorResult)
+    public bool SendTransaction(byte color, string name, string address, string value, out string txid, out string errorResult)
     {
-        nameFirstUpdateTransaction = null;
+        txid = null;
         // Null is normalised to empty before the call to the client.
-        nameNewTransaction = nameNewTransaction ?? string.Empty;
+        value = value ?? string.Empty;
 
-        if (algoHash != null && !_clientOfGame.ValidateAddress(algoHash, out errorResult))
+        if (address != null && !_clientOfGame.ValidateAddress(address, out errorResult))
         {
             return false;
         }
 
-        return _clientOfGame.RegisterPlayer(privateKey, algoHash, nameNewTransaction, (PlayerColor)consequence, null, out nameFirstUpdateTransaction, out errorResult);
+        return _clientOfGame.RegisterPlayer(name, address, value, (PlayerColor)color, null, out txid, out errorResult);
     }
 
     /// <summary>
@@ -766,19 +762,19 @@ public sealed class HunterCoordinator
     /// </summary>
     public bool ReservePlayerName(string name, out string errorResult)
     {
-        string privateKey, nameNewTransaction;
+        string rand, nameNewTxId;
         if (GetReservedPlayers().Exists(v => v.Name == name))
         {
             errorResult = Strings.WriteAlreadyContains;
             return false;
         }
 
-        nameNewTransaction = _clientOfGame.ReserveName(name, out privateKey, out errorResult);
+        nameNewTxId = _clientOfGame.ReserveName(name, out rand, out errorResult);
 
         if (errorResult == null)
         {
             GetReservedPlayers().Add(
-                new ReservedPlayer(name, privateKey, nameNewTransaction));
+                new ReservedPlayer(name, rand, nameNewTxId));
 
             SaveReservedPlayers();
 
@@ -788,11 +784,11 @@ public sealed class HunterCoordinator
         return false;
     }
 
-    public ReservedPlayer ClaimReservedPlayer(byte consequence, string name, string algoHash, string nameNewTransaction, out string errorResult)
+    public ReservedPlayer ClaimReservedPlayer(byte color, string name, string address, string value, out string errorResult)
     {
         errorResult = null;
 
-        if (algoHash != null && ! _clientOfGame.ValidateAddress(algoHash, out errorResult))
+        if (address != null && ! _clientOfGame.ValidateAddress(address, out errorResult))
         {
             return null;
         }
@@ -814,8 +810,8 @@ public sealed class HunterCoordinator
         if (reservedPlayer != null)
         {
             string outId;
-            _clientOfGame.RegisterReservedPlayer(reservedPlayer.Rand, reservedPlayer.Name, algoHash,
-                reservedPlayer.NameNewTxId, nameNewTransaction, (PlayerColor)consequence, out outId, out errorResult);
+            _clientOfGame.RegisterReservedPlayer(reservedPlayer.Rand, reservedPlayer.Name, address,
+                reservedPlayer.NameNewTxId, value, (PlayerColor)color, out outId, out errorResult);
 
             if (errorResult == null)
             {
