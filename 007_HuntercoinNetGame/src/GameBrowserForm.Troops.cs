@@ -152,7 +152,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 			var text = e.Arguments[0].ToString();
 			if (text != null)
 			{
-				GetGameStatus().MyTroopsManager.SendQueuedUpdates(text);
+				GetGameStatus().MyTroopsManager.DiscardQueuedUpdates(text);
 				UpdateTroops(false);
 			}
 		}

@@ -224,14 +224,12 @@ public sealed class HunterCoordinator
     }
 
     /// <summary>
-    /// Despite the name, nothing is sent. It only drops the player's Queued entries and their
-    /// overlays. The name is matched as a bare player name.
+    /// Nothing is sent: it only drops the player's Queued entries and their overlays. The name is
+    /// matched as a bare player name.
     /// </summary>
-    public void SendQueuedUpdates(string name)
+    public void DiscardQueuedUpdates(string name)
     {
-        string playerName = name;
-
-        var player = GetUserPlayers().FirstOrDefault(by => by.Player.Name == playerName);
+        var player = GetUserPlayers().FirstOrDefault(by => by.Player.Name == name);
 
         if (player != null)
         {
