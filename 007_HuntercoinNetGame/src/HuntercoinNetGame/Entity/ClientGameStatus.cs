@@ -289,7 +289,7 @@ namespace HuntercoinNetGame.Entity
             this.LastLoadedBlockDate = DateTime.Now;
             this.GameStatus.LoadSnapshot(gameStatusResult, this.PendingTransactionsManager);
             this.ReadyToUpdate = true;
-            this._eventAggregator.Publish(new ClientGameStatusEvent(this));
+            this._eventAggregator.Publish(new SnapshotLoadedEvent(this));
         }
 
         public void UpdateGameInfo(int connectionsCount, float balance)

@@ -8,9 +8,9 @@ using Mithril.Core.EventAggregator;
 /// <summary>
 /// Event carrying a ClientGameStatus snapshot through the Mithril event aggregator.
 /// </summary>
-public sealed class ClientGameStatusEvent : EventBase<ClientGameStatus>
+public sealed class SnapshotLoadedEvent : EventBase<ClientGameStatus>
 {
-    public ClientGameStatusEvent(ClientGameStatus model)
+    public SnapshotLoadedEvent(ClientGameStatus model)
         : base(model)
     {
     }
