@@ -171,10 +171,10 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 
 	private void SaveMyTeamsBehavioursToJson() {
 		try {
-			string f = System.IO.Path.Combine(AppFolders.GetFolderPath(AppFolders.Folders.Behaviours), GlobalSettings.BehavioursHunterConfigurationFilename);
+			string filePath = System.IO.Path.Combine(AppFolders.GetFolderPath(AppFolders.Folders.Behaviours), GlobalSettings.BehavioursHunterConfigurationFilename);
 			// FileMode.Create truncates the existing file, so a failure partway through the write
 			// can leave it incomplete.
-			using (FileStream fileStream = File.Open(f, FileMode.Create)) {
+			using (FileStream fileStream = File.Open(filePath, FileMode.Create)) {
 				using (StreamWriter textWriter = new StreamWriter(fileStream)) {
 					using (JsonWriter jsonWriter = new JsonTextWriter(textWriter)) {
 						// Human readable
@@ -210,12 +210,12 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 		try {
 			LogDebug("Loading configurations from json file");
 
-			string f = System.IO.Path.Combine(AppFolders.GetFolderPath(AppFolders.Folders.Behaviours), GlobalSettings.BehavioursHunterConfigurationFilename);
-			if (!File.Exists(f)) return;
+			string filePath = System.IO.Path.Combine(AppFolders.GetFolderPath(AppFolders.Folders.Behaviours), GlobalSettings.BehavioursHunterConfigurationFilename);
+			if (!File.Exists(filePath)) return;
 
-			using (FileStream fileStream = File.Open(f, FileMode.Open)) {
-				using (StreamReader textWriter = new StreamReader(fileStream)) {
-					using (JsonReader jsonReader = new JsonTextReader(textWriter)) {
+			using (FileStream fileStream = File.Open(filePath, FileMode.Open)) {
+				using (StreamReader textReader = new StreamReader(fileStream)) {
+					using (JsonReader jsonReader = new JsonTextReader(textReader)) {
 						JToken data = JToken.ReadFrom(jsonReader);
 
 						foreach (JToken myhunter in data.Children()) {
@@ -962,9 +962,9 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 	}
 
 	public List<Coordinate> GetHunterQueuedPath(string hunterName) {
-		var q = troopsManager.FindHunterUpdate(hunterName) as MapItemCollection.PathItem;
-		if (q != null) {
-			return q.endpoints.Select(pt => new Coordinate((short) pt.X, (short) pt.Y)).ToList();
+		var pathItem = troopsManager.FindHunterUpdate(hunterName) as MapItemCollection.PathItem;
+		if (pathItem != null) {
+			return pathItem.endpoints.Select(pt => new Coordinate((short) pt.X, (short) pt.Y)).ToList();
 		}
 		return new List<Coordinate>();
 	}
@@ -988,12 +988,12 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 
 	public void Debug_DumpQueuedPath(string hunterName) {
 		var waypoints = GetHunterQueuedPath(hunterName);
-		var sb = string.Empty;
-		foreach (var cel in waypoints) {
-			sb += string.Format("X:{0} y: {1}\n", cel.X, cel.Y);
+		var text = string.Empty;
+		foreach (var waypoint in waypoints) {
+			text += string.Format("X:{0} y: {1}\n", waypoint.X, waypoint.Y);
 		}
-		if (sb != string.Empty) {
-			LogDebug("Queued path is: {0}", sb);
+		if (text != string.Empty) {
+			LogDebug("Queued path is: {0}", text);
 		}
 	}
 
