@@ -700,7 +700,7 @@ public sealed partial class GameBrowserForm : BaseWebForm, IEventHandler<Countdo
 		{
 			if(this.GetChatClient() != null && this.GetChatClient().IsConnected)
 			{
-				this.GetChatClient().SendHunterMessage(new HunterChatMessage(e.GetHunterName(), e.GetPlayerName()));
+				this.GetChatClient().SendHunterMessage(new HunterChatMessage(e.GetHunterName(), e.GetMessage()));
 			}
 		}
 		catch(Exception ex)
