@@ -90,6 +90,4 @@ namespace TomShane.Neoforce.Controls
     public enum Alignment { TopLeft, MiddleLeft, MiddleCenter }
 
     public enum BlendingMode { Default, None }
-
-    public enum DialogIcon { Information, Warning, Error, Question }
 }
