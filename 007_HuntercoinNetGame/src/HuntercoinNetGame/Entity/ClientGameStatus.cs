@@ -57,7 +57,7 @@ namespace HuntercoinNetGame.Entity
         public void Handle(PendingNameAddedEvent @event)
         {
             bool flag = false;
-            // Each update is shown only if its hunter is on the current map and ctx() is true.
+            // Each update is shown only if its hunter is on the current map and HasAnyData() is true.
             // Path drawing and alarms also need path display on and the hunter to be targeted.
             List<PendingNameUpdate> pendingNameUpdates = @event.GetPendingName().PendingNameUpdates;
             for (int i = 0; i < pendingNameUpdates.Count; i++)
@@ -542,7 +542,7 @@ namespace HuntercoinNetGame.Entity
             int num = this.GameStatus.RoundNumber;
             List<string> huntersFullNames = (from t in this.TargetedHunterManager.GetTargets() select t.Hunter.FullName).ToList<string>();
             // Collects valid-or-not pending moves for targeted hunters from all tracked pending
-            // entries; only moves with a valid cua() are then drawn.
+            // entries; only moves with a valid GetSource() are then drawn.
             IEnumerable<PendingNameUpdate> enumerable = (from c in this.PendingTrackerManager.GetPending().Values.SelectMany<PendingName, PendingNameUpdate, PositionMove<PendingName, PendingNameUpdate>>(new Func<PendingName, IEnumerable<PendingNameUpdate>>((p) => p.PendingNameUpdates), new Func<PendingName, PendingNameUpdate, PositionMove<PendingName, PendingNameUpdate>>((p, move) => new PositionMove<PendingName, PendingNameUpdate>(p, move))).Where<PositionMove<PendingName, PendingNameUpdate>>(new Func<PositionMove<PendingName, PendingNameUpdate>, bool>((c) => (c.Move.HasAnyData() && huntersFullNames.Contains(c.Move.GetFullName())))) select c.Move);
             foreach (PendingNameUpdate move in enumerable)
             {
