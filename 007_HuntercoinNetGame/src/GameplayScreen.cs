@@ -631,7 +631,7 @@ public sealed class GameplayScreen : GameScene, IEventHandler<TargetedHunterAdde
 
     /// <summary>
     /// Does nothing without a selected hunter or when the troop manager refuses the move. queue is
-    /// passed straight through to MoveHunter.
+    /// passed straight through to TryMoveHunter.
     /// </summary>
     public void MoveSelectedHunter(UiElement source, Point target, bool queue)
     {

@@ -504,7 +504,7 @@ public sealed class HunterCoordinator
             oldPlayer.IsNew = false;
 
             // The player object is replaced by the fresh snapshot copy. Find cannot return null
-            // here, because the name was taken from RoundPlayers.
+            // here, because the name was taken from roundPlayerNames.
             oldPlayer.Player = context.AlivePlayers.Find((by) => oldPlayer.Player.Name == by.Name);
 
 
