@@ -16,7 +16,7 @@ public sealed class ServerException : Exception {
         return _errorCode;
     }
 
-    protected void SetErrorCode(int code) {
+    private void SetErrorCode(int code) {
         _errorCode = code;
     }
 
