@@ -762,7 +762,7 @@ public sealed class GameBehaviourService : MarshalByRefObject, IEventHandler<Cou
 	/// Events are unregistered only on explicit Dispose. The debug server is stopped on both paths,
 	/// including the finalizer.
 	/// </summary>
-	protected void DisposeCore(bool disposing) {
+	private void DisposeCore(bool disposing) {
 		if (!isDisposed) {
 			if (disposing) {
 				TurnEventsOff();

@@ -25,7 +25,7 @@ public sealed class HuntGrid
 	{
 		return _width;
 	}
-	protected void SetWidth(int width)
+	private void SetWidth(int width)
 	{
 		_width = width;
 	}
@@ -33,7 +33,7 @@ public sealed class HuntGrid
 	{
 		return _height;
 	}
-	protected void SetHeight(int height)
+	private void SetHeight(int height)
 	{
 		_height = height;
 	}
@@ -41,7 +41,7 @@ public sealed class HuntGrid
 	{
 		return pixel_width;
 	}
-	protected void SetPixelWidth(int pixel_width)
+	private void SetPixelWidth(int pixel_width)
 	{
 		this.pixel_width = pixel_width;
 	}
@@ -49,7 +49,7 @@ public sealed class HuntGrid
 	{
 		return pixel_height;
 	}
-	protected void SetPixelHeight(int pixel_height)
+	private void SetPixelHeight(int pixel_height)
 	{
 		this.pixel_height = pixel_height;
 	}
@@ -57,7 +57,7 @@ public sealed class HuntGrid
 	{
 		return cell_width;
 	}
-	protected void SetCellWidth(int cell_width)
+	private void SetCellWidth(int cell_width)
 	{
 		this.cell_width = cell_width;
 	}
@@ -65,7 +65,7 @@ public sealed class HuntGrid
 	{
 		return cell_height;
 	}
-	protected void SetCellHeight(int cell_height)
+	private void SetCellHeight(int cell_height)
 	{
 		this.cell_height = cell_height;
 	}
@@ -73,7 +73,7 @@ public sealed class HuntGrid
 	{
 		return tile_sheet;
 	}
-	protected void SetTileSheet(SpriteSheet tile_sheet)
+	private void SetTileSheet(SpriteSheet tile_sheet)
 	{
 		this.tile_sheet = tile_sheet;
 	}

@@ -34,7 +34,7 @@ public sealed class PendingNameSyncer
 	{
 		return _running;
 	}
-	protected void SetRunning(bool running)
+	private void SetRunning(bool running)
 	{
 		_running = running;
 	}
